@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Unity serializes enum fields by integer, so reordering these remaps saved modes.
+/// </summary>
+public enum ChatMode
+{
+    Voice,
+    Lexicon,
+    Phrase
+}

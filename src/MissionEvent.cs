@@ -1,0 +1,56 @@
+using UnityEngine;
+
+/// <summary>
+/// Members number from 0, so ChasingElk is 0 and EagleStarted is 46. Inserting one shifts every
+/// later value, including any event kept as an integer.
+/// </summary>
+public enum MissionEvent
+{
+    ChasingElk,
+    ElkBiteZoneEntered,
+    ElkBiteZoneExited,
+    CarcassBiteZoneEntered,
+    CarcassBiteZoneExited,
+    SuspendMission,
+    ResumeMission,
+    WoodedAreaEntered,
+    WoodedAreaExited,
+    NeighbourhoodAreaEntered,
+    NeighbourhoodAreaExited,
+    ElkHuntStarted,
+    ElkHuntEnded,
+    WalkaboutStarted,
+    PickupChaseStarted,
+    PickupFinished,
+    StrangerWolfStarted,
+    StrangerWolfEnded,
+    SocialWolfStarted,
+    SocialWolfEnded,
+    SocialWolfDied,
+    SocialWolfDanger,
+    SocialWolfRan,
+    SocialWolfSubmitted,
+    SocialMateAdded,
+    SocialMateRejected,
+    PlayerWolfDied,
+    DisableLoadSave,
+    EnableLoadSave,
+    CowElkKilled,
+    BullElkKilled,
+    CoyoteKilled,
+    HareKilled,
+    CarcassFed,
+    GrizzlyChased,
+    CougarChased,
+    PupKillerStrangerChased,
+    PupKillerDefeatedInTime,
+    PupKillerDefeatedTooLate,
+    GrizzlyKilled,
+    CougarKilled,
+    FoxKilled,
+    DispersalMateEncountered,
+    PlayerRespawned,
+    FlybyDone,
+    EagleChased,
+    EagleStarted
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+
+/// <summary>
+/// Walks to the target pup, then plays the bow once and tells every pup to play bow with this
+/// parent. Finishes when the animation ends or the pup is gone or dead.
+/// </summary>
+public class PlayBowWithPupsState : CreatureStateBase
+{
+	public string animationName;
+	public float maxDistanceFromPup;
+	public AudioClip sound;
+	private PupFSM targetPup;
+	private bool atPup;
+
+	void Awake()
+	{
+		Init();
+		creatureAnimator.RegisterSoundFromState(sound);
+	}
+
+	public void SetTargetPup(PupFSM targetPup)
+	{
+		this.targetPup = targetPup;
+	}
+
+	public override void Enter()
+	{
+		atPup = false;
+	}
+
+	public override void ExecuteUpdate()
+	{
+		if (targetPup == null || targetPup.IsDead())
+			return;
+
+		// move towards pup
+		if (!atPup)
+		{
+			// Once reached, the pup is not re-tested, so the bow and the pup broadcast happen once
+			// per Enter.
+			atPup = creatureMover.MoveTowards(targetPup.transform, maxDistanceFromPup, false, true);
+
+			// when at pup, tell everything to play bow
+			if (atPup)
+			{
+				creatureAnimator.PlayOverridingAnimation(animationName, WrapMode.Once);
+				creatureAnimator.PlayMouthAudio(sound);
+				// All pups are told to play bow, not only the target pup.
+				foreach (PupFSM pup in PupManager.Pups)
+				{
+					pup.PlayBowWithParent(fsm as CreatureFSM);
+				}
+			}
+		}
+	}
+
+	public override bool IsFinished()
+	{
+		return targetPup == null || targetPup.IsDead() ||
+			   atPup && !creatureAnimator.IsPlayingAnimation(animationName);
+	}
+
+	public override void Exit()
+	{
+		creatureAnimator.StopOverridingAnimation(animationName);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to ScentInfoBase.
+/// </summary>
+public class ScentInfo : ScentInfoBase {
+	
+}

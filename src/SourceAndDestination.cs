@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Serializable so its fields can be edited in the inspector and saved with the asset.
+/// </summary>
+[System.Serializable]
+public class SourceAndDestination : SourceAndDestination_
+{
+
+	// Use this for initialization
+	public SourceAndDestination ()
+	{
+	
+	}	
+	
+}

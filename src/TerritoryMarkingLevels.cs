@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Serializable so its fields can be edited in the inspector and saved with the asset.
+/// </summary>
+[System.Serializable]
+public class TerritoryMarkingLevels : TerritoryMarkingLevels_
+{
+	public TerritoryMarkingLevels(){
+		
+	}
+}
