@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boid;
 
 [System.Serializable]
 public class DefendDenAttackSequence {
@@ -146,7 +145,7 @@ public class DefendDenMission : Ep2Mission {
 		if(raidFlock != null) {
 			var members = raidFlock.Members;
 			// Each member must carry the FSM matching the raid type, or GetComponent returns null.
-			foreach(Boid.Boid b in members) {
+			foreach(Boid b in members) {
 				switch(missionState) {
 					case DefendDenState.CoyoteRaid:
 						b.GetComponent<CoyoteFSM>().EatPups();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Boid;
 using System.Collections.Generic;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Boid;
 	
 /// <summary>
 /// Splits the arc between two perimeter markers into wedges about 45 degrees wide, each scored by

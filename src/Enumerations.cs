@@ -79,11 +79,6 @@ public enum CostumeType		{ Wolf, Coyote, Grizzly, Cougar, Hare, Cow, Elk,
 public enum ResourceType	{ Hare, Carrion, Caribou, Moose, Seal, Man, Otter, Salmon, Chicken, Domestic, Dog, Squirrel};
 public enum MapPos			{ N, NE, NNE, ENE, E, ESE, SSE, SE, S, SSW, SWS, SW, WSW, WNW, NW, NNW };
 
-/// <summary>
-/// LayDownScentTrail names only some of these values; for the rest the scent label carries the sex
-/// only.
-/// </summary>
-public enum CreatureType	{ Wolf, Coyote, Grizzly, Cougar, Hare, Fox, Cow, Elk, Housecat, Moose, Reindeer, Herring, Chicken, Goat };
 public enum ElkVariation	{ none, brown, blond, blonde, grey, gray, chestnut, bay, white, blue, seafoam, ice, lavender, dark, teal, green, khaki, caramel, wave, sunset, glacier, black, dark_gray, cerulean, charcoal, tomato, mango, almond, rainbow };
 public enum HareVariation	{ white, brown };
 public enum CoyoteVariation	{ black, dark_gray, gray, grey, blue, brown, cerulean, white, tan, light_gray, charcoal };

@@ -1,0 +1,91 @@
+// The start program: it plays the scene's part for the title scene (level 0), then runs frames on typed commands.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+static class Program
+{
+	// The title scene: each object's name, then the components it carries. A script that is not in the build yet is left out.
+	static readonly string[][] TitleScene =
+	{
+		new[] { "Main Camera", "Camera", "AudioListener" },
+		new[] { "Theme-Music", "AudioSource" },
+		new[] { "Logo", "AudioSource", "Splash", "MultiplayerWindow", "StartMultiplayerWindow", "JoinMultiplayerWindow" },
+		new[] { "Wolf Customization Window", "CustomizeWolfWindow", "WolfPreview" },
+		new[] { "rules", "RulesGUI" },
+		new[] { "Options", "QualityMenu", "AveragedFPS" },
+		new[] { "Dialogs", "QuestAlert" },
+		new[] { "Title Scene", "TitleSceneMusicEnforcer", "TitleSceneShadows", "OldDeviceDetector" },
+		new[] { "Game Variant", "GameVariantManager" },
+		new[] { "Shop", "IAPScreen", "BuyScreen", "MoreGamesScreen" },
+		new[] { "AgeCheq", "AgeCheqScreens" },
+		new[] { "CombuManager", "CombuManager", "SteamManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister",
+			"CombuFriendsList", "CombuMessages", "CombuPacks", "CombuNews", "CombuFileSynchronization", "AchievementManager" },
+		new[] { "NetworkController", "NetworkController" },
+	};
+
+	static readonly string[] LevelNames = { "Splash", "Amethyst Mountain", "Slough Creek", "Lost River", "Cattle Ranch" };
+
+	static int Main(string[] args)
+	{
+		Assembly.Load("Game");
+		Engine.DataDirectory = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
+		Engine.RegisterLevel(0, LevelNames[0], BuildTitleScene);
+		for (int i = 1; i < LevelNames.Length; i++)
+		{
+			Engine.RegisterLevel(i, LevelNames[i], null);
+		}
+		Engine.LoadLevelNow(0);
+
+		string line;
+		while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, 2);
+			switch (words[0])
+			{
+			case "":
+				break;
+			case "frames":
+				Engine.Frames(int.Parse(words[1]));
+				break;
+			case "quit":
+				Application.Quit();
+				break;
+			default:
+				Console.WriteLine("Unknown command: " + line);
+				break;
+			}
+		}
+		Application.Quit();
+		return 0;
+	}
+
+	static void BuildTitleScene()
+	{
+		foreach (string[] entry in TitleScene)
+		{
+			GameObject go = new GameObject(entry[0]);
+			for (int i = 1; i < entry.Length; i++)
+			{
+				Type type = FindType(entry[i]);
+				if (type != null)
+				{
+					go.AddComponent(type);
+				}
+			}
+		}
+	}
+
+	static Type FindType(string name)
+	{
+		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+		{
+			Type t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false);
+			if (t != null && typeof(Component).IsAssignableFrom(t))
+			{
+				return t;
+			}
+		}
+		return null;
+	}
+}
