@@ -80,7 +80,7 @@ static class Program
 	{
 		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 		{
-			Type t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false);
+			Type t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false) ?? a.GetType("Combu." + name, false);
 			if (t != null && typeof(Component).IsAssignableFrom(t))
 			{
 				return t;
