@@ -254,7 +254,7 @@ public class CreatureAnimator : Photon.MonoBehaviour {
                 }
                 alternateAnimationTimer -= Time.deltaTime;
                 if (!IsPlayingAnimation(gaitUsed.animationName)) {
-                    alternateAnimationTimer = Random.Range(gaitUsed.minTimeBeforeAlternate, gaitUsed.maxTimeBeforeAlternate);
+                    alternateAnimationTimer = UnityEngine.Random.Range(gaitUsed.minTimeBeforeAlternate, gaitUsed.maxTimeBeforeAlternate);
                 }
                     // The alternate keeps playing until it finishes, because it is checked before
                     // the timer. An empty alternate name is skipped in PlayAnimation.

@@ -989,7 +989,7 @@ public class EagleBehavour : Photon.MonoBehaviour
         }
         else if (chaser == NetworkController.GetLocalPlayer().transform)
         {
-            PopupInfo.NotifyWithDelay("You've chased that eagle away!", 2f, 3, complete: true);
+            PopupInfo.NotifyWithDelay("You've chased that eagle away!", 2f, 3, true);
             MissionFSM.main.RegisterEvent(MissionEvent.EagleChased);
         }
     }

@@ -178,7 +178,7 @@ public class PlayerMoving : PlayerStateBase
 
         cursor.transform.position = lockTarget == null ? transform.position + (facing * Vector3.forward * 10) : lockTarget.position;
 
-        float turnAmount = WolfWalker.singleton.UsingIOSControls() ? vz.MobileRotationSpeed : creatureMover.defaultRotationSpeed;
+        float turnAmount = WolfWalker.singleton.UsingIOSControls() ? playerControlState.MobileRotationSpeed : creatureMover.defaultRotationSpeed;
 
         if (wolfFSM.isPeeing)
         {

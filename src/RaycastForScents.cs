@@ -66,7 +66,7 @@ public class RaycastForScents : MonoBehaviour
 		RaycastHit hit = new RaycastHit();
 		Vector3 forward = scentCam.transform.TransformDirection(Vector3.forward);
 		
-		if (Physics.Raycast(scentCam.transform.position, forward, out hit, maxDist, Layers.CreateInclusiveMask(Layers.scent)))
+		if (Physics.Raycast(scentCam.transform.position, forward, out hit, maxDist, Layers.CreateInclusiveMask(new int[] { Layers.scent })))
 		{
 			si = (hit.collider.GetComponent<ScentInfoBase>());
 			

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using PlayerControlState_Namespace;
-using CurvedSpeedTrail_Namespace;
 using System.Collections.Generic;
 
 public class WolfCamera : Photon.MonoBehaviour {
