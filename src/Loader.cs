@@ -44,7 +44,7 @@ public class Loader : MonoBehaviour {
 	    
 		// Only the amethyst and lostRiver scenes count as episode one; every other scene sets
 		// episode two.
-		GlobalStated.CurrentEpisode = (lvl == amethyst || lvl == lostRiver) ? WQEpisode.EP1 : WQEpisode.EP2;
+		GlobalStated.CurrentEpisode = (lvl == amethyst || lvl == lostRiver) ? WQEpisode.Ep1 : WQEpisode.Ep2;
 		Application.LoadLevel( lvl ); 
 	}
 	

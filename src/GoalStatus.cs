@@ -1,0 +1,7 @@
+public enum GoalStatus
+{
+    Inactive,
+    Active,
+    Completed,
+    Failed
+}
