@@ -19,7 +19,7 @@ namespace Combu
 				{
 					CombuManager.localUser = User.From(record, true);
 				}
-				callback(error == null, error ?? "");
+				CombuRequests.Answer(callback, error);
 			});
 		}
 

@@ -25,6 +25,12 @@ namespace Combu
 			}
 		}
 
+		// Success is no error text; the callback then gets an empty one.
+		internal static void Answer(Action<bool, string> callback, string error)
+		{
+			callback(error == null, error ?? "");
+		}
+
 		// The items of one page (pages count from 1; a limit of 0 or less gives them all on one page).
 		internal static T[] Page<T>(List<T> all, int page, int limit, out int pagesCount)
 		{

@@ -39,11 +39,6 @@ namespace Combu
 			return mail;
 		}
 
-		static void Answer(Action<bool, string> callback, string error)
-		{
-			callback(error == null, error ?? "");
-		}
-
 		// Newest first; the callback gets the page, the number of mails and of pages, and the error text.
 		public static void Load(eMailList list, int page, int limit, Action<Mail[], int, int, string> callback)
 		{
@@ -66,19 +61,19 @@ namespace Combu
 		public static void Send(string toUserName, string subject, string message, bool isHtml, Action<bool, string> callback)
 		{
 			long session = CombuRequests.Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.SendMail(session, toUserName, subject, message)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.SendMail(session, toUserName, subject, message)));
 		}
 
 		public static void SendMailToGroup(long groupId, string subject, string message, bool isHtml, Action<bool, string> callback)
 		{
 			long session = CombuRequests.Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.SendMailToGroup(session, groupId, subject, message)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.SendMailToGroup(session, groupId, subject, message)));
 		}
 
 		public static void Delete(long id, Action<bool, string> callback)
 		{
 			long session = CombuRequests.Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.DeleteMail(session, id)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.DeleteMail(session, id)));
 		}
 
 		public void Read(Action<bool, string> callback)
@@ -91,7 +86,7 @@ namespace Combu
 				{
 					isRead = true;
 				}
-				Answer(callback, error);
+				CombuRequests.Answer(callback, error);
 			});
 		}
 	}

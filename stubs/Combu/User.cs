@@ -70,11 +70,6 @@ namespace Combu
 			get { return m_authenticated ? m_id : 0; }
 		}
 
-		static void Answer(Action<bool, string> callback, string error)
-		{
-			callback(error == null, error ?? "");
-		}
-
 		// A new user (no id yet) registers with its name, password, email and custom data; the logged-in user saves
 		// its email and custom data. Custom data comes back from the server as text.
 		public void Update(Action<bool, string> callback)
@@ -101,7 +96,7 @@ namespace Combu
 				{
 					error = CombuServer.UpdateUser(session, mail, data);
 				}
-				Answer(callback, error);
+				CombuRequests.Answer(callback, error);
 			});
 		}
 
@@ -116,43 +111,43 @@ namespace Combu
 				{
 					CombuManager.localUser = From(record, true);
 				}
-				Answer(callback, error);
+				CombuRequests.Answer(callback, error);
 			});
 		}
 
 		public void LinkPlatform(string platformName, string platformId, Action<bool, string> callback)
 		{
 			long session = Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.LinkPlatform(session, platformName, platformId)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.LinkPlatform(session, platformName, platformId)));
 		}
 
 		public void ChangePassword(string newPassword, Action<bool, string> callback)
 		{
 			long session = Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.ChangePassword(session, newPassword)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.ChangePassword(session, newPassword)));
 		}
 
 		// Sets a new password with the code that ResetPassword gave the account (found by id, or by name when id is 0).
 		public static void ChangePassword(long id, string userName, string code, string newPassword, Action<bool, string> callback)
 		{
-			CombuRequests.Send(() => Answer(callback, CombuServer.ChangePasswordWithCode(id, userName, code, newPassword)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.ChangePasswordWithCode(id, userName, code, newPassword)));
 		}
 
 		public static void ResetPassword(string email, Action<bool, string> callback)
 		{
-			CombuRequests.Send(() => Answer(callback, CombuServer.ResetPassword(email)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.ResetPassword(email)));
 		}
 
 		public void AddContact(string userName, eContactType type, Action<bool, string> callback)
 		{
 			long session = Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.AddContact(session, userName, type)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.AddContact(session, userName, type)));
 		}
 
 		public void RemoveContact(string userName, Action<bool, string> callback)
 		{
 			long session = Session;
-			CombuRequests.Send(() => Answer(callback, CombuServer.RemoveContact(session, userName)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.RemoveContact(session, userName)));
 		}
 
 		// Loads the requests into requests, the other types into friends.

@@ -54,18 +54,14 @@ namespace Combu
 					id = savedId;
 					url = CombuServer.FileUrl(savedId);
 				}
-				callback(error == null, error ?? "");
+				CombuRequests.Answer(callback, error);
 			});
 		}
 
 		public static void Delete(long id, Action<bool, string> callback)
 		{
 			long session = CombuRequests.Session;
-			CombuRequests.Send(() =>
-			{
-				string error = CombuServer.DeleteFile(session, id);
-				callback(error == null, error ?? "");
-			});
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.DeleteFile(session, id)));
 		}
 	}
 }

@@ -44,11 +44,6 @@ namespace Combu
 			return group;
 		}
 
-		static void Answer(Action<bool, string> callback, string error)
-		{
-			callback(error == null, error ?? "");
-		}
-
 		// A new group is made with the local user as its owner; a loaded one is renamed.
 		public void Save(Action<bool, string> callback)
 		{
@@ -67,7 +62,7 @@ namespace Combu
 						owner = Profile.From(CombuServer.FindUser(record.idOwner));
 					}
 				}
-				Answer(callback, error);
+				CombuRequests.Answer(callback, error);
 			});
 		}
 
@@ -75,21 +70,21 @@ namespace Combu
 		{
 			long session = CombuRequests.Session;
 			long groupId = id;
-			CombuRequests.Send(() => Answer(callback, CombuServer.DeleteGroup(session, groupId)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.DeleteGroup(session, groupId)));
 		}
 
 		public void Join(string[] userNames, Action<bool, string> callback)
 		{
 			long session = CombuRequests.Session;
 			long groupId = id;
-			CombuRequests.Send(() => Answer(callback, CombuServer.JoinGroup(session, groupId, userNames)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.JoinGroup(session, groupId, userNames)));
 		}
 
 		public void Leave(string[] userNames, Action<bool, string> callback)
 		{
 			long session = CombuRequests.Session;
 			long groupId = id;
-			CombuRequests.Send(() => Answer(callback, CombuServer.LeaveGroup(session, groupId, userNames)));
+			CombuRequests.Send(() => CombuRequests.Answer(callback, CombuServer.LeaveGroup(session, groupId, userNames)));
 		}
 
 		// The groups that this user owns.
