@@ -65,6 +65,10 @@ static class Program
 		foreach (string[] entry in TitleScene)
 		{
 			GameObject go = new GameObject(entry[0]);
+			if (entry[0] == "Main Camera")
+			{
+				go.tag = "MainCamera";
+			}
 			for (int i = 1; i < entry.Length; i++)
 			{
 				Type type = FindType(entry[i]);
