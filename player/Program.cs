@@ -9,13 +9,13 @@ static class Program
 	static readonly string[][] TitleScene =
 	{
 		new[] { "Main Camera", "Camera", "AudioListener" },
-		new[] { "Theme-Music", "AudioSource" },
+		new[] { "Theme-Music", "AudioSource", "TitleSceneMusicEnforcer" },
 		new[] { "Logo", "AudioSource", "Splash", "MultiplayerWindow", "StartMultiplayerWindow", "JoinMultiplayerWindow" },
 		new[] { "Wolf Customization Window", "CustomizeWolfWindow", "WolfPreview" },
 		new[] { "rules", "RulesGUI" },
 		new[] { "Options", "QualityMenu", "AveragedFPS" },
 		new[] { "Dialogs", "QuestAlert" },
-		new[] { "Title Scene", "TitleSceneMusicEnforcer", "TitleSceneShadows", "OldDeviceDetector" },
+		new[] { "Title Scene", "TitleSceneShadows", "OldDeviceDetector" },
 		new[] { "Game Variant", "GameVariantManager" },
 		new[] { "Shop", "IAPScreen", "BuyScreen", "MoreGamesScreen" },
 		new[] { "AgeCheq", "AgeCheqScreens" },

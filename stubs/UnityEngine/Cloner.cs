@@ -121,6 +121,41 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity's serializer leaves a script: a public array, list, string or [Serializable] class field is never null.
+		internal static void FillSerializedDefaults(object target, int depth)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(ft))
+					{
+						continue;
+					}
+					if (ft == typeof(string))
+					{
+						f.SetValue(target, "");
+					}
+					else if (ft.IsArray && ft.GetArrayRank() == 1)
+					{
+						f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					}
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+					{
+						f.SetValue(target, Activator.CreateInstance(ft));
+					}
+					else if (depth < 7 && ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft)
+						&& !typeof(IEnumerable).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(ft);
+						FillSerializedDefaults(value, depth + 1);
+						f.SetValue(target, value);
+					}
+				}
+			}
+		}
+
 		static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
 		{
 			if (value == null)

@@ -365,6 +365,10 @@ namespace UnityEngine
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			if (c is MonoBehaviour)
+			{
+				Cloner.FillSerializedDefaults(c, 0);
+			}
 			c.gameObject = go;
 			go.components.Add(c);
 			return c;
