@@ -199,6 +199,40 @@ public static class PhotonNetwork
 		insideLobby = false;
 	}
 
+	// Clones the prefab that Resources holds under that path; its PhotonViews get new view ids owned by the local
+	// player, and its scripts get OnPhotonInstantiate.
+	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
+	{
+		if (currentRoom == null)
+		{
+			Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". The client is not in a room.");
+			return null;
+		}
+		GameObject prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
+		if (prefab == null)
+		{
+			Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". It is not in Resources.");
+			return null;
+		}
+		GameObject go;
+		PhotonView.instantiating = true;
+		try
+		{
+			go = (GameObject)Object.Instantiate(prefab, position, rotation);
+		}
+		finally
+		{
+			PhotonView.instantiating = false;
+		}
+		foreach (PhotonView view in go.GetComponentsInChildren<PhotonView>(true))
+		{
+			view.instantiatedObject = go;
+			view.Register(localPlayer.id);
+		}
+		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(), SendMessageOptions.DontRequireReceiver);
+		return go;
+	}
+
 	// Only the owner of a networked object, or the master client, may remove it.
 	public static void Destroy(GameObject go)
 	{
