@@ -76,7 +76,7 @@ public class HuntElkState : CreatureStateBase
 			{
 				// send notification to the elk and do the damage
 				targetElk.SendMessage("OnBitten", transform);
-				physiology.DoAttack(attackDamage, attackEnergyDrain, targetElk.GetPhysiology());
+				physiology.DoAttack(attackDamage, attackEnergyDrain, targetElk.GetPhysiology(), true);
 				waitingToDoDamage = false;
 			}
 		}

@@ -38,7 +38,7 @@ public class PlayBowWithPupsState : CreatureStateBase
 		{
 			// Once reached, the pup is not re-tested, so the bow and the pup broadcast happen once
 			// per Enter.
-			atPup = creatureMover.MoveTowards(targetPup.transform, maxDistanceFromPup, false, true);
+			atPup = creatureMover.MoveTowards(targetPup.transform, maxDistanceFromPup, false, true, false);
 
 			// when at pup, tell everything to play bow
 			if (atPup)

@@ -87,7 +87,7 @@ public class PreyData : MonoBehaviour {
 	        		return;
 	        	
 	        	// Other creature types under a SocialWolf parent get an empty name.
-	        	if(cff.GetCreatureType() == CreatureFSM.CreatureType.SOCIALWOLF)
+	        	if(cff.GetCreatureType() == CreatureType.Wolf)
 		        {
 		        	nameForLifebar = p.packName + " " + p.sex.ToString();
 		        }

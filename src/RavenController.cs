@@ -62,7 +62,7 @@ public class RavenController : Photon.MonoBehaviour
 		if (crowFlockRoot.activeSelf)
 		{
 			float distance;
-			GameObject closestPredator = creatureSenses.GetClosestEnemy(out distance);
+			CreatureFSM closestPredator = creatureSenses.GetClosestEnemy(out distance);
 			bool threatened = closestPredator != null;
 
 			if (landingOrLanded)

@@ -39,7 +39,7 @@ public class WagWithPupsState : CreatureStateBase
 		{
 			// Once reached, the pup is not re-tested, so the wag and the pup broadcast happen once
 			// per Enter.
-			atPup = creatureMover.MoveTowards(targetPup.transform, maxDistanceFromPup, false, true);
+			atPup = creatureMover.MoveTowards(targetPup.transform, maxDistanceFromPup, false, true, false);
 
 			// when at pup, tell everything to wag
 			if (atPup)
