@@ -7,5 +7,6 @@ public enum ChatMode
 {
     Voice,
     Lexicon,
-    Phrase
+    Phrase,
+    Disabled
 }

@@ -167,7 +167,7 @@ public class EmoteManager : MonoBehaviour
 					{
 						// The description is hidden only while emotes can be played; otherwise it
 						// stays as a readout.
-						if (WolfWalker.singleton != null && WolfWalker.singleton.CanPlayEmote())
+						if (WolfWalker.singleton != null && WolfWalker.singleton.CanPlayEmote(true))
 							panel.descriptionPanel.SetActive(false);
 						WindowManager.UnlockCursor();
 					}
@@ -227,7 +227,7 @@ public class EmoteManager : MonoBehaviour
 		}
 		// Toggles stay in sync with CanPlayEmote even in scene 0 or while a window holds the lock.
 		bool wasInteractable = interactable;
-		interactable = (WolfWalker.singleton != null && WolfWalker.singleton.CanPlayEmote());
+		interactable = (WolfWalker.singleton != null && WolfWalker.singleton.CanPlayEmote(true));
 		if (panel.growlToggle != null)
 			panel.growlToggle.interactable = interactable;
 		panel.tailConfidentToggle.interactable = interactable;
@@ -246,7 +246,7 @@ public class EmoteManager : MonoBehaviour
 			activeToggle.isOn = false;
 		if (interactable && activeToggle != null)
 			activeToggle = null;
-		if (WolfWalker.singleton != null && WolfWalker.singleton.CanPlayEmote())
+		if (WolfWalker.singleton != null && WolfWalker.singleton.CanPlayEmote(true))
 		{
 			panel.descriptionPanel.SetActive(hoveredDescription != null);
 			panel.descriptionReadout.text = hoveredDescription;

@@ -82,8 +82,8 @@ public class MusicFSM : StateMachine
 		}
 		
 		
-		// The volume is stored unless networking is on and the primary chat is local.
-		if ( (!GlobalState.DoNetworking) || ChatModes.GetPrimaryChat() != ChatType.LOCAL ) 
+		// The volume is stored unless networking is on and the primary chat is disabled.
+		if ( (!GlobalState.DoNetworking) || ChatModes.GetPrimaryChat() != ChatMode.Disabled ) 
 		{		
 			PlayerPrefs.SetFloat("Music Volume", newVolume);
 		}
