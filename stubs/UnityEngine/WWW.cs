@@ -67,6 +67,17 @@ namespace UnityEngine
 			get { return Encoding.UTF8.GetString(bytes); }
 		}
 
+		// The downloaded zip as a bundle of text assets.
+		public AssetBundle assetBundle
+		{
+			get { return done && m_error == null ? AssetBundle.FromBytes(bytes) : null; }
+		}
+
+		public void LoadImageIntoTexture(Texture2D tex)
+		{
+			tex.LoadImageBytes(bytes);
+		}
+
 		public static string EscapeURL(string s)
 		{
 			return WebUtility.UrlEncode(s);
