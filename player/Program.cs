@@ -1,5 +1,7 @@
 // The start program: it plays the scene's part for the title scene (level 0), then runs frames on typed commands.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -41,12 +43,33 @@ static class Program
 		while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2);
+			string rest = words.Length > 1 ? words[1] : "";
 			switch (words[0])
 			{
 			case "":
 				break;
 			case "frames":
-				Engine.Frames(int.Parse(words[1]));
+				Engine.Frames(int.Parse(rest));
+				break;
+			case "screen":
+				Engine.ScreenLines().ForEach(Console.WriteLine);
+				break;
+			case "click":
+				if (!Engine.Click(rest))
+				{
+					Console.WriteLine("No control named " + rest);
+				}
+				break;
+			case "type":
+				Engine.Type(rest);
+				break;
+			case "key":
+				string[] key = rest.Split(' ');
+				Engine.HoldKey(key[0], int.Parse(key[1]));
+				break;
+			case "axis":
+				string[] axis = rest.Split(' ');
+				Engine.HoldAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture), int.Parse(axis[2]));
 				break;
 			case "quit":
 				Application.Quit();
@@ -62,6 +85,7 @@ static class Program
 
 	static void BuildTitleScene()
 	{
+		List<GameObject> built = new List<GameObject>();
 		foreach (string[] entry in TitleScene)
 		{
 			GameObject go = new GameObject(entry[0]);
@@ -69,12 +93,31 @@ static class Program
 			{
 				go.tag = "MainCamera";
 			}
+			built.Add(go);
 			for (int i = 1; i < entry.Length; i++)
 			{
 				Type type = FindType(entry[i]);
 				if (type != null)
 				{
 					go.AddComponent(type);
+				}
+			}
+		}
+		// The inspector's part: a uGUI or GameObject field left empty gets a child object, named after the field,
+		// that carries a component of the field's type.
+		foreach (GameObject go in built)
+		{
+			foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+			{
+				foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+				{
+					Type t = f.FieldType;
+					if ((t == typeof(GameObject) || t == typeof(RectTransform) || t.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(t)) && f.GetValue(script) == null)
+					{
+						GameObject child = new GameObject(f.Name);
+						child.transform.parent = go.transform;
+						f.SetValue(script, t == typeof(GameObject) ? (object)child : child.AddComponent(t));
+					}
 				}
 			}
 		}
