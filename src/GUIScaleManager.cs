@@ -107,6 +107,9 @@ public static class GUIScaleManager
 		if (skin == null)
 		{
 			skin = new GUISkin();
+			// The coat colour sliders sample their ramp textures (see CustomizeWolfWindow).
+			skin.GetStyle("slider_ramp_gray").normal.background = Resources.Load("slider_ramp_gray", typeof(Texture2D)) as Texture2D;
+			skin.GetStyle("slider_ramp_tint").normal.background = Resources.Load("slider_ramp_tint", typeof(Texture2D)) as Texture2D;
 		}
 		return skin;
 	}

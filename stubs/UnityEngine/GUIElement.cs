@@ -22,6 +22,8 @@ namespace UnityEngine
 	public sealed class GUIText : GUIElement
 	{
 		public string text { get; set; }
+		public Vector2 pixelOffset { get; set; }
+		public int fontSize { get; set; }
 	}
 
 	public sealed class GUITexture : GUIElement
