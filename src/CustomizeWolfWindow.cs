@@ -723,7 +723,7 @@ public class CustomizeWolfWindow : MonoBehaviour
 							if (i != oldSelectedSavedWolf)
 							{
 								selectedSavedWolf = i;
-								LoadSaveGame.LoadWolfData(savedWolfNames[i]);
+								LoadSaveGame.LoadWolfData(savedWolfNames[i], null, null);
 								wolfName = savedWolfNames[i];
 								ReadNewValuesFromWolfData();
 								UpdateWolfPreview();

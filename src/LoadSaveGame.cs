@@ -506,7 +506,7 @@ public class LoadSaveGame : MonoBehaviour
             // An empty mate name falls back to "MyMate" so the name display is never blank.
             if (mateWolf.name == string.Empty)  mateWolf.name = "MyMate";
             if (Lexicon.FilterNamesInSP)  mateWolf.name = Lexicon.FilteredName(mateWolf.name, true, false, false);
-            GameObject mateObject = MissionFSM.main.InstantiateMate(WolfWalker.singleton.transform);
+            GameObject mateObject = MissionFSM.main.InstantiateMate(WolfWalker.singleton.transform, true);
             if (!saveGameFacade.transitionToSloughCreek)
             {
                 mateObject.transform.position = mateWolf.location;
@@ -531,7 +531,7 @@ public class LoadSaveGame : MonoBehaviour
             if (Lexicon.FilterNamesInSP)  mateWolf.name = Lexicon.FilteredName(mateWolf.name, true, false, false);
             mateObject.GetComponent<PlayerNameDisplay>().SetDisplayName(mateWolf.name);
             mateObject.GetComponent<MateFSM>().HowlIndex = mateData.howlIndex;
-            ((EmoteManager)FindObjectOfType(typeof(EmoteManager))).OnMateGained();
+            ((EmoteManager)FindObjectOfType(typeof(EmoteManager))).OnMateGained(true);
 
             WolfPelts mateWolfPelts = mateObject.GetComponentInChildren<WolfPelts>();
             mateWolfPelts.SetPeltColor(mateWolf.color, mateObject.transform);

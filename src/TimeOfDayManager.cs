@@ -316,7 +316,7 @@ public class TimeOfDayManager : MonoBehaviour {
         if(!Application.isPlaying)
             return false;
         
-        string amplifyTexture = GetTimeOfDayFromDayTime(currentDayTime).amplifyColorTextureWeather;
+        Texture2D amplifyTexture = GetTimeOfDayFromDayTime(currentDayTime).amplifyColorTextureWeather;
 
         WeatherFader.Main.FadeAmplifyColor(amplifyTexture, thePrecip);
         
