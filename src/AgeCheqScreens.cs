@@ -134,7 +134,7 @@ public class AgeCheqScreens : MonoBehaviour
 			ageInputScreen.SetActive(false);
 			ageCheqRoot.SetActive(false);
 			if( splash != null )
-				splash.ToggleGUI();//	for second click
+				splash.ToggleGUI(true);//	for second click
 			else
 				options.enabled = true;
 		});
@@ -149,7 +149,7 @@ public class AgeCheqScreens : MonoBehaviour
 			under13Screen.SetActive(false);
 			ageCheqRoot.SetActive(false);
 			if( splash != null )
-				splash.ToggleGUI();//	for second click
+				splash.ToggleGUI(true);//	for second click
 			else
 				options.enabled = true;
 		});

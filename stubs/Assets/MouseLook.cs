@@ -1,0 +1,6 @@
+// Stand-in for the standard asset MouseLook; the game only names its type.
+using UnityEngine;
+
+public class MouseLook : MonoBehaviour
+{
+}
