@@ -9,13 +9,13 @@ static class Program
 	static readonly string[][] TitleScene =
 	{
 		new[] { "Main Camera", "Camera", "AudioListener" },
-		new[] { "Theme-Music", "AudioSource" },
+		new[] { "Theme-Music", "AudioSource", "TitleSceneMusicEnforcer" },
 		new[] { "Logo", "AudioSource", "Splash", "MultiplayerWindow", "StartMultiplayerWindow", "JoinMultiplayerWindow" },
 		new[] { "Wolf Customization Window", "CustomizeWolfWindow", "WolfPreview" },
 		new[] { "rules", "RulesGUI" },
 		new[] { "Options", "QualityMenu", "AveragedFPS" },
 		new[] { "Dialogs", "QuestAlert" },
-		new[] { "Title Scene", "TitleSceneMusicEnforcer", "TitleSceneShadows", "OldDeviceDetector" },
+		new[] { "Title Scene", "TitleSceneShadows", "OldDeviceDetector" },
 		new[] { "Game Variant", "GameVariantManager" },
 		new[] { "Shop", "IAPScreen", "BuyScreen", "MoreGamesScreen" },
 		new[] { "AgeCheq", "AgeCheqScreens" },
@@ -65,6 +65,10 @@ static class Program
 		foreach (string[] entry in TitleScene)
 		{
 			GameObject go = new GameObject(entry[0]);
+			if (entry[0] == "Main Camera")
+			{
+				go.tag = "MainCamera";
+			}
 			for (int i = 1; i < entry.Length; i++)
 			{
 				Type type = FindType(entry[i]);
@@ -80,7 +84,7 @@ static class Program
 	{
 		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 		{
-			Type t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false);
+			Type t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false) ?? a.GetType("Combu." + name, false);
 			if (t != null && typeof(Component).IsAssignableFrom(t))
 			{
 				return t;
