@@ -160,9 +160,12 @@ namespace UnityEngine
 		{
 			foreach (Component c in components)
 			{
-				if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
+				for (Type t = c.destroyed ? null : c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
 				{
-					return c;
+					if (t.Name == type || t.FullName == type)
+					{
+						return c;
+					}
 				}
 			}
 			return null;

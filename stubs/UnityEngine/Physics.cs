@@ -104,6 +104,14 @@ namespace UnityEngine
 		// deactivated ends without a message.
 		static partial void StepPhysics()
 		{
+			// A body that is not kinematic moves by its velocity; nothing collides, and there is no gravity.
+			foreach (Rigidbody body in FindObjects(typeof(Rigidbody)))
+			{
+				if (!body.isKinematic)
+				{
+					body.transform.position += body.velocity * Time.deltaTime;
+				}
+			}
 			List<Collider> colliders = Physics.LiveColliders();
 			Bounds[] bounds = colliders.Select(c => c.WorldBounds()).ToArray();
 			Component[] bodies = colliders.Select(c => c.Body()).ToArray();

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody: keeps what the scripts set; there is no simulation, so nothing moves it.
+// Stand-in for UnityEngine.Rigidbody: keeps what the scripts set; each physics step moves a body that is not
+// kinematic by its velocity, with no gravity and no collisions.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
