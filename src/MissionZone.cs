@@ -32,14 +32,18 @@ public class MissionZone : MonoBehaviour
 			}
 		}
 
+		// The site is the fixed mission this zone lies under.
 		Missions missions = FindObjectOfType<Missions>();
 		if (missions != null)
 		{
 			foreach (GameObject mission in missions.fixedMissions)
 			{
-				if (mission != null && transform.IsChildOf(mission.transform))
+				for (Transform t = transform; t != null && mission != null; t = t.parent)
 				{
-					fixedMission = mission;
+					if (t == mission.transform)
+					{
+						fixedMission = mission;
+					}
 				}
 			}
 		}
