@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// SaveGameFacade holds one saved game (a .wolfquest file): the player's wolf and mate, the other
+/// SaveGameFacade holds one saved game (a save file of its category): the player's wolf and mate, the other
 /// players, carcasses, strangers, pups, story state, difficulty, location and time of day. Like its
 /// sibling WolfDataFacade it is written as JSON through MiniJsonExtensions and Encryption.ApplyXOR, and
 /// a file that is still plaintext is read as it is.
