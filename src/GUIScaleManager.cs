@@ -66,14 +66,17 @@ public static class GUIScaleManager
 		return 1f + (scale - 1f) * scaleDownRatio;
 	}
 
-	public static float GetGUIWidth(bool applyScalingMultipliers = true, bool fitScreen = false, float scaleDownRatio = 1f)
+	/// <summary>
+	/// The screen's size in GUI units, rounded to whole units.
+	/// </summary>
+	public static int GetGUIWidth(bool applyScalingMultipliers = true, bool fitScreen = false, float scaleDownRatio = 1f)
 	{
-		return Screen.width / GetScale(applyScalingMultipliers, fitScreen, scaleDownRatio);
+		return Mathf.RoundToInt(Screen.width / GetScale(applyScalingMultipliers, fitScreen, scaleDownRatio));
 	}
 
-	public static float GetGUIHeight(bool applyScalingMultipliers = true, bool fitScreen = false, float scaleDownRatio = 1f)
+	public static int GetGUIHeight(bool applyScalingMultipliers = true, bool fitScreen = false, float scaleDownRatio = 1f)
 	{
-		return Screen.height / GetScale(applyScalingMultipliers, fitScreen, scaleDownRatio);
+		return Mathf.RoundToInt(Screen.height / GetScale(applyScalingMultipliers, fitScreen, scaleDownRatio));
 	}
 
 	public static Matrix4x4 GetMatrix(bool applyScalingMultipliers = true, bool fitScreen = false, float scaleDownRatio = 1f)
