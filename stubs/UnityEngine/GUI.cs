@@ -38,9 +38,9 @@ namespace UnityEngine
 			set { s_skin = value; }
 		}
 
-		public static Matrix4x4 matrix { get; set; }
-		public static Color color { get; set; }
-		public static bool enabled { get; set; }
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+		public static Color color { get; set; } = Color.white;
+		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
 		public static int depth { get; set; }
 

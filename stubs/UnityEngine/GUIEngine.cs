@@ -36,7 +36,7 @@ namespace UnityEngine
 		// False when nothing has that text.
 		public static bool Click(string text)
 		{
-			if (GUI.lastDrawn.Any(c => IsClickable(c) && (c.text == text || (c.entries.Length > 0 && c.entries.Contains(text)))))
+			if (GUI.lastDrawn.Any(c => IsClickable(c) && (c.text == text || c.entries.Contains(text))))
 			{
 				armedClicks.Add(text);
 				return true;
