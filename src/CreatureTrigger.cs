@@ -116,7 +116,14 @@ public class CreatureTrigger : MonoBehaviour
 	public void CheckProximity()
 	{
 		removeWhenDone = true;
-		ProximityCheck();
+		if (pickupActive)
+		{
+			ProximityCheck();
+		}
+		else
+		{
+			Destroy(gameObject);
+		}
 	}
 
 	void ProximityCheck()
@@ -140,12 +147,17 @@ public class CreatureTrigger : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Arms the trigger again, sending away a creature that is still alive.
+	/// Arms the trigger again, sending away a creature that is still alive; one the walkabout
+	/// spawned goes away instead.
 	/// </summary>
 	public void ResetTrigger()
 	{
 		RemoveCreature();
 		armed = true;
+		if (removeWhenDone)
+		{
+			Destroy(gameObject);
+		}
 	}
 
 	/// <summary>
