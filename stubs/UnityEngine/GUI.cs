@@ -78,7 +78,6 @@ namespace UnityEngine
 		internal static void EndPass()
 		{
 			lastDrawn = drawn;
-			pendingClicks.Clear();
 		}
 
 		internal static GUIControl Record(string kind, string text, params string[] entries)

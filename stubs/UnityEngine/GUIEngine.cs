@@ -21,14 +21,21 @@ namespace UnityEngine
 		static partial void RunGUI(ref bool handled)
 		{
 			handled = true;
-			GUI.BeginPass();
 			GUI.pendingClicks.AddRange(armedClicks);
 			armedClicks.Clear();
-			// A key that went down in this frame comes as a key event; else the pass repaints.
-			KeyCode key = Input.KeysDown().FirstOrDefault();
-			Event.current = new Event(key == KeyCode.None ? EventType.Repaint : EventType.KeyDown, key);
-			CallOnGUI();
-			GUI.EndPass();
+			// Each key that went down or up in this frame comes as a pass of its own, as Unity sends one OnGUI an event;
+			// the frame's last pass repaints, and its controls are the recorded screen.
+			List<Event> events = Input.KeysDown().Select(k => new Event(EventType.KeyDown, k))
+				.Concat(Input.KeysUp().Select(k => new Event(EventType.KeyUp, k))).ToList();
+			events.Add(new Event(EventType.Repaint, KeyCode.None));
+			foreach (Event e in events)
+			{
+				GUI.BeginPass();
+				Event.current = e;
+				CallOnGUI();
+				GUI.EndPass();
+			}
+			GUI.pendingClicks.Clear();
 		}
 
 		// `click TEXT`: a control of the last IMGUI pass with that text reports a click in the next pass; else the

@@ -110,6 +110,12 @@ namespace UnityEngine
 			return cleared ? Enumerable.Empty<KeyCode>() : keys.DownNow();
 		}
 
+		// The keys released in this frame, for the IMGUI stand-in's key events.
+		internal static IEnumerable<KeyCode> KeysUp()
+		{
+			return cleared ? Enumerable.Empty<KeyCode>() : keys.UpNow();
+		}
+
 		// Unity's key names: "a", "5", "\\", "[0]" and "[.]" on the keypad, "left shift", "escape", ...
 		static KeyCode KeyFromName(string name)
 		{
@@ -244,6 +250,11 @@ namespace UnityEngine
 			internal IEnumerable<T> DownNow()
 			{
 				return held.Where(p => p.Value.value != 0f && p.Value.first == Time.frameCount).Select(p => p.Key).ToList();
+			}
+
+			internal IEnumerable<T> UpNow()
+			{
+				return held.Where(p => p.Value.value != 0f && p.Value.last + 1 == Time.frameCount).Select(p => p.Key).ToList();
 			}
 		}
 	}
