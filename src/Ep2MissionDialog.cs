@@ -363,7 +363,7 @@ public class Ep2MissionDialog : Photon.MonoBehaviour
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
 		if (GUILayout.Button(text.buttonText, "button_stretchable") ||
-			(Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
+			(Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyDown))
 		{
 			Event.current.Use();
 			Close();
