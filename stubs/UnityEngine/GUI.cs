@@ -38,9 +38,9 @@ namespace UnityEngine
 			set { s_skin = value; }
 		}
 
-		public static Matrix4x4 matrix { get; set; }
-		public static Color color { get; set; }
-		public static bool enabled { get; set; }
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+		public static Color color { get; set; } = Color.white;
+		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
 		public static int depth { get; set; }
 
@@ -78,7 +78,6 @@ namespace UnityEngine
 		internal static void EndPass()
 		{
 			lastDrawn = drawn;
-			pendingClicks.Clear();
 		}
 
 		internal static GUIControl Record(string kind, string text, params string[] entries)
