@@ -32,11 +32,6 @@ public class CattleRanch : MonoBehaviour
 	[Multiline]
 	public string diedText = "The cows have kicked you too hard. You limp back home.";
 
-	/// <summary>
-	/// The save CattleRanchMission writes before the ranch is loaded.
-	/// </summary>
-	const string AutosaveName = "Autosave cattle ranch.wolfquest";
-
 	enum VisitState { Intro, Playing, Dying, Leaving }
 
 	static int mooCount;
@@ -187,7 +182,7 @@ public class CattleRanch : MonoBehaviour
 		SaveDescriptor autosave = null;
 		foreach (SaveDescriptor sd in SaveUtil.CachedDescriptors)
 		{
-			if (sd.SaveName == AutosaveName && sd.Category == GlobalStated.CurrentSaveCategory)
+			if (sd.isCattleRanchAutosave && sd.Category == GlobalStated.CurrentSaveCategory)
 			{
 				autosave = sd;
 			}

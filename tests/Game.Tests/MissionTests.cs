@@ -242,13 +242,18 @@ public class MissionTests : EngineTest
 	{
 		LoadSaveGame.Init(false);
 		GlobalStated.CurrentSaveCategory = SaveGameCategory.SinglePlayer;
-		SaveGameFacade autosave = SaveGameFacade.NewSave(SaveUtil.SavePath + "Autosave cattle ranch.wolfquest");
-		autosave.pcData = new SaveGameFacade.PCData();
-		autosave.pcData.wolf = new SaveGameFacade.Wolf();
-		autosave.pcData.wolf.name = "Luna";
-		autosave.locationIndex = 1;
-		autosave.isCattleRanchAutosave = true;
-		autosave.Persist();
+		// The mission names its autosave; the file is written here as LoadSaveGame.Save would write it in the level.
+		SaveUtil.saveCallback = (name, toSloughCreek, isCattleRanchAutosave) =>
+		{
+			SaveGameFacade autosave = SaveGameFacade.NewSave(SaveUtil.SavePath + name);
+			autosave.pcData = new SaveGameFacade.PCData();
+			autosave.pcData.wolf = new SaveGameFacade.Wolf();
+			autosave.pcData.wolf.name = "Luna";
+			autosave.locationIndex = 1;
+			autosave.isCattleRanchAutosave = isCattleRanchAutosave;
+			autosave.Persist();
+		};
+		new GameObject("Missions").AddComponent<CattleRanchMission>().SetupMission();
 		LoadSaveGame.wolfDataFacade = WolfDataFacade.NewWolf(SaveUtil.GetSavePath(SaveGameCategory.WolfData) + "Luna.wolf");
 
 		SimpleWolfController wolf = null;
@@ -292,7 +297,7 @@ public class MissionTests : EngineTest
 		Assert.Equal(extraFood, CattleRanch.savedExtraFood);
 		Assert.False(CattleRanch.diedOnLastVisit);
 		// Slough Creek's options menu loads this save once the wolf is back, with the kept food.
-		Assert.Equal("Autosave cattle ranch.wolfquest", LoadSaveGame.saveDescriptor.SaveName);
+		Assert.True(LoadSaveGame.saveDescriptor.isCattleRanchAutosave);
 		Assert.True(LoadSaveGame.saveGameFacade.isCattleRanchAutosave);
 		Assert.Empty(Engine.Exceptions);
 	}
