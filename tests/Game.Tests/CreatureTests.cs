@@ -138,8 +138,9 @@ public class CreatureTests : EngineTest
 	[Fact]
 	public void HareBittenToDeathReportsItsKillToTheMissionAndTheBiterGainsExperience()
 	{
-		// The mission and its states on the mission manager, the achievements screen, the experience
-		// display and its GUI, and the player wolf's walker.
+		// An episode 1 game: the mission and its states on the mission manager, the achievements
+		// screen, the experience display and its GUI, and the player wolf's walker.
+		GlobalStated.CurrentEpisode = WQEpisode.Ep1;
 		GameObject manager = GameObject.Find("MissionManager");
 		Engine.Build(() =>
 		{
