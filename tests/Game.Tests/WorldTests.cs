@@ -12,6 +12,7 @@ public class WorldTests : EngineTest
 	// steering presets.
 	static void BuildWorld()
 	{
+		GlobalStated.CurrentEpisode = WQEpisode.Ep1;
 		new GameObject("MissionManager");
 		new GameObject("Quest Alert").AddComponent<QuestAlert>();
 		new GameObject("NetworkController").AddComponent<NetworkController>();
