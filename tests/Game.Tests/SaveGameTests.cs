@@ -131,6 +131,7 @@ public class SaveGameTests : EngineTest
 			matePrefab.tag = "Mate";
 			matePrefab.GetComponent<PlayerNameDisplay>().nameTextPrefab = new GameObject("Name").AddComponent<GUIText>();
 		}
+		string extension = SaveExtension();
 		Engine.RegisterLevel(Loader.amethyst, "Amethyst Mountain", () => Level(matePrefab));
 		new GameObject("Quest Alert").AddComponent<QuestAlert>();
 		new GameObject("NetworkController").AddComponent<NetworkController>();
@@ -151,7 +152,7 @@ public class SaveGameTests : EngineTest
 		walker.mate.GetComponent<Physiology>().SetupMate(walker.GetComponent<Physiology>(), "Sky", 80f, 90f);
 		walker.mate.GetComponentInChildren<WolfPelts>().SetPeltTexture(1, 0, walker.mate.transform);
 		PlayerRest.AdvanceTimeOfDay((int)TimeOfDayManager.DayTime.dusk, false);
-		LoadSaveGame.Save("Evening.wolfquest");
+		LoadSaveGame.Save("Evening" + extension);
 
 		PlayerRest.AdvanceTimeOfDay((int)TimeOfDayManager.DayTime.dawn, false);
 		SaveDescriptor save = Assert.Single(SaveUtil.SinglePlayerSaves);
@@ -174,6 +175,15 @@ public class SaveGameTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// The extension the game gives its saves, as the cattle ranch mission names its autosave.
+	static string SaveExtension()
+	{
+		string name = null;
+		SaveUtil.saveCallback = (n, toSloughCreek, isCattleRanchAutosave) => name = n;
+		new GameObject("Missions").AddComponent<CattleRanchMission>().SetupMission();
+		return Path.GetExtension(name);
+	}
+
 	// A save file that cannot be read, here one cut off while it was written, is left out of the
 	// load list and stays on disk.
 	[Fact]
@@ -181,15 +191,16 @@ public class SaveGameTests : EngineTest
 	{
 		new GameObject("Game Variant").AddComponent<GameVariantManager>();
 		string folder = SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer);
-		SaveGameFacade good = SaveGameFacade.NewSave(folder + "Good.wolfquest");
+		SaveGameFacade good = SaveGameFacade.NewSave(folder + "Good" + SaveExtension());
 		good.pcData = new SaveGameFacade.PCData { wolf = new SaveGameFacade.Wolf { name = "Luna" } };
 		good.Persist();
 		string text = File.ReadAllText(good.path);
-		File.WriteAllText(folder + "Cut.wolfquest", text.Substring(0, text.Length / 2));
+		string cut = folder + "Cut" + SaveExtension();
+		File.WriteAllText(cut, text.Substring(0, text.Length / 2));
 
 		SaveDescriptor listed = Assert.Single(SaveUtil.SinglePlayerSaves);
 		Assert.Equal("Good", listed.PrettyName);
-		Assert.True(File.Exists(folder + "Cut.wolfquest"));
+		Assert.True(File.Exists(cut));
 		Assert.Empty(Engine.Exceptions);
 	}
 
