@@ -2,41 +2,165 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
-static class Program
+public static class Program
 {
-	// The title scene: each object's name, then the components it carries. A script that is not in the build yet is left out.
+	// The title scene: each object's path (a parent is named before its children), then the components it carries.
 	static readonly string[][] TitleScene =
 	{
 		new[] { "Main Camera", "Camera", "AudioListener" },
-		new[] { "Theme-Music", "AudioSource", "TitleSceneMusicEnforcer" },
+		new[] { "Theme-Music", "AudioSource", "MusicStateBase", "TitleSceneMusicEnforcer" },
 		new[] { "Logo", "AudioSource", "Splash", "MultiplayerWindow", "StartMultiplayerWindow", "JoinMultiplayerWindow" },
-		new[] { "Wolf Customization Window", "CustomizeWolfWindow", "WolfPreview" },
+		new[] { "Wolf Customization Window", "CustomizeWolfWindow" },
+		new[] { "Wolf Customization Window/Wolf Preview", "AudioSource", "WolfPelts", "WolfPreview" },
+		new[] { "Wolf Customization Window/Wolf Preview/Wolf Body", "Animation" },
 		new[] { "rules", "RulesGUI" },
-		new[] { "Options", "QualityMenu", "AveragedFPS" },
+		new[] { "Quality Menu", "QualityMenu", "AveragedFPS" },
 		new[] { "Dialogs", "QuestAlert" },
 		new[] { "Title Scene", "TitleSceneShadows", "OldDeviceDetector" },
-		new[] { "Game Variant", "GameVariantManager" },
-		new[] { "Shop", "IAPScreen", "BuyScreen", "MoreGamesScreen" },
-		new[] { "AgeCheq", "AgeCheqScreens" },
-		new[] { "CombuManager", "CombuManager", "SteamManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister",
-			"CombuFriendsList", "CombuMessages", "CombuPacks", "CombuNews", "CombuFileSynchronization", "AchievementManager" },
+		new[] { "GameVariantManager", "GameVariantManager" },
+		new[] { "CombuManager", "CombuManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister", "CombuFriendsList",
+			"CombuMessages", "CombuPacks", "CombuNews", "CombuFileSynchronization", "AchievementManager" },
+		new[] { "CombuManager/Shop", "IAPScreen", "BuyScreen" },
+		new[] { "CombuManager/AgeCheq", "AgeCheqScreens" },
+		new[] { "More Games", "MoreGamesScreen" },
 		new[] { "NetworkController", "NetworkController" },
+	};
+
+	// The prefabs that the scene's fields refer to.
+	static readonly string[][] TitlePrefabs =
+	{
+		new[] { "Wolf", "AudioSource", "WolfPelts", "WolfWalker" },
+		new[] { "Wolf/Wolf Body", "Animation" },
+	};
+
+	// Where the objects made for a script's fields go: under the panel named last before them in the script's
+	// field order; a panel that is not a field of the script holds them from the first field on. A path puts a
+	// panel under an object made before it. Without a panel they go on the script's own object.
+	static readonly string[][] Panels =
+	{
+		new[] { "AveragedFPS", "fpsDisplayRoot" },
+		new[] { "OldDeviceDetector", "alert" },
+		new[] { "IAPScreen", "rootPanel" },
+		new[] { "BuyScreen", "rootPanel" },
+		new[] { "MoreGamesScreen", "rootPanel" },
+		new[] { "AgeCheqScreens", "ageCheqRoot", "ageCheqRoot/ageInputScreen", "ageCheqRoot/under13Screen", "ageCheqRoot/emailSentDialog",
+			"ageCheqRoot/enterPinScreen", "ageCheqRoot/waitingForParentScreen", "ageCheqRoot/pinNotRecognizedScreen" },
+		new[] { "CombuAccountRoot", "accountGUIRoot", "noInternetErrorDialog", "connectionErrorDialog", "steamErrorDialog", "unknownErrorDialog" },
+		new[] { "CombuAccountInfo", "accountGUIRoot/accountScreen" },
+		new[] { "CombuLoginAndRegister", "loginScreen", "registerScreen", "registerScreen/keyPanel", "registerScreen/registerSteamPanel",
+			"registerScreen/registerBottomPanelStandalone", "registerScreen/registerBottomPanelMobile", "alreadyRegisteredPanel",
+			"registrationCompletedScreen", "registrationFailedScreen", "manualActivationScreen", "recoverPasswordScreen",
+			"recoverPasswordScreen/recoverRequestSection", "recoverPasswordScreen/recoverConfirmationSection", "resetPasswordScreen",
+			"fullVersionNeeded", "whereIsKeyDialog" },
+		new[] { "CombuFriendsList", "accountGUIRoot", "friendRequestRoot", "friendRequestRoot/friendRequestConfirmation",
+			"friendRequestRoot/friendRequestNotFound", "friendRequestRoot/friendRequestDialog", "accountGUIRoot/messageDialog" },
+		new[] { "CombuMessages", "accountGUIRoot" },
+		new[] { "CombuPacks", "accountGUIRoot/dialogRoot" },
+		new[] { "CombuNews", "accountGUIRoot/newsRoot" },
+		new[] { "CombuFileSynchronization", "dialogRoot", "synchingAlert" },
+		new[] { "AchievementManager", "accountGUIRoot", "achievementAlert" },
+	};
+
+	// Marks a field that the scene leaves empty.
+	static readonly object Unset = new object();
+
+	// The inspector values that the rules below cannot give: script, field (a dotted path sets a member of what the
+	// field holds), value. The value is an object, a number of entries for a list, or a function of the script run
+	// when the field is filled. URLs point at this machine: the game's services at GAME_SERVICES, the server time at
+	// a file.
+	static List<object[]> FieldValues()
+	{
+		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
+		int year = DateTime.Now.Year;
+		return new List<object[]>
+		{
+			new object[] { typeof(Splash), "publicVersionString", "1.0" },
+			new object[] { typeof(Splash), "buildDate", "2016-01-01" },
+			new object[] { typeof(Splash), "builtinBadWords", new TextAsset("") },
+			new object[] { typeof(Splash), "lexiconURL", services + "/lexicon/" },
+			// The standalone variant: not Steam, no in-app purchases; multiplayer needs an account, and registering one a key.
+			new object[] { typeof(GameVariantManager), "multiplayerRequiresLogin", true },
+			new object[] { typeof(GameVariantManager), "standaloneBuyUrl", services + "/buy" },
+			new object[] { typeof(GameVariantManager), "steamBuyUrl", services + "/steam-store" },
+			new object[] { typeof(GameVariantManager), "supportUrl", services + "/support" },
+			new object[] { typeof(MoreGamesScreen), "urlBase", services + "/more-games/" },
+			new object[] { typeof(MoreGamesScreen), "countUrlSuffix", "count" },
+			new object[] { typeof(MoreGamesScreen), "imageUrlSuffix", "/image" },
+			new object[] { typeof(MoreGamesScreen), "titleUrlSuffix", "/title" },
+			new object[] { typeof(MoreGamesScreen), "descriptionUrlSuffix", "/description" },
+			new object[] { typeof(MoreGamesScreen), "buyLinkUrlSuffix", "/buy-link" },
+			new object[] { typeof(AgeCheqScreens), "ageCheqWebsiteUrl", services + "/agecheq" },
+			new object[] { typeof(AgeCheqScreens), "monthDropdown.allItems", CultureInfo.InvariantCulture.DateTimeFormat.MonthNames.Take(12).ToList() },
+			new object[] { typeof(AgeCheqScreens), "yearDropdown.allItems", Enumerable.Range(0, 100).Select(i => (year - i).ToString()).ToList() },
+			new object[] { typeof(CombuLoginAndRegister), "registerKeyUrl", services + "/register-key" },
+			new object[] { typeof(CombuLoginAndRegister), "manualActivationUrl", services + "/manual-activation" },
+			new object[] { typeof(CombuLoginAndRegister), "steamApiUrl", services + "/steam" },
+			new object[] { typeof(CombuLoginAndRegister), "alreadyRegisteredText.text", "[username]" },
+			new object[] { typeof(CombuMessages), "timeCheckUrl", ServerTimeUrl() },
+			new object[] { typeof(CombuFriendsList), "tabSwitcher", (Func<Component, object>)(s => s.GetComponent<CombuAccountRoot>().tabSwitcher) },
+			new object[] { typeof(CombuPacks), "tabSwitcher", (Func<Component, object>)(s => s.GetComponent<CombuAccountRoot>().tabSwitcher) },
+			new object[] { typeof(CombuPacks), "packJoinedReadout.text", "[packname] [packleader]" },
+			new object[] { typeof(CombuPacks), "memberAddedReadout.text", "[playername]" },
+			new object[] { typeof(CombuPacks), "memberRemovedReadout.text", "[playername]" },
+			new object[] { typeof(IAPScreen), "fullGamePriceReadout.text", "[PRICE]" },
+			new object[] { typeof(IAPScreen), "coatsPriceReadout.text", "[PRICE]" },
+			new object[] { typeof(IAPScreen), "bodiesPriceReadout.text", "[PRICE]" },
+			new object[] { typeof(IAPScreen), "comboPriceReadout.text", "[PRICE]" },
+			new object[] { typeof(uGUITabSwitcher), "toggles", 3 },
+			new object[] { typeof(uGUITabSwitcher), "screens", 3 },
+			new object[] { typeof(QualityMenu), "rememberSettings", true },
+			new object[] { typeof(QualityMenu), "androidQualityLevels", new QualityLevelSet { fastQuality = QualityLevel.Fast,
+				goodQuality = QualityLevel.Good, beautifulQuality = QualityLevel.Beautiful, fantasticQuality = QualityLevel.Fantastic } },
+			new object[] { typeof(QualityMenu), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
+			// The dialog numbers that src shows run to 41.
+			new object[] { typeof(QuestAlert), "content", 42 },
+			new object[] { typeof(AchievementManager), "finishedWithOnePupByDifficulty", 3 },
+			new object[] { typeof(AchievementManager), "finishedWithFourPupsByDifficulty", 3 },
+			new object[] { typeof(WolfPreview), "wolfPeltsOnPrefab", made["Wolf"].GetComponent<WolfPelts>() },
+			new object[] { typeof(WolfPreview), "wolfWalkerOnPrefab", made["Wolf"].GetComponent<WolfWalker>() },
+			new object[] { typeof(WolfWalker), "howlSounds", new[] { new AudioClip { name = "Howl 1" }, new AudioClip { name = "Howl 2" } } },
+			new object[] { typeof(WolfWalker), "lqWolves", new[] { made["Wolf/Wolf Body"] } },
+			new object[] { typeof(WolfPelts), "packages", 1 },
+			new object[] { typeof(NetworkController), "wolfGhost", made["Wolf"] },
+			// The mate and pup prefabs belong to the game levels, which are not written.
+			new object[] { typeof(NetworkController), "wolfMate", Unset },
+			new object[] { typeof(NetworkController), "wolfPup", Unset },
+			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
+		};
+	}
+
+	// How an entry of the scripts' data lists is made, under the panel of its list. An achievement's check mark sits
+	// in a row whose "Achievement description" text the manager finds from it.
+	static readonly Dictionary<Type, Func<GameObject, object>> Entries = new Dictionary<Type, Func<GameObject, object>>
+	{
+		{ typeof(DialogContent), p => new DialogContent { headingText = "", buttonText = "OK", cancelButtonText = "" } },
+		{ typeof(WolfPeltPackage), p => new WolfPeltPackage { name = "Pelts", purchased = true, pelts = Blanks("Pelt", 2),
+			thumbs = Blanks("Pelt thumb", 2), useScarCamera = new bool[2] } },
+		{ typeof(BodyExtraEntry), p => new BodyExtraEntry { name = "Standard", lopolyModelName = "Wolf Body", icon = Blanks("Body", 1)[0], purchased = true } },
+		{ typeof(SimpleAchievement), p => new SimpleAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p) } },
+		{ typeof(CountAchievement), p => new CountAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p), repetitionsRequired = 1 } },
+		{ typeof(TriggerAchievement), p => new TriggerAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p), mpAchievementId = "" } },
+		{ typeof(MultipartAchievement), p => new MultipartAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p), partIds = new string[0] } },
 	};
 
 	static readonly string[] LevelNames = { "Splash", "Amethyst Mountain", "Slough Creek", "Lost River", "Cattle Ranch" };
 
+	static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
+	static readonly List<Component> sceneScripts = new List<Component>();
+	static List<object[]> values;
+	static int achievements;
+
 	static int Main(string[] args)
 	{
-		Assembly.Load("Game");
 		Engine.DataDirectory = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
-		Engine.RegisterLevel(0, LevelNames[0], BuildTitleScene);
-		for (int i = 1; i < LevelNames.Length; i++)
-		{
-			Engine.RegisterLevel(i, LevelNames[i], null);
-		}
+		RegisterLevels();
 		Engine.LoadLevelNow(0);
 
 		string line;
@@ -83,49 +207,244 @@ static class Program
 		return 0;
 	}
 
-	static void BuildTitleScene()
+	// The levels of the build: the title scene is built here; the others are not written and load empty.
+	public static void RegisterLevels()
 	{
-		List<GameObject> built = new List<GameObject>();
-		foreach (string[] entry in TitleScene)
+		Engine.RegisterLevel(0, LevelNames[0], BuildTitleScene);
+		for (int i = 1; i < LevelNames.Length; i++)
 		{
-			GameObject go = new GameObject(entry[0]);
-			if (entry[0] == "Main Camera")
-			{
-				go.tag = "MainCamera";
-			}
-			built.Add(go);
-			for (int i = 1; i < entry.Length; i++)
-			{
-				Type type = FindType(entry[i]);
-				if (type != null)
-				{
-					go.AddComponent(type);
-				}
-			}
+			Engine.RegisterLevel(i, LevelNames[i], null);
 		}
-		// The inspector's part: a uGUI or GameObject field left empty gets a child object, named after the field,
-		// that carries a component of the field's type.
-		foreach (GameObject go in built)
+	}
+
+	// Builds the title scene's objects and prefabs and sets their fields; level 0 runs it when it loads.
+	public static void BuildTitleScene()
+	{
+		made.Clear();
+		sceneScripts.Clear();
+		achievements = 0;
+		List<Component> prefabScripts;
+		using (Engine.Prefabs())
 		{
-			foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+			prefabScripts = MakeObjects(TitlePrefabs);
+		}
+		sceneScripts.AddRange(MakeObjects(TitleScene));
+		made["Main Camera"].tag = "MainCamera";
+		values = FieldValues();
+		foreach (Component script in prefabScripts.Concat(sceneScripts).OfType<MonoBehaviour>())
+		{
+			Fill(script, script.gameObject, !prefabScripts.Contains(script));
+		}
+	}
+
+	static List<Component> MakeObjects(string[][] table)
+	{
+		List<Component> scripts = new List<Component>();
+		foreach (string[] entry in table)
+		{
+			int slash = entry[0].LastIndexOf('/');
+			GameObject go = new GameObject(entry[0].Substring(slash + 1));
+			if (slash > 0)
 			{
-				foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+				go.transform.parent = made[entry[0].Substring(0, slash)].transform;
+			}
+			made[entry[0]] = go;
+			scripts.AddRange(entry.Skip(1).Select(name => go.AddComponent(FindType(name))));
+		}
+		return scripts;
+	}
+
+	// Sets a script's fields as the inspector would: from the table first, else (in the scene) by the rules of Value.
+	static void Fill(Component script, GameObject home, bool rules)
+	{
+		Type type = script.GetType();
+		string[] panels = Panels.Where(p => p[0] == type.Name).SelectMany(p => p.Skip(1)).ToArray();
+		GameObject container = home;
+		foreach (string panel in panels.Where(p => type.GetField(Last(p)) == null))
+		{
+			container = Panel(panel, home, false);
+		}
+		List<object[]> rows = values.Where(v => ((Type)v[0]).IsAssignableFrom(type)).ToList();
+		IEnumerable<FieldInfo> named = rows.Select(v => type.GetField((string)v[1], BindingFlags.NonPublic | BindingFlags.Instance)).Where(f => f != null);
+		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance).Concat(named))
+		{
+			string panel = panels.FirstOrDefault(p => Last(p) == f.Name);
+			object[] row = rows.FirstOrDefault(v => (string)v[1] == f.Name);
+			object value = row == null ? null : row[2] is Func<Component, object> ? ((Func<Component, object>)row[2])(script) : row[2];
+			if (panel != null)
+			{
+				container = Panel(panel, home, true);
+				f.SetValue(script, container);
+			}
+			else if (value != null && value != Unset && !(f.FieldType.IsArray && value is int))
+			{
+				f.SetValue(script, value);
+			}
+			else if (value == null && rules || value is int)
+			{
+				f.SetValue(script, Value(script, f, container, value as int?));
+			}
+			foreach (object[] sub in rows.Where(v => ((string)v[1]).StartsWith(f.Name + ".")))
+			{
+				object target = f.GetValue(script);
+				string member = ((string)sub[1]).Substring(f.Name.Length + 1);
+				if (target.GetType().GetField(member) != null)
 				{
-					Type t = f.FieldType;
-					if ((t == typeof(GameObject) || t == typeof(RectTransform) || t.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(t)) && f.GetValue(script) == null)
-					{
-						GameObject child = new GameObject(f.Name);
-						child.transform.parent = go.transform;
-						f.SetValue(script, t == typeof(GameObject) ? (object)child : child.AddComponent(t));
-					}
+					target.GetType().GetField(member).SetValue(target, sub[2]);
+				}
+				else
+				{
+					target.GetType().GetProperty(member).SetValue(target, sub[2]);
 				}
 			}
 		}
 	}
 
+	// The generic rules. A list of entries gets `count` of them (the table's, else two example rows, one data entry,
+	// none of anything else). A field of one of the scene's own scripts refers to it; a uGUI, GameObject or other
+	// component field gets a new object of its type named after the field; art gets a blank placeholder.
+	static object Value(Component script, FieldInfo f, GameObject parent, int? count)
+	{
+		Type t = f.FieldType;
+		object current = f.GetValue(script);
+		if (t.IsArray)
+		{
+			Type e = t.GetElementType();
+			int n = count ?? (((Array)current).Length > 0 ? 0 : IsRow(e) ? 2 : Entries.ContainsKey(e) ? 1 : 0);
+			if (n == 0)
+			{
+				return current;
+			}
+			Array list = Array.CreateInstance(e, n);
+			for (int i = 0; i < n; i++)
+			{
+				object entry = Make(e, f.Name + " " + i, parent);
+				// Example rows stand a line apart: the lists take their spacing from the first two.
+				if (entry is Component)
+				{
+					((Component)entry).transform.localPosition = new Vector3(0f, -30f * i, 0f);
+				}
+				list.SetValue(entry, i);
+			}
+			return list;
+		}
+		if (!Entries.ContainsKey(t) && current != null && (!(current is Object) || (Object)current))
+		{
+			return current;
+		}
+		if (IsGame(t) && !IsRow(t))
+		{
+			Component linked = script.GetComponent(t) ?? sceneScripts.FirstOrDefault(t.IsInstanceOfType);
+			if (linked != null)
+			{
+				return linked;
+			}
+		}
+		return Make(t, f.Name, parent);
+	}
+
+	static object Make(Type t, string name, GameObject parent)
+	{
+		Func<GameObject, object> entry;
+		if (Entries.TryGetValue(t, out entry))
+		{
+			return entry(parent);
+		}
+		if (t == typeof(Texture2D))
+		{
+			return Blanks(name, 1)[0];
+		}
+		if (t == typeof(AudioClip))
+		{
+			return new AudioClip { name = name };
+		}
+		if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))
+		{
+			return null;
+		}
+		GameObject go = Child(parent, name);
+		if (t == typeof(GameObject))
+		{
+			return go;
+		}
+		Component c = go.AddComponent(t);
+		if (IsGame(t))
+		{
+			Fill(c, go, true);
+			go.SetActive(!IsRow(t));
+		}
+		return c;
+	}
+
+	static bool IsGame(Type t)
+	{
+		return t.Assembly == typeof(Splash).Assembly;
+	}
+
+	// A row of a list (a friend, a message, a pack...): a script of the game that only holds its controls. Its
+	// examples are inactive; the list clones them.
+	static bool IsRow(Type t)
+	{
+		return IsGame(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
+			&& t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Length == 0;
+	}
+
+	// A panel that is a field is made for the script; another is looked up among those made before it.
+	static GameObject Panel(string path, GameObject home, bool isField)
+	{
+		GameObject panel;
+		if (!isField && made.TryGetValue(path, out panel))
+		{
+			return panel;
+		}
+		int slash = path.LastIndexOf('/');
+		panel = Child(slash < 0 ? home : made[path.Substring(0, slash)], Last(path));
+		made[Last(path)] = panel;
+		return panel;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+
+	static string Last(string path)
+	{
+		return path.Substring(path.LastIndexOf('/') + 1);
+	}
+
+	static Texture2D[] Blanks(string name, int count)
+	{
+		return Enumerable.Range(1, count).Select(i => new Texture2D(64, 64) { name = count == 1 ? name : name + " " + i }).ToArray();
+	}
+
+	static string NextAchievementId()
+	{
+		return (++achievements).ToString(CultureInfo.InvariantCulture);
+	}
+
+	static Image CheckMark(GameObject panel)
+	{
+		GameObject row = Child(panel, "Achievement " + achievements);
+		Child(row, "Achievement description").AddComponent<Text>();
+		return Child(Child(row, "Check box"), "checkMark").AddComponent<Image>();
+	}
+
+	// The server's time, which the messages use for the time zone, is a file written when the scene is built.
+	static string ServerTimeUrl()
+	{
+		string file = Path.Combine(Engine.DataDirectory, "services", "time");
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+		return "file://" + file;
+	}
+
 	static Type FindType(string name)
 	{
-		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+		foreach (Assembly a in new[] { typeof(Splash).Assembly, typeof(GameObject).Assembly })
 		{
 			Type t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false) ?? a.GetType("Combu." + name, false);
 			if (t != null && typeof(Component).IsAssignableFrom(t))
@@ -133,6 +452,6 @@ static class Program
 				return t;
 			}
 		}
-		return null;
+		throw new ArgumentException("No component named " + name);
 	}
 }

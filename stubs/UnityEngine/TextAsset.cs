@@ -8,6 +8,10 @@ namespace UnityEngine
 	{
 		readonly byte[] m_bytes;
 
+		public TextAsset(string text) : this("", Encoding.UTF8.GetBytes(text))
+		{
+		}
+
 		internal TextAsset(string name, byte[] bytes)
 		{
 			this.name = name;
