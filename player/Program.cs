@@ -25,7 +25,7 @@ public static class Program
 		new[] { "Dialogs", "QuestAlert" },
 		new[] { "Title Scene", "TitleSceneShadows", "OldDeviceDetector" },
 		new[] { "GameVariantManager", "GameVariantManager" },
-		new[] { "CombuManager", "CombuManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister", "CombuFriendsList",
+		new[] { "CombuManager", "AudioSource", "CombuManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister", "CombuFriendsList",
 			"CombuMessages", "CombuPacks", "CombuNews", "CombuFileSynchronization", "AchievementManager" },
 		new[] { "CombuManager/Shop", "IAPScreen", "BuyScreen" },
 		new[] { "CombuManager/AgeCheq", "AgeCheqScreens" },
@@ -137,7 +137,8 @@ public static class Program
 	}
 
 	// How an entry of the scripts' data lists is made, under the panel of its list. An achievement's check mark sits
-	// in a row whose "Achievement description" text the manager finds from it.
+	// in a row whose "Achievement description" text the manager finds from it; a multipart achievement is made of
+	// the achievements numbered before it (with none it would be granted at once).
 	static readonly Dictionary<Type, Func<GameObject, object>> Entries = new Dictionary<Type, Func<GameObject, object>>
 	{
 		{ typeof(DialogContent), p => new DialogContent { headingText = "", buttonText = "OK", cancelButtonText = "" } },
@@ -147,7 +148,8 @@ public static class Program
 		{ typeof(SimpleAchievement), p => new SimpleAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p) } },
 		{ typeof(CountAchievement), p => new CountAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p), repetitionsRequired = 1 } },
 		{ typeof(TriggerAchievement), p => new TriggerAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p), mpAchievementId = "" } },
-		{ typeof(MultipartAchievement), p => new MultipartAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p), partIds = new string[0] } },
+		{ typeof(MultipartAchievement), p => new MultipartAchievement { achievementId = NextAchievementId(), checkMark = CheckMark(p),
+			partIds = Enumerable.Range(1, achievements - 1).Select(i => i.ToString(CultureInfo.InvariantCulture)).ToArray() } },
 	};
 
 	static readonly string[] LevelNames = { "Splash", "Amethyst Mountain", "Slough Creek", "Lost River", "Cattle Ranch" };

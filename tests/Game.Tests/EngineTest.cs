@@ -17,6 +17,8 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("HOME", Folder);
 		Engine.DataDirectory = Path.Combine(Folder, "data");
 		Engine.Reset();
+		// The game keeps its list of saves across levels: it is read again from the new home.
+		SaveUtil.UpdateCache();
 	}
 
 	public void Dispose()

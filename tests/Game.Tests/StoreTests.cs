@@ -1,23 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using Steamworks;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class StoreTests : EngineTest
 {
-	// A build that sells the full game in-app stays the limited version while billing counts no purchase of it;
-	// only a recorded purchase of the full game lifts that.
-	[Fact]
-	public void BuildWithInAppPurchaseStaysLimitedUntilTheFullGameIsBought()
+	// The title scene after its intro; in a build that sells the full game in-app multiplayer needs no login, so
+	// only the purchase decides.
+	static void Title(bool inAppPurchase)
 	{
-		GameVariantManager variant = new GameObject("Game Variant").AddComponent<GameVariantManager>();
-		variant.usesIAP = true;
+		Program.RegisterLevels();
+		Engine.LoadLevelNow(0);
+		if (inAppPurchase)
+		{
+			GameVariantManager variant = Object.FindObjectOfType<GameVariantManager>();
+			variant.usesIAP = true;
+			variant.multiplayerRequiresLogin = false;
+		}
+		Engine.Frames(200);
+	}
 
+	static List<string> After(string click)
+	{
+		Assert.True(Engine.Click(click));
+		Engine.Frames(2);
+		return Engine.ScreenLines();
+	}
+
+	// Until billing counts a purchase of the full game, the build stays limited: no multiplayer and no Lost River.
+	[Fact]
+	public void InAppPurchaseBuildOffersNoMultiplayerOrLostRiverUntilTheFullGameIsBought()
+	{
+		Title(true);
+		Assert.Contains("Label: Multiplayer", Engine.ScreenLines());
+		Assert.Contains("Label: Lost River [Single Player Games]", After("Single Player"));
+
+		Unibiller.RecordPurchaseForTest(IAPScreen.fullGameID);
+		Engine.Frame();
+		Assert.Contains("Button: Lost River [Single Player Games]", Engine.ScreenLines());
+		Assert.Contains("Button: Multiplayer", After("Go Back"));
+		Assert.False(GameVariantManager.HasPeltPackage(1));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// The shop of that build shows nothing bought; billing fails a purchase from its buy button, and it stays so.
+	[Fact]
+	public void ShopShowsNothingBoughtAndItsPurchaseFails()
+	{
+		Title(true);
+		PurchaseFailedEvent failed = null;
+		Unibiller.onPurchaseFailed += e => failed = e;
+		After("Shop");
+		IAPScreen shop = Object.FindObjectOfType<IAPScreen>();
+		Assert.True(shop.rootPanel.activeSelf);
+
+		Assert.True(Engine.Click("buyFullGameButton"));
+		Assert.Equal(IAPScreen.fullGameID, failed.PurchasedItem.Id);
+		Assert.True(Engine.Click("restoreButton"));
+		Assert.False(shop.fullGameBoughtIndicator.activeSelf || shop.coatsBoughtIndicator.activeSelf || shop.bodiesBoughtIndicator.activeSelf);
+		Assert.True(shop.buyFullGameButton.gameObject.activeSelf && shop.buyComboButton.gameObject.activeSelf);
 		Assert.True(GameVariantManager.IsLimitedVersion());
-		Assert.False(GameVariantManager.HasPeltPackage(1));
-		Assert.False(GameVariantManager.HasBodyExtra(3));
+		Assert.Empty(Engine.Exceptions);
+	}
 
-		Unibiller.RecordPurchaseForTest("com.brimemex.wqcomplete");
-		Assert.False(GameVariantManager.IsLimitedVersion());
-		Assert.False(GameVariantManager.HasPeltPackage(1));
+	// The full version's age check stores the date of birth from its month and year popups and the typed day, then
+	// goes on to the login screen. No frame runs after it opens: its connection check calls an outside host.
+	[Fact]
+	public void AgeCheckStoresTheDateOfBirth()
+	{
+		Title(false);
+		Assert.True(Engine.Click("Log In"));
+		Engine.Frame();
+		AgeCheqScreens ageCheq = Object.FindObjectOfType<AgeCheqScreens>();
+		Assert.True(ageCheq.ageInputScreen.activeInHierarchy);
+
+		ageCheq.monthDropdown.SelectItem(4);
+		ageCheq.yearDropdown.SelectItem(30);
+		Engine.Type("dateField 14");
+		Assert.True(Engine.Click("submitAgeButton"));
+		Assert.Equal(14, PlayerPrefs.GetInt("agecheq_date_of_birth_day"));
+		Assert.Equal(5, PlayerPrefs.GetInt("agecheq_date_of_birth_month"));
+		Assert.Equal(int.Parse(ageCheq.yearDropdown.allItems[30]), PlayerPrefs.GetInt("agecheq_date_of_birth_year"));
+		Assert.False(ageCheq.ageCheqRoot.activeSelf);
+		Assert.True(Object.FindObjectOfType<CombuLoginAndRegister>().loginScreen.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A Steam build (its scene carries a SteamManager): the account server defines the scene's achievements and
+	// knows the player by steam id, and the Steam link service (a file here) finds that account. Logged in through
+	// Steam, the player earns an achievement in a game level, and the achievement manager copies it to Steam.
+	[Fact]
+	public void SteamBuildCopiesAnEarnedAchievementToSteam()
+	{
+		Program.RegisterLevels();
+		Engine.RegisterLevel(1, "Amethyst Mountain", () => new GameObject("GameVariantManager").AddComponent<GameVariantManager>().isSteamVersion = true);
+		Engine.LoadLevelNow(0);
+		Object.FindObjectOfType<GameVariantManager>().isSteamVersion = true;
+		new GameObject("SteamManager").AddComponent<SteamManager>();
+		AchievementManager achievements = Object.FindObjectOfType<AchievementManager>();
+		IEnumerable<string> ids = typeof(AchievementManager).GetFields().Select(f => f.GetValue(achievements))
+			.SelectMany(v => v is Array ? ((Array)v).Cast<object>() : new[] { v })
+			.Where(a => a != null && a.GetType().GetField("achievementId") != null)
+			.Select(a => (string)a.GetType().GetField("achievementId").GetValue(a));
+		var server = new
+		{
+			lastId = 1,
+			users = new[] { new { id = 1, userName = "Grey", email = "grey@example.org",
+				platforms = new Dictionary<string, string> { { "Steam", SteamUser.GetSteamID().ToString() } } } },
+			achievements = ids.Select(id => new { id, title = "Achievement " + id, description = "" }),
+		};
+		Directory.CreateDirectory(Path.Combine(Engine.DataDirectory, "Combu"));
+		File.WriteAllText(Path.Combine(Engine.DataDirectory, "Combu", "server.json"), JsonSerializer.Serialize(server));
+		string link = Path.Combine(Folder, "steam-link");
+		File.WriteAllText(link, "{\"error\": 0, \"match_found\": true}");
+		CombuLoginAndRegister login = Object.FindObjectOfType<CombuLoginAndRegister>();
+		login.steamApiUrl = new Uri(link).AbsoluteUri;
+
+		Engine.Frames(200);
+		// What the age check does once the player's age is known.
+		login.Open();
+		Engine.Frames(120);
+		Assert.True(login.IsLoggedIn());
+		// A game level, without the wolf and mission that the network controller would set up in it.
+		NetworkController.main.IgnoreNextLoadedLevel();
+		Application.LoadLevel(1);
+		Engine.Frame();
+		achievements.OnScentViewUsed();
+		Engine.Frames(300);
+		bool achieved;
+		Assert.True(SteamUserStats.GetAchievement("ach_" + achievements.scentViewUsed.achievementId.PadLeft(3, '0'), out achieved));
+		Assert.True(achieved);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
