@@ -66,9 +66,10 @@ public class MediaTests : EngineTest
 	public void LevelLoadKeepsTheWindowManagerAndFreesTheCursor()
 	{
 		Engine.RegisterLevel(1, "Amethyst Mountain", null);
-		GameObject manager = new GameObject("WindowManager");
-		manager.AddComponent<WindowManager>();
-		Object.DontDestroyOnLoad(manager);
+		// The rest dialog keeps itself across level loads; the window manager is kept beside it here.
+		GameObject restDialog = new GameObject("Want To Sleep Dialog");
+		restDialog.AddComponent<WantToSleepDialog>();
+		restDialog.AddComponent<WindowManager>();
 		GameObject dialog = new GameObject("Dialog");
 		WindowManager.UnlockCursor();
 		Assert.True(WindowManager.ShouldShowCursor());
@@ -77,6 +78,7 @@ public class MediaTests : EngineTest
 		Engine.Frame();
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.False(dialog);
+		Assert.True(restDialog);
 		Assert.True(WindowManager.singleton);
 		Assert.False(WindowManager.ShouldShowCursor());
 		Assert.Empty(Engine.Exceptions);
