@@ -118,11 +118,17 @@ namespace UnityEngine
 			return selected;
 		}
 
-		// A text field returns the text that a `type` command gave, once; else what it holds.
+		// A text field returns the text that a `type` command gave, once; else what it holds. A named field that is not
+		// focused takes the focus in this pass and the text in the next, as a click before typing gives it in Unity.
 		internal static string TextInput(GUIControl c, string text, int maxLength)
 		{
 			if (pendingText == null || !c.enabled)
 			{
+				return text;
+			}
+			if (c.name != null && focusedControl != c.name)
+			{
+				focusedControl = c.name;
 				return text;
 			}
 			string typed = pendingText;
@@ -130,10 +136,6 @@ namespace UnityEngine
 			if (maxLength > 0 && typed.Length > maxLength)
 			{
 				typed = typed.Substring(0, maxLength);
-			}
-			if (c.name != null)
-			{
-				focusedControl = c.name;
 			}
 			changed = true;
 			return typed;
