@@ -30,7 +30,7 @@ public static class Program
 		new[] { "CombuManager/Shop", "IAPScreen", "BuyScreen" },
 		new[] { "CombuManager/AgeCheq", "AgeCheqScreens" },
 		new[] { "More Games", "MoreGamesScreen" },
-		new[] { "NetworkController", "NetworkController" },
+		new[] { "NetworkController", "PhotonView", "NetworkController" },
 	};
 
 	// The prefabs that the scene's fields refer to.
