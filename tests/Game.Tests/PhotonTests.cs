@@ -1,5 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Combu;
 using ExitGames.Client.Photon;
 using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class PhotonTests : EngineTest
@@ -22,6 +28,121 @@ public class PhotonTests : EngineTest
 		wind.OnPhotonSerializeView(new PhotonStream(false, Vector3.right), new PhotonMessageInfo());
 		Engine.Frames(3);
 		Assert.Equal(Vector3.right, WindManager.GetWindDirection());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// The title after its intro, in the variant whose multiplayer needs no account, with the words and rules of an
+	// earlier download in place; Multiplayer, the rules' "I agree", then the button and the wolf's "Continue".
+	static void ChooseMultiplayerGame(string button)
+	{
+		Program.RegisterLevels();
+		Engine.LoadLevelNow(0);
+		Engine.Frames(200);
+		Object.FindObjectOfType<GameVariantManager>().multiplayerRequiresLogin = false;
+		Lexicon.SetBank("online");
+		Lexicon.PopulateBadWords("grr");
+		Lexicon.Populate("wolf,pack");
+		RulesGUI.TextToShow = "Be kind.\nPlay fair.";
+		Splash.lexiconInit = true;
+		Engine.Frame();
+		foreach (string click in new[] { "Multiplayer", "I agree", button, "Continue" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+	}
+
+	// J10: the set-up window's choices (Slough Creek at dusk, text chat) and the start window's name reach the room.
+	// The game levels are not written: the test stops at the level load, up to which the path runs cleanly.
+	[Fact]
+	public void HostCreatesTheRoomWithItsPropertiesAndLoadsItsLevel()
+	{
+		List<Exception> beforeLoad = null;
+		ChooseMultiplayerGame("Start New Game");
+		Engine.RegisterLevel(2, "Slough Creek", () => beforeLoad = new List<Exception>(Engine.Exceptions));
+		foreach (string click in new[] { "Slough Creek: Winter", "Dusk", "Text Chat", "Create Game" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frame();
+		}
+		Engine.Type("Howlers");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Start Game"));
+		Engine.Frames(3);
+
+		Assert.Equal("Howlers", PhotonNetwork.room.name);
+		Hashtable props = PhotonNetwork.room.customProperties;
+		Assert.Equal(CombuManager.localUser.userName, props["host_combu_username"]);
+		Assert.Equal(new object[] { "", "2", "1", "0", "2", "1", "True", "" }, new[] { "password", "time_of_day", "chat_type",
+			"game_type", "level_to_load", "location", "is_host_mobile", "kicked_players" }.Select(k => props[k]));
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.Equal(2, Application.loadedLevel);
+		Assert.Empty(beforeLoad);
+	}
+
+	// J11: of two public games in the lobby, the join window lists the one with room left and leaves out the full one.
+	[Fact]
+	public void JoinWindowLeavesTheFullRoomOutOfTheList()
+	{
+		foreach (string name in new[] { "Howlers", "Full" })
+		{
+			Hashtable props = new Hashtable { { "password", "" }, { "time_of_day", "0" }, { "chat_type", "2" }, { "game_type", "0" },
+				{ "level_to_load", "1" }, { "location", "0" }, { "is_host_mobile", "True" }, { "kicked_players", "" } };
+			PhotonServer.AddRoom(name, 4, name == "Full" ? 4 : 1, props);
+		}
+		ChooseMultiplayerGame("Join Game");
+
+		List<string> screen = Engine.ScreenLines();
+		Assert.Contains("Button: Howlers [Join a Public Game]", screen);
+		Assert.Contains("Label: 1/4 [Join a Public Game]", screen);
+		Assert.DoesNotContain(screen, line => line.Contains("Full") || line.Contains("4/4"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J56: in a room with text chat, a line sent with the chat window's Send button reaches every player's
+	// SendChatMessage by RPC and shows in the transcript. The level's objects that the chat looks up are built here.
+	[Fact]
+	public void ChatLineSentInTheRoomShowsInTheTranscript()
+	{
+		GlobalState.DoNetworking = true;
+		ChatModes.SetPrimaryChat(ChatMode.Lexicon);
+		Lexicon.SetBank("online");
+		Lexicon.PopulateBadWords("grr");
+		Lexicon.Populate("hello,pack");
+		NetworkController.localWolfName = "Grey";
+		PhotonNetwork.ConnectUsingSettings("v3.0");
+		Engine.Frame();
+		PhotonNetwork.CreateRoom("Howlers", true, true, 4, null, null);
+		Engine.Frame();
+		TextChatController chat = null;
+		Engine.Build(() =>
+		{
+			new GameObject("Game Variant").AddComponent<GameVariantManager>();
+			new GameObject("Quality Menu").AddComponent<QualityMenu>().enabled = false;
+			CombuAccountRoot account = new GameObject("Account").AddComponent<CombuAccountRoot>();
+			account.accountGUIRoot = account.noInternetErrorDialog = account.connectionErrorDialog = account.steamErrorDialog
+				= account.unknownErrorDialog = new GameObject("Dialog");
+			account.doneButton = account.steamErrorCloseButton = account.unknownErrorCloseButton
+				= new GameObject("Close").AddComponent<Button>();
+			GameObject walker = new GameObject("Walker");
+			walker.SetActive(false);
+			WolfWalker.singleton = walker.AddComponent<WolfWalker>();
+			WolfWalker.singleton.joystick = walker.AddComponent<VCAnalogJoystickGuiTexture>();
+			walker.AddComponent<Rigidbody>();
+			walker.AddComponent<CreatureMover>();
+			GameObject chatObject = new GameObject("Chat", typeof(PhotonView), typeof(AudioSource));
+			chat = chatObject.AddComponent<TextChatController>();
+			chatObject.AddComponent<TextChatGUI>().controller = chat;
+		});
+		Engine.HoldKey("Chat Toggle", 1);
+		Engine.Frames(3);
+		Engine.Type("hello pack");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Send"));
+		Engine.Frames(2);
+
+		Assert.Contains("Grey: hello pack", chat.chatTranscript);
+		Assert.Contains("Grey: hello pack", string.Join("\n", Engine.ScreenLines()));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
