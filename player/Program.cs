@@ -104,6 +104,8 @@ public static class Program
 			new object[] { typeof(CombuLoginAndRegister), "steamApiUrl", services + "/steam" },
 			new object[] { typeof(CombuLoginAndRegister), "alreadyRegisteredText.text", "[username]" },
 			new object[] { typeof(CombuMessages), "timeCheckUrl", ServerTimeUrl() },
+			// Logging out goes back to the title, closing the account screens.
+			new object[] { typeof(CombuAccountInfo), "toCloseOnLogout", (Func<Component, object>)(s => new[] { s.GetComponent<CombuAccountRoot>().accountGUIRoot }) },
 			new object[] { typeof(CombuFriendsList), "tabSwitcher", (Func<Component, object>)(s => s.GetComponent<CombuAccountRoot>().tabSwitcher) },
 			new object[] { typeof(CombuPacks), "tabSwitcher", (Func<Component, object>)(s => s.GetComponent<CombuAccountRoot>().tabSwitcher) },
 			new object[] { typeof(CombuPacks), "packJoinedReadout.text", "[packname] [packleader]" },

@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class CombuTests : EngineTest
+{
+	// The title scene as the start program builds it, with accounts registered on the server.
+	static void Title(params string[] names)
+	{
+		Program.RegisterLevels();
+		Engine.LoadLevelNow(0);
+		foreach (string name in names)
+		{
+			new Combu.User { userName = name, password = name + "-secret", email = name + "@example.com" }.Update((ok, error) => Assert.True(ok, error));
+		}
+		Engine.Frames(200);
+	}
+
+	// Downloads (and so the checks and pulls that use them) finish on a thread, after some frames.
+	static bool Eventually(Func<bool> done)
+	{
+		for (int i = 0; i < 5000 && !done(); i++)
+		{
+			Engine.Frame();
+		}
+		return done();
+	}
+
+	// The account screens open as the age check opens them. The login screen checks the internet at a fixed
+	// outside host, which does not resolve here: its connection error logs out when its dialog closes, so the
+	// player waits for that before logging in.
+	static void LogIn(string name, string password)
+	{
+		Object.FindObjectOfType<CombuLoginAndRegister>().Open();
+		GameObject connectionError = Object.FindObjectOfType<CombuAccountRoot>().connectionErrorDialog;
+		Eventually(() => connectionError.activeSelf);
+		Eventually(() => !connectionError.activeSelf);
+		Engine.Type("loginUsernameField " + name);
+		Engine.Type("loginPasswordField " + password);
+		Assert.True(Engine.Click("loginButton"));
+		Engine.Frames(5);
+	}
+
+	static void LogOut()
+	{
+		Assert.True(Engine.Click("logoutButton"));
+		Engine.Frames(5);
+		Assert.False(Object.FindObjectOfType<CombuAccountRoot>().IsOpen());
+	}
+
+	[Fact]
+	public void AnAccountOfTheServerLogsInAndAWrongPasswordIsRefused()
+	{
+		Title("Luna");
+		CombuLoginAndRegister login = Object.FindObjectOfType<CombuLoginAndRegister>();
+
+		LogIn("Luna", "Luna-wrong");
+		Assert.True(login.loginFailedAlert.activeSelf);
+		Assert.False(login.IsLoggedIn());
+
+		Engine.Type("loginUsernameField Luna");
+		Engine.Type("loginPasswordField Luna-secret");
+		Assert.True(Engine.Click("loginButton"));
+		Engine.Frames(5);
+		Assert.True(login.IsLoggedIn());
+		Assert.True(Object.FindObjectOfType<CombuAccountRoot>().IsOpen());
+		Assert.Equal("Luna", Object.FindObjectOfType<CombuAccountInfo>().usernameReadout.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void AFriendRequestAcceptedPutsTheSenderInTheFriendsList()
+	{
+		Title("Luna", "Sky");
+		LogIn("Luna", "Luna-secret");
+		Engine.Type("addFriendField Sky");
+		Assert.True(Engine.Click("addFriendButton"));
+		Engine.Frames(5);
+		CombuFriendsList friends = Object.FindObjectOfType<CombuFriendsList>();
+		Assert.True(friends.friendRequestConfirmation.activeSelf);
+		LogOut();
+
+		LogIn("Sky", "Sky-secret");
+		Assert.True(friends.friendRequestDialog.activeSelf);
+		Assert.Equal("Luna", friends.friendRequestNameReadout.text);
+		Assert.True(Engine.Click("acceptFriendButton"));
+		Engine.Frames(10);
+		Assert.Contains(Object.FindObjectsOfType<FriendsListEntry>(), entry => entry.nameReadout.text == "Luna");
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static bool Listed(string message)
+	{
+		return Object.FindObjectsOfType<MessageToggle>().Any(m => m.text.text == message);
+	}
+
+	[Fact]
+	public void AMessageSentIsListedByItsRecipient()
+	{
+		Title("Luna", "Sky");
+		LogIn("Luna", "Luna-secret");
+		Engine.Type("recipientField Sky");
+		Engine.Type("subjectField Hunt");
+		Engine.Type("messageField Meet at the river");
+		Assert.True(Engine.Click("sendButton"));
+		Assert.True(Eventually(() => Listed("To Sky: Hunt")));
+		LogOut();
+
+		LogIn("Sky", "Sky-secret");
+		Assert.True(Eventually(() => Listed("From Luna: Hunt")));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A wolf file's content as the game reads it (the file's own order of keys may differ).
+	static string WolfJson(string file)
+	{
+		return MiniJsonExtensions.toJson(WolfDataFacade.ReadWolf(file).GetJSONData());
+	}
+
+	// A wolf saved on this computer goes to the server at login; on a computer without it (here the same one with
+	// the file gone), the pull brings it back.
+	[Fact]
+	public void ASavedWolfIsPushedAndPulledBack()
+	{
+		Title("Luna");
+		string path = SaveUtil.GetSavePath(SaveGameCategory.WolfData) + "Luna.wolf";
+		// A new wolf as the customisation window makes it, saved as it is saved from the title.
+		WolfDataFacade wolf = WolfDataFacade.NewWolf(path);
+		wolf.stats = new SaveGameFacade.WolfStats();
+		wolf.Persist();
+		LogIn("Luna", "Luna-secret");
+		Engine.Frames(20);
+		Assert.NotEqual("-1", WolfDataFacade.ReadWolf(path).combuId);
+		string pushed = Path.Combine(Folder, "pushed.wolf");
+		File.Copy(path, pushed);
+		LogOut();
+
+		File.Delete(path);
+		SaveUtil.UpdateCache();
+		LogIn("Luna", "Luna-secret");
+		Assert.True(Engine.Click("pullButton"));
+		Assert.True(Eventually(() => File.Exists(path)));
+		Assert.Equal(WolfJson(pushed), WolfJson(path));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
