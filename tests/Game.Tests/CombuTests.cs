@@ -7,9 +7,11 @@ using Object = UnityEngine.Object;
 
 public class CombuTests : EngineTest
 {
-	// The title scene as the start program builds it, with accounts registered on the server.
+	// The title scene as the start program builds it, with accounts registered on the server. The game's list of
+	// saves is read again, from this test's folder.
 	static void Title(params string[] names)
 	{
+		SaveUtil.UpdateCache();
 		Program.RegisterLevels();
 		Engine.LoadLevelNow(0);
 		foreach (string name in names)
