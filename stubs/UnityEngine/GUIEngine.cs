@@ -39,8 +39,8 @@ namespace UnityEngine
 		}
 
 		// `click TEXT`: a control of the last IMGUI pass with that text reports a click in the next pass; else the
-		// active, interactable uGUI button or toggle named TEXT (or labelled TEXT by its child Text) is clicked at once.
-		// False when nothing has that text.
+		// active, interactable uGUI button or toggle named TEXT (or labelled TEXT by its child Text) is clicked at once,
+		// or an active dropdown's item TEXT is chosen. False when nothing has that text.
 		public static bool Click(string text)
 		{
 			if (GUI.lastDrawn.Any(c => IsClickable(c) && (c.text == text || c.entries.Contains(text))))
@@ -52,7 +52,13 @@ namespace UnityEngine
 				.FirstOrDefault(s => (s is Button || s is Toggle) && s.enabled && s.interactable && (s.name == text || Label(s) == text));
 			if (target == null)
 			{
-				return false;
+				// An item of an open dropdown is chosen by its text.
+				uGUI_Popup popup = FindObjects(typeof(uGUI_Popup)).Cast<uGUI_Popup>().FirstOrDefault(p => p.allItems.Contains(text));
+				if (popup != null)
+				{
+					popup.SelectItem(popup.allItems.IndexOf(text));
+				}
+				return popup != null;
 			}
 			try
 			{
@@ -118,6 +124,10 @@ namespace UnityEngine
 			foreach (Toggle t in live.OfType<Toggle>())
 			{
 				lines.Add("uGUI Toggle: " + t.name + Labelled(t) + (t.isOn ? " on" : " off") + (t.interactable ? "" : " (disabled)"));
+			}
+			foreach (uGUI_Popup p in FindObjects(typeof(uGUI_Popup)).Cast<uGUI_Popup>().Where(p => p.allItems.Count > 0))
+			{
+				lines.Add("uGUI Popup: " + p.name + " \"" + p.allItems[p.GetSelectedIndex()] + "\"");
 			}
 			foreach (InputField f in live.OfType<InputField>())
 			{
