@@ -79,13 +79,14 @@ public class StoreTests : EngineTest
 		AgeCheqScreens ageCheq = Object.FindObjectOfType<AgeCheqScreens>();
 		Assert.True(ageCheq.ageInputScreen.activeInHierarchy);
 
-		ageCheq.monthDropdown.SelectItem(4);
-		ageCheq.yearDropdown.SelectItem(30);
+		string year = ageCheq.yearDropdown.allItems[30];
+		Assert.True(Engine.Click(ageCheq.monthDropdown.allItems[4]));
+		Assert.True(Engine.Click(year));
 		Engine.Type("dateField 14");
 		Assert.True(Engine.Click("submitAgeButton"));
 		Assert.Equal(14, PlayerPrefs.GetInt("agecheq_date_of_birth_day"));
 		Assert.Equal(5, PlayerPrefs.GetInt("agecheq_date_of_birth_month"));
-		Assert.Equal(int.Parse(ageCheq.yearDropdown.allItems[30]), PlayerPrefs.GetInt("agecheq_date_of_birth_year"));
+		Assert.Equal(int.Parse(year), PlayerPrefs.GetInt("agecheq_date_of_birth_year"));
 		Assert.False(ageCheq.ageCheqRoot.activeSelf);
 		Assert.True(Object.FindObjectOfType<CombuLoginAndRegister>().loginScreen.activeSelf);
 		Assert.Empty(Engine.Exceptions);
