@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-public static class Program
+public static partial class Program
 {
 	// The title scene: each object's path (a parent is named before its children), then the components it carries.
 	static readonly string[][] TitleScene =
@@ -31,13 +31,34 @@ public static class Program
 		new[] { "CombuManager/AgeCheq", "AgeCheqScreens" },
 		new[] { "More Games", "MoreGamesScreen" },
 		new[] { "NetworkController", "PhotonView", "NetworkController" },
+		new[] { "Want To Sleep Dialog", "WantToSleepDialog", "WindowManager" },
 	};
 
 	// The prefabs that the scene's fields refer to.
 	static readonly string[][] TitlePrefabs =
 	{
-		new[] { "Wolf", "AudioSource", "WolfPelts", "WolfWalker" },
-		new[] { "Wolf/Wolf Body", "Animation" },
+		new[] { "Wolf", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
+			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
+			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController" },
+		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
+		new[] { "Wolf/WolfBite", "BoxCollider" },
+		new[] { "Wolf/WolfBitePoint" },
+		new[] { "Wolf/CameraTarget" },
+		new[] { "Wolf/CompassDirection" },
+		new[] { "Wolf/MapMarker" },
+		new[] { "Wolf/MapMarker/pack" },
+		new[] { "Wolf/MapMarker/player" },
+		new[] { "Wolf Mate", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "MateFSM", "CreatureMover", "CreatureAnimator",
+			"CreatureSenses", "Boid", "Physiology", "PlayerNameDisplay", "MateHealthUpdate", "HowlState", "WagState", "GrinState", "MatePlayBowState",
+			"HuntElkState", "GuardCarcassState", "MatePeeState", "CarryPupState", "GuardPupState", "EatCarcassState", "FeedPupState", "FakeHuntState",
+			"WagWithPupsState", "PlayBowWithPupsState", "MateRestState", "IdleState", "FollowPlayerState", "MateRestWithPlayerState", "MoveAwayState" },
+		new[] { "Wolf Mate/Wolf Body", "Animation", "AudioSource" },
+		new[] { "Wolf Pup", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "PupFSM", "CreatureMover", "CreatureAnimator",
+			"CreatureSenses", "Boid", "Physiology", "PlayerNameDisplay", "HangState", "ReturnToDenState", "EatFromParentState", "HowlState",
+			"WagWithParentState", "PlayBowWithParentState", "BegState", "PounceState", "BowAndTailState", "WrestleState", "WanderState",
+			"PupLeaveRiverState", "LeaveWaterBodyState", "IdleState", "PupRestState", "RandomAnimationState" },
+		new[] { "Wolf Pup/Wolf Body", "Animation", "AudioSource" },
+		new[] { "Name Tag", "GUIText" },
 	};
 
 	// Where the objects made for a script's fields go: under the panel named last before them in the script's
@@ -129,11 +150,24 @@ public static class Program
 			new object[] { typeof(WolfPreview), "wolfWalkerOnPrefab", made["Wolf"].GetComponent<WolfWalker>() },
 			new object[] { typeof(WolfWalker), "howlSounds", new[] { new AudioClip { name = "Howl 1" }, new AudioClip { name = "Howl 2" } } },
 			new object[] { typeof(WolfWalker), "lqWolves", new[] { made["Wolf/Wolf Body"] } },
+			new object[] { typeof(WolfWalker), "hqWolves", new[] { made["Wolf/Wolf Body"] } },
+			new object[] { typeof(WolfWalker), "mate", Unset },
+			new object[] { typeof(PlayerNameDisplay), "nameTextPrefab", made["Name Tag"].GetComponent<GUIText>() },
+			// A creature walks, trots and gallops on its own model, whose sounds come from the model.
+			new object[] { typeof(CreatureAnimator), "animationComponent", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<Animation>()) },
+			new object[] { typeof(CreatureAnimator), "generalAudio", (Func<Component, object>)(s => s.GetComponent<AudioSource>()) },
+			new object[] { typeof(CreatureAnimator), "mouthAudio", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<AudioSource>()) },
+			new object[] { typeof(CreatureAnimator), "gaitsFromSlowToFast", (Func<Component, object>)(s => new[] { Gait("Walk", 2f), Gait("Trot", 5f), Gait("Gallop", 12f) }) },
+			new object[] { typeof(CreatureMover), "defaultMaxSpeed", 12f },
+			new object[] { typeof(CreatureMover), "defaultRotationSpeed", 180f },
+			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
+			new object[] { typeof(CreatureMover), "swimmingSpeed", 2f },
+			new object[] { typeof(WolfCamera), "cameraTarget", (Func<Component, object>)(s => s.transform.Find("CameraTarget")) },
+			new object[] { typeof(PlayerNameDisplay), "anchor", (Func<Component, object>)(s => s.transform) },
 			new object[] { typeof(WolfPelts), "packages", 1 },
 			new object[] { typeof(NetworkController), "wolfGhost", made["Wolf"] },
-			// The mate and pup prefabs belong to the game levels, which are not written.
-			new object[] { typeof(NetworkController), "wolfMate", Unset },
-			new object[] { typeof(NetworkController), "wolfPup", Unset },
+			new object[] { typeof(NetworkController), "wolfMate", made["Wolf Mate"] },
+			new object[] { typeof(NetworkController), "wolfPup", made["Wolf Pup"].GetComponent<PupFSM>() },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
 		};
 	}
@@ -159,6 +193,9 @@ public static class Program
 	static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
 	static readonly List<Component> sceneScripts = new List<Component>();
 	static List<object[]> values;
+	// A game level makes no game script for a field: what its fields refer to is in the level or comes at run time.
+	static bool inGameLevel;
+	static bool inPrefab;
 	static int achievements;
 
 	static int Main(string[] args)
@@ -211,13 +248,14 @@ public static class Program
 		return 0;
 	}
 
-	// The levels of the build: the title scene is built here; the others are not written and load empty.
+	// The levels of the build: the title scene and the game levels.
 	public static void RegisterLevels()
 	{
 		Engine.RegisterLevel(0, LevelNames[0], BuildTitleScene);
 		for (int i = 1; i < LevelNames.Length; i++)
 		{
-			Engine.RegisterLevel(i, LevelNames[i], null);
+			int level = i;
+			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : null);
 		}
 	}
 
@@ -232,12 +270,36 @@ public static class Program
 		{
 			prefabScripts = MakeObjects(TitlePrefabs);
 		}
+		made["Wolf"].tag = "Player";
+		made["Wolf Mate"].tag = "Mate";
+		made["Wolf Pup"].tag = "Puppy";
+		foreach (string prefab in TitlePrefabs.Select(p => p[0]).Where(p => !p.Contains("/")))
+		{
+			Engine.RegisterResource("Prefabs/" + prefab, made[prefab]);
+		}
 		sceneScripts.AddRange(MakeObjects(TitleScene));
 		made["Main Camera"].tag = "MainCamera";
+		// The title music plays on into the game levels, where the music machine takes it in.
+		Object.DontDestroyOnLoad(made["Theme-Music"]);
 		values = FieldValues();
-		foreach (Component script in prefabScripts.Concat(sceneScripts).OfType<MonoBehaviour>())
+		FillPrefabs(prefabScripts);
+		foreach (Component script in sceneScripts.OfType<MonoBehaviour>())
 		{
-			Fill(script, script.gameObject, !prefabScripts.Contains(script));
+			Fill(script, script.gameObject, true);
+		}
+	}
+
+	// A prefab's fields refer to what it holds itself; the objects made for them are part of it.
+	static void FillPrefabs(List<Component> scripts)
+	{
+		using (Engine.Prefabs())
+		{
+			inPrefab = true;
+			foreach (Component script in scripts.OfType<MonoBehaviour>())
+			{
+				Fill(script, script.gameObject, true);
+			}
+			inPrefab = false;
 		}
 	}
 
@@ -270,7 +332,7 @@ public static class Program
 		}
 		List<object[]> rows = values.Where(v => ((Type)v[0]).IsAssignableFrom(type)).ToList();
 		IEnumerable<FieldInfo> named = rows.Select(v => type.GetField((string)v[1], BindingFlags.NonPublic | BindingFlags.Instance)).Where(f => f != null);
-		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance).Concat(named))
+		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance).Where(Serialized).Concat(named))
 		{
 			string panel = panels.FirstOrDefault(p => Last(p) == f.Name);
 			object[] row = rows.FirstOrDefault(v => (string)v[1] == f.Name);
@@ -287,6 +349,22 @@ public static class Program
 			else if (value == null && rules || value is int)
 			{
 				f.SetValue(script, Value(script, f, container, value as int?));
+			}
+			object inner = f.GetValue(script);
+			if (rules && inner != null && IsGame(inner.GetType()) && !(inner is Object) && inner.GetType().IsDefined(typeof(SerializableAttribute), false))
+			{
+				// A serializable class of the script's holds controls of its own, made as the script's are: under the
+				// panel (a GameObject field) before them.
+				GameObject holder = container;
+				foreach (FieldInfo g in inner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(Serialized))
+				{
+					if (g.GetValue(inner) == null && (g.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(g.FieldType) && !IsGame(g.FieldType)))
+					{
+						object control = Make(g.FieldType, f.Name + " " + g.Name, g.Name.EndsWith("Panel") ? container : holder);
+						g.SetValue(inner, control);
+						holder = g.Name.EndsWith("Panel") ? (GameObject)control : holder;
+					}
+				}
 			}
 			foreach (object[] sub in rows.Where(v => ((string)v[1]).StartsWith(f.Name + ".")))
 			{
@@ -338,8 +416,8 @@ public static class Program
 		}
 		if (IsGame(t) && !IsRow(t))
 		{
-			Component linked = script.GetComponent(t) ?? sceneScripts.FirstOrDefault(t.IsInstanceOfType);
-			if (linked != null)
+			Component linked = script.GetComponent(t) ?? (inPrefab ? null : sceneScripts.FirstOrDefault(t.IsInstanceOfType));
+			if (linked != null || inGameLevel || inPrefab)
 			{
 				return linked;
 			}
@@ -366,6 +444,15 @@ public static class Program
 		{
 			return null;
 		}
+		// An abstract type's field gets the plainest kind of it.
+		if (t.IsAbstract)
+		{
+			t = t.Assembly.GetTypes().Where(k => t.IsAssignableFrom(k) && !k.IsAbstract).OrderBy(k => k.BaseType == t ? 0 : 1).FirstOrDefault();
+			if (t == null)
+			{
+				return null;
+			}
+		}
 		GameObject go = Child(parent, name);
 		if (t == typeof(GameObject))
 		{
@@ -378,6 +465,12 @@ public static class Program
 			go.SetActive(!IsRow(t));
 		}
 		return c;
+	}
+
+	// The inspector shows and keeps a public field unless it is hidden or not serialized.
+	static bool Serialized(FieldInfo f)
+	{
+		return !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsDefined(typeof(HideInInspector), true);
 	}
 
 	static bool IsGame(Type t)
@@ -423,6 +516,11 @@ public static class Program
 	static Texture2D[] Blanks(string name, int count)
 	{
 		return Enumerable.Range(1, count).Select(i => new Texture2D(64, 64) { name = count == 1 ? name : name + " " + i }).ToArray();
+	}
+
+	static Gait Gait(string name, float maxSpeed)
+	{
+		return new Gait { animationName = name, maxSpeed = maxSpeed, animationSpeedMultiplier = 1f, soundVolume = 1f };
 	}
 
 	static string NextAchievementId()

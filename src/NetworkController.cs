@@ -607,7 +607,7 @@ public class NetworkController : Photon.MonoBehaviour
 
         GlobalState.DoNetworking = false;
 
-        if (main == this)
+        if (main != null && main != this)
         {//already have a loaded object
             Destroy(gameObject);
         }

@@ -157,9 +157,13 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
+		// The array's element type is the one asked for, as Unity's is, so a script may cast it.
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Engine.FindObjects(type).ToArray();
+			List<Object> found = Engine.FindObjects(type).ToList();
+			Object[] array = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(array);
+			return array;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
