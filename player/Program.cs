@@ -97,11 +97,14 @@ public static class Program
 			new object[] { typeof(MoreGamesScreen), "descriptionUrlSuffix", "/description" },
 			new object[] { typeof(MoreGamesScreen), "buyLinkUrlSuffix", "/buy-link" },
 			new object[] { typeof(AgeCheqScreens), "ageCheqWebsiteUrl", services + "/agecheq" },
+			new object[] { typeof(AgeCheqScreens), "ageCheqCheckUrl", services + "/" },
+			new object[] { typeof(AgeCheqScreens), "emailCheckUrl", services + "/" },
 			new object[] { typeof(AgeCheqScreens), "monthDropdown.allItems", CultureInfo.InvariantCulture.DateTimeFormat.MonthNames.Take(12).ToList() },
 			new object[] { typeof(AgeCheqScreens), "yearDropdown.allItems", Enumerable.Range(0, 100).Select(i => (year - i).ToString()).ToList() },
 			new object[] { typeof(CombuLoginAndRegister), "registerKeyUrl", services + "/register-key" },
 			new object[] { typeof(CombuLoginAndRegister), "manualActivationUrl", services + "/manual-activation" },
 			new object[] { typeof(CombuLoginAndRegister), "steamApiUrl", services + "/steam" },
+			new object[] { typeof(CombuLoginAndRegister), "internetCheckUrl", services + "/" },
 			new object[] { typeof(CombuLoginAndRegister), "alreadyRegisteredText.text", "[username]" },
 			new object[] { typeof(CombuMessages), "timeCheckUrl", ServerTimeUrl() },
 			// Logging out goes back to the title, closing the account screens.
@@ -164,6 +167,7 @@ public static class Program
 	static int Main(string[] args)
 	{
 		Engine.DataDirectory = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
+		GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086");
 		RegisterLevels();
 		Engine.LoadLevelNow(0);
 

@@ -26,6 +26,8 @@ public class AgeCheqScreens : MonoBehaviour
 	public string parentEmailSubject = "WolfQuest parental permission request";
 	[Multiline] public string parentEmailBody = "Your child like to create a player account for the WolfQuest game. Since they are under the age of 13, we are required by United States law to obtain parental consent first. Here's how to grant that:\n1) Create a Parent Account on the AgeCheq website: <https://parent.agecheq.com/logon.htm?appid=YOUR_AGECHEQ_APP_ID>\n2) Then click 'Add a Child' and create a PIN for your child. 3) The WolfQuest game should then be displayed on that child’s page in your Parent Dashboard. Click the green 'Authorize this Game' button, and then click the green 'Authorize for [child]' button near the top of the page.\n4) Give that PIN to your child to input into the game, and now they\u00A0can register their account!";
 	public string ageCheqWebsiteUrl;
+	public string ageCheqCheckUrl = "https://api.agecheq.com";
+	public string emailCheckUrl = "https://host.example";
 	public InputField parentEmailField;
 	public Button sendEmailButton, under13BackButton, toPinScreenButton;
 	public GameObject emailSentDialog;
@@ -95,7 +97,7 @@ public class AgeCheqScreens : MonoBehaviour
 	public void Open()
 	{
 		Reset();
-		StartCoroutine( CheckInternetCoroutine( "https://api.agecheq.com" ) );
+		StartCoroutine( CheckInternetCoroutine( ageCheqCheckUrl ) );
 				
 		// A stored date of birth skips the age screen; the day key stands for all three parts.
 		if( PlayerPrefs.HasKey( "agecheq_date_of_birth_day" ) )
@@ -262,7 +264,7 @@ public class AgeCheqScreens : MonoBehaviour
 	
 	void SendEmailToParent()
 	{
-		StartCoroutine( CheckInternetCoroutine("https://host.example") );
+		StartCoroutine( CheckInternetCoroutine(emailCheckUrl) );
 		combuAccountRoot.ApplyNormalColors( parentEmailField );
 		bool isValid = true;
 		int atIndex = parentEmailField.text.IndexOf( "@" );

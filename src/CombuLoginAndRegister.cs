@@ -93,6 +93,7 @@ public class CombuLoginAndRegister : MonoBehaviour {
 
     public GameObject loadingIndicator;
     public string steamApiUrl;
+    public string internetCheckUrl = "http://www.gamesite.example";
     public bool cheatPurchase;
 
     private Splash splash;
@@ -423,7 +424,7 @@ public class CombuLoginAndRegister : MonoBehaviour {
         bool succeeded = false;
 
         while(!succeeded && tries < 10) {
-            www = new WWW("http://www.gamesite.example");
+            www = new WWW(internetCheckUrl);
             yield return www;
             if(www.error == null) {
                 succeeded = true;

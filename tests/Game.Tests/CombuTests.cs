@@ -31,8 +31,8 @@ public class CombuTests : EngineTest
 		return done();
 	}
 
-	// The account screens open as the age check opens them. The login screen checks the internet at a fixed
-	// outside host, which does not resolve here: its connection error logs out when its dialog closes, so the
+	// The account screens open as the age check opens them. The login screen checks the internet at the game's
+	// services, which these tests do not start: its connection error logs out when its dialog closes, so the
 	// player waits for that before logging in.
 	static void LogIn(string name, string password)
 	{

@@ -69,7 +69,7 @@ public class StoreTests : EngineTest
 	}
 
 	// The full version's age check stores the date of birth from its month and year popups and the typed day, then
-	// goes on to the login screen. No frame runs after it opens: its connection check calls an outside host.
+	// goes on to the login screen. No frame runs after it opens: its connection check finds no services here.
 	[Fact]
 	public void AgeCheckStoresTheDateOfBirth()
 	{
