@@ -28,7 +28,7 @@ public static class Program
 		new[] { "CombuManager", "AudioSource", "CombuManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister", "CombuFriendsList",
 			"CombuMessages", "CombuPacks", "CombuNews", "CombuFileSynchronization", "AchievementManager" },
 		new[] { "CombuManager/Shop", "IAPScreen", "BuyScreen" },
-		new[] { "CombuManager/AgeCheq", "AgeCheqScreens" },
+		new[] { "CombuManager/AgeCheq", "AudioSource", "AgeCheqScreens", "AgeCheqBridge" },
 		new[] { "More Games", "MoreGamesScreen" },
 		new[] { "NetworkController", "PhotonView", "NetworkController" },
 	};
@@ -97,6 +97,9 @@ public static class Program
 			new object[] { typeof(MoreGamesScreen), "descriptionUrlSuffix", "/description" },
 			new object[] { typeof(MoreGamesScreen), "buyLinkUrlSuffix", "/buy-link" },
 			new object[] { typeof(AgeCheqScreens), "ageCheqWebsiteUrl", services + "/agecheq" },
+			// The parent's e-mail goes to the mail server that the start program runs.
+			new object[] { typeof(AgeCheqScreens), "smtpHost", MailServer.Host },
+			new object[] { typeof(AgeCheqScreens), "smtpPort", MailServer.Start() },
 			new object[] { typeof(AgeCheqScreens), "monthDropdown.allItems", CultureInfo.InvariantCulture.DateTimeFormat.MonthNames.Take(12).ToList() },
 			new object[] { typeof(AgeCheqScreens), "yearDropdown.allItems", Enumerable.Range(0, 100).Select(i => (year - i).ToString()).ToList() },
 			new object[] { typeof(CombuLoginAndRegister), "registerKeyUrl", services + "/register-key" },

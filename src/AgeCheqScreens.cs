@@ -26,6 +26,8 @@ public class AgeCheqScreens : MonoBehaviour
 	public string parentEmailSubject = "WolfQuest parental permission request";
 	[Multiline] public string parentEmailBody = "Your child like to create a player account for the WolfQuest game. Since they are under the age of 13, we are required by United States law to obtain parental consent first. Here's how to grant that:\n1) Create a Parent Account on the AgeCheq website: <https://parent.agecheq.com/logon.htm?appid=YOUR_AGECHEQ_APP_ID>\n2) Then click 'Add a Child' and create a PIN for your child. 3) The WolfQuest game should then be displayed on that child’s page in your Parent Dashboard. Click the green 'Authorize this Game' button, and then click the green 'Authorize for [child]' button near the top of the page.\n4) Give that PIN to your child to input into the game, and now they\u00A0can register their account!";
 	public string ageCheqWebsiteUrl;
+	public string smtpHost = "mail.example";
+	public int smtpPort = 587;
 	public InputField parentEmailField;
 	public Button sendEmailButton, under13BackButton, toPinScreenButton;
 	public GameObject emailSentDialog;
@@ -285,8 +287,8 @@ public class AgeCheqScreens : MonoBehaviour
 		mail.Subject = parentEmailSubject;
 		mail.Body = parentEmailBody;
 		
-		SmtpClient smtpServer = new SmtpClient("mail.example");
-		smtpServer.Port = 587;
+		SmtpClient smtpServer = new SmtpClient( smtpHost );
+		smtpServer.Port = smtpPort;
 		smtpServer.Credentials = new System.Net.NetworkCredential("game@mail.example", "YOUR_SMTP_PASSWORD") as ICredentialsByHost;
 		smtpServer.EnableSsl = true;
 		// Process-wide setting: any certificate with policy errors is rejected for all later HTTPS
