@@ -21,7 +21,6 @@ public sealed class MailServer : MessageStore
 	const string KeyFile = "/etc/ssl/private/game-mail-localhost.pfx";
 	const string TrustedFile = "/etc/ssl/certs/game-mail-localhost.pem";
 
-	static readonly object gate = new object();
 	static int port;
 
 	// The folder that the messages are written to.
@@ -33,23 +32,20 @@ public sealed class MailServer : MessageStore
 	// Starts the server once for this process and returns its port.
 	public static int Start()
 	{
-		lock (gate)
+		if (port == 0)
 		{
-			if (port == 0)
-			{
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				port = ((IPEndPoint)free.LocalEndpoint).Port;
-				free.Stop();
-				X509Certificate2 certificate = Certificate();
-				ISmtpServerOptions options = new SmtpServerOptionsBuilder().ServerName(Host)
-					.Endpoint(e => e.Endpoint(new IPEndPoint(IPAddress.Loopback, port)).Certificate(certificate)).Build();
-				SmtpServer.ComponentModel.ServiceProvider services = new SmtpServer.ComponentModel.ServiceProvider();
-				services.Add(new MailServer());
-				new SmtpServer.SmtpServer(options, services).StartAsync(CancellationToken.None);
-			}
-			return port;
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			X509Certificate2 certificate = Certificate();
+			ISmtpServerOptions options = new SmtpServerOptionsBuilder().ServerName(Host)
+				.Endpoint(e => e.Endpoint(new IPEndPoint(IPAddress.Loopback, port)).Certificate(certificate)).Build();
+			SmtpServer.ComponentModel.ServiceProvider services = new SmtpServer.ComponentModel.ServiceProvider();
+			services.Add(new MailServer());
+			new SmtpServer.SmtpServer(options, services).StartAsync(CancellationToken.None);
 		}
+		return port;
 	}
 
 	// The certificate for localhost, made by the first program that finds none, and trusted by the machine.
