@@ -200,6 +200,7 @@ public static partial class Program
 		// It rains when the weather turns the rain's splashes on.
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
+		sceneScripts.AddRange(MakeCreatures(level));
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())
 		{
 			Fill(script, script.gameObject, true);

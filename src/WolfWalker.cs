@@ -2022,7 +2022,7 @@ public void SetGhostScale(int vid, float scale) {
 			}
 		}
 
-		if (Cursor3D.hoverCreature != null && Cursor3D.hoverCreature.transform && aaz && aaz.transform.root == Cursor3D.hoverCreature.transform) {
+		if (Cursor3D.hoverCreature != null && Cursor3D.hoverCreature.transform && aaz && aaz.transform.root == Cursor3D.hoverCreature.transform && !Cursor3D.hoverCreature.Dead) {
 			if (aaz.actionIsAvailable("Bite")) {
 				Transform targetElk = Cursor3D.hoverCreature.transform;
 				targetPhys = targetElk.GetComponent<Physiology>();

@@ -359,7 +359,7 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (go.GetComponent(require.m_Type0) == null)
+				if (!require.m_Type0.IsAssignableFrom(type) && go.GetComponent(require.m_Type0) == null)
 				{
 					go.AddComponent(require.m_Type0);
 				}

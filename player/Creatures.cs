@@ -1,0 +1,539 @@
+// The creatures of the game levels: a prefab for each creature, herd, pack, carcass and encounter that the scripts'
+// fields, spawners and Resources calls name, and in each level the herds, hares, territories and spawners that put them
+// in play. One table serves the three levels (and the ranch's predators); what differs is data.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Program
+{
+	// What each creature's body carries besides its brain and states: the body parts its brain reads.
+	static readonly string[] CreatureBody = { "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "CreatureMover", "CreatureAnimator", "CreatureSenses",
+		"Boid", "Physiology" };
+
+	// Each creature: its name, its brain, its states. Each has a model with its animations and mouth ("Body", "Wolf" for a
+	// wolf), the zone that takes the player's wolf to it ("Autopilot Zone"), the zones it is bitten at, its scent and
+	// its carcass, shown when it dies.
+	static readonly string[][] CreatureKinds =
+	{
+		new[] { "Elk", "ElkFSM", "WanderState", "EatGrassState", "RegroupState", "EscapeState", "GrizzlyDefenceState", "LeaveWaterBodyState",
+			"IdleState", "DeadState" },
+		new[] { "Hare", "HareFSM", "WanderState", "EatGrassState", "EscapeState", "LeaveWaterBodyState", "DeadState" },
+		new[] { "Coyote", "CoyoteFSM", "WanderState", "EatCarcassState", "EatPupState", "ApproachDenState", "EscapeState", "LeaveWaterBodyState",
+			"MoveAwayState", "IdleState", "DeadState" },
+		new[] { "Grizzly", "GrizzlyFSM", "WanderState", "EatCarcassState", "EatPupState", "ApproachDenState", "NoticeState", "GrizzlyDefenceState",
+			"EscapeState", "LeaveWaterBodyState", "MoveAwayState", "IdleState", "DeadState" },
+		new[] { "Cougar", "CougarFSM", "WanderState", "EatCarcassState", "EatPupState", "ApproachDenState", "GrizzlyDefenceState", "EscapeState",
+			"LeaveWaterBodyState", "MoveAwayState", "IdleState", "DeadState" },
+		new[] { "Perched Cougar", "CougarPerchedFSM", "CougarPerchedState", "DeadState" },
+		new[] { "Fox", "FoxFSM", "WanderState", "MousingState", "EatCarcassState", "EscapeState", "LeaveWaterBodyState", "IdleState", "DeadState" },
+		new[] { "Stranger Wolf", "StrangerFSM", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState", "DeadState" },
+		new[] { "Patrolling Stranger", "PatrollingStrangerFSM", "PatrolTerritoryState", "DeadState" },
+		new[] { "Pup Killer Stranger", "PupKillerStrangerFSM", "WanderState", "EatPupState", "ApproachDenState", "EscapeState", "MoveAwayState",
+			"IdleState", "DeadState" },
+	};
+
+	// The prefabs that are not creatures: herds and packs (a Flock of a creature), carcasses, the eagle and ravens, the
+	// stranger packs, and the encounters that the walkabout and the missions spawn (a trigger that spawns its creature).
+	static readonly string[][] CreatureExtras =
+	{
+		new[] { "Elk Herd", "Flock" },
+		new[] { "Coyote Pack", "Flock" },
+		new[] { "Grizzly Flock", "Flock" },
+		new[] { "Cougar Flock", "Flock" },
+		new[] { "Fox Flock", "Flock" },
+		new[] { "Elk Carcass", "BoxCollider", "PhotonView", "Carcass", "ActionZone" },
+		new[] { "Hare Carcass", "BoxCollider", "PhotonView", "Carcass", "ActionZone" },
+		new[] { "Bull Carcass", "BoxCollider", "PhotonView", "Carcass", "ActionZone" },
+		new[] { "Eagle", "PhotonView", "EagleBehavour" },
+		new[] { "Eagle/eagle_final", "Animation" },
+		new[] { "Ravens", "CreatureSenses", "RavenController" },
+		new[] { "Ravens/Landing Spots" },
+		new[] { "Ravens/Crows" },
+		new[] { "Stranger Pack", "NPCPackDefinition" },
+		new[] { "Stranger Pack/Shadow", "NPCWolfDefinition" },
+		new[] { "Stranger Pack/Ash", "NPCWolfDefinition" },
+		new[] { "Dispersal", "NPCPackDefinition" },
+		new[] { "Dispersal/River", "NPCWolfDefinition" },
+		new[] { "Dispersal/Willow", "NPCWolfDefinition" },
+		new[] { "Hare Pickup", "BoxCollider", "CreatureTrigger" },
+		new[] { "Coyote Pickup", "BoxCollider", "CreatureTrigger" },
+		new[] { "Grizzly Pickup", "BoxCollider", "CreatureTrigger" },
+		new[] { "Cougar Pickup", "BoxCollider", "CreatureTrigger" },
+		new[] { "Fox Pickup", "BoxCollider", "CreatureTrigger" },
+	};
+
+	// A level's places for creatures (positions from the middle of the terrain): elk hunting grounds and hare meadows
+	// (each a trigger that spawns its herd or hare when the wolf comes in), a stranger pack's territory with the arena
+	// of its social encounters, a cougar's perch, a spot where foxes come out and a meadow where hares appear ahead.
+	static readonly string[][] CreatureScene =
+	{
+		new[] { "Elk Hunting Ground", "BoxCollider", "CreatureTrigger" },
+		new[] { "Hare Meadow", "BoxCollider", "CreatureTrigger" },
+		new[] { "Stranger Territory", "SphereCollider", "StrangerWolfTrigger" },
+		new[] { "Stranger Territory/SocialArena", "SocialController" },
+		new[] { "Stranger Territory/SocialArena/NPCPos" },
+		new[] { "Stranger Territory/SocialArena/PlayerPos" },
+		new[] { "Stranger Territory/SocialArena/CamTarget" },
+		new[] { "Stranger Territory/Den Site", "BoxCollider", "MissionZone" },
+		new[] { "Stranger Territory/NPC Exit" },
+		new[] { "Stranger Territory/Player Exit" },
+		new[] { "Cougar Perch", "CougarPerch" },
+		new[] { "Fox Den", "BoxCollider", "TriggerInstantiator" },
+		new[] { "Hare Fields", "BoxCollider", "AreaSpawner" },
+		new[] { "Prey Data", "GUIObject", "PreyData" },
+	};
+
+	static readonly Dictionary<string, Vector3> CreaturePlaces = new Dictionary<string, Vector3>
+	{
+		{ "Elk Hunting Ground", new Vector3(0f, 0f, 100f) },
+		{ "Hare Meadow", new Vector3(0f, 0f, -80f) },
+		{ "Stranger Territory", new Vector3(300f, 0f, -300f) },
+		{ "Stranger Territory/SocialArena/NPCPos", new Vector3(0f, 0f, 4f) },
+		{ "Stranger Territory/SocialArena/CamTarget", new Vector3(0f, 1f, 2f) },
+		{ "Stranger Territory/NPC Exit", new Vector3(0f, 0f, 80f) },
+		{ "Stranger Territory/Player Exit", new Vector3(0f, 0f, -80f) },
+		{ "Cougar Perch", new Vector3(-300f, 0f, 300f) },
+		{ "Fox Den", new Vector3(200f, 0f, 100f) },
+		{ "Hare Fields", new Vector3(-300f, 0f, -250f) },
+	};
+
+	// The colliders' shapes: box size (or sphere radius in x), whether it is a trigger, and its layer.
+	static readonly object[][] CreatureShapes =
+	{
+		new object[] { "Autopilot Zone", new Vector3(3f, 2f, 4f), true, "AutopilotZones" },
+		new object[] { "Carcass", new Vector3(3f, 1f, 3f), true, "ActionZones" },
+		new object[] { "Elk Carcass", new Vector3(3f, 1f, 3f), true, "ActionZones" },
+		new object[] { "Hare Carcass", new Vector3(1.5f, 1f, 1.5f), true, "ActionZones" },
+		new object[] { "Bull Carcass", new Vector3(3f, 1f, 3f), true, "ActionZones" },
+		new object[] { "Pickup", new Vector3(20f, 10f, 20f), true, "Ignore Raycast" },
+		new object[] { "Elk Hunting Ground", new Vector3(120f, 20f, 120f), true, "Ignore Raycast" },
+		new object[] { "Hare Meadow", new Vector3(60f, 20f, 60f), true, "Ignore Raycast" },
+		new object[] { "Stranger Territory", new Vector3(60f, 0f, 0f), true, "SC Stranger Territories" },
+		new object[] { "Den Site", new Vector3(20f, 10f, 20f), true, "Ignore Raycast" },
+		new object[] { "Fox Den", new Vector3(30f, 10f, 30f), true, "Ignore Raycast" },
+		new object[] { "Hare Fields", new Vector3(120f, 20f, 120f), true, "Ignore Raycast" },
+	};
+
+	// The size of each creature: the model's length, the zones' spread about its middle.
+	static readonly Dictionary<string, float> CreatureSizes = new Dictionary<string, float>
+	{
+		{ "Elk", 2.4f }, { "Hare", 0.5f }, { "Coyote", 1.2f }, { "Grizzly", 2.2f }, { "Cougar", 1.8f }, { "Perched Cougar", 1.8f }, { "Fox", 0.9f },
+		{ "Stranger Wolf", 1.5f }, { "Patrolling Stranger", 1.5f }, { "Pup Killer Stranger", 1.5f },
+	};
+
+	static readonly CreatureType[] WolfEnemies = { CreatureType.Wolf, CreatureType.Coyote, CreatureType.Grizzly, CreatureType.Cougar };
+
+	// The inspector values of the creatures: prefab (or "*" for all), script, field, value.
+	static readonly object[][] CreatureFields =
+	{
+		new object[] { "*", typeof(CreatureMover), "defaultRotationSpeed", 240f },
+		new object[] { "*", typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
+		new object[] { "*", typeof(CreatureMover), "swimmingSpeed", 2f },
+		new object[] { "*", typeof(CreatureMover), "constrainToGround", true },
+		new object[] { "*", typeof(CreatureMover), "distanceBetweenFootprintPairs", 1f },
+		new object[] { "Elk", typeof(CreatureMover), "defaultMaxSpeed", 10f },
+		new object[] { "Hare", typeof(CreatureMover), "defaultMaxSpeed", 8f },
+		new object[] { "Coyote", typeof(CreatureMover), "defaultMaxSpeed", 10f },
+		new object[] { "Grizzly", typeof(CreatureMover), "defaultMaxSpeed", 9f },
+		new object[] { "Cougar", typeof(CreatureMover), "defaultMaxSpeed", 11f },
+		new object[] { "Fox", typeof(CreatureMover), "defaultMaxSpeed", 9f },
+		new object[] { "*", typeof(CreatureMover), "defaultMaxSpeed", 10f },
+		new object[] { "*", typeof(CreatureSenses), "sensesUpdateMinInterval", 0.2f },
+		new object[] { "*", typeof(CreatureSenses), "sensesUpdateMaxInterval", 0.5f },
+		new object[] { "*", typeof(CreatureSenses), "baseEnemyDetectionDistance", 20f },
+		new object[] { "*", typeof(CreatureSenses), "alertEnemyDetectionDistance", 35f },
+		new object[] { "*", typeof(CreatureSenses), "basePreyDetectionDistance", 30f },
+		new object[] { "*", typeof(CreatureSenses), "alertPreyDetectionDistance", 45f },
+		new object[] { "*", typeof(CreatureSenses), "baseCarcassDetectionDistance", 40f },
+		new object[] { "*", typeof(CreatureSenses), "alertCarcassDetectionDistance", 60f },
+		new object[] { "Hare", typeof(CreatureSenses), "baseEnemyDetectionDistance", 12f },
+		new object[] { "Elk", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf, CreatureType.Grizzly, CreatureType.Cougar } },
+		new object[] { "Hare", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf, CreatureType.Coyote, CreatureType.Fox } },
+		new object[] { "Coyote", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf, CreatureType.Grizzly, CreatureType.Cougar } },
+		new object[] { "Grizzly", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf } },
+		new object[] { "Cougar", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf } },
+		new object[] { "Perched Cougar", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf } },
+		new object[] { "Fox", typeof(CreatureSenses), "enemyTypes", WolfEnemies },
+		new object[] { "Pup Killer Stranger", typeof(CreatureSenses), "enemyTypes", new[] { CreatureType.Wolf } },
+		new object[] { "Ravens", typeof(CreatureSenses), "enemyTypes", WolfEnemies },
+		new object[] { "Fox", typeof(CreatureSenses), "preyTypes", new[] { CreatureType.Hare } },
+		new object[] { "*", typeof(Physiology), "deathMessageBroadcaster", (Func<Component, object>)(s => s.gameObject) },
+		new object[] { "*", typeof(Physiology), "carcassObject", (Func<Component, object>)(s => s.transform.Find("Carcass").gameObject) },
+		new object[] { "Elk", typeof(Physiology), "maxHealth", 30f },
+		new object[] { "Hare", typeof(Physiology), "maxHealth", 10f },
+		new object[] { "Coyote", typeof(Physiology), "maxHealth", 40f },
+		new object[] { "Grizzly", typeof(Physiology), "maxHealth", 200f },
+		new object[] { "Grizzly", typeof(Physiology), "strength", 15f },
+		new object[] { "Cougar", typeof(Physiology), "maxHealth", 120f },
+		new object[] { "Cougar", typeof(Physiology), "strength", 10f },
+		new object[] { "Fox", typeof(Physiology), "maxHealth", 25f },
+		new object[] { "*", typeof(Physiology), "energyRecoveryRate", 0.5f },
+		new object[] { "*", typeof(CreatureAnimator), "animationComponent", (Func<Component, object>)(s => s.GetComponentInChildren<Animation>()) },
+		new object[] { "*", typeof(CreatureAnimator), "generalAudio", (Func<Component, object>)(s => s.GetComponent<AudioSource>()) },
+		new object[] { "*", typeof(CreatureAnimator), "mouthAudio", (Func<Component, object>)(s => s.GetComponentInChildren<Animation>().GetComponent<AudioSource>()) },
+		new object[] { "*", typeof(CreatureAnimator), "gaitsFromSlowToFast", (Func<Component, object>)(s => new[] { Gait("Walk", 2f),
+			Gait("Trot", 6f), new Gait { animationName = "Gallop", maxSpeed = 14f, animationSpeedMultiplier = 1f, soundVolume = 1f, energyLossPerSecond = 8f } }) },
+		new object[] { "*", typeof(Boid), "flockMateDistanceLimit", 15f },
+		new object[] { "*", typeof(Boid), "cohesionMaximizedDistance", 10f },
+		new object[] { "*", typeof(Boid), "separationZeroedDistance", 3f },
+		new object[] { "*", typeof(WanderState), "steeringParameters", (Func<Component, object>)(s => new SteeringParameters { walkInDirectionWeight = 1f,
+			cohesionWeight = 0.3f, separationWeight = 0.5f, alignmentWeight = 0.3f, avoidObstaclesWeight = 1f }) },
+		new object[] { "*", typeof(WanderState), "minTimeInOneDirection", 2f },
+		new object[] { "*", typeof(WanderState), "maxTimeInOneDirection", 5f },
+		new object[] { "*", typeof(WanderState), "maxAngleDelta", 60f },
+		new object[] { "*", typeof(WanderState), "minNumberOfDirections", 1 },
+		new object[] { "*", typeof(WanderState), "maxNumberOfDirections", 3 },
+		new object[] { "*", typeof(WanderState), "lookAroundAnimationName", "Look_around" },
+		new object[] { "*", typeof(EatGrassState), "animationName", "Graze" },
+		new object[] { "*", typeof(EatGrassState), "minDuration", 3f },
+		new object[] { "*", typeof(EatGrassState), "maxDuration", 8f },
+		new object[] { "*", typeof(IdleState), "animationName", "Idle" },
+		new object[] { "*", typeof(IdleState), "minDuration", 2f },
+		new object[] { "*", typeof(IdleState), "maxDuration", 5f },
+		new object[] { "*", typeof(EscapeState), "speed", 12f },
+		new object[] { "Hare", typeof(EscapeState), "speed", 8f },
+		new object[] { "*", typeof(EscapeState), "disappearDistance", 150f },
+		new object[] { "*", typeof(RegroupState), "arrivedDistance", 10f },
+		new object[] { "*", typeof(LeaveWaterBodyState), "duration", 3f },
+		new object[] { "*", typeof(LeaveWaterBodyState), "speed", 4f },
+		new object[] { "*", typeof(MoveAwayState), "duration", 4f },
+		new object[] { "*", typeof(MoveAwayState), "speed", 8f },
+		new object[] { "*", typeof(MoveAwayState), "maxRandomAngle", 30f },
+		new object[] { "*", typeof(ApproachDenState), "arrivalDistance", 10f },
+		new object[] { "*", typeof(NoticeState), "numberOfTargetsInMemory", 3 },
+		new object[] { "*", typeof(NoticeState), "animationName", "Stand_up" },
+		new object[] { "*", typeof(DeadState), "animationName", "Death" },
+		new object[] { "*", typeof(GrizzlyDefenceState), "chargeSpeed", 10f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "attackDistance", 2.5f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "attackAnimationName", "Attack" },
+		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamage", 8f },
+		new object[] { "Grizzly", typeof(GrizzlyDefenceState), "attackDamage", 15f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "attackEnergyDrain", 2f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamageDelay", 0.3f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "minTimeBetweenAttacks", 1.5f },
+		new object[] { "*", typeof(EatCarcassState), "arrivalDistance", 2f },
+		new object[] { "*", typeof(EatCarcassState), "eatAnimationName", "Eat" },
+		new object[] { "*", typeof(EatCarcassState), "foodPerSecond", 2f },
+		new object[] { "*", typeof(EatCarcassState), "extraFoodPerSecond", 0.5f },
+		new object[] { "*", typeof(EatPupState), "speed", 10f },
+		new object[] { "*", typeof(EatPupState), "killDistance", 1.5f },
+		new object[] { "*", typeof(EatPupState), "killAnimationName", "Attack" },
+		new object[] { "*", typeof(MousingState), "maxSlopeAngle", 30f },
+		new object[] { "*", typeof(MousingState), "minPrePounceAnimations", 1 },
+		new object[] { "*", typeof(MousingState), "maxPrePounceAnimations", 2 },
+		new object[] { "*", typeof(MousingState), "lastPrePounceAnimationName", "Listen" },
+		new object[] { "*", typeof(MousingState), "grassPounceAnimationName", "Pounce" },
+		new object[] { "*", typeof(MousingState), "snowPounceAnimationName", "Pounce_snow" },
+		new object[] { "*", typeof(MousingState), "grassPounceDistance", 2f },
+		new object[] { "*", typeof(MousingState), "snowPounceDistance", 2f },
+		new object[] { "*", typeof(MousingState), "achievementMaxDistance", 20f },
+		new object[] { "*", typeof(MousingState), "achievementMaxAngle", 45f },
+		new object[] { "*", typeof(MousingState), "animationRoot", (Func<Component, object>)(s => s.GetComponentInChildren<Animation>().transform) },
+		new object[] { "*", typeof(CougarPerchedState), "lieIdleAnimationName", "Lie_idle" },
+		new object[] { "*", typeof(CougarPerchedState), "lieHissAnimationName", "Lie_hiss" },
+		new object[] { "*", typeof(CougarPerchedState), "standUpAnimationName", "Stand_up" },
+		new object[] { "*", typeof(CougarPerchedState), "standHissAnimationName", "Stand_hiss" },
+		new object[] { "*", typeof(CougarPerchedState), "turnToFaceDistance", 30f },
+		new object[] { "*", typeof(CougarPerchedState), "standUpDistance", 15f },
+		new object[] { "*", typeof(CougarPerchedState), "maxFacingAngle", 30f },
+		new object[] { "*", typeof(CougarPerchedState), "minTimeBetweenTurning", 2f },
+		new object[] { "*", typeof(CougarPerchedState), "hissDistance", 10f },
+		new object[] { "*", typeof(CougarPerchedState), "minIntervalBetweenHisses", 2f },
+		new object[] { "*", typeof(CougarPerchedState), "maxIntervalBetweenHisses", 5f },
+		new object[] { "*", typeof(CougarPerchedState), "headTransform", (Func<Component, object>)(s => s.GetComponentInChildren<Animation>().transform) },
+		new object[] { "*", typeof(LeaveSocialEncounterState), "speed", 6f },
+		new object[] { "*", typeof(LeaveSocialEncounterState), "arrivalDistance", 3f },
+		new object[] { "*", typeof(LeaveSocialEncounterState), "maxDuration", 15f },
+		new object[] { "*", typeof(PatrolTerritoryState), "passiveDistanceFromBorder", 20f },
+		new object[] { "*", typeof(PatrolTerritoryState), "alertDistanceFromBorder", 10f },
+		new object[] { "*", typeof(PatrolTerritoryState), "noticePlayerAtDistanceFromBorder", 30f },
+		new object[] { "*", typeof(PatrolTerritoryState), "loseInterestAtDistanceFromBorder", 50f },
+		new object[] { "*", typeof(PatrolTerritoryState), "normalSpeed", 5f },
+		new object[] { "*", typeof(PatrolTerritoryState), "arrivalDistance", 3f },
+		new object[] { "*", typeof(PatrolTerritoryState), "arrivalDistanceWhenCrowded", 6f },
+		new object[] { "*", typeof(PatrolTerritoryState), "minSeekTargetMoveDistance", 2f },
+		new object[] { "*", typeof(PatrolTerritoryState), "growlAnimationName", "Snarl_only" },
+		new object[] { "*", typeof(PatrolTerritoryState), "minTimeBetweenGrowls", 3f },
+		new object[] { "*", typeof(PatrolTerritoryState), "maxTimeBetweenGrowls", 6f },
+		new object[] { "*", typeof(PatrolTerritoryState), "steeringParameters", (Func<Component, object>)(s => new SteeringParameters { seekWeight = 1f,
+			separationWeight = 0.5f, avoidObstaclesWeight = 1f }) },
+		// The brains: when each creature runs, stands at bay or comes back.
+		new object[] { "*", typeof(ElkFSM), "startEscapingDistance", 25f },
+		new object[] { "*", typeof(ElkFSM), "stopEscapingDistance", 60f },
+		new object[] { "*", typeof(ElkFSM), "startDefenceDistance", 8f },
+		new object[] { "*", typeof(ElkFSM), "stopDefenceDistance", 15f },
+		new object[] { "*", typeof(ElkFSM), "defendEnergyLimit", 20f },
+		new object[] { "*", typeof(ElkFSM), "maxDistanceFromHerd", 80f },
+		new object[] { "*", typeof(ElkFSM), "killBonusPoints", 100 },
+		new object[] { "*", typeof(CoyoteFSM), "startEscapingDistanceWithFood", 10f },
+		new object[] { "*", typeof(CoyoteFSM), "startEscapingDistanceWithoutFood", 5f },
+		new object[] { "*", typeof(CoyoteFSM), "stopEscapingDistance", 30f },
+		new object[] { "*", typeof(CoyoteFSM), "minPeacefulDistanceFromDen", 60f },
+		new object[] { "*", typeof(CoyoteFSM), "bitesNeededToScareAway", 3 },
+		new object[] { "*", typeof(GrizzlyFSM), "startEscapingDistance", 5f },
+		new object[] { "*", typeof(GrizzlyFSM), "stopEscapingDistance", 40f },
+		new object[] { "*", typeof(GrizzlyFSM), "startDefenceDistance", 15f },
+		new object[] { "*", typeof(GrizzlyFSM), "stopDefenceDistance", 25f },
+		new object[] { "*", typeof(GrizzlyFSM), "escapeFromCarcassHealthLimit", 50f },
+		new object[] { "*", typeof(GrizzlyFSM), "escapeFromCarcassProbabilityOnBite", 0.2f },
+		new object[] { "*", typeof(GrizzlyFSM), "carcassDefenceDistance", 15f },
+		new object[] { "*", typeof(GrizzlyFSM), "minDistanceForNotice", 30f },
+		new object[] { "*", typeof(GrizzlyFSM), "minPeacefulDistanceFromDen", 60f },
+		new object[] { "*", typeof(CougarFSM), "startEscapingDistance", 5f },
+		new object[] { "*", typeof(CougarFSM), "stopEscapingDistance", 40f },
+		new object[] { "*", typeof(CougarFSM), "startDefenceDistance", 15f },
+		new object[] { "*", typeof(CougarFSM), "stopDefenceDistance", 25f },
+		new object[] { "*", typeof(CougarFSM), "escapeFromCarcassHealthLimit", 40f },
+		new object[] { "*", typeof(CougarFSM), "escapeFromCarcassProbabilityOnBite", 0.3f },
+		new object[] { "*", typeof(CougarFSM), "carcassDefenceDistance", 15f },
+		new object[] { "*", typeof(CougarFSM), "minPeacefulDistanceFromDen", 60f },
+		new object[] { "*", typeof(FoxFSM), "minWanderDuration", 5f },
+		new object[] { "*", typeof(FoxFSM), "startEscapingDistanceWithFood", 10f },
+		new object[] { "*", typeof(FoxFSM), "startEscapingDistanceWithoutFood", 8f },
+		new object[] { "*", typeof(FoxFSM), "stopEscapingDistance", 30f },
+		new object[] { "*", typeof(PupKillerStrangerFSM), "startEscapingDistanceWithFood", 10f },
+		new object[] { "*", typeof(PupKillerStrangerFSM), "startEscapingDistanceWithoutFood", 5f },
+		new object[] { "*", typeof(PupKillerStrangerFSM), "stopEscapingDistance", 30f },
+		new object[] { "*", typeof(PupKillerStrangerFSM), "minPeacefulDistanceFromDen", 60f },
+		new object[] { "*", typeof(PupKillerStrangerFSM), "bitesNeededToScareAway", 3 },
+		// The zones the player's wolf bites and eats at.
+		new object[] { "Elk", typeof(ActionZone), "zoneName", "Elk" },
+		new object[] { "Hare", typeof(ActionZone), "zoneName", "Hare" },
+		new object[] { "Coyote", typeof(ActionZone), "zoneName", "Coyote" },
+		new object[] { "Grizzly", typeof(ActionZone), "zoneName", "Grizzly" },
+		new object[] { "Cougar", typeof(ActionZone), "zoneName", "Cougar" },
+		new object[] { "Perched Cougar", typeof(ActionZone), "zoneName", "Cougar" },
+		new object[] { "Fox", typeof(ActionZone), "zoneName", "Fox" },
+		new object[] { "*", typeof(ActionZone), "zoneName", (Func<Component, object>)(s => s.GetComponent<Carcass>() != null ? "Carcass" : "Wolf") },
+		new object[] { "*", typeof(ActionZone), "actions", (Func<Component, object>)(s => new[] { s.GetComponent<Carcass>() != null ? "Eat" : "Bite" }) },
+		new object[] { "*", typeof(ActionZone), "uiHotpointOffset", new Vector3(0f, 1.5f, 0f) },
+		new object[] { "Elk Carcass", typeof(Carcass), "minRandomFoodPoints", 60f },
+		new object[] { "Hare", typeof(Carcass), "foodPoints", 20f },
+		new object[] { "Hare", typeof(Carcass), "maxFoodPoints", 20f },
+		new object[] { "Hare Carcass", typeof(Carcass), "foodPoints", 20f },
+		new object[] { "Hare Carcass", typeof(Carcass), "maxFoodPoints", 20f },
+		new object[] { "*", typeof(Carcass), "isHareCarcass", (Func<Component, object>)(s => s.transform.root.name.StartsWith("Hare")) },
+		new object[] { "*", typeof(Carcass), "isBullCarcass", (Func<Component, object>)(s => s.transform.root.name.StartsWith("Bull")) },
+		new object[] { "*", typeof(LayDownScentTrail), "colliderLength", 3f },
+		// The herds and packs, the eagle, the ravens and the stranger packs.
+		new object[] { "*", typeof(Flock), "memberPrefab", (Func<Component, object>)(s => made[s.name.Split(' ')[0]]) },
+		new object[] { "Elk Herd", typeof(Flock), "numberOfMembers", 5 },
+		new object[] { "Coyote Pack", typeof(Flock), "numberOfMembers", 3 },
+		new object[] { "*", typeof(Flock), "numberOfMembers", 1 },
+		new object[] { "*", typeof(Flock), "spawnPattern", FlockSpawnPattern.Random },
+		new object[] { "*", typeof(Flock), "spacing", 4f },
+		new object[] { "*", typeof(EagleBehavour), "animationObject", (Func<Component, object>)(s => s.GetComponentInChildren<Animation>()) },
+		new object[] { "*", typeof(RavenController), "landingSpotController", (Func<Component, object>)(s => s.transform.Find("Landing Spots").gameObject) },
+		new object[] { "*", typeof(RavenController), "crowFlockRoot", (Func<Component, object>)(s => s.transform.Find("Crows").gameObject) },
+		new object[] { "*", typeof(RavenController), "foodEatenPerSecond", 0.5f },
+		new object[] { "*", typeof(RavenController), "estimatedLandingDuration", 3f },
+		new object[] { "*", typeof(NPCPackDefinition), "packMembers", (Func<Component, object>)(s => s.GetComponentsInChildren<NPCWolfDefinition>()) },
+		new object[] { "*", typeof(NPCPackDefinition), "randomWolfBase", Unset },
+		new object[] { "*", typeof(NPCWolfDefinition), "socialPrefab", (Func<Component, object>)(s => made["Stranger Wolf"]) },
+		new object[] { "*", typeof(NPCWolfDefinition), "pupKillerPrefab", (Func<Component, object>)(s => made["Pup Killer Stranger"]) },
+		new object[] { "*", typeof(NPCWolfDefinition), "patrollingPrefab", (Func<Component, object>)(s => made["Patrolling Stranger"]) },
+		new object[] { "*", typeof(NPCWolfDefinition), "sex", (Func<Component, object>)(s => new[] { "Ash", "River" }.Contains(s.name) ? Sex.Male : Sex.Female) },
+		// The encounters: each trigger spawns its creature.
+		new object[] { "Hare Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Hare },
+		new object[] { "Coyote Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Coyote },
+		new object[] { "Grizzly Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Grizzly },
+		new object[] { "Cougar Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Cougar },
+		new object[] { "Fox Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Fox },
+		new object[] { "Hare Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Hare"]) },
+		new object[] { "Coyote Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Coyote Pack"]) },
+		new object[] { "Grizzly Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Grizzly"]) },
+		new object[] { "Cougar Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Cougar"]) },
+		new object[] { "Fox Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Fox"]) },
+	};
+
+	// The level's own creature values: its herds, meadows, territory and spawners, and the mission's prefabs.
+	static readonly object[][] CreatureSceneFields =
+	{
+		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creatureType", CreatureType.Elk },
+		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creaturePrefab", "Elk Herd" },
+		new object[] { "Hare Meadow", typeof(CreatureTrigger), "creatureType", CreatureType.Hare },
+		new object[] { "Hare Meadow", typeof(CreatureTrigger), "creaturePrefab", "Hare" },
+		new object[] { "*", typeof(StrangerWolfTrigger), "npcPackPrefab", "Stranger Pack" },
+		new object[] { "*", typeof(StrangerWolfTrigger), "dispersalPackPrefab", "Dispersal" },
+		new object[] { "*", typeof(StrangerWolfTrigger), "npcExitTarget", (Func<Component, object>)(s => s.transform.Find("NPC Exit")) },
+		new object[] { "*", typeof(StrangerWolfTrigger), "pcExitTarget", (Func<Component, object>)(s => s.transform.Find("Player Exit")) },
+		new object[] { "*", typeof(MissionZone), "myMissionType", FixedMissionType.TerritoryChallenge },
+		new object[] { "*", typeof(CougarPerch), "cougarPrefab", "Perched Cougar" },
+		new object[] { "*", typeof(CougarPerch), "spawnDistance", 60f },
+		new object[] { "*", typeof(CougarPerch), "despawnDistance", 120f },
+		new object[] { "*", typeof(CougarPerch), "spawnProbabilityDawn", 0.5f },
+		new object[] { "*", typeof(CougarPerch), "spawnProbabilityAfternoon", 0.3f },
+		new object[] { "*", typeof(CougarPerch), "spawnProbabilityDusk", 0.5f },
+		new object[] { "*", typeof(CougarPerch), "spawnProbabilityNight", 0.7f },
+		new object[] { "*", typeof(CougarPerch), "blockerCollider", (Func<Component, object>)(s => s.gameObject.AddComponent<BoxCollider>()) },
+		new object[] { "*", typeof(TriggerInstantiator), "prefab", "Fox" },
+		new object[] { "*", typeof(TriggerInstantiator), "delayBetweenSpawns", 300f },
+		new object[] { "*", typeof(TriggerInstantiator), "spawnAtWinter", true },
+		new object[] { "*", typeof(TriggerInstantiator), "spawnOutsideWinter", true },
+		new object[] { "*", typeof(AreaSpawner), "prefab", "Hare" },
+		new object[] { "*", typeof(AreaSpawner), "spawnAtWinter", true },
+		new object[] { "*", typeof(AreaSpawner), "spawnOutsideWinter", true },
+		new object[] { "*", typeof(AreaSpawner), "probability", 1f },
+		new object[] { "*", typeof(AreaSpawner), "probabilitySunny", 0.3f },
+		new object[] { "*", typeof(AreaSpawner), "probabilityRain", 0.1f },
+		new object[] { "*", typeof(AreaSpawner), "checkInterval", 60f },
+		new object[] { "*", typeof(AreaSpawner), "spawnDistance", 30f },
+		new object[] { "*", typeof(AreaSpawner), "maxSpawnAngle", 45f },
+		new object[] { "*", typeof(MissionFSM), "coyoteFlockPrefab", "Coyote Pack" },
+		new object[] { "*", typeof(MissionFSM), "grizzlyFlockPrefab", "Grizzly Flock" },
+		new object[] { "*", typeof(MissionFSM), "cougarFlockPrefab", "Cougar Flock" },
+		new object[] { "*", typeof(MissionFSM), "foxFlockPrefab", "Fox Flock" },
+		new object[] { "*", typeof(MissionFSM), "carcassPrefab", "Elk Carcass" },
+		new object[] { "*", typeof(MissionFSM), "hireCarcassPrefab", "Hare Carcass" },
+		new object[] { "*", typeof(MissionFSM), "bullCarcassPrefab", "Bull Carcass" },
+		new object[] { "*", typeof(MissionFSM), "terrainMask", (Func<Component, object>)(s => (LayerMask)LayerMask.GetMask("Default")) },
+		new object[] { "*", typeof(StrangerWolfState), "strangerWolfPrefab", "Stranger Wolf" },
+		new object[] { "*", typeof(FinalJourneyMission), "strangerWolfBoidPrefab", (Func<Component, object>)(s => made["Patrolling Stranger"].GetComponent<CreatureFSM>()) },
+		// The walkabout's random encounters, one every two minutes at most, and the carcasses a predator leaves.
+		new object[] { "*", typeof(WalkaboutState), "carcassMissionPrefab", "Elk Carcass" },
+		new object[] { "*", typeof(WalkaboutState), "carcassRavenPrefab", "Ravens" },
+		new object[] { "*", typeof(WalkaboutState), "hareMissionPrefab", "Hare Pickup" },
+		new object[] { "*", typeof(WalkaboutState), "coyoteMissionPrefab", "Coyote Pickup" },
+		new object[] { "*", typeof(WalkaboutState), "strayWolfMissionPrefab", "Patrolling Stranger" },
+		new object[] { "*", typeof(WalkaboutState), "grizzlyMissionPrefab", "Grizzly Pickup" },
+		new object[] { "*", typeof(WalkaboutState), "cougarMissionPrefab", "Cougar Pickup" },
+		new object[] { "*", typeof(WalkaboutState), "foxMissionPrefab", "Fox Pickup" },
+		new object[] { "*", typeof(WalkaboutState), "eagleMissionPrefab", "Eagle" },
+		new object[] { "*", typeof(WalkaboutState), "pupKillerStrangerMissionPrefabs", (Func<Component, object>)(s => new[] { made["Pup Killer Stranger"] }) },
+		new object[] { "*", typeof(WalkaboutState), "pickupGenerationIntervalJourneyByDifficulty", new[] { 90f, 60f, 45f } },
+		new object[] { "*", typeof(WalkaboutState), "eagleGenerationIntervalByDifficulty", new[] { 240f, 180f, 120f } },
+		new object[] { "*", typeof(WalkaboutState), "grizzlyCarcassRandomFoodMin", 30f },
+		new object[] { "*", typeof(WalkaboutState), "grizzlyCarcassRandomFoodMax", 80f },
+		new object[] { "*", typeof(WalkaboutState), "grizzlyCarcassMaxFood", 100f },
+		new object[] { "*", typeof(WalkaboutState), "cougarCarcassRandomFoodMin", 30f },
+		new object[] { "*", typeof(WalkaboutState), "cougarCarcassRandomFoodMax", 80f },
+		new object[] { "*", typeof(WalkaboutState), "cougarCarcassMaxFood", 100f },
+	};
+
+	// The creatures' prefabs (registered under Resources "Prefabs/<name>" for the network and the other levels), made and
+	// filled with the values above; `values` must hold the level's values first. Also serves the cattle ranch.
+	public static void MakeCreaturePrefabs()
+	{
+		List<Component> scripts;
+		using (Engine.Prefabs())
+		{
+			scripts = MakeObjects(CreatureKinds.SelectMany(CreatureParts).Concat(CreatureExtras).ToArray());
+			foreach (string[] kind in CreatureKinds)
+			{
+				PlaceParts(kind[0]);
+			}
+			Shape(made.Where(m => CreatureExtras.Any(e => e[0] == m.Key)).Select(m => m.Value));
+		}
+		foreach (string prefab in CreatureKinds.Select(k => k[0]).Concat(CreatureExtras.Select(e => e[0])).Where(p => !p.Contains("/")))
+		{
+			Engine.RegisterResource("Prefabs/" + prefab, made[prefab]);
+		}
+		foreach (string stranger in new[] { "Stranger Wolf", "Patrolling Stranger", "Pup Killer Stranger" })
+		{
+			made[stranger].tag = "SocialWolf";
+		}
+		values.AddRange(Rows(CreatureFields));
+		FillPrefabs(scripts);
+	}
+
+	// The level's creatures: the prefabs, then the places that put them in play. Returns the scene's scripts to fill.
+	static List<Component> MakeCreatures(int level)
+	{
+		MakeCreaturePrefabs();
+		List<Component> scripts = MakeObjects(CreatureScene);
+		foreach (KeyValuePair<string, Vector3> place in CreaturePlaces)
+		{
+			made[place.Key].transform.localPosition = place.Key.Contains("/") ? place.Value : Spawns[level] + place.Value;
+		}
+		Shape(CreatureScene.Select(o => made[o[0]]));
+		values.InsertRange(0, Rows(CreatureSceneFields));
+		return scripts;
+	}
+
+	// A creature's objects: the body with its brain and states, its model, the zones and the carcass under it.
+	static IEnumerable<string[]> CreatureParts(string[] kind)
+	{
+		string name = kind[0];
+		string model = name.Contains("Stranger") ? "Wolf" : "Body";
+		return new[]
+		{
+			CreatureBody.Concat(kind.Skip(1)).Prepend(name).ToArray(),
+			new[] { name + "/" + model, "Animation", "AudioSource" },
+			new[] { name + "/Autopilot Zone", "BoxCollider" },
+			new[] { name + "/Neck", "ActionZone" },
+			new[] { name + "/Flank", "ActionZone" },
+			new[] { name + "/Rump", "ActionZone" },
+			new[] { name + "/Scent", "LayDownScentTrail", "ParticleEmitter", "ParticleRenderer" },
+			new[] { name + "/Carcass", "BoxCollider", "Carcass", "ActionZone" },
+		};
+	}
+
+	// The zones stand about the creature's middle, the carcass lies under it, out until the creature dies.
+	static void PlaceParts(string name)
+	{
+		float length = CreatureSizes[name];
+		Transform body = made[name].transform;
+		body.Find("Autopilot Zone").localPosition = new Vector3(0f, length * 0.4f, 0f);
+		body.Find("Autopilot Zone").localScale = Vector3.one * length * 0.8f;
+		body.Find("Neck").localPosition = new Vector3(0f, length * 0.5f, length * 0.4f);
+		body.Find("Flank").localPosition = new Vector3(0f, length * 0.4f, 0f);
+		body.Find("Rump").localPosition = new Vector3(0f, length * 0.4f, -length * 0.4f);
+		body.Find("Scent").localPosition = new Vector3(0f, length * 0.3f, 0f);
+		body.Find("Carcass").localScale = Vector3.one * length / 2.4f;
+		body.Find("Carcass").gameObject.SetActive(false);
+		CapsuleCollider capsule = made[name].GetComponent<CapsuleCollider>();
+		capsule.radius = length * 0.25f;
+		capsule.height = length;
+		capsule.direction = 2;
+		capsule.center = new Vector3(0f, length * 0.3f, 0f);
+		made[name].GetComponent<Rigidbody>().isKinematic = true;
+		made[name].layer = LayerMask.NameToLayer("NPCCreatures");
+		Shape(new[] { body.Find("Autopilot Zone").gameObject, body.Find("Carcass").gameObject });
+	}
+
+	// Each collider of the objects named in CreatureShapes (by name, or "Pickup" for an encounter) takes its shape.
+	static void Shape(IEnumerable<GameObject> objects)
+	{
+		foreach (GameObject go in objects)
+		{
+			object[] shape = CreatureShapes.FirstOrDefault(s => (string)s[0] == go.name) ?? CreatureShapes.FirstOrDefault(s => go.name.EndsWith((string)s[0]));
+			Collider collider = go.GetComponent<Collider>();
+			if (shape == null || collider == null)
+			{
+				continue;
+			}
+			Vector3 size = (Vector3)shape[1];
+			if (collider is BoxCollider)
+			{
+				((BoxCollider)collider).size = size;
+			}
+			else if (collider is SphereCollider)
+			{
+				((SphereCollider)collider).radius = size.x;
+			}
+			collider.isTrigger = (bool)shape[2];
+			go.layer = LayerMask.NameToLayer((string)shape[3]);
+		}
+	}
+
+	// The table's rows as the fields' values: a row per script and field, whose value is the row of the object's own
+	// prefab or place (its root's name) or of all ("*"); a prefab's name stands for the prefab.
+	static IEnumerable<object[]> Rows(object[][] table)
+	{
+		return table.GroupBy(r => Tuple.Create((Type)r[1], (string)r[2])).Select(g => new object[] { g.Key.Item1, g.Key.Item2, (Func<Component, object>)(s =>
+		{
+			object[] row = g.FirstOrDefault(r => (string)r[0] == s.transform.root.name) ?? g.FirstOrDefault(r => (string)r[0] == "*");
+			object value = row == null ? null : row[3] is Func<Component, object> ? ((Func<Component, object>)row[3])(s) : row[3];
+			string prefab = value as string;
+			if (prefab != null && made.ContainsKey(prefab) && s.GetType().GetField(g.Key.Item2).FieldType != typeof(string))
+			{
+				GameObject go = made[prefab];
+				Type type = s.GetType().GetField(g.Key.Item2).FieldType;
+				return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+			}
+			return value;
+		}) });
+	}
+}
