@@ -62,6 +62,14 @@ public static partial class Program
 		new[] { "Grizzly Pickup", "BoxCollider", "CreatureTrigger" },
 		new[] { "Cougar Pickup", "BoxCollider", "CreatureTrigger" },
 		new[] { "Fox Pickup", "BoxCollider", "CreatureTrigger" },
+		new[] { "Stray Wolf", "SphereCollider", "StrangerWolfTrigger" },
+		new[] { "Stray Wolf/SocialArena", "SocialController" },
+		new[] { "Stray Wolf/SocialArena/NPCPos" },
+		new[] { "Stray Wolf/SocialArena/PlayerPos" },
+		new[] { "Stray Wolf/SocialArena/CamTarget" },
+		new[] { "Stray Wolf/Den Site", "BoxCollider", "MissionZone" },
+		new[] { "Stray Wolf/NPC Exit" },
+		new[] { "Stray Wolf/Player Exit" },
 	};
 
 	// A level's places for creatures (positions from the middle of the terrain): elk hunting grounds and hare meadows
@@ -111,6 +119,7 @@ public static partial class Program
 		new object[] { "Elk Hunting Ground", new Vector3(120f, 20f, 120f), true, "Ignore Raycast" },
 		new object[] { "Hare Meadow", new Vector3(60f, 20f, 60f), true, "Ignore Raycast" },
 		new object[] { "Stranger Territory", new Vector3(60f, 0f, 0f), true, "SC Stranger Territories" },
+		new object[] { "Stray Wolf", new Vector3(30f, 0f, 0f), true, "SC Stranger Territories" },
 		new object[] { "Den Site", new Vector3(20f, 10f, 20f), true, "Ignore Raycast" },
 		new object[] { "Fox Den", new Vector3(30f, 10f, 30f), true, "Ignore Raycast" },
 		new object[] { "Hare Fields", new Vector3(120f, 20f, 120f), true, "Ignore Raycast" },
@@ -335,6 +344,16 @@ public static partial class Program
 		new object[] { "*", typeof(NPCWolfDefinition), "pupKillerPrefab", (Func<Component, object>)(s => made["Pup Killer Stranger"]) },
 		new object[] { "*", typeof(NPCWolfDefinition), "patrollingPrefab", (Func<Component, object>)(s => made["Patrolling Stranger"]) },
 		new object[] { "*", typeof(NPCWolfDefinition), "sex", (Func<Component, object>)(s => new[] { "Ash", "River" }.Contains(s.name) ? Sex.Male : Sex.Female) },
+		// A stranger pack's territory and its arena; a stray wolf comes with one of its own.
+		new object[] { "*", typeof(StrangerWolfTrigger), "npcPackPrefab", "Stranger Pack" },
+		new object[] { "*", typeof(StrangerWolfTrigger), "dispersalPackPrefab", "Dispersal" },
+		new object[] { "*", typeof(StrangerWolfTrigger), "npcExitTarget", (Func<Component, object>)(s => s.transform.Find("NPC Exit")) },
+		new object[] { "*", typeof(StrangerWolfTrigger), "pcExitTarget", (Func<Component, object>)(s => s.transform.Find("Player Exit")) },
+		new object[] { "*", typeof(MissionZone), "myMissionType", FixedMissionType.TerritoryChallenge },
+		new object[] { "*", typeof(SocialController), "behaviorStates", (Func<Component, object>)(s => SocialBehaviours.Select(b => new SocialWolfBehavior {
+			aggressiveOnIncline = b[0], aggressiveOnDecline = b[0], neutralOnIncline = b[1], neutralOnDecline = b[1], submissiveOnIncline = b[2],
+			submissiveOnDecline = b[2], affiliativeOnIncline = b[3], affiliativeOnDecline = b[3], runOnIncline = "Run away", runOnDecline = "Run away",
+			aggressiveLabel = b[4], neutralLabel = b[5], submissiveLabel = b[6], affiliativeLabel = b[7], runLabel = "Runs away" }).ToArray()) },
 		// The encounters: each trigger spawns its creature.
 		new object[] { "Hare Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Hare },
 		new object[] { "Coyote Pickup", typeof(CreatureTrigger), "creatureType", CreatureType.Coyote },
@@ -348,6 +367,17 @@ public static partial class Program
 		new object[] { "Fox Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Fox"]) },
 	};
 
+	// A stranger's five levels of behaviour in an encounter, from fearful to bold: what the player's wolf can do (aggressive,
+	// neutral, submissive, affiliative) and what the stranger is seen doing.
+	static readonly string[][] SocialBehaviours =
+	{
+		new[] { "Snarl", "Stand still", "Crouch", "Wag tail", "Snarls", "Stands still", "Crouches", "Wags its tail" },
+		new[] { "Growl", "Look away", "Lower head", "Play bow", "Growls", "Looks away", "Lowers its head", "Bows to play" },
+		new[] { "Bare teeth", "Stand tall", "Lick muzzle", "Sniff noses", "Bares its teeth", "Stands tall", "Licks your muzzle", "Sniffs noses" },
+		new[] { "Lunge", "Hold ground", "Roll over", "Groom", "Lunges", "Holds its ground", "Rolls over", "Grooms you" },
+		new[] { "Attack", "Circle", "Whine", "Nuzzle", "Attacks", "Circles", "Whines", "Nuzzles you" },
+	};
+
 	// The level's own creature values: its herds, meadows, territory and spawners, and the mission's prefabs.
 	static readonly object[][] CreatureSceneFields =
 	{
@@ -355,11 +385,6 @@ public static partial class Program
 		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creaturePrefab", "Elk Herd" },
 		new object[] { "Hare Meadow", typeof(CreatureTrigger), "creatureType", CreatureType.Hare },
 		new object[] { "Hare Meadow", typeof(CreatureTrigger), "creaturePrefab", "Hare" },
-		new object[] { "*", typeof(StrangerWolfTrigger), "npcPackPrefab", "Stranger Pack" },
-		new object[] { "*", typeof(StrangerWolfTrigger), "dispersalPackPrefab", "Dispersal" },
-		new object[] { "*", typeof(StrangerWolfTrigger), "npcExitTarget", (Func<Component, object>)(s => s.transform.Find("NPC Exit")) },
-		new object[] { "*", typeof(StrangerWolfTrigger), "pcExitTarget", (Func<Component, object>)(s => s.transform.Find("Player Exit")) },
-		new object[] { "*", typeof(MissionZone), "myMissionType", FixedMissionType.TerritoryChallenge },
 		new object[] { "*", typeof(CougarPerch), "cougarPrefab", "Perched Cougar" },
 		new object[] { "*", typeof(CougarPerch), "spawnDistance", 60f },
 		new object[] { "*", typeof(CougarPerch), "despawnDistance", 120f },
@@ -396,7 +421,7 @@ public static partial class Program
 		new object[] { "*", typeof(WalkaboutState), "carcassRavenPrefab", "Ravens" },
 		new object[] { "*", typeof(WalkaboutState), "hareMissionPrefab", "Hare Pickup" },
 		new object[] { "*", typeof(WalkaboutState), "coyoteMissionPrefab", "Coyote Pickup" },
-		new object[] { "*", typeof(WalkaboutState), "strayWolfMissionPrefab", "Patrolling Stranger" },
+		new object[] { "*", typeof(WalkaboutState), "strayWolfMissionPrefab", "Stray Wolf" },
 		new object[] { "*", typeof(WalkaboutState), "grizzlyMissionPrefab", "Grizzly Pickup" },
 		new object[] { "*", typeof(WalkaboutState), "cougarMissionPrefab", "Cougar Pickup" },
 		new object[] { "*", typeof(WalkaboutState), "foxMissionPrefab", "Fox Pickup" },
@@ -430,6 +455,12 @@ public static partial class Program
 		{
 			Engine.RegisterResource("Prefabs/" + prefab, made[prefab]);
 		}
+		foreach (KeyValuePair<string, Vector3> place in CreaturePlaces.Where(p => p.Key.StartsWith("Stranger Territory/")))
+		{
+			made["Stray Wolf" + place.Key.Substring("Stranger Territory".Length)].transform.localPosition = place.Value;
+		}
+		// The stranger stands facing the player's wolf across the arena.
+		made["Stray Wolf/SocialArena/NPCPos"].transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		foreach (string stranger in new[] { "Stranger Wolf", "Patrolling Stranger", "Pup Killer Stranger" })
 		{
 			made[stranger].tag = "SocialWolf";
@@ -448,6 +479,7 @@ public static partial class Program
 			made[place.Key].transform.localPosition = place.Key.Contains("/") ? place.Value : Spawns[level] + place.Value;
 		}
 		Shape(CreatureScene.Select(o => made[o[0]]));
+		made["Stranger Territory/SocialArena/NPCPos"].transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		values.InsertRange(0, Rows(CreatureSceneFields));
 		return scripts;
 	}

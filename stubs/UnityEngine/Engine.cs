@@ -673,9 +673,11 @@ namespace UnityEngine
 
 		static void RunInvokes()
 		{
+			// A destroyed script's timers end with it.
+			invokes.RemoveAll(i => i.target == null);
 			foreach (Invocation i in invokes.ToArray())
 			{
-				if (!invokes.Contains(i) || i.frame >= Time.frameCount || Time.time < i.due)
+				if (!invokes.Contains(i) || i.target == null || i.frame >= Time.frameCount || Time.time < i.due)
 				{
 					continue;
 				}
