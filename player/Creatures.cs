@@ -142,13 +142,7 @@ public static partial class Program
 		new object[] { "*", typeof(CreatureMover), "swimmingSpeed", 2f },
 		new object[] { "*", typeof(CreatureMover), "constrainToGround", true },
 		new object[] { "*", typeof(CreatureMover), "distanceBetweenFootprintPairs", 1f },
-		new object[] { "Elk", typeof(CreatureMover), "defaultMaxSpeed", 10f },
-		new object[] { "Hare", typeof(CreatureMover), "defaultMaxSpeed", 8f },
-		new object[] { "Coyote", typeof(CreatureMover), "defaultMaxSpeed", 10f },
-		new object[] { "Grizzly", typeof(CreatureMover), "defaultMaxSpeed", 9f },
-		new object[] { "Cougar", typeof(CreatureMover), "defaultMaxSpeed", 11f },
-		new object[] { "Fox", typeof(CreatureMover), "defaultMaxSpeed", 9f },
-		new object[] { "*", typeof(CreatureMover), "defaultMaxSpeed", 10f },
+		new object[] { "*", typeof(CreatureMover), "defaultMaxSpeed", 2.5f },
 		new object[] { "*", typeof(CreatureSenses), "sensesUpdateMinInterval", 0.2f },
 		new object[] { "*", typeof(CreatureSenses), "sensesUpdateMaxInterval", 0.5f },
 		new object[] { "*", typeof(CreatureSenses), "baseEnemyDetectionDistance", 20f },
@@ -173,9 +167,9 @@ public static partial class Program
 		new object[] { "Elk", typeof(Physiology), "maxHealth", 30f },
 		new object[] { "Hare", typeof(Physiology), "maxHealth", 10f },
 		new object[] { "Coyote", typeof(Physiology), "maxHealth", 40f },
-		new object[] { "Grizzly", typeof(Physiology), "maxHealth", 200f },
+		new object[] { "Grizzly", typeof(Physiology), "maxHealth", 100f },
 		new object[] { "Grizzly", typeof(Physiology), "strength", 15f },
-		new object[] { "Cougar", typeof(Physiology), "maxHealth", 120f },
+		new object[] { "Cougar", typeof(Physiology), "maxHealth", 80f },
 		new object[] { "Cougar", typeof(Physiology), "strength", 10f },
 		new object[] { "Fox", typeof(Physiology), "maxHealth", 25f },
 		new object[] { "*", typeof(Physiology), "energyRecoveryRate", 0.5f },
@@ -217,11 +211,11 @@ public static partial class Program
 		new object[] { "*", typeof(GrizzlyDefenceState), "chargeSpeed", 10f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackDistance", 2.5f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackAnimationName", "Attack" },
-		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamage", 8f },
-		new object[] { "Grizzly", typeof(GrizzlyDefenceState), "attackDamage", 15f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamage", 4f },
+		new object[] { "Grizzly", typeof(GrizzlyDefenceState), "attackDamage", 5f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackEnergyDrain", 2f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamageDelay", 0.3f },
-		new object[] { "*", typeof(GrizzlyDefenceState), "minTimeBetweenAttacks", 1.5f },
+		new object[] { "*", typeof(GrizzlyDefenceState), "minTimeBetweenAttacks", 2f },
 		new object[] { "*", typeof(EatCarcassState), "arrivalDistance", 2f },
 		new object[] { "*", typeof(EatCarcassState), "eatAnimationName", "Eat" },
 		new object[] { "*", typeof(EatCarcassState), "foodPerSecond", 2f },
@@ -285,7 +279,7 @@ public static partial class Program
 		new object[] { "*", typeof(GrizzlyFSM), "stopEscapingDistance", 40f },
 		new object[] { "*", typeof(GrizzlyFSM), "startDefenceDistance", 15f },
 		new object[] { "*", typeof(GrizzlyFSM), "stopDefenceDistance", 25f },
-		new object[] { "*", typeof(GrizzlyFSM), "escapeFromCarcassHealthLimit", 50f },
+		new object[] { "*", typeof(GrizzlyFSM), "escapeFromCarcassHealthLimit", 80f },
 		new object[] { "*", typeof(GrizzlyFSM), "escapeFromCarcassProbabilityOnBite", 0.2f },
 		new object[] { "*", typeof(GrizzlyFSM), "carcassDefenceDistance", 15f },
 		new object[] { "*", typeof(GrizzlyFSM), "minDistanceForNotice", 30f },
@@ -294,7 +288,7 @@ public static partial class Program
 		new object[] { "*", typeof(CougarFSM), "stopEscapingDistance", 40f },
 		new object[] { "*", typeof(CougarFSM), "startDefenceDistance", 15f },
 		new object[] { "*", typeof(CougarFSM), "stopDefenceDistance", 25f },
-		new object[] { "*", typeof(CougarFSM), "escapeFromCarcassHealthLimit", 40f },
+		new object[] { "*", typeof(CougarFSM), "escapeFromCarcassHealthLimit", 60f },
 		new object[] { "*", typeof(CougarFSM), "escapeFromCarcassProbabilityOnBite", 0.3f },
 		new object[] { "*", typeof(CougarFSM), "carcassDefenceDistance", 15f },
 		new object[] { "*", typeof(CougarFSM), "minPeacefulDistanceFromDen", 60f },
@@ -381,6 +375,9 @@ public static partial class Program
 	// The level's own creature values: its herds, meadows, territory and spawners, and the mission's prefabs.
 	static readonly object[][] CreatureSceneFields =
 	{
+		// The dialogs: the death dialog (32) offers the title (OK) or a saved game (Load Game).
+		new object[] { "*", typeof(QuestAlert), "content", (Func<Component, object>)(s => Enumerable.Range(0, 42).Select(i => new DialogContent { headingText = "",
+			buttonText = "OK", cancelButtonText = i == 32 ? "Load Game" : "" }).ToArray()) },
 		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creatureType", CreatureType.Elk },
 		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creaturePrefab", "Elk Herd" },
 		new object[] { "Hare Meadow", typeof(CreatureTrigger), "creatureType", CreatureType.Hare },
@@ -502,17 +499,19 @@ public static partial class Program
 		};
 	}
 
-	// The zones stand about the creature's middle, the carcass lies under it, out until the creature dies.
+	// The zones stand about the creature's middle; the carcass lies under it, out until the creature dies.
 	static void PlaceParts(string name)
 	{
 		float length = CreatureSizes[name];
 		Transform body = made[name].transform;
 		body.Find("Autopilot Zone").localPosition = new Vector3(0f, length * 0.4f, 0f);
 		body.Find("Autopilot Zone").localScale = Vector3.one * length * 0.8f;
-		body.Find("Neck").localPosition = new Vector3(0f, length * 0.5f, length * 0.4f);
-		body.Find("Flank").localPosition = new Vector3(0f, length * 0.4f, 0f);
-		body.Find("Rump").localPosition = new Vector3(0f, length * 0.4f, -length * 0.4f);
+		body.Find("Neck").localPosition = new Vector3(0f, length * 0.4f, length * 0.4f);
+		body.Find("Flank").localPosition = new Vector3(0f, length * 0.3f, 0f);
+		body.Find("Rump").localPosition = new Vector3(0f, length * 0.3f, -length * 0.4f);
 		body.Find("Scent").localPosition = new Vector3(0f, length * 0.3f, 0f);
+		// Below the zones, so that the wolf's bite finds them first while the creature lives.
+		body.Find("Carcass").localPosition = new Vector3(0f, -length * 0.4f, 0f);
 		body.Find("Carcass").localScale = Vector3.one * length / 2.4f;
 		body.Find("Carcass").gameObject.SetActive(false);
 		CapsuleCollider capsule = made[name].GetComponent<CapsuleCollider>();

@@ -158,6 +158,7 @@ public static partial class Program
 			new object[] { typeof(WolfWalker), "lqWolves", new[] { made["Wolf/Wolf Body"] } },
 			new object[] { typeof(WolfWalker), "hqWolves", new[] { made["Wolf/Wolf Body"] } },
 			new object[] { typeof(WolfWalker), "mate", Unset },
+			new object[] { typeof(Physiology), "deathMessageBroadcaster", Unset },
 			new object[] { typeof(PlayerNameDisplay), "nameTextPrefab", made["Name Tag"].GetComponent<GUIText>() },
 			// A creature walks, trots and gallops on its own model, whose sounds come from the model.
 			new object[] { typeof(CreatureAnimator), "animationComponent", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<Animation>()) },

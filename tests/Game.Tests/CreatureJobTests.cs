@@ -5,8 +5,8 @@ using Xunit;
 // The creatures' jobs in a level as the start program builds it, reached from the title as a player reaches it.
 public class CreatureJobTests : EngineTest
 {
-	// Single Player, Amethyst Mountain, Continue, then the opening dialog, the controls legend, the difficulty and the
-	// camera's fly-in: the wolf takes input.
+	// Single Player, Amethyst Mountain, Continue, then the opening dialog, the controls legend, the difficulty, the
+	// camera's fly-in and the territory's tutorial: the wolf takes input.
 	static WolfWalker NewGame()
 	{
 		Program.RegisterLevels();
@@ -24,6 +24,10 @@ public class CreatureJobTests : EngineTest
 		Engine.Frames(30);
 		Assert.True(Engine.Click("Normal"));
 		Engine.Frames(300);
+		// The territory's tutorial comes a minute and a half in.
+		Engine.Frames(5400);
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(2);
 		return WolfWalker.singleton;
 	}
 
@@ -59,6 +63,66 @@ public class CreatureJobTests : EngineTest
 		Engine.Frames(120);
 		Assert.True(phys.energy > energy + 10f);
 		Assert.True(carcass.foodPoints < food);
-		Assert.Empty(Engine.Exceptions.Where(e => !e.StackTrace.Contains("MoreGamesScreen")));
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
+	// J37: every two minutes the walkabout may bring an encounter ahead of the wolf; one comes within ten.
+	[Fact]
+	public void AnEncounterAppearsWithinTheWalkaboutsTimer()
+	{
+		WolfWalker wolf = NewGame();
+		Assert.Empty(Object.FindObjectsOfType<CreatureFSM>().Where(c => !(c is WolfFSM)));
+		Component encounter = null;
+		for (int i = 0; i < 600 && encounter == null; i++)
+		{
+			Engine.Click("OK");
+			Engine.Frames(60);
+			encounter = Object.FindObjectsOfType<CreatureFSM>().Where(c => !(c is WolfFSM)).Cast<Component>().Concat(Object.FindObjectsOfType<Carcass>()).FirstOrDefault();
+		}
+		Assert.True(Vector3.Distance(encounter.transform.position, wolf.transform.position) < 60f);
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
+	// J37: the walkabout's grizzly attacks a wolf that comes near and its health drops; bites chase it off, which
+	// gives experience and counts a grizzly chased away. J40: the grizzly goes on until the wolf dies: the death
+	// dialog offers a saved game (Load Game) or, with OK, the title.
+	[Fact]
+	public void AGrizzlyAttacksIsChasedOffAndAnotherKillsTheWolf()
+	{
+		WolfWalker wolf = NewGame();
+		Physiology phys = wolf.GetComponent<Physiology>();
+		Assert.NotNull(WalkaboutState.Main.SpawnMission(WalkaboutState.PickupType.Grizzly));
+		Engine.Frames(10);
+		GrizzlyFSM grizzly = Object.FindObjectOfType<GrizzlyFSM>();
+		wolf.transform.position = grizzly.transform.position + grizzly.transform.right * 1.2f;
+		Engine.Frames(240);
+		Assert.True(phys.health < 100f);
+
+		int chased = GlobalStated.PlayerStats.grizzliesChasedAway;
+		int xp = phys.Experience;
+		for (int i = 0; i < 6 && GlobalStated.PlayerStats.grizzliesChasedAway == chased; i++)
+		{
+			Engine.HoldKey("Bite", 1);
+			Engine.Frames(180);
+		}
+		Assert.Equal(chased + 1, GlobalStated.PlayerStats.grizzliesChasedAway);
+		Assert.Equal(xp + 200, phys.Experience);
+
+		GameObject pickup = WalkaboutState.Main.SpawnMission(WalkaboutState.PickupType.Grizzly);
+		Engine.Frames(10);
+		grizzly = Object.FindObjectsOfType<GrizzlyFSM>().OrderBy(g => Vector3.Distance(g.transform.position, pickup.transform.position)).First();
+		wolf.transform.position = grizzly.transform.position + grizzly.transform.right * 1.2f;
+		Engine.Frames(3600);
+		Assert.True(phys.Dead);
+		Assert.True(wolf.IsInDeathDialog());
+		Assert.True(Engine.Click("Load Game"));
+		Engine.Frames(5);
+		Assert.Contains("Window: Load Game", Engine.ScreenLines());
+		Assert.True(Engine.Click("Cancel"));
+		Engine.Frames(5);
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(200);
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 }
