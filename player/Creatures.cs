@@ -28,9 +28,9 @@ public static partial class Program
 			"LeaveWaterBodyState", "MoveAwayState", "IdleState", "DeadState" },
 		new[] { "Perched Cougar", "CougarPerchedFSM", "CougarPerchedState", "DeadState" },
 		new[] { "Fox", "FoxFSM", "WanderState", "MousingState", "EatCarcassState", "EscapeState", "LeaveWaterBodyState", "IdleState", "DeadState" },
-		new[] { "Stranger Wolf", "StrangerFSM", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState", "DeadState" },
-		new[] { "Patrolling Stranger", "PatrollingStrangerFSM", "PatrolTerritoryState", "DeadState" },
-		new[] { "Pup Killer Stranger", "PupKillerStrangerFSM", "WanderState", "EatPupState", "ApproachDenState", "EscapeState", "MoveAwayState",
+		new[] { "Stranger Wolf", "StrangerFSM", "WolfPelts", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState", "DeadState" },
+		new[] { "Patrolling Stranger", "PatrollingStrangerFSM", "WolfPelts", "PatrolTerritoryState", "DeadState" },
+		new[] { "Pup Killer Stranger", "PupKillerStrangerFSM", "WolfPelts", "WanderState", "EatPupState", "ApproachDenState", "EscapeState", "MoveAwayState",
 			"IdleState", "DeadState" },
 	};
 
@@ -63,7 +63,7 @@ public static partial class Program
 		new[] { "Cougar Pickup", "BoxCollider", "CreatureTrigger" },
 		new[] { "Fox Pickup", "BoxCollider", "CreatureTrigger" },
 		new[] { "Stray Wolf", "SphereCollider", "StrangerWolfTrigger" },
-		new[] { "Stray Wolf/SocialArena", "SocialController" },
+		new[] { "Stray Wolf/SocialArena", "AudioSource", "SocialController" },
 		new[] { "Stray Wolf/SocialArena/NPCPos" },
 		new[] { "Stray Wolf/SocialArena/PlayerPos" },
 		new[] { "Stray Wolf/SocialArena/CamTarget" },
@@ -80,7 +80,7 @@ public static partial class Program
 		new[] { "Elk Hunting Ground", "BoxCollider", "CreatureTrigger" },
 		new[] { "Hare Meadow", "BoxCollider", "CreatureTrigger" },
 		new[] { "Stranger Territory", "SphereCollider", "StrangerWolfTrigger" },
-		new[] { "Stranger Territory/SocialArena", "SocialController" },
+		new[] { "Stranger Territory/SocialArena", "AudioSource", "SocialController" },
 		new[] { "Stranger Territory/SocialArena/NPCPos" },
 		new[] { "Stranger Territory/SocialArena/PlayerPos" },
 		new[] { "Stranger Territory/SocialArena/CamTarget" },
@@ -97,7 +97,7 @@ public static partial class Program
 	{
 		{ "Elk Hunting Ground", new Vector3(0f, 0f, 100f) },
 		{ "Hare Meadow", new Vector3(0f, 0f, -80f) },
-		{ "Stranger Territory", new Vector3(300f, 0f, -300f) },
+		{ "Stranger Territory", new Vector3(-100f, 0f, 0f) },
 		{ "Stranger Territory/SocialArena/NPCPos", new Vector3(0f, 0f, 4f) },
 		{ "Stranger Territory/SocialArena/CamTarget", new Vector3(0f, 1f, 2f) },
 		{ "Stranger Territory/NPC Exit", new Vector3(0f, 0f, 80f) },
@@ -118,7 +118,7 @@ public static partial class Program
 		new object[] { "Pickup", new Vector3(20f, 10f, 20f), true, "Ignore Raycast" },
 		new object[] { "Elk Hunting Ground", new Vector3(120f, 20f, 120f), true, "Ignore Raycast" },
 		new object[] { "Hare Meadow", new Vector3(60f, 20f, 60f), true, "Ignore Raycast" },
-		new object[] { "Stranger Territory", new Vector3(60f, 0f, 0f), true, "SC Stranger Territories" },
+		new object[] { "Stranger Territory", new Vector3(30f, 0f, 0f), true, "SC Stranger Territories" },
 		new object[] { "Stray Wolf", new Vector3(30f, 0f, 0f), true, "SC Stranger Territories" },
 		new object[] { "Den Site", new Vector3(20f, 10f, 20f), true, "Ignore Raycast" },
 		new object[] { "Fox Den", new Vector3(30f, 10f, 30f), true, "Ignore Raycast" },
@@ -320,6 +320,7 @@ public static partial class Program
 		new object[] { "*", typeof(Carcass), "isHareCarcass", (Func<Component, object>)(s => s.transform.root.name.StartsWith("Hare")) },
 		new object[] { "*", typeof(Carcass), "isBullCarcass", (Func<Component, object>)(s => s.transform.root.name.StartsWith("Bull")) },
 		new object[] { "*", typeof(LayDownScentTrail), "colliderLength", 3f },
+		new object[] { "*", typeof(WolfPelts), "packages", 1 },
 		// The herds and packs, the eagle, the ravens and the stranger packs.
 		new object[] { "*", typeof(Flock), "memberPrefab", (Func<Component, object>)(s => made[s.name.Split(' ')[0]]) },
 		new object[] { "Elk Herd", typeof(Flock), "numberOfMembers", 5 },
@@ -361,6 +362,44 @@ public static partial class Program
 		new object[] { "Fox Pickup", typeof(CreatureTrigger), "creaturePrefab", (Func<Component, object>)(s => made["Fox"]) },
 	};
 
+	// The mate's values (the title's "Wolf Mate" prefab): how it follows the player's wolf, when it hunts, rests and
+	// comes back.
+	static readonly object[][] MateFields =
+	{
+		new object[] { "Wolf Mate", typeof(MateFSM), "maxDistanceInFirstMission", 60f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "huntingDistance", 40f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "distractGrizzlyIfItsThisCloseToPlayer", 15f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "huntInFirstMissionIfHealthLowerThan", 50f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "findCarcassInFirstMissionIfHealthLowerThan", 40f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "elkFightHealthLimit", 30f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "ownHealthEmergencyLimitDen", 30f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "pupHealthEmergencyLimitDen", 30f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "ownHealthEmergencyLimitJourney", 30f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "pupHealthEmergencyLimitJourney", 30f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "wagAndPlayBowMaxDistance", 10f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "minTimeBetweenDistractions", 30f },
+		new object[] { "Wolf Mate", typeof(MateFSM), "maxTimeBetweenDistractions", 60f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "targetPointOffset", new Vector3(2f, 0f, -2f) },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "targetPointOffsetStalking", new Vector3(1.5f, 0f, -3f) },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "stalkingSpeedLimit", 2.5f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "distanceToStopWhenApproachingPlayer", 2f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "distanceToMatchSpeed", 3f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "distanceToUseExtraSpeed", 10f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "speedWhenApproachingPlayer", 2f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "extraSpeed", 3f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "fullSpeed", 10f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "rotationSpeed", 180f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "offsetToleranceX", 1f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "offsetToleranceForward", 1f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "offsetToleranceBack", 2f },
+		new object[] { "Wolf Mate", typeof(FollowPlayerState), "minDistanceFromGrizzlies", 15f },
+		new object[] { "Wolf Mate", typeof(IdleState), "animationName", "Idle" },
+		new object[] { "Wolf Mate", typeof(IdleState), "minDuration", 2f },
+		new object[] { "Wolf Mate", typeof(IdleState), "maxDuration", 4f },
+		new object[] { "Wolf Mate", typeof(MoveAwayState), "duration", 3f },
+		new object[] { "Wolf Mate", typeof(MoveAwayState), "speed", 6f },
+	};
+
 	// A stranger's five levels of behaviour in an encounter, from fearful to bold: what the player's wolf can do (aggressive,
 	// neutral, submissive, affiliative) and what the stranger is seen doing.
 	static readonly string[][] SocialBehaviours =
@@ -378,6 +417,8 @@ public static partial class Program
 		// The dialogs: the death dialog (32) offers the title (OK) or a saved game (Load Game).
 		new object[] { "*", typeof(QuestAlert), "content", (Func<Component, object>)(s => Enumerable.Range(0, 42).Select(i => new DialogContent { headingText = "",
 			buttonText = "OK", cancelButtonText = i == 32 ? "Load Game" : "" }).ToArray()) },
+		// A dispersing wolf looking for a mate roams the territory: a wolf with experience meets it there.
+		new object[] { "Stranger Territory", typeof(StrangerWolfTrigger), "dispersalProbability", 1f },
 		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creatureType", CreatureType.Elk },
 		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creaturePrefab", "Elk Herd" },
 		new object[] { "Hare Meadow", typeof(CreatureTrigger), "creatureType", CreatureType.Hare },

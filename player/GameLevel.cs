@@ -36,7 +36,7 @@ public static partial class Program
 		new[] { "MissionManager/SocialArena", "SocialController" },
 		new[] { "Options", "OptionsMenu", "QualityMenu", "QuitWindow", "CreditsWindow", "KeyboardLegendWindow", "HelpWindow", "StatsWindow", "AveragedFPS" },
 		new[] { "Wolf Displays", "WolfMeters" },
-		new[] { "wolfMateStatus", "GUITexture", "MateHealthUpdate" },
+		new[] { "wolfMateStatus", "GUITexture" },
 		new[] { "wolfMateStatusBG", "GUITexture" },
 		new[] { "Level Data", "LevelData" },
 		new[] { "Dialogs", "AudioSource", "QuestAlert", "PopupInfo", "InGameGuiHub", "DifficultyDialog", "HelpHint" },

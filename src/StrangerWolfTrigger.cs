@@ -132,7 +132,7 @@ public class StrangerWolfTrigger : MonoBehaviour
 				{
 					npcIsPotentialMate = true;
 					// The mate is spawned with the opposite sex to the player wolf.
-					npcInstance = dispersalPackInstance.InstantiateRandomPackMember(pos, true, (WolfWalker.singleton.GetComponent<Physiology>().sex != 0) ? Sex.Female : Sex.Male, NPCWolfType.Social);
+					npcInstance = dispersalPackInstance.InstantiateRandomPackMember(pos, true, (WolfWalker.singleton.GetComponent<Physiology>().sex == Sex.Male) ? Sex.Female : Sex.Male, NPCWolfType.Social);
 				}
 				else
 				{

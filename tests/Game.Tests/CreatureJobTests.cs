@@ -125,4 +125,112 @@ public class CreatureJobTests : EngineTest
 		Assert.Equal(0, Application.loadedLevel);
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
+
+	// The wolf goes into the stranger territory and comes up to the stranger that meets it there; biting it starts
+	// the encounter.
+	static StrangerFSM MeetTheStranger(WolfWalker wolf)
+	{
+		wolf.transform.position = GameObject.Find("Stranger Territory").transform.position + Vector3.back * 20f;
+		Engine.Frames(120);
+		StrangerFSM stranger = Object.FindObjectOfType<StrangerFSM>();
+		wolf.transform.position = stranger.transform.position - stranger.transform.forward * 1.2f;
+		Engine.Frame();
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(120);
+		Assert.True(SocialController.IsSocialEncounterOn());
+		return stranger;
+	}
+
+	// A wolf with experience (an elk's kill) meets a dispersing wolf of the other sex in the territory; answering each
+	// of its moods in kind wins it as a mate, named in the mate-name field (at most 11 letters).
+	static GameObject WinAMate(WolfWalker wolf)
+	{
+		Engine.HoldAxis("Vertical", 1f, 600);
+		Engine.Frames(600);
+		ElkFSM elk = Object.FindObjectsOfType<ElkFSM>().First();
+		wolf.transform.position = elk.transform.position - elk.transform.forward * 1.5f;
+		Engine.HoldKey("Bite", 900);
+		Engine.Frames(1000);
+		Assert.True(elk.IsDead());
+
+		StrangerFSM stranger = MeetTheStranger(wolf);
+		Assert.Equal("Dispersal", stranger.GetPhysiology().packName);
+		Assert.NotEqual(wolf.GetComponent<Physiology>().sex, stranger.GetPhysiology().sex);
+		SocialController social = Object.FindObjectsOfType<SocialController>().Single(c => c.isActive);
+		for (int i = 0; i < 30 && !Engine.ScreenLines().Any(l => l.StartsWith("TextField")); i++)
+		{
+			Engine.Click(social.GetAffiliativeLevelText());
+			Engine.Frames(120);
+		}
+		Engine.Type("Silvermoonlight");
+		Engine.Frames(2);
+		Engine.Type("Silvermoonlight");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Leave Arena"));
+		Engine.Frames(300);
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(2);
+		return wolf.mate;
+	}
+
+	// J41: the encounter with a dispersing wolf ends with a mate, named as typed but cut to 11 letters.
+	[Fact]
+	public void AnsweringADispersingWolfInKindGivesANamedMate()
+	{
+		WolfWalker wolf = NewGame();
+		GameObject mate = WinAMate(wolf);
+		Assert.NotNull(mate);
+		Assert.Equal("Silvermoonl", mate.GetComponent<Physiology>().ProperName);
+		Assert.True(MissionFSM.main.GetMaritalStatus());
+		Assert.False(SocialController.IsSocialEncounterOn());
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
+	// J41: a young wolf meets a territorial stranger; running away ends the encounter.
+	[Fact]
+	public void RunningFromATerritorialStrangerEndsTheEncounter()
+	{
+		WolfWalker wolf = NewGame();
+		StrangerFSM stranger = MeetTheStranger(wolf);
+		Assert.Equal("Stranger Pack", stranger.GetPhysiology().packName);
+		Assert.True(Engine.Click("Run away"));
+		Engine.Frames(900);
+		Assert.False(SocialController.IsSocialEncounterOn());
+		Assert.False(MissionFSM.main.GetMaritalStatus());
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
+	// J42: the mate shows on the HUD, follows the wolf as it walks, and is saved with the game and loaded back.
+	[Fact]
+	public void TheMateFollowsShowsOnTheHudAndIsSavedWithTheGame()
+	{
+		WolfWalker wolf = NewGame();
+		GameObject mate = WinAMate(wolf);
+		Assert.True(GameObject.Find("wolfMateStatus").activeInHierarchy);
+		Engine.HoldAxis("Vertical", 1f, 900);
+		Engine.Frames(1200);
+		Assert.True(Vector3.Distance(mate.transform.position, wolf.transform.position) < 20f, Vector3.Distance(mate.transform.position, wolf.transform.position) + " " + mate.GetComponent<MateFSM>().CurrentState());
+
+		Engine.HoldKey("Options", 1);
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Save Game"));
+		Engine.Frames(2);
+		Engine.Type("With my mate");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Save"));
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Main Menu"));
+		Engine.Frames(200);
+		Assert.True(Engine.Click("Single Player"));
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Load Saved Game"));
+		Engine.Frames(2);
+		Assert.True(Engine.Click("With my mate"));
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Load"));
+		Engine.Frames(300);
+		Assert.NotNull(WolfWalker.singleton.mate);
+		Assert.Equal("Silvermoonl", WolfWalker.singleton.mate.GetComponent<Physiology>().ProperName);
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
 }
