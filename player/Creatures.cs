@@ -197,6 +197,7 @@ public static partial class Program
 		new object[] { "*", typeof(IdleState), "maxDuration", 5f },
 		new object[] { "*", typeof(EscapeState), "speed", 12f },
 		new object[] { "Hare", typeof(EscapeState), "speed", 8f },
+		new object[] { "Elk", typeof(EscapeState), "speed", 8f },
 		new object[] { "*", typeof(EscapeState), "disappearDistance", 150f },
 		new object[] { "*", typeof(RegroupState), "arrivedDistance", 10f },
 		new object[] { "*", typeof(LeaveWaterBodyState), "duration", 3f },
@@ -262,12 +263,13 @@ public static partial class Program
 		new object[] { "*", typeof(PatrolTerritoryState), "maxTimeBetweenGrowls", 6f },
 		new object[] { "*", typeof(PatrolTerritoryState), "steeringParameters", (Func<Component, object>)(s => new SteeringParameters { seekWeight = 1f,
 			separationWeight = 0.5f, avoidObstaclesWeight = 1f }) },
-		// The brains: when each creature runs, stands at bay or comes back.
-		new object[] { "*", typeof(ElkFSM), "startEscapingDistance", 25f },
+		// The brains: when each creature runs, stands at bay or comes back. An elk tired by its flight turns at bay
+		// when the wolf comes near again.
+		new object[] { "*", typeof(ElkFSM), "startEscapingDistance", 18f },
 		new object[] { "*", typeof(ElkFSM), "stopEscapingDistance", 60f },
-		new object[] { "*", typeof(ElkFSM), "startDefenceDistance", 8f },
-		new object[] { "*", typeof(ElkFSM), "stopDefenceDistance", 15f },
-		new object[] { "*", typeof(ElkFSM), "defendEnergyLimit", 20f },
+		new object[] { "*", typeof(ElkFSM), "startDefenceDistance", 20f },
+		new object[] { "*", typeof(ElkFSM), "stopDefenceDistance", 30f },
+		new object[] { "*", typeof(ElkFSM), "defendEnergyLimit", 40f },
 		new object[] { "*", typeof(ElkFSM), "maxDistanceFromHerd", 80f },
 		new object[] { "*", typeof(ElkFSM), "killBonusPoints", 100 },
 		new object[] { "*", typeof(CoyoteFSM), "startEscapingDistanceWithFood", 10f },
