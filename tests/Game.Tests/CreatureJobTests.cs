@@ -66,6 +66,36 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
+	// Eating: a carcass placed before a hurt wolf (as the walkabout or a loaded game places one) gives as much health as
+	// the food it loses; once its food is gone it sinks away and the mission counts one carcass fewer.
+	[Fact]
+	public void EatingACarcassTurnsItsFoodIntoHealthUntilItIsGone()
+	{
+		WolfWalker wolf = NewGame();
+		Physiology phys = wolf.GetComponent<Physiology>();
+		phys.Damage(50f);
+		Engine.Frames(120);
+		int carcasses = MissionFSM.main.NumberOfCarcassesOrPreviewPlumes;
+		MissionFSM.PlaceCarcass(wolf.transform.position + wolf.transform.forward, 30f, 100f, false, false, false);
+		Engine.Frames(2);
+		Carcass carcass = Object.FindObjectOfType<Carcass>();
+		Assert.Equal(carcasses + 1, MissionFSM.main.NumberOfCarcassesOrPreviewPlumes);
+		Assert.Equal(carcass.GetComponent<ActionZone>(), Cursor3D.singleton.activeActionZone);
+
+		float health = phys.health;
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(60);
+		Assert.Equal(30f - carcass.foodPoints, phys.health - health, 1);
+		Engine.Frames(240);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(60);
+		Assert.Equal(0f, carcass.foodPoints);
+		Engine.Frames(600);
+		Assert.True(carcass == null);
+		Assert.Equal(carcasses, MissionFSM.main.NumberOfCarcassesOrPreviewPlumes);
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
 	// J37: every two minutes the walkabout may bring an encounter ahead of the wolf; one comes within ten.
 	[Fact]
 	public void AnEncounterAppearsWithinTheWalkaboutsTimer()
