@@ -17,7 +17,7 @@ public static class Program
 		new[] { "Main Camera", "Camera", "AudioListener" },
 		new[] { "Theme-Music", "AudioSource", "MusicStateBase", "TitleSceneMusicEnforcer" },
 		new[] { "Logo", "AudioSource", "Splash", "MultiplayerWindow", "StartMultiplayerWindow", "JoinMultiplayerWindow" },
-		new[] { "Wolf Customization Window", "CustomizeWolfWindow" },
+		new[] { "Wolf Customization Window", "AudioSource", "CustomizeWolfWindow" },
 		new[] { "Wolf Customization Window/Wolf Preview", "AudioSource", "WolfPelts", "WolfPreview" },
 		new[] { "Wolf Customization Window/Wolf Preview/Wolf Body", "Animation" },
 		new[] { "rules", "RulesGUI" },
@@ -28,7 +28,7 @@ public static class Program
 		new[] { "CombuManager", "AudioSource", "CombuManager", "CombuAccountRoot", "CombuAccountInfo", "CombuLoginAndRegister", "CombuFriendsList",
 			"CombuMessages", "CombuPacks", "CombuNews", "CombuFileSynchronization", "AchievementManager" },
 		new[] { "CombuManager/Shop", "IAPScreen", "BuyScreen" },
-		new[] { "CombuManager/AgeCheq", "AgeCheqScreens" },
+		new[] { "CombuManager/AgeCheq", "AudioSource", "AgeCheqScreens" },
 		new[] { "More Games", "MoreGamesScreen" },
 		new[] { "NetworkController", "PhotonView", "NetworkController" },
 	};
@@ -42,7 +42,8 @@ public static class Program
 
 	// Where the objects made for a script's fields go: under the panel named last before them in the script's
 	// field order; a panel that is not a field of the script holds them from the first field on. A path puts a
-	// panel under an object made before it. Without a panel they go on the script's own object.
+	// panel under an object made before it; a dialog `path:field` holds them up to that field, and those after it go
+	// back to the dialog's parent. Without a panel they go on the script's own object.
 	static readonly string[][] Panels =
 	{
 		new[] { "AveragedFPS", "fpsDisplayRoot" },
@@ -51,21 +52,33 @@ public static class Program
 		new[] { "BuyScreen", "rootPanel" },
 		new[] { "MoreGamesScreen", "rootPanel" },
 		new[] { "AgeCheqScreens", "ageCheqRoot", "ageCheqRoot/ageInputScreen", "ageCheqRoot/under13Screen", "ageCheqRoot/emailSentDialog",
-			"ageCheqRoot/enterPinScreen", "ageCheqRoot/waitingForParentScreen", "ageCheqRoot/pinNotRecognizedScreen" },
+			"ageCheqRoot/enterPinScreen", "ageCheqRoot/waitingForParentScreen", "ageCheqRoot/pinNotRecognizedScreen:pinNotRecognizedSubmitButton" },
 		new[] { "CombuAccountRoot", "accountGUIRoot", "noInternetErrorDialog", "connectionErrorDialog", "steamErrorDialog", "unknownErrorDialog" },
-		new[] { "CombuAccountInfo", "accountGUIRoot/accountScreen" },
+		new[] { "CombuAccountInfo", "accountGUIRoot/accountScreen", "accountScreen/passwordConfirmationDialog:passwordConfirmationCloseButton" },
 		new[] { "CombuLoginAndRegister", "loginScreen", "registerScreen", "registerScreen/keyPanel", "registerScreen/registerSteamPanel",
 			"registerScreen/registerBottomPanelStandalone", "registerScreen/registerBottomPanelMobile", "alreadyRegisteredPanel",
 			"registrationCompletedScreen", "registrationFailedScreen", "manualActivationScreen", "recoverPasswordScreen",
 			"recoverPasswordScreen/recoverRequestSection", "recoverPasswordScreen/recoverConfirmationSection", "resetPasswordScreen",
-			"fullVersionNeeded", "whereIsKeyDialog" },
+			"fullVersionNeeded", "whereIsKeyDialog:whereIsKeyCloseButton" },
 		new[] { "CombuFriendsList", "accountGUIRoot", "friendRequestRoot", "friendRequestRoot/friendRequestConfirmation",
-			"friendRequestRoot/friendRequestNotFound", "friendRequestRoot/friendRequestDialog", "accountGUIRoot/messageDialog" },
-		new[] { "CombuMessages", "accountGUIRoot" },
-		new[] { "CombuPacks", "accountGUIRoot/dialogRoot" },
+			"friendRequestRoot/friendRequestNotFound", "friendRequestRoot/friendRequestDialog", "accountGUIRoot/messageDialog:sendMessageButton" },
+		new[] { "CombuMessages", "accountGUIRoot", "accountGUIRoot/blockDialog:blockNoButton", "accountGUIRoot/recipientSelfDialog:recipientSelfCloseButton",
+			"accountGUIRoot/recipientNotFoundDialog:recipientNotFoundCloseButton" },
+		new[] { "CombuPacks", "accountGUIRoot/dialogRoot", "dialogRoot/createPackDialog:createPackBackButton",
+			"dialogRoot/packCreatedDialog:packCreatedManageButton", "dialogRoot/packJoinedDialog:joinedPackViewButton", "dialogRoot/managePackDialog",
+			"managePackDialog/memberAddedDialog:memberAddedCloseButton", "managePackDialog/memberNotFoundDialog:memberNotFoundCloseButton",
+			"managePackDialog/memberRemovedDialog:memberRemovedCloseButton", "dialogRoot/viewPackDialog:viewCloseButton" },
 		new[] { "CombuNews", "accountGUIRoot/newsRoot" },
 		new[] { "CombuFileSynchronization", "dialogRoot", "synchingAlert" },
 		new[] { "AchievementManager", "accountGUIRoot", "achievementAlert" },
+	};
+
+	// The toggles that a script uses as one choice: script, its toggle fields. They share a group on the first one's
+	// parent, and the first is on (a tab switcher's own tab shows its screen alone).
+	static readonly string[][] OneChoice =
+	{
+		new[] { "uGUITabSwitcher", "toggles" },
+		new[] { "CombuMessages", "receivedToggle", "sentToggle" },
 	};
 
 	// Marks a field that the scene leaves empty.
@@ -104,8 +117,20 @@ public static class Program
 			new object[] { typeof(CombuLoginAndRegister), "steamApiUrl", services + "/steam" },
 			new object[] { typeof(CombuLoginAndRegister), "alreadyRegisteredText.text", "[username]" },
 			new object[] { typeof(CombuMessages), "timeCheckUrl", ServerTimeUrl() },
-			// Logging out goes back to the title, closing the account screens.
-			new object[] { typeof(CombuAccountInfo), "toCloseOnLogout", (Func<Component, object>)(s => new[] { s.GetComponent<CombuAccountRoot>().accountGUIRoot }) },
+			// The accounts' polls and alerts, in seconds.
+			new object[] { typeof(CombuFriendsList), "timeBetweenPolls", 5f },
+			new object[] { typeof(CombuFriendsList), "timeBetweenPollsDuringPlay", 20f },
+			new object[] { typeof(CombuMessages), "timeBetweenPolls", 5f },
+			new object[] { typeof(CombuMessages), "timeBetweenPollsDuringPlay", 20f },
+			new object[] { typeof(CombuMessages), "newMessageAlertDuration", 3f },
+			new object[] { typeof(CombuNews), "timeBetweenPolls", 30f },
+			new object[] { typeof(CombuPacks), "timeBetweenPolls", 5f },
+			new object[] { typeof(MultiplayerWindow), "headingText", "Multiplayer" },
+			new object[] { typeof(MultiplayerWindow), "descriptionText", "Play with other players online: start a game of your own or join one." },
+			new object[] { typeof(MultiplayerWindow), "openGameDescriptionText", "Anyone online can join a public game." },
+			new object[] { typeof(MultiplayerWindow), "privateGameDescriptionText", "Only players who know its password can join a private game." },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportAreYouSure", "Report this game as abusive?" },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSent", "Thank you. Your report was sent." },
 			new object[] { typeof(CombuFriendsList), "tabSwitcher", (Func<Component, object>)(s => s.GetComponent<CombuAccountRoot>().tabSwitcher) },
 			new object[] { typeof(CombuPacks), "tabSwitcher", (Func<Component, object>)(s => s.GetComponent<CombuAccountRoot>().tabSwitcher) },
 			new object[] { typeof(CombuPacks), "packJoinedReadout.text", "[packname] [packleader]" },
@@ -239,6 +264,8 @@ public static class Program
 		{
 			Fill(script, script.gameObject, !prefabScripts.Contains(script));
 		}
+		// Logging out goes back to the title, closing the account screens and the age check (filled after them).
+		made["CombuManager"].GetComponent<CombuAccountInfo>().toCloseOnLogout = new[] { made["accountGUIRoot"], made["ageCheqRoot"] };
 	}
 
 	static List<Component> MakeObjects(string[][] table)
@@ -262,7 +289,9 @@ public static class Program
 	static void Fill(Component script, GameObject home, bool rules)
 	{
 		Type type = script.GetType();
-		string[] panels = Panels.Where(p => p[0] == type.Name).SelectMany(p => p.Skip(1)).ToArray();
+		string[] entries = Panels.Where(p => p[0] == type.Name).SelectMany(p => p.Skip(1)).ToArray();
+		string[] panels = entries.Select(p => p.Split(':')[0]).ToArray();
+		string[] ends = entries.Where(p => p.Contains(":")).Select(p => p.Split(':')[1]).ToArray();
 		GameObject container = home;
 		foreach (string panel in panels.Where(p => type.GetField(Last(p)) == null))
 		{
@@ -301,6 +330,18 @@ public static class Program
 					target.GetType().GetProperty(member).SetValue(target, sub[2]);
 				}
 			}
+			if (ends.Contains(f.Name))
+			{
+				container = container.transform.parent.gameObject;
+			}
+		}
+		foreach (string[] choice in OneChoice.Where(c => c[0] == type.Name))
+		{
+			Toggle[] toggles = choice.Skip(1).Select(n => type.GetField(n).GetValue(script)).SelectMany(v => v as Toggle[] ?? new[] { (Toggle)v }).ToArray();
+			ToggleGroup group = toggles[0].transform.parent.gameObject.AddComponent<ToggleGroup>();
+			Array.ForEach(toggles, t => t.group = group);
+			toggles[0].isOn = true;
+			(script as uGUITabSwitcher)?.Reset();
 		}
 	}
 

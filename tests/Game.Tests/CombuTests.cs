@@ -88,8 +88,11 @@ public class CombuTests : EngineTest
 		LogIn("Sky", "Sky-secret");
 		Assert.True(friends.friendRequestDialog.activeSelf);
 		Assert.Equal("Luna", friends.friendRequestNameReadout.text);
+		// The player reads the request for a frame and accepts it for good: the polls that follow do not ask again.
+		Engine.Frame();
 		Assert.True(Engine.Click("acceptFriendButton"));
-		Engine.Frames(10);
+		Engine.Frames(400);
+		Assert.False(friends.friendRequestDialog.activeSelf);
 		Assert.Contains(Object.FindObjectsOfType<FriendsListEntry>(), entry => entry.nameReadout.text == "Luna");
 		Assert.Empty(Engine.Exceptions);
 	}
