@@ -266,6 +266,11 @@ public static class Program
 		}
 		// Logging out goes back to the title, closing the account screens and the age check (filled after them).
 		made["CombuManager"].GetComponent<CombuAccountInfo>().toCloseOnLogout = new[] { made["accountGUIRoot"], made["ageCheqRoot"] };
+		// The account server defines the achievements that the title lists.
+		for (int i = 1; i <= achievements; i++)
+		{
+			Combu.CombuServer.DefineAchievement(i.ToString(CultureInfo.InvariantCulture), "Achievement " + i, "");
+		}
 	}
 
 	static List<Component> MakeObjects(string[][] table)

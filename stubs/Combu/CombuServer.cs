@@ -94,7 +94,7 @@ namespace Combu
 		public List<ProgressRecord> progress = new List<ProgressRecord>();
 	}
 
-	internal static class CombuServer
+	public static class CombuServer
 	{
 		internal const string NotAuthenticated = "User is not authenticated";
 		internal const string CredentialsInvalid = "Credentials are invalid";
@@ -874,6 +874,16 @@ namespace Combu
 		}
 
 		// ---- Achievements ----
+
+		// Defines an achievement, as the server's keeper does, unless the server has it already.
+		public static void DefineAchievement(string id, string title, string description)
+		{
+			if (!Data.achievements.Any(a => a.id == id))
+			{
+				Data.achievements.Add(new AchievementRecord { id = id, title = title, description = description });
+				Save();
+			}
+		}
 
 		// The achievements that the server defines, with this user's progress.
 		internal static List<KeyValuePair<AchievementRecord, double>> Achievements(long sessionId)

@@ -92,31 +92,26 @@ public class StoreTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// A Steam build (its scene carries a SteamManager): the account server defines the scene's achievements and
-	// knows the player by steam id, and the Steam link service (a file here) finds that account. Logged in through
+	// A Steam build (its scene carries a SteamManager): the account server knows the player by steam id and defines
+	// the scene's achievements, and the Steam link service (a file here) finds that account. Logged in through
 	// Steam, the player earns an achievement in a game level, and the achievement manager copies it to Steam.
 	[Fact]
 	public void SteamBuildCopiesAnEarnedAchievementToSteam()
 	{
+		var server = new
+		{
+			lastId = 1,
+			users = new[] { new { id = 1, userName = "Grey", email = "grey@example.org",
+				platforms = new Dictionary<string, string> { { "Steam", SteamUser.GetSteamID().ToString() } } } },
+		};
+		Directory.CreateDirectory(Path.Combine(Engine.DataDirectory, "Combu"));
+		File.WriteAllText(Path.Combine(Engine.DataDirectory, "Combu", "server.json"), JsonSerializer.Serialize(server));
 		Program.RegisterLevels();
 		Engine.RegisterLevel(1, "Amethyst Mountain", () => new GameObject("GameVariantManager").AddComponent<GameVariantManager>().isSteamVersion = true);
 		Engine.LoadLevelNow(0);
 		Object.FindObjectOfType<GameVariantManager>().isSteamVersion = true;
 		new GameObject("SteamManager").AddComponent<SteamManager>();
 		AchievementManager achievements = Object.FindObjectOfType<AchievementManager>();
-		IEnumerable<string> ids = typeof(AchievementManager).GetFields().Select(f => f.GetValue(achievements))
-			.SelectMany(v => v is Array ? ((Array)v).Cast<object>() : new[] { v })
-			.Where(a => a != null && a.GetType().GetField("achievementId") != null)
-			.Select(a => (string)a.GetType().GetField("achievementId").GetValue(a));
-		var server = new
-		{
-			lastId = 1,
-			users = new[] { new { id = 1, userName = "Grey", email = "grey@example.org",
-				platforms = new Dictionary<string, string> { { "Steam", SteamUser.GetSteamID().ToString() } } } },
-			achievements = ids.Select(id => new { id, title = "Achievement " + id, description = "" }),
-		};
-		Directory.CreateDirectory(Path.Combine(Engine.DataDirectory, "Combu"));
-		File.WriteAllText(Path.Combine(Engine.DataDirectory, "Combu", "server.json"), JsonSerializer.Serialize(server));
 		string link = Path.Combine(Folder, "steam-link");
 		File.WriteAllText(link, "{\"error\": 0, \"match_found\": true}");
 		CombuLoginAndRegister login = Object.FindObjectOfType<CombuLoginAndRegister>();
