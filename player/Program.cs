@@ -216,6 +216,12 @@ public static class Program
 			case "type":
 				Engine.Type(rest);
 				break;
+			case "slider":
+				if (!Engine.Slide(rest))
+				{
+					Console.WriteLine("No slider after " + rest);
+				}
+				break;
 			case "key":
 				string[] key = rest.Split(' ');
 				Engine.HoldKey(key[0], int.Parse(key[1]));

@@ -1,14 +1,18 @@
 // Stand-in for UnityEngine.GUI: the immediate-mode controls record themselves on the frame's screen; a button reports
-// a click, and a text field takes text, only when the start program's `click` and `type` commands say so.
+// a click, a text field takes text and a slider a value only when the start program's `click`, `type` and `slider`
+// commands say so.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
-	// One control drawn in an OnGUI pass: its kind, its text, its entries (toolbars and grids) and its window's title.
+	// One control drawn in an OnGUI pass: its kind, its text, a toggle's state, its entries (toolbars and grids) and
+	// its window's title.
 	internal sealed class GUIControl
 	{
 		public string kind;
 		public string text;
+		public string state;
 		public string[] entries;
 		public string window;
 		public string name;
@@ -28,9 +32,12 @@ namespace UnityEngine
 		// The controls of the pass under way, and those of the last whole pass.
 		internal static List<GUIControl> drawn = new List<GUIControl>();
 		internal static List<GUIControl> lastDrawn = new List<GUIControl>();
-		// The texts that the clicks of this pass name, and the text that the next text field takes.
-		internal static List<string> pendingClicks = new List<string>();
+		// The clicks of this frame (a text and which of the controls with that text, from 1), the text that the next
+		// text field takes, and the text after which the first slider drawn takes a value in this frame.
+		internal static List<KeyValuePair<string, int>> pendingClicks = new List<KeyValuePair<string, int>>();
 		internal static string pendingText;
+		internal static string pendingSlider;
+		internal static float pendingSliderValue;
 
 		public static GUISkin skin
 		{
@@ -58,6 +65,7 @@ namespace UnityEngine
 			lastDrawn = new List<GUIControl>();
 			pendingClicks.Clear();
 			pendingText = null;
+			pendingSlider = null;
 			focusedControl = null;
 			BeginPass();
 		}
@@ -93,10 +101,21 @@ namespace UnityEngine
 			return image == null ? "" : image.name;
 		}
 
+		internal static bool IsClickable(GUIControl c)
+		{
+			return c.kind == "Button" || c.kind == "Toggle" || c.kind == "Toolbar" || c.kind == "SelectionGrid";
+		}
+
+		// Which of the clickable controls with this text (or entry) drawn so far in the pass this one is, from 1.
+		static KeyValuePair<string, int> Ordinal(GUIControl c, string text)
+		{
+			return new KeyValuePair<string, int>(text, drawn.TakeWhile(d => d != c).Count(d => IsClickable(d) && (d.text == text || d.entries.Contains(text))) + 1);
+		}
+
 		// Whether a click of this pass names this control; each click is reported once.
 		internal static bool Clicked(GUIControl c)
 		{
-			if (!c.enabled || !pendingClicks.Remove(c.text))
+			if (!c.enabled || !pendingClicks.Remove(Ordinal(c, c.text)))
 			{
 				return false;
 			}
@@ -109,13 +128,38 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < c.entries.Length && c.enabled; i++)
 			{
-				if (pendingClicks.Remove(c.entries[i]))
+				if (pendingClicks.Remove(Ordinal(c, c.entries[i])))
 				{
 					changed = true;
 					return i;
 				}
 			}
 			return selected;
+		}
+
+		// Whether the control at this place of a pass is the first slider drawn after a control with this text.
+		internal static bool FollowsText(List<GUIControl> pass, int index, string text)
+		{
+			for (int i = index - 1; i >= 0 && !pass[i].kind.EndsWith("Slider"); i--)
+			{
+				if (pass[i].text == text)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// A slider returns the value that a `slider` command gave it, once, kept between its ends; else its value.
+		internal static float SliderInput(GUIControl c, float value, float start, float end)
+		{
+			if (pendingSlider == null || !c.enabled || !FollowsText(drawn, drawn.Count - 1, pendingSlider))
+			{
+				return value;
+			}
+			pendingSlider = null;
+			changed = true;
+			return Mathf.Clamp(pendingSliderValue, Mathf.Min(start, end), Mathf.Max(start, end));
 		}
 
 		// A text field returns the text that a `type` command gave, once; else what it holds. A named field that is not

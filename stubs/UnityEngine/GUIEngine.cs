@@ -1,15 +1,17 @@
-// The engine's part of the GUI stand-in: the frame's OnGUI pass, and what the start program's `screen`, `click` and
-// `type` commands do with the recorded IMGUI screen and the live uGUI controls.
+// The engine's part of the GUI stand-in: the frame's OnGUI pass, and what the start program's `screen`, `click`,
+// `type` and `slider` commands do with the recorded IMGUI screen and the live uGUI controls.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine.UI;
 
 namespace UnityEngine
 {
 	public static partial class Engine
 	{
-		static readonly List<string> armedClicks = new List<string>();
+		static readonly List<KeyValuePair<string, int>> armedClicks = new List<KeyValuePair<string, int>>();
 
 		static partial void ResetGUI()
 		{
@@ -36,24 +38,29 @@ namespace UnityEngine
 				GUI.EndPass();
 			}
 			GUI.pendingClicks.Clear();
+			GUI.pendingSlider = null;
 		}
 
 		// `click TEXT`: a control of the last IMGUI pass with that text reports a click in the next pass; else the
 		// active, interactable uGUI button or toggle named TEXT (or labelled TEXT by its child Text) is clicked at once,
-		// or an active dropdown's item TEXT is chosen. False when nothing has that text.
+		// or an active dropdown's item TEXT is chosen. `TEXT #N` names the Nth of those with that text, in the order
+		// that `screen` lists them. False when nothing has that text.
 		public static bool Click(string text)
 		{
-			if (GUI.lastDrawn.Any(c => IsClickable(c) && (c.text == text || c.entries.Contains(text))))
+			Match numbered = Regex.Match(text, @"^(.*) #([0-9]+)$");
+			int nth = numbered.Success ? int.Parse(numbered.Groups[2].Value) : 1;
+			text = numbered.Success ? numbered.Groups[1].Value : text;
+			if (GUI.lastDrawn.Count(c => GUI.IsClickable(c) && (c.text == text || c.entries.Contains(text))) >= nth)
 			{
-				armedClicks.Add(text);
+				armedClicks.Add(new KeyValuePair<string, int>(text, nth));
 				return true;
 			}
 			Selectable target = FindObjects(typeof(Selectable)).Cast<Selectable>()
-				.FirstOrDefault(s => (s is Button || s is Toggle) && s.enabled && s.interactable && (s.name == text || Label(s) == text));
+				.Where(s => (s is Button || s is Toggle) && s.enabled && s.interactable && (s.name == text || Label(s) == text)).Skip(nth - 1).FirstOrDefault();
 			if (target == null)
 			{
 				// An item of an open dropdown is chosen by its text.
-				uGUI_Popup popup = FindObjects(typeof(uGUI_Popup)).Cast<uGUI_Popup>().FirstOrDefault(p => p.allItems.Contains(text));
+				uGUI_Popup popup = FindObjects(typeof(uGUI_Popup)).Cast<uGUI_Popup>().Where(p => p.allItems.Contains(text)).Skip(nth - 1).FirstOrDefault();
 				if (popup != null)
 				{
 					popup.SelectItem(popup.allItems.IndexOf(text));
@@ -81,9 +88,25 @@ namespace UnityEngine
 			return true;
 		}
 
-		static bool IsClickable(GUIControl c)
+		// `slider TEXT VALUE`: the first IMGUI slider of the last pass drawn after a control with that text (its label)
+		// takes VALUE in the next pass. False when there is none.
+		public static bool Slide(string text)
 		{
-			return c.kind == "Button" || c.kind == "Toggle" || c.kind == "Toolbar" || c.kind == "SelectionGrid";
+			int space = text.LastIndexOf(' ');
+			float value;
+			if (space < 0 || !float.TryParse(text.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			{
+				return false;
+			}
+			text = text.Substring(0, space);
+			List<GUIControl> pass = GUI.lastDrawn;
+			if (!Enumerable.Range(0, pass.Count).Any(i => pass[i].kind.EndsWith("Slider") && GUI.FollowsText(pass, i, text)))
+			{
+				return false;
+			}
+			GUI.pendingSlider = text;
+			GUI.pendingSliderValue = value;
+			return true;
 		}
 
 		static string Label(Component c)
@@ -108,13 +131,19 @@ namespace UnityEngine
 			}
 		}
 
-		// `screen`: the controls of the last IMGUI pass in drawing order, then the active uGUI controls and texts.
+		// `screen`: the level loaded, the controls of the last IMGUI pass in drawing order, then the active objects
+		// that scripts show and hide (alerts, dialogs, screens) that hold no control, the active uGUI controls and texts.
 		public static List<string> ScreenLines()
 		{
-			List<string> lines = new List<string>();
+			List<string> lines = new List<string> { "Level: " + Application.loadedLevel + " " + Application.loadedLevelName };
 			foreach (GUIControl c in GUI.lastDrawn)
 			{
-				lines.Add(c.kind + ": " + OneLine(c.text) + (c.window == null ? "" : " [" + c.window + "]") + (c.enabled ? "" : " (disabled)"));
+				lines.Add(c.kind + ": " + OneLine(c.text) + (c.window == null ? "" : " [" + c.window + "]") + (c.state == null ? "" : " " + c.state)
+					+ (c.enabled ? "" : " (disabled)"));
+			}
+			foreach (GameObject go in LiveObjects().Where(g => g.switched && g.activeInHierarchy && !g.GetComponent<Selectable>() && !g.GetComponent<Text>()))
+			{
+				lines.Add("uGUI Shown: " + go.name);
 			}
 			Behaviour[] live = FindObjects(typeof(Behaviour)).Cast<Behaviour>().Where(b => b.enabled).ToArray();
 			foreach (Button b in live.OfType<Button>())

@@ -289,7 +289,9 @@ namespace UnityEngine
 
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUI.Clicked(Draw("Toggle", text, style, options)) ? !value : value;
+			GUIControl c = Draw("Toggle", text, style, options);
+			c.state = value ? "on" : "off";
+			return GUI.Clicked(c) ? !value : value;
 		}
 
 		public static bool Toggle(bool value, Texture image, GUIStyle style, params GUILayoutOption[] options)
@@ -324,8 +326,7 @@ namespace UnityEngine
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
 		{
-			Draw("HorizontalSlider", value.ToString(CultureInfo.InvariantCulture), null, options);
-			return value;
+			return GUI.SliderInput(Draw("HorizontalSlider", value.ToString(CultureInfo.InvariantCulture), null, options), value, leftValue, rightValue);
 		}
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options)
@@ -335,8 +336,7 @@ namespace UnityEngine
 
 		public static float VerticalSlider(float value, float topValue, float bottomValue, params GUILayoutOption[] options)
 		{
-			Draw("VerticalSlider", value.ToString(CultureInfo.InvariantCulture), null, options);
-			return value;
+			return GUI.SliderInput(Draw("VerticalSlider", value.ToString(CultureInfo.InvariantCulture), null, options), value, topValue, bottomValue);
 		}
 	}
 }

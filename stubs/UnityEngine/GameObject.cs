@@ -9,6 +9,8 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfFlag = true;
+		// Shown or hidden since it was made, as an alert, dialog or screen is.
+		internal bool switched;
 		internal bool inScene;
 		internal bool dontDestroyOnLoad;
 		string m_tag = "Untagged";
@@ -99,6 +101,7 @@ namespace UnityEngine
 			}
 			var before = Engine.ActiveStates(this);
 			activeSelfFlag = value;
+			switched = true;
 			Engine.ApplyActivation(before);
 		}
 
