@@ -117,6 +117,9 @@ public static class Program
 			new object[] { typeof(CombuLoginAndRegister), "steamApiUrl", services + "/steam" },
 			new object[] { typeof(CombuLoginAndRegister), "alreadyRegisteredText.text", "[username]" },
 			new object[] { typeof(CombuMessages), "timeCheckUrl", ServerTimeUrl() },
+			// A field that the account screens refuse turns red.
+			new object[] { typeof(CombuAccountRoot), "errorInputFieldColors", Colors(new Color(1f, 0.4f, 0.4f)) },
+			new object[] { typeof(CombuAccountRoot), "normalInputFieldColors", Colors(Color.white) },
 			// The accounts' polls and alerts, in seconds.
 			new object[] { typeof(CombuFriendsList), "timeBetweenPolls", 5f },
 			new object[] { typeof(CombuFriendsList), "timeBetweenPollsDuringPlay", 20f },
@@ -475,6 +478,11 @@ public static class Program
 	static Texture2D[] Blanks(string name, int count)
 	{
 		return Enumerable.Range(1, count).Select(i => new Texture2D(64, 64) { name = count == 1 ? name : name + " " + i }).ToArray();
+	}
+
+	static ColorBlock Colors(Color color)
+	{
+		return new ColorBlock { normalColor = color, highlightedColor = color, pressedColor = color };
 	}
 
 	static string NextAchievementId()

@@ -160,7 +160,7 @@ namespace UnityEngine
 			}
 			foreach (InputField f in live.OfType<InputField>())
 			{
-				lines.Add("uGUI InputField: " + f.name + " \"" + OneLine(f.text) + "\"");
+				lines.Add("uGUI InputField: " + f.name + " \"" + OneLine(f.text) + "\"" + (f.colors.normalColor == Color.white ? "" : " " + f.colors.normalColor));
 			}
 			foreach (Text t in live.OfType<Text>())
 			{

@@ -68,8 +68,9 @@ public class StoreTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The full version's age check stores the date of birth from its month and year popups and the typed day, then
-	// goes on to the login screen. No frame runs after it opens: its connection check calls an outside host.
+	// The full version's age check refuses a missing day, then stores the date of birth from its month and year
+	// popups and the typed day and goes on to the login screen. No frame runs after it opens: its connection check
+	// calls an outside host.
 	[Fact]
 	public void AgeCheckStoresTheDateOfBirth()
 	{
@@ -77,6 +78,8 @@ public class StoreTests : EngineTest
 		Assert.True(Engine.Click("Log In"));
 		Engine.Frame();
 		AgeCheqScreens ageCheq = Object.FindObjectOfType<AgeCheqScreens>();
+		Assert.True(ageCheq.ageInputScreen.activeInHierarchy);
+		Assert.True(Engine.Click("submitAgeButton"));
 		Assert.True(ageCheq.ageInputScreen.activeInHierarchy);
 
 		string year = ageCheq.yearDropdown.allItems[30];

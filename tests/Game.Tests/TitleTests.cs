@@ -26,6 +26,29 @@ public class TitleTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J3: a new wolf named as a saved one is refused: the window stays, its name field blinking the name made unique.
+	[Fact]
+	public void ANewWolfNamedAsASavedOneIsRefused()
+	{
+		TitleAfterIntro();
+		WolfDataFacade saved = WolfDataFacade.NewWolf(SaveUtil.GetSavePath(SaveGameCategory.WolfData) + "Luna.wolf");
+		saved.stats = new SaveGameFacade.WolfStats();
+		saved.Persist();
+		foreach (string click in new[] { "Single Player", "Amethyst Mountain", "Create New Wolf" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Engine.Type("Luna");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Continue"));
+		Engine.Frames(2);
+		Assert.Contains("TextField:  [Choose Your Wolf]", Engine.ScreenLines());
+		Engine.Frames(80);
+		Assert.Contains("TextField: Luna-2 [Choose Your Wolf]", Engine.ScreenLines());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void MultiplayerIsOnlyALabelWhileLoggedOut()
 	{

@@ -21,7 +21,7 @@ namespace UnityEngine.UI
 			set { m_interactable = value; }
 		}
 
-		public ColorBlock colors { get; set; }
+		public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white };
 	}
 
 	public class Button : Selectable
