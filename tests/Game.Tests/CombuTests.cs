@@ -73,6 +73,25 @@ public class CombuTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J22: a connection lost while the age check is open (as its own check reports it) logs out when its dialog
+	// closes, and the title comes back with no account or age screen left open.
+	[Fact]
+	public void ALostConnectionLogsOutAndClosesTheAgeCheck()
+	{
+		Title();
+		Assert.True(Engine.Click("Log In"));
+		Engine.Frame();
+		CombuAccountRoot account = Object.FindObjectOfType<CombuAccountRoot>();
+		GameObject ageCheq = Object.FindObjectOfType<AgeCheqScreens>().ageCheqRoot;
+		Assert.True(ageCheq.activeSelf);
+		account.HandleGenericError("Error checking internet connection: ", "couldn't connect to host", true);
+		Assert.True(Eventually(() => !account.connectionErrorDialog.activeSelf));
+		Engine.Frames(5);
+		Assert.False(ageCheq.activeSelf || account.IsOpen());
+		Assert.Contains("Button: Log In", Engine.ScreenLines());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void AFriendRequestAcceptedPutsTheSenderInTheFriendsList()
 	{
