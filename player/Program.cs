@@ -128,6 +128,7 @@ public static class Program
 			new object[] { typeof(CombuMessages), "newMessageAlertDuration", 3f },
 			new object[] { typeof(CombuNews), "timeBetweenPolls", 30f },
 			new object[] { typeof(CombuPacks), "timeBetweenPolls", 5f },
+			// The texts that the multiplayer windows draw.
 			new object[] { typeof(MultiplayerWindow), "headingText", "Multiplayer" },
 			new object[] { typeof(MultiplayerWindow), "descriptionText", "Play with other players online: start a game of your own or join one." },
 			new object[] { typeof(MultiplayerWindow), "openGameDescriptionText", "Anyone online can join a public game." },
