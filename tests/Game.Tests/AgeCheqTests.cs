@@ -8,7 +8,8 @@ public class AgeCheqTests : EngineTest
 {
 	// A player under 13 sends the parent's e-mail through the mail server, then types an unknown PIN, which is not
 	// recognized, and the PIN that the parent authorised, which opens the login screen. No frame runs while a
-	// connection check of the age check or the login would call its fixed outside host: they are stopped.
+	// connection check of the age check or the login would call the web services, which this test does not start:
+	// they are stopped.
 	[Fact]
 	public void UnderThirteenMailsTheParentAndAnAuthorisedPinOpensTheLogin()
 	{
