@@ -70,7 +70,7 @@ public class StoreTests : EngineTest
 
 	// The full version's age check refuses a missing day, then stores the date of birth from its month and year
 	// popups and the typed day and goes on to the login screen. No frame runs after it opens: its connection check
-	// calls an outside host.
+	// finds no services here.
 	[Fact]
 	public void AgeCheckStoresTheDateOfBirth()
 	{
