@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,20 @@ public class TitleTests : EngineTest
 		Engine.Frames(80);
 		Assert.Contains("TextField: Luna-2 [Choose Your Wolf]", Engine.ScreenLines());
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Leaving the title while it downloads the more-games list ends the download with the title's objects.
+	[Fact]
+	public void LeavingTheTitleEndsItsMoreGamesDownload()
+	{
+		using (GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086"))
+		{
+			TitleAfterIntro();
+			NetworkController.main.IgnoreNextLoadedLevel();
+			Application.LoadLevel(1);
+			Engine.Frames(300);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 
 	[Fact]
