@@ -48,7 +48,8 @@ public class StoreTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The shop of that build shows nothing bought; billing fails a purchase from its buy button, and it stays so.
+	// The shop of that build opens on its first tab, one tab at a time, and shows nothing bought; billing fails a
+	// purchase from its buy button, and it stays so.
 	[Fact]
 	public void ShopShowsNothingBoughtAndItsPurchaseFails()
 	{
@@ -58,6 +59,9 @@ public class StoreTests : EngineTest
 		After("Shop");
 		IAPScreen shop = Object.FindObjectOfType<IAPScreen>();
 		Assert.True(shop.rootPanel.activeSelf);
+		Assert.True(shop.tabSwitcher.toggles[0].isOn && !shop.tabSwitcher.screens[1].activeSelf);
+		Assert.True(Engine.Click("toggles 1"));
+		Assert.False(shop.tabSwitcher.toggles[0].isOn || shop.tabSwitcher.screens[0].activeSelf);
 
 		Assert.True(Engine.Click("buyFullGameButton"));
 		Assert.Equal(IAPScreen.fullGameID, failed.PurchasedItem.Id);
