@@ -203,6 +203,9 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "wolfGhost", made["Wolf"] },
 			new object[] { typeof(NetworkController), "wolfMate", made["Wolf Mate"] },
 			new object[] { typeof(NetworkController), "wolfPup", made["Wolf Pup"].GetComponent<PupFSM>() },
+			// PUN's own send rates, per second.
+			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
+			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
 		};
 	}
