@@ -333,7 +333,7 @@ public static partial class Program
 			Fill(script, script.gameObject, true);
 		}
 		// Logging out goes back to the title, closing the account screens and the age check (filled after them).
-		made["CombuManager"].GetComponent<CombuAccountInfo>().toCloseOnLogout = new[] { made["accountGUIRoot"], made["ageCheqRoot"] };
+		made["CombuManager"].GetComponent<CombuAccountInfo>().toCloseOnLogout = new[] { made["accountGUIRoot"], made["ageCheqRoot"], made["loginScreen"] };
 		// The account server defines the achievements that the title lists.
 		for (int i = 1; i <= achievements; i++)
 		{

@@ -5,8 +5,20 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class CombuTests : EngineTest
+public class CombuTests : EngineTest, IDisposable
 {
+	// The game's services answer the login screen's connection check.
+	readonly GameServices services = GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086");
+
+	void IDisposable.Dispose()
+	{
+		if (services != null)
+		{
+			services.Dispose();
+		}
+		Dispose();
+	}
+
 	// The title scene as the start program builds it, with accounts registered on the server. The game's list of
 	// saves is read again, from this test's folder.
 	static void Title(params string[] names)
@@ -31,15 +43,10 @@ public class CombuTests : EngineTest
 		return done();
 	}
 
-	// The account screens open as the age check opens them. The login screen checks the internet at the game's
-	// services, which these tests do not start: its connection error logs out when its dialog closes, so the
-	// player waits for that before logging in.
+	// The account screens open as the age check opens them.
 	static void LogIn(string name, string password)
 	{
 		Object.FindObjectOfType<CombuLoginAndRegister>().Open();
-		GameObject connectionError = Object.FindObjectOfType<CombuAccountRoot>().connectionErrorDialog;
-		Eventually(() => connectionError.activeSelf);
-		Eventually(() => !connectionError.activeSelf);
 		Engine.Type("loginUsernameField " + name);
 		Engine.Type("loginPasswordField " + password);
 		Assert.True(Engine.Click("loginButton"));
@@ -73,8 +80,8 @@ public class CombuTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J22: a connection lost while the age check is open (as its own check reports it) logs out when its dialog
-	// closes, and the title comes back with no account or age screen left open.
+	// J22: a connection lost while the age check and the login screen are open (as their own checks report it) logs
+	// out when its dialog closes, and the title comes back with no account or age screen left open.
 	[Fact]
 	public void ALostConnectionLogsOutAndClosesTheAgeCheck()
 	{
@@ -84,10 +91,13 @@ public class CombuTests : EngineTest
 		CombuAccountRoot account = Object.FindObjectOfType<CombuAccountRoot>();
 		GameObject ageCheq = Object.FindObjectOfType<AgeCheqScreens>().ageCheqRoot;
 		Assert.True(ageCheq.activeSelf);
+		GameObject login = Object.FindObjectOfType<CombuLoginAndRegister>().loginScreen;
+		Object.FindObjectOfType<CombuLoginAndRegister>().Open();
+		Assert.True(login.activeSelf);
 		account.HandleGenericError("Error checking internet connection: ", "couldn't connect to host", true);
 		Assert.True(Eventually(() => !account.connectionErrorDialog.activeSelf));
 		Engine.Frames(5);
-		Assert.False(ageCheq.activeSelf || account.IsOpen());
+		Assert.False(ageCheq.activeSelf || account.IsOpen() || login.activeSelf);
 		Assert.Contains("Button: Log In", Engine.ScreenLines());
 		Assert.Empty(Engine.Exceptions);
 	}
