@@ -5,8 +5,20 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class CombuTests : EngineTest
+public class CombuTests : EngineTest, IDisposable
 {
+	// The game's services answer the login screen's connection check.
+	readonly GameServices services = GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086");
+
+	void IDisposable.Dispose()
+	{
+		if (services != null)
+		{
+			services.Dispose();
+		}
+		Dispose();
+	}
+
 	// The title scene as the start program builds it, with accounts registered on the server. The game's list of
 	// saves is read again, from this test's folder.
 	static void Title(params string[] names)
@@ -31,15 +43,10 @@ public class CombuTests : EngineTest
 		return done();
 	}
 
-	// The account screens open as the age check opens them. The login screen checks the internet at the game's
-	// services, which these tests do not start: its connection error logs out when its dialog closes, so the
-	// player waits for that before logging in.
+	// The account screens open as the age check opens them.
 	static void LogIn(string name, string password)
 	{
 		Object.FindObjectOfType<CombuLoginAndRegister>().Open();
-		GameObject connectionError = Object.FindObjectOfType<CombuAccountRoot>().connectionErrorDialog;
-		Eventually(() => connectionError.activeSelf);
-		Eventually(() => !connectionError.activeSelf);
 		Engine.Type("loginUsernameField " + name);
 		Engine.Type("loginPasswordField " + password);
 		Assert.True(Engine.Click("loginButton"));
@@ -73,6 +80,28 @@ public class CombuTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J22: a connection lost while the age check and the login screen are open (as their own checks report it) logs
+	// out when its dialog closes, and the title comes back with no account or age screen left open.
+	[Fact]
+	public void ALostConnectionLogsOutAndClosesTheAgeCheck()
+	{
+		Title();
+		Assert.True(Engine.Click("Log In"));
+		Engine.Frame();
+		CombuAccountRoot account = Object.FindObjectOfType<CombuAccountRoot>();
+		GameObject ageCheq = Object.FindObjectOfType<AgeCheqScreens>().ageCheqRoot;
+		Assert.True(ageCheq.activeSelf);
+		GameObject login = Object.FindObjectOfType<CombuLoginAndRegister>().loginScreen;
+		Object.FindObjectOfType<CombuLoginAndRegister>().Open();
+		Assert.True(login.activeSelf);
+		account.HandleGenericError("Error checking internet connection: ", "couldn't connect to host", true);
+		Assert.True(Eventually(() => !account.connectionErrorDialog.activeSelf));
+		Engine.Frames(5);
+		Assert.False(ageCheq.activeSelf || account.IsOpen() || login.activeSelf);
+		Assert.Contains("Button: Log In", Engine.ScreenLines());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void AFriendRequestAcceptedPutsTheSenderInTheFriendsList()
 	{
@@ -88,8 +117,11 @@ public class CombuTests : EngineTest
 		LogIn("Sky", "Sky-secret");
 		Assert.True(friends.friendRequestDialog.activeSelf);
 		Assert.Equal("Luna", friends.friendRequestNameReadout.text);
+		// The player reads the request for a frame and accepts it for good: the polls that follow do not ask again.
+		Engine.Frame();
 		Assert.True(Engine.Click("acceptFriendButton"));
-		Engine.Frames(10);
+		Engine.Frames(400);
+		Assert.False(friends.friendRequestDialog.activeSelf);
 		Assert.Contains(Object.FindObjectsOfType<FriendsListEntry>(), entry => entry.nameReadout.text == "Luna");
 		Assert.Empty(Engine.Exceptions);
 	}
