@@ -230,6 +230,30 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
+	// J41: threatening a territorial stranger each turn drives it off: it submits and runs, for experience; after the
+	// encounter, the wolf with experience hears that dispersing wolves look for mates.
+	[Fact]
+	public void ThreateningATerritorialStrangerDrivesItOff()
+	{
+		WolfWalker wolf = NewGame();
+		MeetTheStranger(wolf);
+		for (int i = 0; i < 20 && SocialController.IsSocialEncounterOn(); i++)
+		{
+			// The second choice is the threat.
+			string[] buttons = Engine.ScreenLines().Where(l => l.StartsWith("Button: ")).Select(l => l.Substring(8, l.LastIndexOf(" [") - 8)).ToArray();
+			if (buttons.Length > 1)
+			{
+				Engine.Click(buttons[1]);
+			}
+			Engine.Frames(120);
+		}
+		Assert.False(SocialController.IsSocialEncounterOn());
+		Assert.Equal(50, wolf.GetComponent<Physiology>().Experience);
+		Engine.Frames(300);
+		Assert.Contains("Button: OK []", Engine.ScreenLines());
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
 	// J42: the mate shows on the HUD, follows the wolf as it walks, and is saved with the game and loaded back.
 	[Fact]
 	public void TheMateFollowsShowsOnTheHudAndIsSavedWithTheGame()
