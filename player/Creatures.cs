@@ -165,6 +165,7 @@ public static partial class Program
 		new object[] { "*", typeof(Physiology), "deathMessageBroadcaster", (Func<Component, object>)(s => s.gameObject) },
 		new object[] { "*", typeof(Physiology), "carcassObject", (Func<Component, object>)(s => s.transform.Find("Carcass").gameObject) },
 		new object[] { "Elk", typeof(Physiology), "maxHealth", 30f },
+		new object[] { "Elk", typeof(Physiology), "maxEnergy", 50f },
 		new object[] { "Hare", typeof(Physiology), "maxHealth", 10f },
 		new object[] { "Coyote", typeof(Physiology), "maxHealth", 40f },
 		new object[] { "Grizzly", typeof(Physiology), "maxHealth", 100f },

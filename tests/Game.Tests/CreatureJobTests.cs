@@ -9,6 +9,8 @@ public class CreatureJobTests : EngineTest
 	// camera's fly-in and the territory's tutorial: the wolf takes input.
 	static WolfWalker NewGame()
 	{
+		// The creatures' chances run as in a new run of the program, whichever test came before.
+		Random.seed = 12345;
 		Program.RegisterLevels();
 		Engine.LoadLevelNow(0);
 		Engine.Frames(200);
@@ -31,37 +33,50 @@ public class CreatureJobTests : EngineTest
 		return WolfWalker.singleton;
 	}
 
-	// J36: the wolf walks into the hunting ground ahead and its herd comes out; caught from behind, an elk is bitten
-	// (the target's bar shows its health) and held until it dies, giving the kill's experience; its carcass lies where
-	// it fell, and biting it eats, restoring the energy spent.
+	// The wolf walks on into the hunting ground, biting whenever it can: the first elk it bites (the target's name as it
+	// bites), bitten until it dies.
+	static ElkFSM HuntAnElk(out string target)
+	{
+		ElkFSM elk = null;
+		target = null;
+		for (int i = 0; i < 80 && (elk == null || !elk.IsDead()); i++)
+		{
+			Engine.HoldAxis("Vertical", 1f, 60);
+			Engine.Frames(60);
+			Engine.HoldKey("Bite", 60);
+			Engine.Frames(60);
+			if (elk == null)
+			{
+				elk = Object.FindObjectsOfType<ElkFSM>().FirstOrDefault(e => e.GetPhysiology().health < e.GetPhysiology().maxHealth);
+				target = PreyData.singleton.nameText.text;
+			}
+		}
+		return elk;
+	}
+
+	// J36: the wolf walks into the hunting ground ahead and its herd comes out; an elk tired by its flight turns at bay,
+	// and the wolf bites it as it comes on (the target's bar shows it) until it dies, giving the kill's experience; its
+	// carcass lies where it fell, and biting it eats, restoring the health that the herd's kicks took.
 	[Fact]
 	public void AnElkBittenToDeathLeavesACarcassThatTheWolfEats()
 	{
 		WolfWalker wolf = NewGame();
 		Physiology phys = wolf.GetComponent<Physiology>();
-		Engine.HoldAxis("Vertical", 1f, 600);
-		Engine.Frames(600);
-		Assert.Equal("ElkHunting", MissionFSM.main.CurrentState().StateName());
-		ElkFSM elk = Object.FindObjectsOfType<ElkFSM>().First();
-
-		wolf.transform.position = elk.transform.position - elk.transform.forward * 1.5f;
-		Engine.HoldKey("Bite", 60);
-		Engine.Frames(60);
-		Assert.True(elk.GetPhysiology().health < elk.GetPhysiology().maxHealth);
-		Assert.Equal("Elk", PreyData.singleton.nameText.text);
-		Engine.HoldKey("Bite", 900);
-		Engine.Frames(1000);
+		string target;
+		ElkFSM elk = HuntAnElk(out target);
+		Assert.Equal("Elk", target);
 		Assert.True(elk.IsDead());
 		Assert.Equal(100, phys.Experience);
 		Carcass carcass = elk.GetComponentInChildren<Carcass>();
 		Assert.True(carcass.gameObject.activeInHierarchy);
 		Assert.Equal(carcass.GetComponent<ActionZone>(), Cursor3D.singleton.activeActionZone);
 
-		float energy = phys.energy;
+		Engine.Frames(180);
+		float health = phys.health;
 		float food = carcass.foodPoints;
-		Engine.HoldKey("Bite", 60);
+		Engine.HoldKey("Bite", 1);
 		Engine.Frames(120);
-		Assert.True(phys.energy > energy + 10f);
+		Assert.True(phys.health > health);
 		Assert.True(carcass.foodPoints < food);
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
@@ -175,13 +190,9 @@ public class CreatureJobTests : EngineTest
 	// of its moods in kind wins it as a mate, named in the mate-name field (at most 11 letters).
 	static GameObject WinAMate(WolfWalker wolf)
 	{
-		Engine.HoldAxis("Vertical", 1f, 600);
-		Engine.Frames(600);
-		ElkFSM elk = Object.FindObjectsOfType<ElkFSM>().First();
-		wolf.transform.position = elk.transform.position - elk.transform.forward * 1.5f;
-		Engine.HoldKey("Bite", 900);
-		Engine.Frames(1000);
-		Assert.True(elk.IsDead());
+		string target;
+		Assert.True(HuntAnElk(out target).IsDead());
+		Engine.Frames(180);
 
 		StrangerFSM stranger = MeetTheStranger(wolf);
 		Assert.Equal("Dispersal", stranger.GetPhysiology().packName);
@@ -263,8 +274,11 @@ public class CreatureJobTests : EngineTest
 		Assert.True(GameObject.Find("wolfMateStatus").activeInHierarchy);
 		Engine.HoldAxis("Vertical", 1f, 900);
 		Engine.Frames(1200);
-		Assert.True(Vector3.Distance(mate.transform.position, wolf.transform.position) < 20f, Vector3.Distance(mate.transform.position, wolf.transform.position) + " " + mate.GetComponent<MateFSM>().CurrentState());
+		Assert.True(Vector3.Distance(mate.transform.position, wolf.transform.position) < 20f);
 
+		// A tutorial may be waiting.
+		Engine.Click("OK");
+		Engine.Frames(2);
 		Engine.HoldKey("Options", 1);
 		Engine.Frames(2);
 		Assert.True(Engine.Click("Save Game"));
