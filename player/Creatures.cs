@@ -490,7 +490,7 @@ public static partial class Program
 			{
 				PlaceParts(kind[0]);
 			}
-			Shape(made.Where(m => CreatureExtras.Any(e => e[0] == m.Key)).Select(m => m.Value));
+			ShapeCreatureColliders(made.Where(m => CreatureExtras.Any(e => e[0] == m.Key)).Select(m => m.Value));
 		}
 		foreach (string prefab in CreatureKinds.Select(k => k[0]).Concat(CreatureExtras.Select(e => e[0])).Where(p => !p.Contains("/")))
 		{
@@ -506,7 +506,7 @@ public static partial class Program
 		{
 			made[stranger].tag = "SocialWolf";
 		}
-		values.AddRange(Rows(CreatureFields));
+		values.AddRange(CreatureRows(CreatureFields));
 		FillPrefabs(scripts);
 	}
 
@@ -519,9 +519,9 @@ public static partial class Program
 		{
 			made[place.Key].transform.localPosition = place.Key.Contains("/") ? place.Value : Spawns[level] + place.Value;
 		}
-		Shape(CreatureScene.Select(o => made[o[0]]));
+		ShapeCreatureColliders(CreatureScene.Select(o => made[o[0]]));
 		made["Stranger Territory/SocialArena/NPCPos"].transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-		values.InsertRange(0, Rows(CreatureSceneFields));
+		values.InsertRange(0, CreatureRows(CreatureSceneFields));
 		return scripts;
 	}
 
@@ -565,11 +565,11 @@ public static partial class Program
 		capsule.center = new Vector3(0f, length * 0.3f, 0f);
 		made[name].GetComponent<Rigidbody>().isKinematic = true;
 		made[name].layer = LayerMask.NameToLayer("NPCCreatures");
-		Shape(new[] { body.Find("Autopilot Zone").gameObject, body.Find("Carcass").gameObject });
+		ShapeCreatureColliders(new[] { body.Find("Autopilot Zone").gameObject, body.Find("Carcass").gameObject });
 	}
 
 	// Each collider of the objects named in CreatureShapes (by name, or "Pickup" for an encounter) takes its shape.
-	static void Shape(IEnumerable<GameObject> objects)
+	static void ShapeCreatureColliders(IEnumerable<GameObject> objects)
 	{
 		foreach (GameObject go in objects)
 		{
@@ -595,7 +595,7 @@ public static partial class Program
 
 	// The table's rows as the fields' values: a row per script and field, whose value is the row of the object's own
 	// prefab or place (its root's name) or of all ("*"); a prefab's name stands for the prefab.
-	static IEnumerable<object[]> Rows(object[][] table)
+	static IEnumerable<object[]> CreatureRows(object[][] table)
 	{
 		return table.GroupBy(r => Tuple.Create((Type)r[1], (string)r[2])).Select(g => new object[] { g.Key.Item1, g.Key.Item2, (Func<Component, object>)(s =>
 		{

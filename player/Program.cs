@@ -328,7 +328,7 @@ public static partial class Program
 		// The title music plays on into the game levels, where the music machine takes it in.
 		Object.DontDestroyOnLoad(made["Theme-Music"]);
 		values = FieldValues();
-		values.AddRange(Rows(MateFields));
+		values.AddRange(CreatureRows(MateFields));
 		FillPrefabs(prefabScripts);
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>())
 		{
