@@ -97,7 +97,7 @@ public static partial class Program
 	{
 		{ "Elk Hunting Ground", new Vector3(0f, 0f, 100f) },
 		{ "Hare Meadow", new Vector3(0f, 0f, -80f) },
-		{ "Stranger Territory", new Vector3(-100f, 0f, 0f) },
+		{ "Stranger Territory", new Vector3(0f, 0f, 260f) },
 		{ "Stranger Territory/SocialArena/NPCPos", new Vector3(0f, 0f, 4f) },
 		{ "Stranger Territory/SocialArena/CamTarget", new Vector3(0f, 1f, 2f) },
 		{ "Stranger Territory/NPC Exit", new Vector3(0f, 0f, 80f) },
@@ -215,6 +215,7 @@ public static partial class Program
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackAnimationName", "Attack" },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamage", 4f },
 		new object[] { "Grizzly", typeof(GrizzlyDefenceState), "attackDamage", 5f },
+		new object[] { "Elk", typeof(GrizzlyDefenceState), "attackDamage", 2f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackEnergyDrain", 2f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "attackDamageDelay", 0.3f },
 		new object[] { "*", typeof(GrizzlyDefenceState), "minTimeBetweenAttacks", 2f },
