@@ -36,7 +36,7 @@ public static partial class Program
 		new[] { "MissionManager/SocialArena", "SocialController" },
 		new[] { "Options", "OptionsMenu", "QualityMenu", "QuitWindow", "CreditsWindow", "KeyboardLegendWindow", "HelpWindow", "StatsWindow", "AveragedFPS" },
 		new[] { "Wolf Displays", "WolfMeters" },
-		new[] { "wolfMateStatus", "GUITexture", "MateHealthUpdate" },
+		new[] { "wolfMateStatus", "GUITexture" },
 		new[] { "wolfMateStatusBG", "GUITexture" },
 		new[] { "Level Data", "LevelData" },
 		new[] { "Dialogs", "AudioSource", "QuestAlert", "PopupInfo", "InGameGuiHub", "DifficultyDialog", "HelpHint" },
@@ -124,7 +124,7 @@ public static partial class Program
 			new object[] { typeof(TerritoryQuality), "mapMarker", Unset },
 			// The compass shows a landmark for each fixed mission site, with an icon for each kind of site.
 			new object[] { typeof(CompassController), "iconTextures", 6 },
-			new object[] { typeof(Missions), "fixedMissions", (Func<Component, object>)(s => new[] { "Cattle Entry Sphere", "Rendezvous" }
+			new object[] { typeof(Missions), "fixedMissions", (Func<Component, object>)(s => new[] { "Cattle Entry Sphere", "Rendezvous" }.Concat(Episode2Sites)
 				.Where(made.ContainsKey).Select(m => made[m]).ToArray()) },
 			// The steering presets: each walks in its direction, seeks or flees, going round obstacles.
 			new object[] { typeof(BoidDefaults), "playerMoveInDirection.walkInDirectionWeight", 1f },
@@ -186,7 +186,7 @@ public static partial class Program
 				Engine.RegisterResource("Terrains/" + terrain, new GameObject(terrain).AddComponent<Terrain>());
 			}
 		}
-		sceneScripts.AddRange(MakeObjects(level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene));
+		sceneScripts.AddRange(MakeObjects((level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene).Concat(Episode2Scene(level)).ToArray()));
 		made["Main Camera"].tag = "MainCamera";
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
@@ -200,6 +200,7 @@ public static partial class Program
 		// It rains when the weather turns the rain's splashes on.
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
+		BuildEpisode2(level);
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())
 		{
 			Fill(script, script.gameObject, true);

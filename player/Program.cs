@@ -276,6 +276,7 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			prefabScripts = MakeObjects(TitlePrefabs);
+			prefabScripts.AddRange(PupParts());
 		}
 		made["Wolf"].tag = "Player";
 		made["Wolf Mate"].tag = "Mate";

@@ -93,7 +93,13 @@ namespace UnityEngine
 			while (stack.Count > 0)
 			{
 				IEnumerator top = stack.Peek();
-				if (!top.MoveNext())
+				bool more = top.MoveNext();
+				// A routine that stops itself (its object deactivated, say) ends where it is.
+				if (finished)
+				{
+					return;
+				}
+				if (!more)
 				{
 					stack.Pop();
 					continue;

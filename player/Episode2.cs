@@ -1,0 +1,132 @@
+// Episode 2's objects in the game levels: Slough Creek's den sites with their territories, the territory minimap and
+// the mission values; Amethyst Mountain's way to Slough Creek.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Program
+{
+	// Slough Creek's den sites, by the names their saves keep, and where each lies. The last one opens to an
+	// experienced wolf.
+	static readonly string[] DenNames = { "DenMarker-SaddleMeadows", "DenMarker-CreekBank", "DenMarker-Cottonwoods", "DenMarker-GreatCaverns" };
+	static readonly Vector3[] DenPlaces = { new Vector3(900f, 0f, 1180f), new Vector3(1150f, 0f, 1150f), new Vector3(700f, 0f, 950f),
+		new Vector3(1050f, 0f, 700f) };
+
+	// How far a den's territory reaches; its trigger is as wide until the den is chosen.
+	const float TerritoryRadius = 60f;
+
+	// The way to Slough Creek at Amethyst Mountain: a marker and a collider that show while the wolf has a mate.
+	static readonly Vector3 ToSloughCreekPlace = new Vector3(1000f, 0f, 1150f);
+
+	// The sites that the compass shows, with the level's other fixed missions.
+	static IEnumerable<string> Episode2Sites
+	{
+		get { return DenNames.Select(d => "Dens/" + d).Concat(new[] { "To Slough Creek" }); }
+	}
+
+	// The objects of Episode 2 in a level: each den has its trigger, the two markers that bound its territory and its
+	// map marker.
+	static string[][] Episode2Scene(int level)
+	{
+		List<string[]> scene = new List<string[]>
+		{
+			new[] { "Territory/TerritoryMinimapMarker" },
+			new[] { "Territory/TerritoryMinimapMarker/Icon", "MeshRenderer" },
+			new[] { "Territory/Minimap Plane", "MeshRenderer" },
+			new[] { "Territory Wedges", "TerritoryWedges" },
+		};
+		if (level == Loader.amethyst)
+		{
+			scene.Add(new[] { "To Slough Creek", "Rigidbody", "ToSloughCreek" });
+			scene.Add(new[] { "To Slough Creek/MapMarker", "MeshRenderer" });
+			scene.Add(new[] { "To Slough Creek/Collider", "SphereCollider" });
+		}
+		if (level == Loader.slough)
+		{
+			foreach (string den in DenNames)
+			{
+				scene.Add(new[] { "Dens/" + den, "Rigidbody", "DenDescriptor" });
+				scene.Add(new[] { "Dens/" + den + "/Collider", "SphereCollider" });
+				scene.Add(new[] { "Dens/" + den + "/Perimeter 1" });
+				scene.Add(new[] { "Dens/" + den + "/Perimeter 2" });
+				scene.Add(new[] { "Dens/" + den + "/MapMarker", "MeshRenderer" });
+			}
+		}
+		return scene.ToArray();
+	}
+
+	// Places Episode 2's objects and adds their inspector values to the level's.
+	static void BuildEpisode2(int level)
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			Child(made["Territory Wedges"], "Wedge " + (i + 1)).AddComponent<MeshRenderer>();
+		}
+		if (level == Loader.amethyst)
+		{
+			made["To Slough Creek"].transform.position = ToSloughCreekPlace;
+			Trigger(made["To Slough Creek"], 15f);
+		}
+		if (level == Loader.slough)
+		{
+			for (int i = 0; i < DenNames.Length; i++)
+			{
+				GameObject den = made["Dens/" + DenNames[i]];
+				den.transform.position = DenPlaces[i];
+				Trigger(den, TerritoryRadius);
+				// The territory spreads from the first marker's facing round to its back, four wedges of 45 degrees, on
+				// the side that faces the spawn.
+				Vector3 toSpawn = Spawns[level] - DenPlaces[i];
+				den.transform.Find("Perimeter 1").rotation = Quaternion.Euler(0f, Mathf.Atan2(toSpawn.x, toSpawn.z) * Mathf.Rad2Deg - 90f, 0f);
+			}
+		}
+		values.AddRange(new List<object[]>
+		{
+			new object[] { typeof(TerritoryWedges), "wedges", (Func<Component, object>)(s => Enumerable.Range(1, 4).Select(i => made["Territory Wedges"].transform.Find("Wedge " + i).gameObject).ToArray()) },
+			new object[] { typeof(TerritoryQuality), "mapPlane", (Func<Component, object>)(s => made["Territory/Minimap Plane"]) },
+			new object[] { typeof(TerritoryQuality), "mapCamGO", (Func<Component, object>)(s => ((TerritoryQuality)s).mapCam.gameObject) },
+			new object[] { typeof(Den), "nearestStrangerFlockPrefab", Unset },
+			new object[] { typeof(Den), "chooseDenExplanation", (Func<Component, object>)(s => DenExplanation(s.name)) },
+			new object[] { typeof(Den), "unlockableDenSite", (Func<Component, object>)(s => s.name == DenNames[3]) },
+			new object[] { typeof(PupManager), "puppyButtons", 4 },
+			new object[] { typeof(TimeOfDayManager), "dayTimes", (Func<Component, object>)AmbientSounds },
+			new object[] { typeof(FinalJourneyMission), "cattleEntrySphere", (Func<Component, object>)(s => made["Cattle Entry Sphere"]) },
+		});
+	}
+
+	// What the pup prefab needs beyond the wolves' parts: the state in which it backs off, and a skinned body whose
+	// bounds place its buttons.
+	static List<Component> PupParts()
+	{
+		Child(made["Wolf Pup/Wolf Body"], "Pup Mesh").AddComponent<SkinnedMeshRenderer>();
+		return new List<Component> { made["Wolf Pup"].AddComponent<BackOffState>() };
+	}
+
+	// Each time of day has its ambient sounds, which fade out when winter gives way to spring.
+	static TimesOfDay AmbientSounds(Component manager)
+	{
+		TimesOfDay times = ((TimeOfDayManager)manager).dayTimes;
+		foreach (System.Reflection.FieldInfo time in typeof(TimesOfDay).GetFields())
+		{
+			((TimeOfDay)time.GetValue(times)).ambientAudioRoot = Child(manager.gameObject, "Ambient " + time.Name).AddComponent<AudioFader>();
+		}
+		return times;
+	}
+
+	// A trigger child named Collider, heard by the kinematic body of its parent.
+	static void Trigger(GameObject site, float radius)
+	{
+		site.GetComponent<Rigidbody>().isKinematic = true;
+		SphereCollider trigger = site.transform.Find("Collider").GetComponent<SphereCollider>();
+		trigger.isTrigger = true;
+		trigger.radius = radius;
+	}
+
+	static string DenExplanation(string den)
+	{
+		string place = den.Substring(den.IndexOf('-') + 1);
+		return "This den lies at " + string.Concat(place.Select(c => char.IsUpper(c) && c != place[0] ? " " + c : c.ToString()))
+			+ ". Make it your home, where you will raise your pups?";
+	}
+}

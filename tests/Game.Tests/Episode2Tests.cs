@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class Episode2Tests : EngineTest, IDisposable
+{
+	readonly string services = Environment.GetEnvironmentVariable("GAME_SERVICES");
+
+	// The game's web services stay out of these games: nothing answers at their address.
+	public Episode2Tests()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVICES", "http://127.0.0.1:1");
+	}
+
+	void IDisposable.Dispose()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVICES", services);
+		Dispose();
+	}
+
+	static void Title()
+	{
+		Program.RegisterLevels();
+		Engine.LoadLevelNow(0);
+		Engine.Frames(200);
+	}
+
+	static void Click(string text, int frames)
+	{
+		Assert.True(Engine.Click(text), "No control " + text);
+		Engine.Frames(frames);
+	}
+
+	// A new game at Amethyst Mountain, past the opening to the wolf.
+	static void NewGameAtAmethyst()
+	{
+		Title();
+		Click("Single Player", 2);
+		Click("Amethyst Mountain", 2);
+		Click("Continue", 120);
+		Click("OK", 30);
+		Click("Close", 30);
+		Click("Normal", 300);
+	}
+
+	static void SaveFromOptions(string name)
+	{
+		Engine.HoldKey("Options", 1);
+		Engine.Frames(2);
+		Click("Save Game", 2);
+		Engine.Type(name);
+		Engine.Frames(2);
+		Click("Save", 2);
+	}
+
+	static void LoadFromTitle(string save)
+	{
+		Click("Single Player", 2);
+		Click("Load Saved Game", 2);
+		Click(save, 2);
+		Click("Load", 120);
+	}
+
+	// A game saved at Amethyst and moved to Slough Creek with the given mission status, loaded from the title.
+	static void LoadSloughCreek(string missionStatus)
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Creek");
+		string file = Directory.GetFiles(SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer), "Creek.*").Single();
+		SaveGameFacade save = SaveGameFacade.ReadSave(file);
+		save.locationIndex = 1;
+		save.missionStatus = missionStatus;
+		save.pcData.wolf.location = new Vector3(900f, 0f, 1100f);
+		save.pcData.mate = new SaveGameFacade.MateData { wolf = new SaveGameFacade.Wolf { name = "Willow", sex = Sex.Female, health = 100f, energy = 100f } };
+		save.pcData.haveMate = true;
+		save.Persist();
+		Click("Main Menu", 200);
+		LoadFromTitle("Creek");
+	}
+
+	// The opening dialog, the fly-in skipped with a bite, then Episode 2's first mission dialog.
+	static void PassTheOpening()
+	{
+		Click("OK", 2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(300);
+	}
+
+	static void Walk(int frames)
+	{
+		Engine.HoldAxis("Vertical", 1f, frames);
+		Engine.Frames(frames + 60);
+	}
+
+	static string[] Screen()
+	{
+		return Engine.ScreenLines().ToArray();
+	}
+
+	// Find Den starts when the wolf appears; the den it walks into asks, and "Make this my den" registers that den,
+	// which ends Find Den and starts Mark Territory.
+	[Fact]
+	public void FindDenStartsAndTheDenTheWolfReachesBecomesItsDen()
+	{
+		LoadSloughCreek("");
+		PassTheOpening();
+		Assert.Contains("Label: Find a Den []", Screen());
+		Click("OK", 60);
+		Walk(600);
+		Assert.Contains("Label: Choose Den", Screen());
+		Click("Make this my den", 600);
+		Assert.Equal("DenMarker-SaddleMeadows", Ep2MissionManager.RegisteredDen);
+		Assert.Equal(new[] { "DenMarker-SaddleMeadows" }, Den.DenRegistry.Select(d => d.name));
+		Assert.Same(MarkTerritoryMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Contains("Label: Mark Your Territory []", Screen());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Howls in the territory mark every wedge; the meter follows, and past 90% the mission ends: spring comes, the
+	// pups are born and Train Pups begins. A game saved then loads back into spring with its pups.
+	[Fact]
+	public void MarkingTheTerritoryBringsSpringAndThePupsWhichASaveKeeps()
+	{
+		LoadSloughCreek("");
+		PassTheOpening();
+		Click("OK", 60);
+		Walk(600);
+		Click("Make this my den", 600);
+		Click("OK", 60);
+		Walk(120);
+		Engine.HoldKey("Howl", 1);
+		Engine.Frames(150);
+		Assert.Equal(4, MarkTerritoryMission.Territory.WedgeQualities.Count(q => q > 0f));
+		Assert.True(UnityEngine.Object.FindObjectOfType<TerritoryQuality>().isVisible);
+		for (int i = 0; i < 11; i++)
+		{
+			Engine.HoldKey("Howl", 1);
+			Engine.Frames(150);
+		}
+		Assert.True(MarkTerritoryMission.Territory.TotalTerritoryQuality > 0.9f);
+		Engine.Frames(900);
+		Assert.True(LandscapeQualityManager.Main.IsSpring());
+		Assert.Equal(4, PupManager.Pups.Count);
+		Assert.Same(TrainPupsMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Contains("Label: Your Pups Are Born []", Screen());
+		Click("OK", 60);
+
+		SaveFromOptions("Spring");
+		Click("Main Menu", 200);
+		LoadFromTitle("Spring");
+		Assert.Equal("DenMarker-SaddleMeadows", Ep2MissionManager.RegisteredDen);
+		Assert.True(LandscapeQualityManager.Main.IsSpring());
+		Assert.Equal(4, PupManager.Pups.Count);
+		Engine.Frames(600);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
