@@ -17,7 +17,7 @@ public static partial class Program
 	const float TerritoryRadius = 60f;
 
 	// The way to Slough Creek at Amethyst Mountain: a marker and a collider that show while the wolf has a mate.
-	static readonly Vector3 ToSloughCreekPlace = new Vector3(1000f, 0f, 1150f);
+	static readonly Vector3 ToSloughCreekPlace = new Vector3(1000f, 0f, 1060f);
 
 	// The sites that the compass shows, with the level's other fixed missions.
 	static IEnumerable<string> Episode2Sites
@@ -93,6 +93,19 @@ public static partial class Program
 			new object[] { typeof(TimeOfDayManager), "dayTimes", (Func<Component, object>)AmbientSounds },
 			new object[] { typeof(FinalJourneyMission), "cattleEntrySphere", (Func<Component, object>)(s => made["Cattle Entry Sphere"]) },
 		});
+	}
+
+	// What the filled level still lacks: Amethyst Mountain's question before the journey to Slough Creek.
+	static void FinishEpisode2(int level)
+	{
+		DialogContent travel = made["Dialogs"].GetComponent<QuestAlert>().content[6];
+		if (level == Loader.amethyst && travel.headingText == "")
+		{
+			travel.headingText = "Slough Creek";
+			travel.bodyText = new TextAsset("Spring is coming. Lead your mate over the pass to Slough Creek, to find a den and raise your pups there?");
+			travel.buttonText = "Yes";
+			travel.cancelButtonText = "No";
+		}
 	}
 
 	// What the pup prefab needs beyond the wolves' parts: the state in which it backs off, and a skinned body whose

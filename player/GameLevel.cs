@@ -205,6 +205,7 @@ public static partial class Program
 		{
 			Fill(script, script.gameObject, true);
 		}
+		FinishEpisode2(level);
 		inGameLevel = false;
 	}
 }

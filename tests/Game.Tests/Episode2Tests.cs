@@ -63,19 +63,46 @@ public class Episode2Tests : EngineTest, IDisposable
 		Click("Load", 120);
 	}
 
+	// A game saved at Amethyst Mountain, given a mate and a place, loaded from the title.
+	static void LoadAmethystWithMate(Vector3 place)
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Paired");
+		EditSave("Paired", save =>
+		{
+			save.pcData.wolf.location = place;
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Paired");
+	}
+
+	static void GiveMate(SaveGameFacade save)
+	{
+		save.pcData.mate = new SaveGameFacade.MateData { wolf = new SaveGameFacade.Wolf { name = "Willow", sex = Sex.Female, health = 100f, energy = 100f } };
+		save.pcData.haveMate = true;
+	}
+
+	static void EditSave(string name, Action<SaveGameFacade> edit)
+	{
+		string file = Directory.GetFiles(SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer), name + ".*").Single();
+		SaveGameFacade save = SaveGameFacade.ReadSave(file);
+		edit(save);
+		save.Persist();
+	}
+
 	// A game saved at Amethyst and moved to Slough Creek with the given mission status, loaded from the title.
 	static void LoadSloughCreek(string missionStatus)
 	{
 		NewGameAtAmethyst();
 		SaveFromOptions("Creek");
-		string file = Directory.GetFiles(SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer), "Creek.*").Single();
-		SaveGameFacade save = SaveGameFacade.ReadSave(file);
-		save.locationIndex = 1;
-		save.missionStatus = missionStatus;
-		save.pcData.wolf.location = new Vector3(900f, 0f, 1100f);
-		save.pcData.mate = new SaveGameFacade.MateData { wolf = new SaveGameFacade.Wolf { name = "Willow", sex = Sex.Female, health = 100f, energy = 100f } };
-		save.pcData.haveMate = true;
-		save.Persist();
+		EditSave("Creek", save =>
+		{
+			save.locationIndex = 1;
+			save.missionStatus = missionStatus;
+			save.pcData.wolf.location = new Vector3(900f, 0f, 1100f);
+			GiveMate(save);
+		});
 		Click("Main Menu", 200);
 		LoadFromTitle("Creek");
 	}
@@ -97,6 +124,30 @@ public class Episode2Tests : EngineTest, IDisposable
 	static string[] Screen()
 	{
 		return Engine.ScreenLines().ToArray();
+	}
+
+	// J43: at Amethyst Mountain the wolf with its mate walks into the way to Slough Creek and is asked; on yes the game
+	// is saved for the journey and loaded at Slough Creek, where the wolf and its mate start Episode 2 at the spawn.
+	[Fact]
+	public void TheWolfWithItsMateTravelsToSloughCreek()
+	{
+		LoadAmethystWithMate(new Vector3(1000f, 0f, 1030f));
+		Click("OK", 30);
+		Click("Close", 2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(300);
+		Walk(300);
+		Assert.Contains("Label: Slough Creek []", Screen());
+		Click("Yes", 200);
+		Assert.Equal(Loader.slough, Application.loadedLevel);
+		Assert.Equal(WQEpisode.Ep2, GlobalStated.CurrentEpisode);
+		Assert.Equal(GameObject.Find("WolfPlayerSpawn").transform.position, WolfWalker.singleton.transform.position);
+		Assert.Equal("Willow", WolfWalker.singleton.mate.GetComponent<Physiology>().ProperName);
+		Assert.True(SaveGameFacade.ReadSave(Directory.GetFiles(SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer), "Autosave-slough-*").Single())
+			.transitionToSloughCreek);
+		PassTheOpening();
+		Assert.Contains("Label: Find a Den []", Screen());
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	// Find Den starts when the wolf appears; the den it walks into asks, and "Make this my den" registers that den,
