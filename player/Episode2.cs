@@ -19,6 +19,9 @@ public static partial class Program
 	// The way to Slough Creek at Amethyst Mountain: a marker and a collider that show while the wolf has a mate.
 	static readonly Vector3 ToSloughCreekPlace = new Vector3(1000f, 0f, 1060f);
 
+	// The way into the cattle ranch at Slough Creek, which opens in spring.
+	static readonly Vector3 CattleEntryPlace = new Vector3(1300f, 0f, 1250f);
+
 	// The sites that the compass shows, with the level's other fixed missions.
 	static IEnumerable<string> Episode2Sites
 	{
@@ -70,6 +73,10 @@ public static partial class Program
 		}
 		if (level == Loader.slough)
 		{
+			made["Cattle Entry Sphere"].transform.position = CattleEntryPlace;
+			SphereCollider entry = made["Cattle Entry Sphere"].GetComponent<SphereCollider>();
+			entry.isTrigger = true;
+			entry.radius = 20f;
 			for (int i = 0; i < DenNames.Length; i++)
 			{
 				GameObject den = made["Dens/" + DenNames[i]];

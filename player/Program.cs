@@ -262,7 +262,7 @@ public static partial class Program
 		for (int i = 1; i < LevelNames.Length; i++)
 		{
 			int level = i;
-			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : null);
+			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : BuildCattleRanch);
 		}
 	}
 

@@ -150,6 +150,60 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A game saved in spring at Slough Creek, with the den chosen and the pups born, loaded from the title.
+	static void LoadSpring(Vector3 place, float health)
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Creek");
+		EditSave("Creek", save =>
+		{
+			save.locationIndex = 2;
+			save.missionStatus = "FtMMMMM";
+			save.den = "DenMarker-SaddleMeadows";
+			save.pcData.wolf.location = place;
+			save.pcData.wolf.health = health;
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Creek");
+		PassTheOpening();
+		Click("OK", 60);
+	}
+
+	// J51: in spring the wolf walks into the Cattle Entry Sphere; the game autosaves and loads the ranch, where the
+	// wolf sneaks up on the calf, bites it and eats, and leaving brings it back to Slough Creek with the food gained.
+	[Fact]
+	public void TheCattleRanchFeedsTheWolfThatComesBackToSloughCreek()
+	{
+		LoadSpring(new Vector3(1300f, 0f, 1200f), 50f);
+		Walk(600);
+		Assert.Contains("Label: Cattle Ranch []", Screen());
+		Click("OK", 400);
+		Assert.Equal(Loader.ranch, Application.loadedLevel);
+		Assert.Contains(SaveUtil.CachedDescriptors, d => d.isCattleRanchAutosave);
+		SimpleWolfController wolf = UnityEngine.Object.FindObjectOfType<SimpleWolfController>();
+		Assert.Equal(0.5f, wolf.WolfFood);
+		Click("OK", 2);
+		Walk(392);
+		for (int i = 0; i < 4; i++)
+		{
+			Engine.HoldKey("Bite", 1);
+			Engine.Frames(150);
+		}
+		Assert.True(CattleRanch.IsCalfKilled());
+		Assert.Equal(1f, wolf.WolfFood);
+		Assert.True(wolf.ExtraFood > 1f);
+		float extraFood = wolf.ExtraFood;
+		Engine.Frames(300);
+		Assert.Contains("Label: You have eaten the calf. Time to head back home.", Screen());
+		Click("OK", 300);
+		Assert.Equal(Loader.slough, Application.loadedLevel);
+		Physiology physiology = WolfWalker.singleton.GetComponent<Physiology>();
+		Assert.Equal(100f, physiology.health);
+		Assert.Equal(extraFood, physiology.ExtraFood, 3);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Find Den starts when the wolf appears; the den it walks into asks, and "Make this my den" registers that den,
 	// which ends Find Den and starts Mark Territory.
 	[Fact]
