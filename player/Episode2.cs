@@ -22,6 +22,9 @@ public static partial class Program
 	// The way into the cattle ranch at Slough Creek, which opens in spring.
 	static readonly Vector3 CattleEntryPlace = new Vector3(1300f, 0f, 1250f);
 
+	// The summer rendezvous site, the end of the final journey.
+	static readonly Vector3 RendezvousPlace = new Vector3(1400f, 0f, 600f);
+
 	// The sites that the compass shows, with the level's other fixed missions.
 	static IEnumerable<string> Episode2Sites
 	{
@@ -73,6 +76,9 @@ public static partial class Program
 		}
 		if (level == Loader.slough)
 		{
+			made["Rendezvous"].transform.position = RendezvousPlace;
+			made["Rendezvous"].AddComponent<Rigidbody>();
+			Trigger(made["Rendezvous"], 25f);
 			made["Cattle Entry Sphere"].transform.position = CattleEntryPlace;
 			SphereCollider entry = made["Cattle Entry Sphere"].GetComponent<SphereCollider>();
 			entry.isTrigger = true;
@@ -98,6 +104,35 @@ public static partial class Program
 			new object[] { typeof(Den), "unlockableDenSite", (Func<Component, object>)(s => s.name == DenNames[3]) },
 			new object[] { typeof(PupManager), "puppyButtons", 4 },
 			new object[] { typeof(TimeOfDayManager), "dayTimes", (Func<Component, object>)AmbientSounds },
+			// Defend Den: a wave after the first breather, then one after each breather, more of them the harder the
+			// game. The predators' flocks and the eagle are the creatures' prefabs.
+			new object[] { typeof(DefendDenMission), "numberOfPredatorsToDefeatByDifficulty", new[] { 2, 3, 4 } },
+			new object[] { typeof(DefendDenMission), "attackSequenceByDifficulty", new[]
+			{
+				new DefendDenAttackSequence { sequence = new[] { DefendDenState.CoyoteRaid, DefendDenState.GrizzlyRaid } },
+				new DefendDenAttackSequence { sequence = new[] { DefendDenState.CoyoteRaid, DefendDenState.CougarRaid, DefendDenState.GrizzlyRaid } },
+				new DefendDenAttackSequence { sequence = new[] { DefendDenState.CoyoteRaid, DefendDenState.EagleRaid, DefendDenState.CougarRaid, DefendDenState.RandomRaid } },
+			} },
+			new object[] { typeof(DefendDenMission), "initialBreatherDuration", 90f },
+			new object[] { typeof(DefendDenMission), "minBreatherDurationByDifficulty", new[] { 90f, 60f, 45f } },
+			new object[] { typeof(DefendDenMission), "maxBreatherDurationByDifficulty", new[] { 150f, 120f, 90f } },
+			new object[] { typeof(DefendDenMission), "predatorSpawnDistance", 60f },
+			new object[] { typeof(DefendDenMission), "eagleSpawnDistance", 40f },
+			new object[] { typeof(DefendDenMission), "eagleSpawnHeight", 30f },
+			new object[] { typeof(GrowPupsMission), "predatorMinBreatherDurationByDifficulty", new[] { 180f, 120f, 90f } },
+			new object[] { typeof(GrowPupsMission), "predatorMaxBreatherDurationByDifficulty", new[] { 300f, 240f, 180f } },
+			// The final journey ends when the family stands together at the rendezvous.
+			new object[] { typeof(FinalJourneyMission), "minDistanceForFinalHowl", 20f },
+			new object[] { typeof(FinalJourneyMission), "zoneRadius", 15f },
+			new object[] { typeof(FinalJourneyMission), "triumphVolume", 1f },
+			new object[] { typeof(RendezvousGUI), "windowX", 20 },
+			new object[] { typeof(RendezvousGUI), "windowY", 200 },
+			new object[] { typeof(RendezvousGUI), "windowWidth", 220 },
+			new object[] { typeof(RendezvousGUI), "windowMinHeight", 80 },
+			new object[] { typeof(RendezvousGUI), "headingHeight", 30 },
+			new object[] { typeof(RendezvousGUI), "entryHeight", 24 },
+			new object[] { typeof(RendezvousGUI), "starWidth", 20 },
+			new object[] { typeof(RendezvousGUI), "starHeight", 20 },
 			new object[] { typeof(FinalJourneyMission), "cattleEntrySphere", (Func<Component, object>)(s => made["Cattle Entry Sphere"]) },
 		});
 	}
@@ -115,11 +150,24 @@ public static partial class Program
 		}
 	}
 
-	// What the pup prefab needs beyond the wolves' parts: the state in which it backs off, and a skinned body whose
-	// bounds place its buttons.
+	// What the pups need beyond the wolves' parts: the state in which a pup backs off, a skinned body whose bounds
+	// place its buttons, the turns it does when put down, and the food that a wolf brings up for it, which lands a
+	// little ahead of its head.
 	static List<Component> PupParts()
 	{
 		Child(made["Wolf Pup/Wolf Body"], "Pup Mesh").AddComponent<SkinnedMeshRenderer>();
+		FeedParticleEffect feed = new GameObject("Feed Effect").AddComponent<FeedParticleEffect>();
+		feed.flowEmitter = Child(feed.gameObject, "Flow").AddComponent<ParticleEmitter>();
+		feed.chunkEmitter = Child(feed.gameObject, "Chunks").AddComponent<ParticleEmitter>();
+		feed.foodOnGround = Child(feed.gameObject, "Food").transform;
+		feed.foodOnGround.localPosition = new Vector3(0f, 0f, 0.5f);
+		Child(feed.foodOnGround.gameObject, "Food Mesh").AddComponent<MeshRenderer>();
+		feed.delayBeforeStarting = 0.3f;
+		feed.duration = 1f;
+		feed.delayBeforeDestroying = 2f;
+		made["Wolf"].GetComponent<WolfWalker>().feedParticleEffectPrefab = feed;
+		// A pup put down does one of its idle turns.
+		made["Wolf Pup"].GetComponent<RandomAnimationState>().animationNames = new[] { "Sit", "Shake", "Yawn" };
 		return new List<Component> { made["Wolf Pup"].AddComponent<BackOffState>() };
 	}
 

@@ -27,6 +27,18 @@ public class Rendezvous : MonoBehaviour
 		DisableRendezvous();
 	}
 	
+	/// <summary>
+	/// The player at the site (its Collider child, heard through this object's kinematic body) moves the final
+	/// journey on.
+	/// </summary>
+	private void OnTriggerStay(Collider other)
+	{
+		if (NetworkController.IsLocalPlayer(other.transform))
+		{
+			FinalJourneyMission.RendezvousTriggered((SphereCollider)coll);
+		}
+	}
+	
 	public void EnableRendezvous()
 	{
 		mapMarker.active = true;

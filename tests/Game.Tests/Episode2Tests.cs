@@ -204,6 +204,64 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
+	// its first raid waiting on the mission timer.
+	[Fact]
+	public void HowlingWithThePupsEndsTrainPupsAndDefendDenBegins()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1170f), 100f);
+		Assert.Same(TrainPupsMission.Main, Ep2MissionManager.CurrentMission);
+		Engine.HoldKey("Howl", 1);
+		Engine.Frames(150);
+		Assert.True(PupManager.PackAffinity > 0.1f);
+		for (int i = 0; i < 7; i++)
+		{
+			Engine.HoldKey("Howl", 1);
+			Engine.Frames(150);
+		}
+		Engine.Frames(600);
+		Assert.Same(DefendDenMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Equal("FTMdddd", Ep2MissionManager.EncodedMissionStatus);
+		Assert.Contains("Label: Defend Your Den []", Screen());
+		Click("OK", 600);
+		Assert.True(DefendDenMission.Main.MissionIsActive);
+		Assert.Contains("Breather", DefendDenMission.Main.ToString());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J52: by a hungry pup the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup up and
+	// Bite again puts it down. The pup's button shows its name.
+	[Fact]
+	public void TheWolfFeedsCarriesAndPutsDownAPup()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1178f), 100f);
+		Physiology wolf = WolfWalker.singleton.GetComponent<Physiology>();
+		wolf.ExtraFood = 3f;
+		PupFSM pup = PupManager.Pups[0];
+		pup.GetPhysiology().Health = 50f;
+		Engine.Frames(200);
+		Assert.Contains("Label: Your Pups Are Hungry []", Screen());
+		Click("OK", 10);
+		Assert.Equal(pup.GetPhysiology().ProperName, PupManager.PuppyButtons[0].nameLine.text);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
+		WolfWalker.singleton.transform.rotation = Quaternion.identity;
+		Engine.Frames(2);
+		Engine.HoldKey("Feed", 1);
+		Engine.Frames(480);
+		Assert.Equal(7f, pup.Weight, 1);
+		Assert.Equal(100f, pup.GetPhysiology().Health);
+		Assert.Equal(2f, wolf.ExtraFood, 1);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
+		Engine.Frames(2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(120);
+		Assert.True(pup.IsBeingCarried());
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(120);
+		Assert.False(pup.IsBeingCarried());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Find Den starts when the wolf appears; the den it walks into asks, and "Make this my den" registers that den,
 	// which ends Find Den and starts Mark Territory.
 	[Fact]
