@@ -25,6 +25,9 @@ public static partial class Program
 	// The summer rendezvous site, the end of the final journey.
 	static readonly Vector3 RendezvousPlace = new Vector3(1400f, 0f, 600f);
 
+	static readonly string[] MapLegend = { "Wolf", "Mate", "Pack", "Pups" };
+	static readonly Color[] MapColors = { new Color(1f, 0.9f, 0f), new Color(1f, 0f, 1f), new Color(0f, 1f, 1f), new Color(0f, 1f, 0f) };
+
 	// The sites that the compass shows, with the level's other fixed missions.
 	static IEnumerable<string> Episode2Sites
 	{
@@ -122,6 +125,8 @@ public static partial class Program
 			new object[] { typeof(GrowPupsMission), "predatorMinBreatherDurationByDifficulty", new[] { 180f, 120f, 90f } },
 			new object[] { typeof(GrowPupsMission), "predatorMaxBreatherDurationByDifficulty", new[] { 300f, 240f, 180f } },
 			// The final journey ends when the family stands together at the rendezvous.
+			new object[] { typeof(WalkaboutState), "pickupGenerationIntervalJourneyByDifficulty", new[] { 150f, 120f, 90f } },
+			new object[] { typeof(WalkaboutState), "eagleGenerationIntervalByDifficulty", new[] { 300f, 240f, 180f } },
 			new object[] { typeof(FinalJourneyMission), "minDistanceForFinalHowl", 20f },
 			new object[] { typeof(FinalJourneyMission), "zoneRadius", 15f },
 			new object[] { typeof(FinalJourneyMission), "triumphVolume", 1f },
@@ -133,6 +138,13 @@ public static partial class Program
 			new object[] { typeof(RendezvousGUI), "entryHeight", 24 },
 			new object[] { typeof(RendezvousGUI), "starWidth", 20 },
 			new object[] { typeof(RendezvousGUI), "starHeight", 20 },
+			// The map's legend, a marker and icon for each kind of wolf on it; in Episode 2 the map starts the journey.
+			new object[] { typeof(WorldMap), "mapTitle", TerrainNames[level].Replace(' ', '\n') },
+			new object[] { typeof(WorldMap), "legendStrings", MapLegend },
+			new object[] { typeof(WorldMap), "markerTextures", Blanks("Map marker", MapLegend.Length) },
+			new object[] { typeof(WorldMap), "markerIcons", Blanks("Map icon", MapLegend.Length) },
+			new object[] { typeof(WorldMap), "legendColors", MapColors.Select((c, i) => MapColor("Map legend " + i, c)).ToArray() },
+			new object[] { typeof(WorldMap), "colorsNoAlpha", new Color[MapLegend.Length] },
 			new object[] { typeof(FinalJourneyMission), "cattleEntrySphere", (Func<Component, object>)(s => made["Cattle Entry Sphere"]) },
 		});
 	}
@@ -180,6 +192,13 @@ public static partial class Program
 			((TimeOfDay)time.GetValue(times)).ambientAudioRoot = Child(manager.gameObject, "Ambient " + time.Name).AddComponent<AudioFader>();
 		}
 		return times;
+	}
+
+	static Material MapColor(string name, Color color)
+	{
+		Material material = (Material)Resources.Load(name, typeof(Material));
+		material.color = color;
+		return material;
 	}
 
 	// A trigger child named Collider, heard by the kinematic body of its parent.

@@ -204,6 +204,59 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J49, J50: in Grow Pups, feeding the last light pup to its full weight ends the mission and Final Journey waits
+	// for the map's Start Journey; once the family stands together at the rendezvous site the journey is complete.
+	[Fact]
+	public void GrownPupsSetOutOnTheFinalJourneyToTheRendezvous()
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Creek");
+		EditSave("Creek", save =>
+		{
+			save.locationIndex = 2;
+			save.missionStatus = "FTMDggg";
+			save.den = "DenMarker-SaddleMeadows";
+			save.pcData.wolf.location = new Vector3(900f, 0f, 1178f);
+			save.pcData.wolf.ExtraFood = 3f;
+			save.pups = new System.Collections.ArrayList(new[] { 15f, 15f, 15f, 14f }.Select((w, i) =>
+				new SaveGameFacade.Wolf { name = "Pup " + i, sex = Sex.Male, health = w < 15f ? 60f : 100f, weight = w }).ToArray());
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Creek");
+		PassTheOpening();
+		Assert.Contains("Label: Grow Your Pups []", Screen());
+		Click("OK", 300);
+		PupFSM pup = PupManager.Pups.Single(p => p.Weight < 15f);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
+		WolfWalker.singleton.transform.rotation = Quaternion.identity;
+		Engine.Frames(2);
+		Engine.HoldKey("Feed", 1);
+		Engine.Frames(900);
+		Assert.True(pup.Weight >= 15f);
+		Assert.Same(FinalJourneyMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Contains("Label: The Final Journey []", Screen());
+		Click("OK", 60);
+		Engine.HoldKey("Map Toggle", 1);
+		Engine.Frames(5);
+		Click("Start Journey", 300);
+		Assert.Contains("Label: The Journey Begins []", Screen());
+		Click("OK", 60);
+		Assert.True(FinalJourneyMission.Main.MissionIsActive);
+		Assert.Equal("FTMDGj*", Ep2MissionManager.EncodedMissionStatus);
+
+		// The walk itself is long: the family is put at the site, as if it had followed the wolf there.
+		Vector3 site = GameObject.Find("Rendezvous").transform.position;
+		foreach (CreatureFSM member in PupManager.Pups.Cast<CreatureFSM>().Concat(new[] { PupManager.Mate, NetworkController.GetLocalPlayer() }))
+		{
+			member.transform.position = site + new Vector3(UnityEngine.Random.Range(-3f, 3f), 0f, UnityEngine.Random.Range(-3f, 3f));
+		}
+		Engine.Frames(120);
+		Assert.Contains("Label: At Rendezvous []", Screen());
+		Assert.True(FinalJourneyMission.Main.JourneyComplete);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
 	// its first raid waiting on the mission timer.
 	[Fact]
