@@ -164,7 +164,7 @@ public static partial class Program
 
 	// What the pups need beyond the wolves' parts: the state in which a pup backs off, a skinned body whose bounds
 	// place its buttons, the turns it does when put down, and the food that a wolf brings up for it, which lands a
-	// little ahead of its head.
+	// little ahead of its head. The wolves' scent marks too.
 	static List<Component> PupParts()
 	{
 		Child(made["Wolf Pup/Wolf Body"], "Pup Mesh").AddComponent<SkinnedMeshRenderer>();
@@ -178,6 +178,12 @@ public static partial class Program
 		feed.duration = 1f;
 		feed.delayBeforeDestroying = 2f;
 		made["Wolf"].GetComponent<WolfWalker>().feedParticleEffectPrefab = feed;
+		// The scent marks that wolves leave on their territory.
+		GameObject pee = new GameObject("Pee");
+		Child(pee, "Drops").AddComponent<ParticleEmitter>();
+		made["Wolf"].GetComponent<WolfFSM>().peeParticlesPrefab = pee;
+		made["Wolf"].GetComponent<WolfFSM>().limpyPeeParticlesPrefab = pee;
+		made["Wolf Mate"].GetComponent<MatePeeState>().peeParticlesPrefab = pee;
 		// A pup put down does one of its idle turns.
 		made["Wolf Pup"].GetComponent<RandomAnimationState>().animationNames = new[] { "Sit", "Shake", "Yawn" };
 		return new List<Component> { made["Wolf Pup"].AddComponent<BackOffState>() };

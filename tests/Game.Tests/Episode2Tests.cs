@@ -151,14 +151,14 @@ public class Episode2Tests : EngineTest, IDisposable
 	}
 
 	// A game saved in spring at Slough Creek, with the den chosen and the pups born, loaded from the title.
-	static void LoadSpring(Vector3 place, float health)
+	static void LoadSpring(Vector3 place, float health, string missionStatus = "FtMMMMM")
 	{
 		NewGameAtAmethyst();
 		SaveFromOptions("Creek");
 		EditSave("Creek", save =>
 		{
 			save.locationIndex = 2;
-			save.missionStatus = "FtMMMMM";
+			save.missionStatus = missionStatus;
 			save.den = "DenMarker-SaddleMeadows";
 			save.pcData.wolf.location = place;
 			save.pcData.wolf.health = health;
@@ -257,6 +257,24 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// The saved progress picks the mission to go on with, in the missions' order; a save past Find Den has its den and
+	// territory, and one past Mark Territory is in spring.
+	[Theory]
+	[InlineData("FFmmmmm", typeof(MarkTerritoryMission), false)]
+	[InlineData("Ft", typeof(MarkTerritoryMission), true)]
+	[InlineData("FtMMMMM", typeof(TrainPupsMission), true)]
+	[InlineData("FTMdddd", typeof(DefendDenMission), true)]
+	[InlineData("FTMDggg", typeof(GrowPupsMission), true)]
+	public void ASavedGameGoesOnWithTheNextMission(string missionStatus, Type mission, bool spring)
+	{
+		LoadSpring(new Vector3(900f, 0f, 1170f), 100f, missionStatus);
+		Engine.Frames(300);
+		Assert.IsType(mission, Ep2MissionManager.CurrentMission);
+		Assert.Equal(spring, LandscapeQualityManager.Main.IsSpring());
+		Assert.Equal(4, MarkTerritoryMission.Territory.Wedges.Count);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
 	// its first raid waiting on the mission timer.
 	[Fact]
@@ -334,8 +352,9 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// Howls in the territory mark every wedge; the meter follows, and past 90% the mission ends: spring comes, the
-	// pups are born and Train Pups begins. A game saved then loads back into spring with its pups.
+	// J46, J47: howls in the territory mark every wedge and a scent mark its own; the meter follows, and past 90%
+	// the mission ends: spring comes, the pups are born and Train Pups begins. A game saved then loads back into
+	// spring with its pups.
 	[Fact]
 	public void MarkingTheTerritoryBringsSpringAndThePupsWhichASaveKeeps()
 	{
@@ -350,6 +369,16 @@ public class Episode2Tests : EngineTest, IDisposable
 		Engine.Frames(150);
 		Assert.Equal(4, MarkTerritoryMission.Territory.WedgeQualities.Count(q => q > 0f));
 		Assert.True(UnityEngine.Object.FindObjectOfType<TerritoryQuality>().isVisible);
+		float howled = MarkTerritoryMission.Territory.TotalTerritoryQualityPercentage;
+		Engine.HoldKey("Pee", 1);
+		Engine.Frames(300);
+		Assert.True(MarkTerritoryMission.Territory.TotalTerritoryQualityPercentage > howled);
+		// A stranger that wins its challenge where the wolf stands halves that wedge.
+		TerritoryWedge wedge = MarkTerritoryMission.Territory.GetWedge(WolfWalker.singleton.transform.position);
+		float marked = wedge.WedgeQuality;
+		Ep2MissionManager.StrangerWolfFailure();
+		wedge.ResetCalculationOptimisation();
+		Assert.Equal(marked / 2f, wedge.WedgeQuality, 3);
 		for (int i = 0; i < 11; i++)
 		{
 			Engine.HoldKey("Howl", 1);
