@@ -44,6 +44,7 @@ public static partial class Program
 			new[] { "Territory/TerritoryMinimapMarker/Icon", "MeshRenderer" },
 			new[] { "Territory/Minimap Plane", "MeshRenderer" },
 			new[] { "Territory Wedges", "TerritoryWedges" },
+			new[] { "Ground", "BoxCollider" },
 		};
 		if (level == Loader.amethyst)
 		{
@@ -72,6 +73,12 @@ public static partial class Program
 		{
 			Child(made["Territory Wedges"], "Wedge " + (i + 1)).AddComponent<MeshRenderer>();
 		}
+		// The land is solid: the ground under a point is found by a ray down to the terrain's collider, on the
+		// landscape layer.
+		BoxCollider ground = made["Ground"].GetComponent<BoxCollider>();
+		ground.center = Middle + Vector3.down * 5f;
+		ground.size = new Vector3(2000f, 10f, 2000f);
+		made["Ground"].layer = Layers.scape;
 		if (level == Loader.amethyst)
 		{
 			made["To Slough Creek"].transform.position = ToSloughCreekPlace;
@@ -102,6 +109,7 @@ public static partial class Program
 			new object[] { typeof(TerritoryWedges), "wedges", (Func<Component, object>)(s => Enumerable.Range(1, 4).Select(i => made["Territory Wedges"].transform.Find("Wedge " + i).gameObject).ToArray()) },
 			new object[] { typeof(TerritoryQuality), "mapPlane", (Func<Component, object>)(s => made["Territory/Minimap Plane"]) },
 			new object[] { typeof(TerritoryQuality), "mapCamGO", (Func<Component, object>)(s => ((TerritoryQuality)s).mapCam.gameObject) },
+			new object[] { typeof(GroundHeightManager), "layerMask", (LayerMask)(1 << Layers.scape) },
 			new object[] { typeof(Den), "nearestStrangerFlockPrefab", Unset },
 			new object[] { typeof(Den), "chooseDenExplanation", (Func<Component, object>)(s => DenExplanation(s.name)) },
 			new object[] { typeof(Den), "unlockableDenSite", (Func<Component, object>)(s => s.name == DenNames[3]) },

@@ -205,7 +205,8 @@ public class Episode2Tests : EngineTest, IDisposable
 	}
 
 	// J49, J50: in Grow Pups, feeding the last light pup to its full weight ends the mission and Final Journey waits
-	// for the map's Start Journey; once the family stands together at the rendezvous site the journey is complete.
+	// for the map's Start Journey; once the family stands together at the rendezvous site the journey is complete,
+	// and its closing dialog ends the game.
 	[Fact]
 	public void GrownPupsSetOutOnTheFinalJourneyToTheRendezvous()
 	{
@@ -254,6 +255,11 @@ public class Episode2Tests : EngineTest, IDisposable
 		Engine.Frames(120);
 		Assert.Contains("Label: At Rendezvous []", Screen());
 		Assert.True(FinalJourneyMission.Main.JourneyComplete);
+		// The camera spirals up over the family, and the last dialog ends the game at the title.
+		Engine.Frames(1200);
+		Assert.Contains("Label: Journey's End []", Screen());
+		Click("OK", 200);
+		Assert.Equal(0, Application.loadedLevel);
 		Assert.Empty(Engine.Exceptions);
 	}
 
