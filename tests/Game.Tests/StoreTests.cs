@@ -48,7 +48,8 @@ public class StoreTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The shop of that build shows nothing bought; billing fails a purchase from its buy button, and it stays so.
+	// The shop of that build opens on its first tab, one tab at a time, and shows nothing bought; billing fails a
+	// purchase from its buy button, and it stays so.
 	[Fact]
 	public void ShopShowsNothingBoughtAndItsPurchaseFails()
 	{
@@ -58,6 +59,9 @@ public class StoreTests : EngineTest
 		After("Shop");
 		IAPScreen shop = Object.FindObjectOfType<IAPScreen>();
 		Assert.True(shop.rootPanel.activeSelf);
+		Assert.True(shop.tabSwitcher.toggles[0].isOn && !shop.tabSwitcher.screens[1].activeSelf);
+		Assert.True(Engine.Click("toggles 1"));
+		Assert.False(shop.tabSwitcher.toggles[0].isOn || shop.tabSwitcher.screens[0].activeSelf);
 
 		Assert.True(Engine.Click("buyFullGameButton"));
 		Assert.Equal(IAPScreen.fullGameID, failed.PurchasedItem.Id);
@@ -68,8 +72,9 @@ public class StoreTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The full version's age check stores the date of birth from its month and year popups and the typed day, then
-	// goes on to the login screen. No frame runs after it opens: its connection check finds no services here.
+	// The full version's age check refuses a missing day, then stores the date of birth from its month and year
+	// popups and the typed day and goes on to the login screen. No frame runs after it opens: its connection check
+	// finds no services here.
 	[Fact]
 	public void AgeCheckStoresTheDateOfBirth()
 	{
@@ -77,6 +82,8 @@ public class StoreTests : EngineTest
 		Assert.True(Engine.Click("Log In"));
 		Engine.Frame();
 		AgeCheqScreens ageCheq = Object.FindObjectOfType<AgeCheqScreens>();
+		Assert.True(ageCheq.ageInputScreen.activeInHierarchy);
+		Assert.True(Engine.Click("submitAgeButton"));
 		Assert.True(ageCheq.ageInputScreen.activeInHierarchy);
 
 		string year = ageCheq.yearDropdown.allItems[30];
@@ -92,31 +99,26 @@ public class StoreTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// A Steam build (its scene carries a SteamManager): the account server defines the scene's achievements and
-	// knows the player by steam id, and the Steam link service (a file here) finds that account. Logged in through
+	// A Steam build (its scene carries a SteamManager): the account server knows the player by steam id and defines
+	// the scene's achievements, and the Steam link service (a file here) finds that account. Logged in through
 	// Steam, the player earns an achievement in a game level, and the achievement manager copies it to Steam.
 	[Fact]
 	public void SteamBuildCopiesAnEarnedAchievementToSteam()
 	{
+		var server = new
+		{
+			lastId = 1,
+			users = new[] { new { id = 1, userName = "Grey", email = "grey@example.org",
+				platforms = new Dictionary<string, string> { { "Steam", SteamUser.GetSteamID().ToString() } } } },
+		};
+		Directory.CreateDirectory(Path.Combine(Engine.DataDirectory, "Combu"));
+		File.WriteAllText(Path.Combine(Engine.DataDirectory, "Combu", "server.json"), JsonSerializer.Serialize(server));
 		Program.RegisterLevels();
 		Engine.RegisterLevel(1, "Amethyst Mountain", () => new GameObject("GameVariantManager").AddComponent<GameVariantManager>().isSteamVersion = true);
 		Engine.LoadLevelNow(0);
 		Object.FindObjectOfType<GameVariantManager>().isSteamVersion = true;
 		new GameObject("SteamManager").AddComponent<SteamManager>();
 		AchievementManager achievements = Object.FindObjectOfType<AchievementManager>();
-		IEnumerable<string> ids = typeof(AchievementManager).GetFields().Select(f => f.GetValue(achievements))
-			.SelectMany(v => v is Array ? ((Array)v).Cast<object>() : new[] { v })
-			.Where(a => a != null && a.GetType().GetField("achievementId") != null)
-			.Select(a => (string)a.GetType().GetField("achievementId").GetValue(a));
-		var server = new
-		{
-			lastId = 1,
-			users = new[] { new { id = 1, userName = "Grey", email = "grey@example.org",
-				platforms = new Dictionary<string, string> { { "Steam", SteamUser.GetSteamID().ToString() } } } },
-			achievements = ids.Select(id => new { id, title = "Achievement " + id, description = "" }),
-		};
-		Directory.CreateDirectory(Path.Combine(Engine.DataDirectory, "Combu"));
-		File.WriteAllText(Path.Combine(Engine.DataDirectory, "Combu", "server.json"), JsonSerializer.Serialize(server));
 		string link = Path.Combine(Folder, "steam-link");
 		File.WriteAllText(link, "{\"error\": 0, \"match_found\": true}");
 		CombuLoginAndRegister login = Object.FindObjectOfType<CombuLoginAndRegister>();
