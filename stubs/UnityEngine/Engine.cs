@@ -631,13 +631,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
-				// A behaviour destroyed after it started a routine runs it no more.
-				if (co.owner.destroyed)
-				{
-					co.Stop();
-					coroutines.Remove(co);
-				}
-				else if (!co.finished && co.Ready(endOfFrame, afterFixedUpdate))
+				if (!co.finished && co.Ready(endOfFrame, afterFixedUpdate))
 				{
 					Step(co);
 				}
