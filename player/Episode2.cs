@@ -73,6 +73,8 @@ public static partial class Program
 		{
 			Child(made["Territory Wedges"], "Wedge " + (i + 1)).AddComponent<MeshRenderer>();
 		}
+		// The territory's minimap is shared with the pack in a networked game.
+		made["Territory"].AddComponent<PhotonView>();
 		// The land is solid: the ground under a point is found by a ray down to the terrain's collider, on the
 		// landscape layer.
 		BoxCollider ground = made["Ground"].GetComponent<BoxCollider>();

@@ -281,6 +281,39 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J45 in a networked Raise Pups game at Slough Creek: the den the wolf chooses is put to the pack's vote on the
+	// master; the master's own yes, with no one else left to vote, registers it and Mark Territory follows.
+	[Fact]
+	public void TheDenChosenInAPackGameIsVotedIn()
+	{
+		Title();
+		UnityEngine.Object.FindObjectOfType<GameVariantManager>().multiplayerRequiresLogin = false;
+		Lexicon.SetBank("online");
+		Lexicon.PopulateBadWords("grr");
+		Lexicon.Populate("wolf,pack");
+		RulesGUI.TextToShow = "Be kind.\nPlay fair.";
+		Splash.lexiconInit = true;
+		Engine.Frame();
+		foreach (string click in new[] { "Multiplayer", "I agree", "Start New Game", "Continue", "Raise Pups" })
+		{
+			Click(click, 2);
+		}
+		Click("Create Game", 1);
+		Engine.Type("Howlers");
+		Engine.Frames(2);
+		Click("Start Game", 300);
+		Assert.Equal(Loader.slough, Application.loadedLevel);
+		Click("OK", 30);
+		Click("Close", 300);
+		Assert.Contains("Label: Find a Den []", Screen());
+		Click("OK", 60);
+		Walk(600);
+		Click("Make this my den", 600);
+		Assert.Equal("DenMarker-SaddleMeadows", Ep2MissionManager.RegisteredDen);
+		Assert.Same(MarkTerritoryMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
 	// its first raid waiting on the mission timer.
 	[Fact]
@@ -336,6 +369,23 @@ public class Episode2Tests : EngineTest, IDisposable
 		Engine.HoldKey("Bite", 1);
 		Engine.Frames(120);
 		Assert.False(pup.IsBeingCarried());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// At the ranch a cow kicks the wolf that comes within its reach: the wolf loses a quarter of its food.
+	[Fact]
+	public void ACowKicksTheWolfThatComesTooClose()
+	{
+		LoadSpring(new Vector3(1300f, 0f, 1200f), 100f);
+		Walk(600);
+		Click("OK", 400);
+		Click("OK", 2);
+		SimpleWolfController wolf = UnityEngine.Object.FindObjectOfType<SimpleWolfController>();
+		Engine.HoldAxis("Horizontal", -1f, 11);
+		Engine.Frames(11);
+		Walk(500);
+		Assert.Equal(0.75f, wolf.WolfFood, 3);
+		Assert.False(CattleRanch.IsCalfKilled());
 		Assert.Empty(Engine.Exceptions);
 	}
 
