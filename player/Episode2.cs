@@ -1,5 +1,6 @@
-// Episode 2's objects in the game levels: Slough Creek's den sites with their territories, the territory minimap and
-// the mission values; Amethyst Mountain's way to Slough Creek.
+// Episode 2's objects in the game levels: Slough Creek's den sites with their territories, the territory minimap, the
+// rendezvous and ranch entry, the mission values and the map's legend; Amethyst Mountain's way to Slough Creek; the
+// ground under each level; and the parts of the title's prefabs that the pups and scent marks need.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,8 +35,8 @@ public static partial class Program
 		get { return DenNames.Select(d => "Dens/" + d).Concat(new[] { "To Slough Creek" }); }
 	}
 
-	// The objects of Episode 2 in a level: each den has its trigger, the two markers that bound its territory and its
-	// map marker.
+	// The objects of Episode 2 in a level: the territory minimap's parts and the ground everywhere; each den has its
+	// trigger, the two markers that bound its territory and its map marker.
 	static string[][] Episode2Scene(int level)
 	{
 		List<string[]> scene = new List<string[]>
