@@ -1,16 +1,23 @@
-// Part of the Photon stand-in: the frame loop delivers the server's answers, and a reset forgets rooms, views and the connection.
+// Part of the Photon stand-in: the frame loop collects the server's messages, a level load numbers the scene's views
+// afresh, and a reset forgets the connection, the server served here and the views.
 namespace UnityEngine
 {
 	public static partial class Engine
 	{
 		static partial void ResetNetwork()
 		{
-			PhotonServer.Reset();
+			PhotonNetwork.Reset();
+			PhotonView.Reset();
 		}
 
 		static partial void StepNetwork()
 		{
-			PhotonServer.Step();
+			PhotonNetwork.Step();
+		}
+
+		static partial void LevelLoadingNetwork()
+		{
+			PhotonView.LevelLoading();
 		}
 	}
 }

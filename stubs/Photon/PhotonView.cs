@@ -1,14 +1,16 @@
 // Stand-in for PUN's PhotonView: a networked object's view id and owner. RPC runs the [RPC] method of that name on
-// the scripts of its GameObject for the targets that include the local player: no other player runs in this process.
+// the scripts of its GameObject here when the targets include the local player, and sends it through the server to
+// the copies of the view in the other players' start programs.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 public class PhotonView : UnityEngine.MonoBehaviour
 {
 	static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
-	static int lastViewId;
+	static int lastSceneViewId;
 	internal static bool instantiating;
 
 	int id;
@@ -18,7 +20,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	internal static void Reset()
 	{
 		views.Clear();
-		lastViewId = 0;
+		lastSceneViewId = 0;
 		instantiating = false;
 	}
 
@@ -55,11 +57,18 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		get { return ownerActor == 0 ? PhotonNetwork.isMasterClient : ownerActor == PhotonNetwork.player.ID; }
 	}
 
-	internal void Register(int owner)
+	internal void Register(int viewId, int owner)
 	{
-		id = ++lastViewId;
+		id = viewId;
 		ownerActor = owner;
 		views[id] = this;
+	}
+
+	// Each level numbers its views from 1, passing over those of objects kept from the level before, so that the
+	// start programs of a room give a view of the same scene the same id.
+	internal static void LevelLoading()
+	{
+		lastSceneViewId = 0;
 	}
 
 	// A view of the scene gets its id as it wakes; PhotonNetwork.Instantiate gives its views theirs afterwards.
@@ -67,7 +76,12 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	{
 		if (id == 0 && !instantiating)
 		{
-			Register(0);
+			do
+			{
+				lastSceneViewId++;
+			}
+			while (views.ContainsKey(lastSceneViewId));
+			Register(lastSceneViewId, 0);
 		}
 	}
 
@@ -86,27 +100,82 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		switch (target)
+		bool buffered = target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered;
+		if (target == PhotonTargets.MasterClient)
 		{
-			case PhotonTargets.All:
-			case PhotonTargets.AllBuffered:
+			if (PhotonNetwork.isMasterClient)
+			{
 				Execute(methodName, parameters);
-				break;
-			case PhotonTargets.MasterClient:
-				if (PhotonNetwork.isMasterClient)
-				{
-					Execute(methodName, parameters);
-				}
-				break;
+			}
+			else
+			{
+				Send("master", methodName, parameters, false);
+			}
+			return;
 		}
+		if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered)
+		{
+			Execute(methodName, parameters);
+		}
+		Send("others", methodName, parameters, buffered);
 	}
 
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
 	{
-		if (InRoom(methodName) && targetPlayer == PhotonNetwork.player)
+		if (!InRoom(methodName))
+		{
+			return;
+		}
+		if (targetPlayer == PhotonNetwork.player)
 		{
 			Execute(methodName, parameters);
 		}
+		else
+		{
+			Send(targetPlayer.ID, methodName, parameters, false);
+		}
+	}
+
+	void Send(JsonNode to, string methodName, object[] parameters, bool buffered)
+	{
+		PhotonNetwork.Send(to, buffered, new JsonObject { ["type"] = "rpc", ["view"] = id, ["method"] = methodName,
+			["args"] = PhotonClient.EncodeAll(parameters) });
+	}
+
+	// Whether a script of the object streams its state with OnPhotonSerializeView.
+	internal bool Serializes()
+	{
+		return SerializeMethods().Count > 0;
+	}
+
+	// Writes the stream of every such script in turn, or reads one back into them in the same order.
+	internal void Serialize(PhotonStream stream)
+	{
+		foreach (KeyValuePair<UnityEngine.MonoBehaviour, MethodInfo> m in SerializeMethods())
+		{
+			try
+			{
+				m.Value.Invoke(m.Key, new object[] { stream, new PhotonMessageInfo() });
+			}
+			catch (TargetInvocationException e)
+			{
+				Engine.Report(e);
+			}
+		}
+	}
+
+	List<KeyValuePair<UnityEngine.MonoBehaviour, MethodInfo>> SerializeMethods()
+	{
+		List<KeyValuePair<UnityEngine.MonoBehaviour, MethodInfo>> found = new List<KeyValuePair<UnityEngine.MonoBehaviour, MethodInfo>>();
+		foreach (UnityEngine.MonoBehaviour script in GetComponents<UnityEngine.MonoBehaviour>())
+		{
+			MethodInfo m = script.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (m != null)
+			{
+				found.Add(new KeyValuePair<UnityEngine.MonoBehaviour, MethodInfo>(script, m));
+			}
+		}
+		return found;
 	}
 
 	bool InRoom(string methodName)
@@ -119,7 +188,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		return true;
 	}
 
-	void Execute(string methodName, object[] args)
+	internal void Execute(string methodName, object[] args)
 	{
 		args = args ?? new object[0];
 		bool found = false;

@@ -22,7 +22,7 @@ public class RoomInfo
 		get { return roomName; }
 	}
 
-	public int playerCount
+	public virtual int playerCount
 	{
 		get { return count; }
 	}
@@ -41,52 +41,15 @@ public class RoomInfo
 public class Room : RoomInfo
 {
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
-	internal readonly string[] listedInLobby;
-	internal bool open = true;
-	internal bool visible = true;
 	internal PhotonPlayer master;
-	internal int lastActor;
 
-	// listedInLobby: the property keys that the lobby shows, or null for all of them.
-	internal Room(string name, int maxPlayers, Hashtable customProperties, string[] listedInLobby)
+	internal Room(string name, int maxPlayers, Hashtable customProperties)
 		: base(name, maxPlayers, 0, customProperties)
 	{
-		this.listedInLobby = listedInLobby;
 	}
 
-	internal PhotonPlayer Enter(PhotonPlayer player)
+	public override int playerCount
 	{
-		player.id = ++lastActor;
-		players.Add(player);
-		count = players.Count;
-		if (master == null)
-		{
-			master = player;
-		}
-		return player;
-	}
-
-	internal void Leave(PhotonPlayer player)
-	{
-		players.Remove(player);
-		count = players.Count;
-		if (master == player)
-		{
-			master = players.Count > 0 ? players[0] : null;
-		}
-	}
-
-	// The room as the lobby lists it: a copy that carries only the properties listed in the lobby.
-	internal RoomInfo Listing()
-	{
-		Hashtable listed = new Hashtable();
-		foreach (KeyValuePair<object, object> entry in properties)
-		{
-			if (listedInLobby == null || System.Array.IndexOf(listedInLobby, entry.Key) >= 0)
-			{
-				listed.Add(entry.Key, entry.Value);
-			}
-		}
-		return new RoomInfo(roomName, max, count, listed);
+		get { return players.Count; }
 	}
 }

@@ -137,6 +137,7 @@ namespace UnityEngine
 		static partial void ResetMedia();
 		static partial void ResetNetwork();
 		static partial void StepNetwork();
+		static partial void LevelLoadingNetwork();
 		static partial void ResetAccounts();
 		static partial void StepAccounts();
 		static partial void ResetStores();
@@ -736,6 +737,7 @@ namespace UnityEngine
 			Application.loadedLevelIndex = index;
 			Application.loadedLevelNameValue = level.Key ?? "";
 			Time.LevelLoaded();
+			LevelLoadingNetwork();
 			if (level.Value != null)
 			{
 				Build(level.Value);

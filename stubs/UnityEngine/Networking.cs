@@ -20,6 +20,7 @@ namespace UnityEngine
 	public enum NetworkConnectionError
 	{
 		NoError = 0,
+		ConnectionFailed = 15,
 	}
 
 	public enum ConnectionTesterStatus

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using Combu;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -10,11 +13,30 @@ using Xunit;
 
 public class PhotonTests : EngineTest
 {
+	// The server of these tests runs in this process, at a port of its own.
+	public PhotonTests()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		PhotonNetwork.serverAddress = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+	}
+
+	// Another start program's player on the same server, which creates or joins a room.
+	static PhotonClient Other(string op, string room, int max, Hashtable props)
+	{
+		PhotonClient other = PhotonClient.Connect(PhotonNetwork.serverAddress);
+		JsonObject answer = other.Request(new JsonObject { ["op"] = op, ["room"] = room, ["max"] = max, ["open"] = true, ["visible"] = true,
+			["props"] = PhotonClient.Encode(props ?? new Hashtable()) });
+		Assert.True((bool)answer["ok"]);
+		return other;
+	}
+
 	// A client in another host's room leaves the wind to the master: it only follows the direction the master sends.
 	[Fact]
 	public void JoinedClientTakesTheWindFromTheMaster()
 	{
-		PhotonServer.AddRoom("Pack", 4, 1, new Hashtable());
+		Other("create", "Pack", 4, null);
 		PhotonNetwork.ConnectUsingSettings("v3.0");
 		Engine.Frame();
 		PhotonNetwork.JoinRoom("Pack");
@@ -88,7 +110,7 @@ public class PhotonTests : EngineTest
 		{
 			Hashtable props = new Hashtable { { "password", "" }, { "time_of_day", "0" }, { "chat_type", "2" }, { "game_type", "0" },
 				{ "level_to_load", "1" }, { "location", "0" }, { "is_host_mobile", "True" }, { "kicked_players", "" } };
-			PhotonServer.AddRoom(name, 4, name == "Full" ? 4 : 1, props);
+			Other("create", name, name == "Full" ? 1 : 4, props);
 		}
 		ChooseMultiplayerGame("Join Game");
 
