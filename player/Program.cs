@@ -135,6 +135,8 @@ public static class Program
 			new object[] { typeof(NetworkController), "wolfMate", Unset },
 			new object[] { typeof(NetworkController), "wolfPup", Unset },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
+			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
+			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 		};
 	}
 
@@ -164,6 +166,7 @@ public static class Program
 	static int Main(string[] args)
 	{
 		Engine.DataDirectory = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
+		PhotonNetwork.serverAddress = Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? PhotonNetwork.serverAddress;
 		RegisterLevels();
 		Engine.LoadLevelNow(0);
 
