@@ -45,7 +45,7 @@ public static partial class Program
 		new[] { "Compass", "CompassController", "Missions" },
 		new[] { "Territory", "TerritoryQuality" },
 		new[] { "Cursors", "RaycastForScents", "Cursor3D", "Cursor2D", "AxisButtons", "UIKeyListener", "Screenshot" },
-		new[] { "Chat", "PhotonView", "TextChatController", "TextChatGUI", "PhraseChatController", "PhraseChatGUI", "TogglePlayerName", "EmoteManager" },
+		new[] { "Chat", "AudioSource", "PhotonView", "TextChatController", "TextChatGUI", "PhraseChatController", "PhraseChatGUI", "TogglePlayerName", "EmoteManager" },
 		new[] { "RallyManager", "PhotonView", "Rally" },
 		new[] { " Scent Controller", "ScentController" },
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",

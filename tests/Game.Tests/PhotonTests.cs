@@ -74,14 +74,18 @@ public class PhotonTests : EngineTest
 		}
 	}
 
-	// J10: the set-up window's choices (Slough Creek at dusk, text chat) and the start window's name reach the room.
-	// The game levels are not written: the test stops at the level load, up to which the path runs cleanly.
-	[Fact]
-	public void HostCreatesTheRoomWithItsPropertiesAndLoadsItsLevel()
+	// What the server sent the other player since it last asked.
+	static List<JsonObject> Poll(PhotonClient other)
 	{
-		List<Exception> beforeLoad = null;
+		return other.Request(new JsonObject { ["op"] = "poll" })["events"].AsArray().Select(e => e.AsObject()).ToList();
+	}
+
+	// J8-J10: the set-up window's choices (Slough Creek at dusk, text chat) and the start window's name reach the room;
+	// the level loads with the host's wolf, which a player who joins the room gets made in its own game.
+	[Fact]
+	public void HostCreatesTheRoomWithItsPropertiesAndLoadsItsLevelWithItsWolf()
+	{
 		ChooseMultiplayerGame("Start New Game");
-		Engine.RegisterLevel(2, "Slough Creek", () => beforeLoad = new List<Exception>(Engine.Exceptions));
 		foreach (string click in new[] { "Slough Creek: Winter", "Dusk", "Text Chat", "Create Game" })
 		{
 			Assert.True(Engine.Click(click), click);
@@ -90,7 +94,7 @@ public class PhotonTests : EngineTest
 		Engine.Type("Howlers");
 		Engine.Frames(2);
 		Assert.True(Engine.Click("Start Game"));
-		Engine.Frames(3);
+		Engine.Frames(120);
 
 		Assert.Equal("Howlers", PhotonNetwork.room.name);
 		Hashtable props = PhotonNetwork.room.customProperties;
@@ -99,7 +103,14 @@ public class PhotonTests : EngineTest
 			"game_type", "level_to_load", "location", "is_host_mobile", "kicked_players" }.Select(k => props[k]));
 		Assert.True(PhotonNetwork.isMasterClient);
 		Assert.Equal(2, Application.loadedLevel);
-		Assert.Empty(beforeLoad);
+		GameObject wolf = GameObject.Find("WolfPlayer (Server)");
+		Assert.True(wolf.GetPhotonView().isMine);
+
+		PhotonClient other = Other("join", "Howlers", 0, null);
+		JsonObject made = Poll(other).First(e => (string)e["type"] == "instantiate");
+		Assert.Equal("Prefabs/Wolf", (string)made["prefab"]);
+		Assert.Equal(wolf.GetPhotonView().viewID, (int)made["view"]);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	// J11: of two public games in the lobby, the join window lists the one with room left and leaves out the full one.
