@@ -39,7 +39,7 @@ public static partial class Program
 	{
 		new[] { "Wolf", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
 			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
-			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController" },
+			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController", "CreatureSynchronizer" },
 		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
 		new[] { "Wolf/WolfBite", "BoxCollider" },
 		new[] { "Wolf/WolfBitePoint" },
@@ -172,6 +172,9 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "wolfMate", made["Wolf Mate"] },
 			new object[] { typeof(NetworkController), "wolfPup", made["Wolf Pup"].GetComponent<PupFSM>() },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportAreYouSure", "Report this game's name as abusive?" },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSent", "Your report has been sent." },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSize", new Vector2(400f, 200f) },
 			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
 			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 		};

@@ -154,9 +154,9 @@ namespace UnityEngine
 		{
 			Time.Advance();
 			StartInputFrame();
-			StepNetwork();
 			StepAccounts();
 			RunStarts();
+			StepNetwork();
 			ForEachBehaviour("FixedUpdate");
 			StepCoroutines(false, true);
 			StepPhysics();

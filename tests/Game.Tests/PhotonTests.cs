@@ -113,22 +113,70 @@ public class PhotonTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J11: of two public games in the lobby, the join window lists the one with room left and leaves out the full one.
-	[Fact]
-	public void JoinWindowLeavesTheFullRoomOutOfTheList()
+	static void Send(PhotonClient other, string to, bool buffered, JsonObject e)
 	{
-		foreach (string name in new[] { "Howlers", "Full" })
-		{
-			Hashtable props = new Hashtable { { "password", "" }, { "time_of_day", "0" }, { "chat_type", "2" }, { "game_type", "0" },
-				{ "level_to_load", "1" }, { "location", "0" }, { "is_host_mobile", "True" }, { "kicked_players", "" } };
-			Other("create", name, name == "Full" ? 1 : 4, props);
-		}
-		ChooseMultiplayerGame("Join Game");
+		other.Request(new JsonObject { ["op"] = "send", ["to"] = to, ["buffered"] = buffered, ["event"] = e });
+	}
 
+	static void Rpc(PhotonClient other, int view, string method, params object[] args)
+	{
+		Send(other, "others", false, new JsonObject { ["type"] = "rpc", ["view"] = view, ["method"] = method, ["args"] = PhotonClient.EncodeAll(args) });
+	}
+
+	// A host in another start program: its public room as the multiplayer windows make it, in Amethyst Mountain with
+	// phrase chat, and its wolf (view 1001) at the level's spawn.
+	static PhotonClient OtherHost(string room, int max)
+	{
+		Hashtable props = new Hashtable { { "host_combu_username", "Sky" }, { "password", "" }, { "time_of_day", "1" }, { "chat_type", "2" },
+			{ "game_type", "0" }, { "level_to_load", "1" }, { "location", "0" }, { "is_host_mobile", "True" }, { "kicked_players", "" } };
+		PhotonClient other = Other("create", room, max, props);
+		Send(other, "others", true, new JsonObject { ["type"] = "instantiate", ["prefab"] = "Prefabs/Wolf", ["view"] = 1001,
+			["views"] = new JsonArray(1001), ["position"] = PhotonClient.Encode(Vector3.zero), ["rotation"] = PhotonClient.Encode(Quaternion.identity) });
+		return other;
+	}
+
+	// J11: the join window lists the other's game (not a full one), reports it, and joins it: the level of the room
+	// loads with the host's wolf, which moves as the host streams it, and the joining wolf is made in the host's game.
+	[Fact]
+	public void JoinerListsReportsAndJoinsTheGameAndEachSeesTheOthersWolf()
+	{
+		PhotonClient host = OtherHost("Howlers", 4);
+		OtherHost("Full", 1);
+		ChooseMultiplayerGame("Join Game");
 		List<string> screen = Engine.ScreenLines();
-		Assert.Contains("Button: Howlers [Join a Public Game]", screen);
 		Assert.Contains("Label: 1/4 [Join a Public Game]", screen);
-		Assert.DoesNotContain(screen, line => line.Contains("Full") || line.Contains("4/4"));
+		Assert.DoesNotContain(screen, line => line.Contains("Full"));
+		foreach (string click in new[] { "Howlers", "Report Game", "Yes" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Assert.Contains("Label: Your report has been sent. []", Engine.ScreenLines());
+		Assert.True(Engine.Click("Close"));
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Join Selected Game"));
+		Engine.Frames(120);
+
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.True(PhotonNetwork.isNonMasterClientInRoom);
+		GameObject ghost = PhotonView.Find(1001).gameObject;
+		Assert.EndsWith("-- ghost", ghost.name);
+		GameObject wolf = GameObject.Find("WolfPlayer (Client)");
+		JsonObject made = Poll(host).First(e => (string)e["type"] == "instantiate");
+		Assert.Equal(wolf.GetPhotonView().viewID, (int)made["view"]);
+
+		// The host's wolf as the host's game streams it, a few steps on; the joining wolf walks, and the host hears.
+		PhotonStream stream = new PhotonStream(true);
+		ghost.GetComponent<CreatureSynchronizer>().OnPhotonSerializeView(stream, new PhotonMessageInfo());
+		object[] values = stream.ToArray();
+		values[0] = new Vector3(3f, 0f, 4f);
+		Send(host, "others", false, new JsonObject { ["type"] = "stream", ["view"] = 1001, ["values"] = PhotonClient.EncodeAll(values) });
+		Vector3 start = wolf.transform.position;
+		Engine.HoldAxis("Vertical", 1f, 60);
+		Engine.Frames(60);
+		Assert.Equal(new Vector3(3f, 0f, 4f), ghost.transform.position);
+		JsonObject moved = Poll(host).Last(e => (string)e["type"] == "stream");
+		Assert.NotEqual(start, (Vector3)PhotonClient.Decode(moved["values"][0]));
 		Assert.Empty(Engine.Exceptions);
 	}
 
