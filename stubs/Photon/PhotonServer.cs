@@ -83,15 +83,13 @@ public class PhotonServer
 				new Thread(() => Serve(tcp)) { IsBackground = true }.Start();
 			}
 		}
-		catch (SocketException)
+		catch (Exception)
 		{
-		}
-		catch (ObjectDisposedException)
-		{
+			// Stopped.
 		}
 	}
 
-	// Answers the requests of one client until it goes; then it leaves its room.
+	// Answers the requests of one client until it goes (or sends what is no request); then it leaves its room.
 	void Serve(TcpClient tcp)
 	{
 		Client client = new Client();
@@ -110,10 +108,7 @@ public class PhotonServer
 				writer.WriteLine(answer.ToJsonString());
 			}
 		}
-		catch (IOException)
-		{
-		}
-		catch (ObjectDisposedException)
+		catch (Exception)
 		{
 		}
 		finally
