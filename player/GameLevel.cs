@@ -47,6 +47,7 @@ public static partial class Program
 		new[] { "Cursors", "RaycastForScents", "Cursor3D", "Cursor2D", "AxisButtons", "UIKeyListener", "Screenshot" },
 		new[] { "Chat", "AudioSource", "PhotonView", "TextChatController", "TextChatGUI", "PhraseChatController", "PhraseChatGUI", "TogglePlayerName", "EmoteManager" },
 		new[] { "RallyManager", "PhotonView", "Rally" },
+		new[] { "Joystick", "VCAnalogJoystickGuiTexture" },
 		new[] { " Scent Controller", "ScentController" },
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",
 			"WaterBodyManager", "FootPrintsControllerBase" },
@@ -188,6 +189,7 @@ public static partial class Program
 		}
 		sceneScripts.AddRange(MakeObjects(level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene));
 		made["Main Camera"].tag = "MainCamera";
+		made["Joystick"].tag = "joystick";
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
 		made["Cam Start Pos"].transform.position = Spawns[level] + new Vector3(0f, 20f, -60f);

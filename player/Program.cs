@@ -239,8 +239,8 @@ public static partial class Program
 				Engine.Type(rest);
 				break;
 			case "key":
-				string[] key = rest.Split(' ');
-				Engine.HoldKey(key[0], int.Parse(key[1]));
+				int space = rest.LastIndexOf(' ');
+				Engine.HoldKey(rest.Substring(0, space), int.Parse(rest.Substring(space + 1)));
 				break;
 			case "axis":
 				string[] axis = rest.Split(' ');

@@ -280,11 +280,13 @@ public static class PhotonNetwork
 			Send("others", true, new JsonObject { ["type"] = "instantiate", ["prefab"] = prefabName, ["view"] = ids.Length > 0 ? ids[0] : 0,
 				["views"] = new JsonArray(ids.Select(id => (JsonNode)id).ToArray()), ["position"] = PhotonClient.Encode(position),
 				["rotation"] = PhotonClient.Encode(rotation) });
+			go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(), SendMessageOptions.DontRequireReceiver);
 		}
 		return go;
 	}
 
-	// The views of an object made here get new ids; those of another player's object get the ids it sent.
+	// The views of an object made here get new ids; those of another player's object get the ids it sent. The caller
+	// sends OnPhotonInstantiate once the others have been told, so the RPCs that it sends follow the instantiation.
 	static GameObject Make(string prefabName, Vector3 position, Quaternion rotation, int owner, int[] ids)
 	{
 		GameObject prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
@@ -309,7 +311,6 @@ public static class PhotonNetwork
 			views[i].instantiatedObject = go;
 			views[i].Register(ids == null ? owner * 1000 + ++lastInstantiatedView % 1000 : ids[i], owner);
 		}
-		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
 
@@ -418,8 +419,12 @@ public static class PhotonNetwork
 				Engine.Broadcast("OnMasterClientSwitched", currentRoom.master);
 				break;
 			case "instantiate":
-				Make((string)e["prefab"], (Vector3)PhotonClient.Decode(e["position"]), (Quaternion)PhotonClient.Decode(e["rotation"]), from,
-					e["views"].AsArray().Select(id => (int)id).ToArray());
+				GameObject made = Make((string)e["prefab"], (Vector3)PhotonClient.Decode(e["position"]), (Quaternion)PhotonClient.Decode(e["rotation"]),
+					from, e["views"].AsArray().Select(id => (int)id).ToArray());
+				if (made != null)
+				{
+					made.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(), SendMessageOptions.DontRequireReceiver);
+				}
 				break;
 			case "destroy":
 				if (view != null)

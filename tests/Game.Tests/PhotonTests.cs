@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
+using System.Diagnostics;
+using System.Threading;
 using Combu;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -53,25 +55,65 @@ public class PhotonTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The title after its intro, in the variant whose multiplayer needs no account, with the words and rules of an
-	// earlier download in place; Multiplayer, the rules' "I agree", then the button and the wolf's "Continue".
+	static readonly string Services = Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086";
+
+	// The title as the start program builds it, with the game's web services answering and two accounts on the
+	// account server: logged in as Luna (after the age check), Multiplayer, the downloaded rules' "I agree", then the
+	// button and the new wolf's "Continue".
 	static void ChooseMultiplayerGame(string button)
 	{
-		Program.RegisterLevels();
-		Engine.LoadLevelNow(0);
-		Engine.Frames(200);
-		Object.FindObjectOfType<GameVariantManager>().multiplayerRequiresLogin = false;
-		Lexicon.SetBank("online");
-		Lexicon.PopulateBadWords("grr");
-		Lexicon.Populate("wolf,pack");
-		RulesGUI.TextToShow = "Be kind.\nPlay fair.";
-		Splash.lexiconInit = true;
-		Engine.Frame();
-		foreach (string click in new[] { "Multiplayer", "I agree", button, "Continue" })
+		using (GameServices.StartIfNone(Services))
+		{
+			Program.RegisterLevels();
+			Engine.LoadLevelNow(0);
+			foreach (string name in new[] { "Luna", "Sky" })
+			{
+				new User { userName = name, password = name + "-secret", email = name + "@example.com" }.Update((ok, error) => Assert.True(ok, error));
+			}
+			Engine.Frames(200);
+			Assert.True(Engine.Click("Log In"));
+			Engine.Frame();
+			Assert.True(Engine.Click(Object.FindObjectOfType<AgeCheqScreens>().yearDropdown.allItems[30]));
+			Engine.Type("dateField 14");
+			Assert.True(Engine.Click("submitAgeButton"));
+			Engine.Type("loginUsernameField Luna");
+			Engine.Type("loginPasswordField Luna-secret");
+			Assert.True(Engine.Click("loginButton"));
+			Engine.Frames(5);
+			Assert.True(Engine.Click("doneButton"));
+			Engine.Frames(2);
+			Assert.True(Engine.Click("Multiplayer"));
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!Engine.Click("I agree") && watch.ElapsedMilliseconds < 10000)
+			{
+				Engine.Frame();
+				Thread.Sleep(1);
+			}
+		}
+		Engine.Frames(2);
+		foreach (string click in new[] { button, "Continue" })
 		{
 			Assert.True(Engine.Click(click), click);
 			Engine.Frames(2);
 		}
+	}
+
+	// The host's way into a game: "Start New Game", the set-up choices, the game's name, "Start Game"; the level
+	// loads and its welcome dialog closes.
+	static void HostGame(params string[] setup)
+	{
+		ChooseMultiplayerGame("Start New Game");
+		foreach (string click in setup.Concat(new[] { "Create Game" }))
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frame();
+		}
+		Engine.Type("Howlers");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Start Game"));
+		Engine.Frames(120);
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(2);
 	}
 
 	// What the server sent the other player since it last asked.
@@ -85,16 +127,7 @@ public class PhotonTests : EngineTest
 	[Fact]
 	public void HostCreatesTheRoomWithItsPropertiesAndLoadsItsLevelWithItsWolf()
 	{
-		ChooseMultiplayerGame("Start New Game");
-		foreach (string click in new[] { "Slough Creek: Winter", "Dusk", "Text Chat", "Create Game" })
-		{
-			Assert.True(Engine.Click(click), click);
-			Engine.Frame();
-		}
-		Engine.Type("Howlers");
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Start Game"));
-		Engine.Frames(120);
+		HostGame("Slough Creek: Winter", "Dusk", "Text Chat");
 
 		Assert.Equal("Howlers", PhotonNetwork.room.name);
 		Hashtable props = PhotonNetwork.room.customProperties;
@@ -180,50 +213,29 @@ public class PhotonTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J56: in a room with text chat, a line sent with the chat window's Send button reaches every player's
-	// SendChatMessage by RPC and shows in the transcript. The level's objects that the chat looks up are built here.
+	// J56: text chat between the host and a player who joined: a line with a bad word is not sent, a clean one reaches
+	// the other's copy of the chat, and the other's line shows in the host's chat window.
 	[Fact]
-	public void ChatLineSentInTheRoomShowsInTheTranscript()
+	public void TextChatLinesGoBetweenThePlayersButAFilteredOneIsNotSent()
 	{
-		GlobalState.DoNetworking = true;
-		ChatModes.SetPrimaryChat(ChatMode.Lexicon);
-		Lexicon.SetBank("online");
-		Lexicon.PopulateBadWords("grr");
-		Lexicon.Populate("hello,pack");
-		NetworkController.localWolfName = "Grey";
-		PhotonNetwork.ConnectUsingSettings("v3.0");
-		Engine.Frame();
-		PhotonNetwork.CreateRoom("Howlers", true, true, 4, null, null);
-		Engine.Frame();
-		TextChatController chat = null;
-		Engine.Build(() =>
-		{
-			new GameObject("Game Variant").AddComponent<GameVariantManager>();
-			new GameObject("Quality Menu").AddComponent<QualityMenu>().enabled = false;
-			CombuAccountRoot account = new GameObject("Account").AddComponent<CombuAccountRoot>();
-			account.accountGUIRoot = account.noInternetErrorDialog = account.connectionErrorDialog = account.steamErrorDialog
-				= account.unknownErrorDialog = new GameObject("Dialog");
-			account.doneButton = account.steamErrorCloseButton = account.unknownErrorCloseButton
-				= new GameObject("Close").AddComponent<Button>();
-			GameObject walker = new GameObject("Walker");
-			walker.SetActive(false);
-			WolfWalker.singleton = walker.AddComponent<WolfWalker>();
-			WolfWalker.singleton.joystick = walker.AddComponent<VCAnalogJoystickGuiTexture>();
-			walker.AddComponent<Rigidbody>();
-			walker.AddComponent<CreatureMover>();
-			GameObject chatObject = new GameObject("Chat", typeof(PhotonView), typeof(AudioSource));
-			chat = chatObject.AddComponent<TextChatController>();
-			chatObject.AddComponent<TextChatGUI>().controller = chat;
-		});
+		HostGame("Amethyst Mountain", "Text Chat");
+		PhotonClient other = Other("join", "Howlers", 0, null);
+		Poll(other);
 		Engine.HoldKey("Chat Toggle", 1);
 		Engine.Frames(3);
-		Engine.Type("hello pack");
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Send"));
-		Engine.Frames(2);
+		foreach (string line in new[] { "heck pack", "hello pack" })
+		{
+			Engine.Type(line);
+			Engine.Frames(2);
+			Assert.True(Engine.Click("Send"));
+			Engine.Frames(2);
+		}
+		List<JsonObject> sent = Poll(other).Where(e => (string)e["method"] == "SendChatMessage").ToList();
+		Assert.Equal(new object[] { NetworkController.localWolfName, "hello pack" }, PhotonClient.DecodeAll(Assert.Single(sent)["args"]));
 
-		Assert.Contains("Grey: hello pack", chat.chatTranscript);
-		Assert.Contains("Grey: hello pack", string.Join("\n", Engine.ScreenLines()));
+		Rpc(other, (int)sent[0]["view"], "SendChatMessage", "Sky", "follow me");
+		Engine.Frames(2);
+		Assert.Contains("Sky: follow me", string.Join("\n", Engine.ScreenLines()));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
