@@ -238,4 +238,46 @@ public class PhotonTests : EngineTest
 		Assert.Contains("Sky: follow me", string.Join("\n", Engine.ScreenLines()));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// The other start program's player joins the host's game: its wolf (view 2001) is made, named Skywolf, and its
+	// chat sends its wolf's and account's names.
+	static PhotonClient OtherJoins()
+	{
+		PhotonClient other = Other("join", "Howlers", 0, null);
+		Send(other, "others", true, new JsonObject { ["type"] = "instantiate", ["prefab"] = "Prefabs/Wolf", ["view"] = 2001,
+			["views"] = new JsonArray(2001), ["position"] = PhotonClient.Encode(Vector3.zero), ["rotation"] = PhotonClient.Encode(Quaternion.identity) });
+		Rpc(other, 2001, "RemoteSetProperName", "Skywolf");
+		Rpc(other, Object.FindObjectOfType<PhraseChatController>().photonView.viewID, "ReceiveNameInfo", "Skywolf", "Sky");
+		Engine.Frames(2);
+		Poll(other);
+		return other;
+	}
+
+	// J56: phrase chat: a phrase picked in the chat window reaches the other's copy of the chat; "Invite as Friend"
+	// with the other's name sends a friend request to its account and tells the other in the chat.
+	[Fact]
+	public void PhraseChatSendsAPhraseAndInvitesTheOtherAsAFriend()
+	{
+		HostGame("Amethyst Mountain", "Phrase Chat");
+		PhotonClient other = OtherJoins();
+		foreach (string[] clicks in new[] { new[] { "Greetings", "Hello!" }, new[] { "Invite as Friend", "Skywolf@Sky" } })
+		{
+			Engine.HoldKey("Chat Toggle", 1);
+			Engine.Frames(3);
+			foreach (string click in clicks.Concat(new[] { "Send" }))
+			{
+				Assert.True(Engine.Click(click), click);
+				Engine.Frames(2);
+			}
+		}
+		Engine.Frames(5);
+
+		List<object[]> lines = Poll(other).Where(e => (string)e["method"] == "SendChatMessage").Select(e => PhotonClient.DecodeAll(e["args"])).ToList();
+		Assert.Equal(new object[] { NetworkController.localWolfName, "Hello! " }, lines[0]);
+		Assert.Contains("invites Skywolf to be friends", (string)lines[1][1]);
+		JsonNode server = JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Engine.DataDirectory, "Combu", "server.json")));
+		long sky = (long)server["users"].AsArray().First(u => (string)u["userName"] == "Sky")["id"];
+		Assert.Contains(server["contacts"].AsArray(), c => (long)c["idContact"] == sky && (int)c["type"] == (int)eContactType.Request);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
