@@ -36,7 +36,7 @@ public static partial class Program
 		new[] { "MissionManager/SocialArena", "SocialController" },
 		new[] { "Options", "OptionsMenu", "QualityMenu", "QuitWindow", "CreditsWindow", "KeyboardLegendWindow", "HelpWindow", "StatsWindow", "AveragedFPS" },
 		new[] { "Wolf Displays", "WolfMeters" },
-		new[] { "wolfMateStatus", "GUITexture", "MateHealthUpdate" },
+		new[] { "wolfMateStatus", "GUITexture" },
 		new[] { "wolfMateStatusBG", "GUITexture" },
 		new[] { "Level Data", "LevelData" },
 		new[] { "Dialogs", "AudioSource", "QuestAlert", "PopupInfo", "InGameGuiHub", "DifficultyDialog", "HelpHint" },
@@ -47,7 +47,7 @@ public static partial class Program
 		new[] { "Cursors", "RaycastForScents", "Cursor3D", "Cursor2D", "AxisButtons", "UIKeyListener", "Screenshot" },
 		new[] { "Chat", "AudioSource", "PhotonView", "TextChatController", "TextChatGUI", "TogglePlayerName", "EmoteManager" },
 		new[] { "Phrase Chat", "AudioSource", "PhotonView", "PhraseChatController", "PhraseChatGUI" },
-		new[] { "RallyManager", "PhotonView", "Rally" },
+		new[] { "RallyManager", "AudioSource", "PhotonView", "Rally" },
 		new[] { "Joystick", "VCAnalogJoystickGuiTexture" },
 		new[] { " Scent Controller", "ScentController" },
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",
@@ -72,6 +72,7 @@ public static partial class Program
 	{
 		new[] { "Landmark" },
 		new[] { "Landmark/Icon", "MeshRenderer" },
+		new[] { "Rally Collider", "SphereCollider", "RallyTrigger" },
 	};
 
 	// Slough Creek's own objects: its spring, which the game switches to from its winter, and the sites of Episode 2.
@@ -118,6 +119,9 @@ public static partial class Program
 			new object[] { typeof(WolfMeters), "packTex", 8 },
 			new object[] { typeof(WolfMeters), "territoryTex", 8 },
 			new object[] { typeof(CompassController), "landmarkPrefab", made["Landmark"] },
+			new object[] { typeof(Rally), "colliderPrefab", made["Rally Collider"] },
+			new object[] { typeof(Rally), "timerTextures", 13 },
+			new object[] { typeof(Rally), "letterkeyTextures", 3 },
 			new object[] { typeof(CompassController), "mateIconPrefab", made["Landmark"] },
 			new object[] { typeof(MissionFSM), "playerTransform", Unset },
 			new object[] { typeof(MissionFSM), "carcass", Unset },
@@ -183,6 +187,10 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			MakeObjects(LevelPrefabs);
+			// A rally gathers the wolves within 20 m of the howler.
+			SphereCollider rally = made["Rally Collider"].GetComponent<SphereCollider>();
+			rally.isTrigger = true;
+			rally.radius = 20f;
 			foreach (string terrain in new[] { TerrainNames[level], TerrainNames[level] + " Spring" })
 			{
 				Engine.RegisterResource("Terrains/" + terrain, new GameObject(terrain).AddComponent<Terrain>());

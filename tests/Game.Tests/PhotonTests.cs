@@ -239,13 +239,15 @@ public class PhotonTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The other start program's player joins the host's game: its wolf (view 2001) is made, named Skywolf, and its
+	// The other start program's player joins the host's game: its wolf (view 2001) is made beside the host's spawn,
+	// named Skywolf, and its
 	// chat sends its wolf's and account's names.
 	static PhotonClient OtherJoins()
 	{
 		PhotonClient other = Other("join", "Howlers", 0, null);
+		Vector3 beside = GameObject.Find("WolfPlayerSpawn").transform.position + new Vector3(3f, 0f, 0f);
 		Send(other, "others", true, new JsonObject { ["type"] = "instantiate", ["prefab"] = "Prefabs/Wolf", ["view"] = 2001,
-			["views"] = new JsonArray(2001), ["position"] = PhotonClient.Encode(Vector3.zero), ["rotation"] = PhotonClient.Encode(Quaternion.identity) });
+			["views"] = new JsonArray(2001), ["position"] = PhotonClient.Encode(beside), ["rotation"] = PhotonClient.Encode(Quaternion.identity) });
 		Rpc(other, 2001, "RemoteSetProperName", "Skywolf");
 		Rpc(other, Object.FindObjectOfType<PhraseChatController>().photonView.viewID, "ReceiveNameInfo", "Skywolf", "Sky");
 		Engine.Frames(2);
@@ -278,6 +280,32 @@ public class PhotonTests : EngineTest
 		JsonNode server = JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Engine.DataDirectory, "Combu", "server.json")));
 		long sky = (long)server["users"].AsArray().First(u => (string)u["userName"] == "Sky")["id"];
 		Assert.Contains(server["contacts"].AsArray(), c => (long)c["idContact"] == sky && (int)c["type"] == (int)eContactType.Request);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J57: the host howls, which starts a rally in the other's game too; both wolves are near, so the rally begins,
+	// and the host's bows with the other's gestures within the time give the host the bite bonus, which the other hears.
+	[Fact]
+	public void AHowlStartsARallyAndThePacksGesturesGiveTheBiteBonus()
+	{
+		HostGame("Amethyst Mountain", "Text Chat");
+		PhotonClient other = OtherJoins();
+		Rally rally = Object.FindObjectOfType<Rally>();
+		float bite = WolfWalker.singleton.initialBiteDamage;
+		Engine.HoldKey("Howl", 1);
+		Engine.Frames(120);
+		Assert.Contains(Poll(other), e => (string)e["method"] == "RemoteStartRally");
+		for (int i = 0; i < 5; i++)
+		{
+			Rpc(other, rally.photonView.viewID, "RemoteRegisterAffiliativeBehavior", 2001);
+			Engine.HoldKey("Bow", 1);
+			Engine.Frames(70);
+		}
+		Engine.Frames(300);
+
+		Assert.True(rally.GetBonusStatus());
+		Assert.Equal(bite + rally.rallyBonus, WolfWalker.singleton.initialBiteDamage);
+		Assert.Contains(Poll(other), e => (string)e["method"] == "RemoteEndRally" && (bool)PhotonClient.Decode(e["args"][0]));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
