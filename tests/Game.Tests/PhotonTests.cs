@@ -308,4 +308,58 @@ public class PhotonTests : EngineTest
 		Assert.Contains(Poll(other), e => (string)e["method"] == "RemoteEndRally" && (bool)PhotonClient.Decode(e["args"][0]));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// The joiner's way into the other's game: "Join Game", the listed game, "Join Selected Game"; the level loads and
+	// its welcome dialog closes.
+	static PhotonClient JoinOthersGame()
+	{
+		PhotonClient host = OtherHost("Howlers", 4);
+		ChooseMultiplayerGame("Join Game");
+		foreach (string click in new[] { "Howlers", "Join Selected Game" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Engine.Frames(120);
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(2);
+		Poll(host);
+		return host;
+	}
+
+	// J12: the host kicks the player who joined: the kicked player is told so, and back on the title it has left the
+	// game, which the host hears.
+	[Fact]
+	public void AKickedPlayerIsToldAndReturnsToTheTitle()
+	{
+		PhotonClient host = JoinOthersGame();
+		PhotonView wolf = GameObject.Find("WolfPlayer (Client)").GetPhotonView();
+		Send(host, PhotonNetwork.player.ID.ToString(), false, new JsonObject { ["type"] = "rpc", ["view"] = wolf.viewID, ["method"] = "KickedFromMP",
+			["args"] = new JsonArray() });
+		Engine.Frames(10);
+		Assert.Contains(Engine.ScreenLines(), line => line.Contains("The pack leader has kicked you"));
+		Engine.Frames(240);
+
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.False(PhotonNetwork.connected);
+		Assert.Contains(Poll(host), e => (string)e["type"] == "leave");
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J12: when the host leaves, the player who joined becomes the room's master; the game tells it that the host
+	// left, and closing that dialog returns to the title.
+	[Fact]
+	public void WhenTheHostLeavesThePlayerIsToldAndReturnsToTheTitle()
+	{
+		PhotonClient host = JoinOthersGame();
+		host.Request(new JsonObject { ["op"] = "leave" });
+		Engine.Frames(2);
+		Assert.Contains(Engine.ScreenLines(), line => line.Contains("has left the game."));
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(120);
+
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.False(PhotonNetwork.connected);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
