@@ -13,15 +13,32 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using Xunit;
 
-public class PhotonTests : EngineTest
+public class PhotonTests : EngineTest, IDisposable
 {
-	// The server of these tests runs in this process, at a port of its own.
+	// The Photon server and the game's web services of these tests run in this process, each at a port of its own.
+	static string Services;
+	readonly string servicesBefore = Environment.GetEnvironmentVariable("GAME_SERVICES");
+
 	public PhotonTests()
+	{
+		PhotonNetwork.serverAddress = "127.0.0.1:" + FreePort();
+		Services = "http://127.0.0.1:" + FreePort();
+		Environment.SetEnvironmentVariable("GAME_SERVICES", Services);
+	}
+
+	public new void Dispose()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVICES", servicesBefore);
+		base.Dispose();
+	}
+
+	static int FreePort()
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
-		PhotonNetwork.serverAddress = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
+		return port;
 	}
 
 	// Another start program's player on the same server, which creates or joins a room.
@@ -54,8 +71,6 @@ public class PhotonTests : EngineTest
 		Assert.Equal(Vector3.right, WindManager.GetWindDirection());
 		Assert.Empty(Engine.Exceptions);
 	}
-
-	static readonly string Services = Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086";
 
 	// The title as the start program builds it, with the game's web services answering and two accounts on the
 	// account server: logged in as Luna (after the age check), Multiplayer, the downloaded rules' "I agree", then the
@@ -360,6 +375,46 @@ public class PhotonTests : EngineTest
 
 		Assert.Equal(0, Application.loadedLevel);
 		Assert.False(PhotonNetwork.connected);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J9/J10 with a saved game: the host saves its multiplayer game from the options menu and goes back to the title;
+	// the multiplayer menu's "Load Saved Game" loads it, and set up and started again, the game's room opens with the
+	// wolf where it was saved.
+	[Fact]
+	public void AHostLoadsASavedMultiplayerGameFromTheMultiplayerMenu()
+	{
+		HostGame("Amethyst Mountain", "Text Chat");
+		Engine.HoldAxis("Vertical", 1f, 60);
+		Engine.Frames(60);
+		Engine.HoldKey("Options", 1);
+		Engine.Frames(2);
+		Vector3 place = WolfWalker.singleton.transform.position;
+		Assert.True(Engine.Click("Save Game"));
+		Engine.Frames(2);
+		Engine.Type("Pack on the ridge");
+		Engine.Frames(2);
+		foreach (string click in new[] { "Save", "Main Menu" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(200);
+		}
+		Assert.False(PhotonNetwork.connected);
+
+		foreach (string click in new[] { "Multiplayer", "I agree", "Load Saved Game", "Pack on the ridge", "Load", "Create Game" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Engine.Type("Howlers");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Start Game"));
+		Engine.Frames(120);
+
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.Equal("Howlers", PhotonNetwork.room.name);
+		Assert.Equal(place, WolfWalker.singleton.transform.position);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
