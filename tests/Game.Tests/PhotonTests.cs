@@ -16,18 +16,20 @@ using Xunit;
 public class PhotonTests : EngineTest, IDisposable
 {
 	// The Photon server and the game's web services of these tests run in this process, each at a port of its own.
-	static string Services;
 	readonly string servicesBefore = Environment.GetEnvironmentVariable("GAME_SERVICES");
+	readonly GameServices services;
 
 	public PhotonTests()
 	{
 		PhotonNetwork.serverAddress = "127.0.0.1:" + FreePort();
-		Services = "http://127.0.0.1:" + FreePort();
-		Environment.SetEnvironmentVariable("GAME_SERVICES", Services);
+		string address = "http://127.0.0.1:" + FreePort();
+		Environment.SetEnvironmentVariable("GAME_SERVICES", address);
+		services = GameServices.StartIfNone(address);
 	}
 
 	public new void Dispose()
 	{
+		services.Dispose();
 		Environment.SetEnvironmentVariable("GAME_SERVICES", servicesBefore);
 		base.Dispose();
 	}
@@ -73,42 +75,39 @@ public class PhotonTests : EngineTest, IDisposable
 	}
 
 	// The title as the start program builds it, with the game's web services answering and two accounts on the
-	// account server: logged in as Luna (after the age check), Multiplayer, the downloaded rules' "I agree", then the
-	// button and the new wolf's "Continue".
+	// account server: logged in as Luna (after the age check), Multiplayer, the downloaded rules' "I agree" once the
+	// words and phrases are in, then the button and the new wolf's "Continue".
 	static void ChooseMultiplayerGame(string button)
 	{
-		using (GameServices.StartIfNone(Services))
+		Program.RegisterLevels();
+		Engine.LoadLevelNow(0);
+		foreach (string name in new[] { "Luna", "Sky" })
 		{
-			Program.RegisterLevels();
-			Engine.LoadLevelNow(0);
-			foreach (string name in new[] { "Luna", "Sky" })
-			{
-				new User { userName = name, password = name + "-secret", email = name + "@example.com" }.Update((ok, error) => Assert.True(ok, error));
-			}
-			Engine.Frames(200);
-			Assert.True(Engine.Click("Log In"));
-			Engine.Frame();
-			Assert.True(Engine.Click(Object.FindObjectOfType<AgeCheqScreens>().yearDropdown.allItems[30]));
-			Engine.Type("dateField 14");
-			Assert.True(Engine.Click("submitAgeButton"));
-			Engine.Type("loginUsernameField Luna");
-			Engine.Type("loginPasswordField Luna-secret");
-			Assert.True(Engine.Click("loginButton"));
-			Engine.Frames(5);
-			Assert.True(Engine.Click("doneButton"));
-			Engine.Frames(2);
-			Assert.True(Engine.Click("Multiplayer"));
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!Engine.Click("I agree") && watch.ElapsedMilliseconds < 10000)
-			{
-				Engine.Frame();
-				Thread.Sleep(1);
-			}
+			new User { userName = name, password = name + "-secret", email = name + "@example.com" }.Update((ok, error) => Assert.True(ok, error));
 		}
+		Engine.Frames(200);
+		Assert.True(Engine.Click("Log In"));
+		Engine.Frame();
+		Assert.True(Engine.Click(Object.FindObjectOfType<AgeCheqScreens>().yearDropdown.allItems[30]));
+		Engine.Type("dateField 14");
+		Assert.True(Engine.Click("submitAgeButton"));
+		Engine.Type("loginUsernameField Luna");
+		Engine.Type("loginPasswordField Luna-secret");
+		Assert.True(Engine.Click("loginButton"));
+		Engine.Frames(5);
+		Assert.True(Engine.Click("doneButton"));
 		Engine.Frames(2);
-		foreach (string click in new[] { button, "Continue" })
+		Assert.True(Engine.Click("Multiplayer"));
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!(Lexicon.LexiconLoaded && ChatModes.IsPhraseChatInit && Engine.ScreenLines().Contains("Button: I agree [Multiplayer Games]"))
+			&& watch.ElapsedMilliseconds < 10000)
 		{
-			Assert.True(Engine.Click(click), click);
+			Engine.Frame();
+			Thread.Sleep(1);
+		}
+		foreach (string click in new[] { "I agree", button, "Continue" })
+		{
+			Assert.True(Engine.Click(click), click + "\n" + string.Join("\n", Engine.ScreenLines()));
 			Engine.Frames(2);
 		}
 	}
@@ -120,7 +119,7 @@ public class PhotonTests : EngineTest, IDisposable
 		ChooseMultiplayerGame("Start New Game");
 		foreach (string click in setup.Concat(new[] { "Create Game" }))
 		{
-			Assert.True(Engine.Click(click), click);
+			Assert.True(Engine.Click(click), click + "\n" + string.Join("\n", Engine.ScreenLines()));
 			Engine.Frame();
 		}
 		Engine.Type("Howlers");
