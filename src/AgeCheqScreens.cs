@@ -28,6 +28,8 @@ public class AgeCheqScreens : MonoBehaviour
 	public string ageCheqWebsiteUrl;
 	public string ageCheqCheckUrl = "https://api.agecheq.com";
 	public string emailCheckUrl = "https://host.example";
+	public string smtpHost = "mail.example";
+	public int smtpPort = 587;
 	public InputField parentEmailField;
 	public Button sendEmailButton, under13BackButton, toPinScreenButton;
 	public GameObject emailSentDialog;
@@ -287,8 +289,8 @@ public class AgeCheqScreens : MonoBehaviour
 		mail.Subject = parentEmailSubject;
 		mail.Body = parentEmailBody;
 		
-		SmtpClient smtpServer = new SmtpClient("mail.example");
-		smtpServer.Port = 587;
+		SmtpClient smtpServer = new SmtpClient( smtpHost );
+		smtpServer.Port = smtpPort;
 		smtpServer.Credentials = new System.Net.NetworkCredential("game@mail.example", "YOUR_SMTP_PASSWORD") as ICredentialsByHost;
 		smtpServer.EnableSsl = true;
 		// Process-wide setting: any certificate with policy errors is rejected for all later HTTPS
