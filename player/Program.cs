@@ -100,6 +100,8 @@ public static partial class Program
 	{
 		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
 		int year = DateTime.Now.Year;
+		// The game's own mail (the join window's abuse report) goes to the mail server too.
+		HelperFunctions.smtpPort = MailServer.Start();
 		return new List<object[]>
 		{
 			new object[] { typeof(Splash), "publicVersionString", "1.0" },

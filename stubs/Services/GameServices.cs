@@ -42,7 +42,15 @@ public sealed class GameServices : IDisposable
 			{
 			}
 		}
-		return new GameServices(uri);
+		try
+		{
+			return new GameServices(uri);
+		}
+		catch (HttpListenerException)
+		{
+			// Another start program began serving there meanwhile.
+			return null;
+		}
 	}
 
 	public void Dispose()

@@ -199,6 +199,7 @@ public class PhotonTests : EngineTest, IDisposable
 			Engine.Frames(2);
 		}
 		Assert.Contains("Label: Your report has been sent. []", Engine.ScreenLines());
+		Assert.Contains("Report about: Sky", System.IO.File.ReadAllText(System.IO.Directory.GetFiles(MailServer.Folder).Single()));
 		Assert.True(Engine.Click("Close"));
 		Engine.Frames(2);
 		Assert.True(Engine.Click("Join Selected Game"));
