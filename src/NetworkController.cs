@@ -891,7 +891,7 @@ public class NetworkController : Photon.MonoBehaviour
     [RPC]
     public void OnRegisterClientData(PhotonPlayer player, string nm, string userName)
     {
-        otherUserNames.Add(player.ID, userName);
+        otherUserNames[player.ID] = userName;
 
         if (userName != string.Empty)
         {

@@ -362,7 +362,8 @@ public class PhotonTests : EngineTest, IDisposable
 	}
 
 	// J12: when the host leaves, the player who joined becomes the room's master; the game tells it that the host
-	// left, and closing that dialog returns to the title.
+	// left, and closing that dialog returns to the title, from where it joins the host's next game (where its actor
+	// number is the same as in the first).
 	[Fact]
 	public void WhenTheHostLeavesThePlayerIsToldAndReturnsToTheTitle()
 	{
@@ -371,10 +372,18 @@ public class PhotonTests : EngineTest, IDisposable
 		Engine.Frames(2);
 		Assert.Contains(Engine.ScreenLines(), line => line.Contains("has left the game."));
 		Assert.True(Engine.Click("OK"));
-		Engine.Frames(120);
-
+		Engine.Frames(200);
 		Assert.Equal(0, Application.loadedLevel);
 		Assert.False(PhotonNetwork.connected);
+
+		OtherHost("Howlers", 4);
+		foreach (string click in new[] { "Multiplayer", "I agree", "Join Game", "Continue", "Howlers", "Join Selected Game" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Engine.Frames(120);
+		Assert.Contains(Engine.ScreenLines(), line => line.Contains("@Luna has entered the game"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
