@@ -209,11 +209,7 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
 			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
-			new object[] { typeof(JoinMultiplayerWindow), "abuseReportAreYouSure", "Report this game's name as abusive?" },
-			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSent", "Your report has been sent." },
 			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSize", new Vector2(400f, 200f) },
-			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
-			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 		};
 	}
 

@@ -198,7 +198,7 @@ public class PhotonTests : EngineTest, IDisposable
 			Assert.True(Engine.Click(click), click);
 			Engine.Frames(2);
 		}
-		Assert.Contains("Label: Your report has been sent. []", Engine.ScreenLines());
+		Assert.Contains("Label: Thank you. Your report was sent. []", Engine.ScreenLines());
 		Assert.Contains("Report about: Sky", System.IO.File.ReadAllText(System.IO.Directory.GetFiles(MailServer.Folder).Single()));
 		Assert.True(Engine.Click("Close"));
 		Engine.Frames(2);
