@@ -45,8 +45,10 @@ public static partial class Program
 		new[] { "Compass", "CompassController", "Missions" },
 		new[] { "Territory", "TerritoryQuality" },
 		new[] { "Cursors", "RaycastForScents", "Cursor3D", "Cursor2D", "AxisButtons", "UIKeyListener", "Screenshot" },
-		new[] { "Chat", "PhotonView", "TextChatController", "TextChatGUI", "PhraseChatController", "PhraseChatGUI", "TogglePlayerName", "EmoteManager" },
-		new[] { "RallyManager", "PhotonView", "Rally" },
+		new[] { "Chat", "AudioSource", "PhotonView", "TextChatController", "TextChatGUI", "TogglePlayerName", "EmoteManager" },
+		new[] { "Phrase Chat", "AudioSource", "PhotonView", "PhraseChatController", "PhraseChatGUI" },
+		new[] { "RallyManager", "AudioSource", "PhotonView", "Rally" },
+		new[] { "Joystick", "VCAnalogJoystickGuiTexture" },
 		new[] { " Scent Controller", "ScentController" },
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",
 			"WaterBodyManager", "FootPrintsControllerBase" },
@@ -69,6 +71,7 @@ public static partial class Program
 	{
 		new[] { "Landmark" },
 		new[] { "Landmark/Icon", "MeshRenderer" },
+		new[] { "Rally Collider", "SphereCollider", "RallyTrigger" },
 	};
 
 	// Slough Creek's own objects: its spring, which the game switches to from its winter, and the sites of Episode 2.
@@ -115,6 +118,9 @@ public static partial class Program
 			new object[] { typeof(WolfMeters), "packTex", 8 },
 			new object[] { typeof(WolfMeters), "territoryTex", 8 },
 			new object[] { typeof(CompassController), "landmarkPrefab", made["Landmark"] },
+			new object[] { typeof(Rally), "colliderPrefab", made["Rally Collider"] },
+			new object[] { typeof(Rally), "timerTextures", 13 },
+			new object[] { typeof(Rally), "letterkeyTextures", 3 },
 			new object[] { typeof(CompassController), "mateIconPrefab", made["Landmark"] },
 			new object[] { typeof(MissionFSM), "playerTransform", Unset },
 			new object[] { typeof(MissionFSM), "carcass", Unset },
@@ -180,6 +186,10 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			MakeObjects(LevelPrefabs);
+			// A rally gathers the wolves within 20 m of the howler.
+			SphereCollider rally = made["Rally Collider"].GetComponent<SphereCollider>();
+			rally.isTrigger = true;
+			rally.radius = 20f;
 			foreach (string terrain in new[] { TerrainNames[level], TerrainNames[level] + " Spring" })
 			{
 				Engine.RegisterResource("Terrains/" + terrain, new GameObject(terrain).AddComponent<Terrain>());
@@ -187,6 +197,7 @@ public static partial class Program
 		}
 		sceneScripts.AddRange(MakeObjects((level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene).Concat(Episode2Scene(level)).ToArray()));
 		made["Main Camera"].tag = "MainCamera";
+		made["Joystick"].tag = "joystick";
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
 		made["Cam Start Pos"].transform.position = Spawns[level] + new Vector3(0f, 20f, -60f);

@@ -39,7 +39,7 @@ public static partial class Program
 	{
 		new[] { "Wolf", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
 			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
-			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController" },
+			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController", "CreatureSynchronizer" },
 		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
 		new[] { "Wolf/WolfBite", "BoxCollider" },
 		new[] { "Wolf/WolfBitePoint" },
@@ -113,6 +113,8 @@ public static partial class Program
 	{
 		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
 		int year = DateTime.Now.Year;
+		// The game's own mail (the join window's abuse report) goes to the mail server too.
+		HelperFunctions.smtpPort = MailServer.Start();
 		return new List<object[]>
 		{
 			new object[] { typeof(Splash), "publicVersionString", "1.0" },
@@ -207,6 +209,7 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
 			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSize", new Vector2(400f, 200f) },
 		};
 	}
 
@@ -240,6 +243,7 @@ public static partial class Program
 	{
 		Engine.DataDirectory = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
 		GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086");
+		PhotonNetwork.serverAddress = Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? PhotonNetwork.serverAddress;
 		RegisterLevels();
 		Engine.LoadLevelNow(0);
 
@@ -274,8 +278,8 @@ public static partial class Program
 				}
 				break;
 			case "key":
-				string[] key = rest.Split(' ');
-				Engine.HoldKey(key[0], int.Parse(key[1]));
+				int space = rest.LastIndexOf(' ');
+				Engine.HoldKey(rest.Substring(0, space), int.Parse(rest.Substring(space + 1)));
 				break;
 			case "axis":
 				string[] axis = rest.Split(' ');

@@ -137,6 +137,7 @@ namespace UnityEngine
 		static partial void ResetMedia();
 		static partial void ResetNetwork();
 		static partial void StepNetwork();
+		static partial void LevelLoadingNetwork();
 		static partial void ResetAccounts();
 		static partial void StepAccounts();
 		static partial void ResetStores();
@@ -153,9 +154,9 @@ namespace UnityEngine
 		{
 			Time.Advance();
 			StartInputFrame();
-			StepNetwork();
 			StepAccounts();
 			RunStarts();
+			StepNetwork();
 			ForEachBehaviour("FixedUpdate");
 			StepCoroutines(false, true);
 			StepPhysics();
@@ -736,6 +737,7 @@ namespace UnityEngine
 			Application.loadedLevelIndex = index;
 			Application.loadedLevelNameValue = level.Key ?? "";
 			Time.LevelLoaded();
+			LevelLoadingNetwork();
 			if (level.Value != null)
 			{
 				Build(level.Value);
