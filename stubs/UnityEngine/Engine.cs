@@ -592,7 +592,7 @@ namespace UnityEngine
 		{
 			c.destroyed = true;
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null)
+			if (!ReferenceEquals(mb, null))
 			{
 				StopCoroutines(mb, co => true);
 				invokes.RemoveAll(i => i.target == mb);
