@@ -188,6 +188,7 @@ public static partial class Program
 		}
 		sceneScripts.AddRange(MakeObjects(level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene));
 		made["Main Camera"].tag = "MainCamera";
+		BuildWolfJobs(level);
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
 		made["Cam Start Pos"].transform.position = Spawns[level] + new Vector3(0f, 20f, -60f);
@@ -200,6 +201,7 @@ public static partial class Program
 		// It rains when the weather turns the rain's splashes on.
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
+		values.AddRange(WolfJobValues(level));
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())
 		{
 			Fill(script, script.gameObject, true);

@@ -37,7 +37,7 @@ public static partial class Program
 	// The prefabs that the scene's fields refer to.
 	static readonly string[][] TitlePrefabs =
 	{
-		new[] { "Wolf", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
+		new[] { "Wolf", "AudioSource", "Rigidbody", "BoxCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
 			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
 			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController" },
 		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
@@ -237,11 +237,12 @@ public static partial class Program
 				break;
 			case "key":
 				string[] key = rest.Split(' ');
-				Engine.HoldKey(key[0], int.Parse(key[1]));
+				Engine.HoldKey(string.Join(" ", key.Take(key.Length - 1)), int.Parse(key[key.Length - 1]));
 				break;
 			case "axis":
 				string[] axis = rest.Split(' ');
-				Engine.HoldAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture), int.Parse(axis[2]));
+				Engine.HoldAxis(string.Join(" ", axis.Take(axis.Length - 2)), float.Parse(axis[axis.Length - 2], CultureInfo.InvariantCulture),
+					int.Parse(axis[axis.Length - 1]));
 				break;
 			case "quit":
 				Application.Quit();

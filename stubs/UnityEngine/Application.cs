@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine.Application: a desktop player whose data lives under the engine's data directory.
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -83,9 +86,46 @@ namespace UnityEngine
 			Debug.Log("OpenURL: " + url);
 		}
 
+		// Nothing is drawn, so a shot is a black PNG of the screen's size.
 		public static void CaptureScreenshot(string filename)
 		{
 			Debug.Log("CaptureScreenshot: " + filename);
+			byte[] rows = new byte[(Screen.width * 3 + 1) * Screen.height];
+			MemoryStream pixels = new MemoryStream();
+			using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Fastest, true))
+			{
+				zlib.Write(rows, 0, rows.Length);
+			}
+			using (FileStream png = File.Create(filename))
+			{
+				png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+				PngChunk(png, "IHDR", BigEndian(Screen.width).Concat(BigEndian(Screen.height)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
+				PngChunk(png, "IDAT", pixels.ToArray());
+				PngChunk(png, "IEND", new byte[0]);
+			}
+		}
+
+		static void PngChunk(Stream png, string type, byte[] data)
+		{
+			byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in body)
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++)
+				{
+					crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+				}
+			}
+			foreach (byte[] part in new[] { BigEndian(data.Length), body, BigEndian((int)~crc) })
+			{
+				png.Write(part, 0, part.Length);
+			}
+		}
+
+		static byte[] BigEndian(int value)
+		{
+			return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
 		}
 
 		public static void Quit()

@@ -1,0 +1,102 @@
+// What the wolf's own jobs need of a game level: the camera rig that the wolf's camera moves, the scene's baked
+// lightmaps that each time of day replaces, and the world map's legend.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Program
+{
+	// The cameras that ride on the wolf's camera rig; the others keep their own places.
+	static readonly string[] RigCameras = { "Main Camera", "Near Camera", "Far Camera", "Scent Camera", "Scent Plume Camera" };
+
+	// The world map's legend: the player's own wolf first, the mate next (left out while unmarried), the last row
+	// only offline.
+	static readonly string[] MapLegend = { "You", "Mate", "Pack Member", "Carcass", "Stranger Wolf" };
+
+	static readonly Color[] MapColors = { new Color(1f, 1f, 1f, 0.5f), new Color(1f, 0f, 1f, 0.5f), new Color(0f, 1f, 1f, 0.5f),
+		new Color(1f, 0f, 0f, 0.5f), new Color(1f, 1f, 0f, 0.5f) };
+
+	// The music machine's tracks, each a state named as the game asks for it; the exploration tracks loop.
+	static readonly string[] MusicTracks = { "Exploration-Woods", "Family Theme", "Freeplay", "Low Hunt", "High Hunt", "Chase", "Wary",
+		"Forboding", "Major Danger", "Death", "Go to sleep", "wake up" };
+
+	// The thunderstorm's bolt and the fire that a strike lights in a tree.
+	static readonly string[][] WolfJobPrefabs =
+	{
+		new[] { "Thunderbolt", "Thunderbolt" },
+		new[] { "Fire", "AudioSource" },
+	};
+
+	static void BuildWolfJobs(int level)
+	{
+		using (Engine.Prefabs())
+		{
+			MakeObjects(WolfJobPrefabs);
+		}
+		foreach (string track in MusicTracks.Concat(new[] { "Exploration-Open", "Final Journey" }))
+		{
+			string path = "MissionManager/MusicFSM/" + track;
+			if (!made.ContainsKey(path))
+			{
+				sceneScripts.AddRange(MakeObjects(new[] { new[] { path, "AudioSource", "MusicStateBase" } }));
+			}
+			AudioSource music = made[path].GetComponent<AudioSource>();
+			music.clip = new AudioClip { name = track };
+			music.loop = track.StartsWith("Exploration") || track == "Final Journey";
+		}
+		GameObject rig = new GameObject("Cameras");
+		foreach (string camera in RigCameras)
+		{
+			made[camera].transform.parent = rig.transform;
+		}
+		made["Cameras"] = rig;
+		// Each time of day loads its own pair of lightmaps into the scene's slots.
+		LightmapSettings.lightmaps = Enumerable.Range(0, 2).Select(i => new LightmapData { lightmapFar = Blanks("LightmapFar-" + i, 1)[0],
+			lightmapNear = Blanks("LightmapNear-" + i, 1)[0] }).ToArray();
+	}
+
+	static Material LegendColor(Color color, int row)
+	{
+		Material material = (Material)Resources.Load("Map legend " + row, typeof(Material));
+		material.color = color;
+		return material;
+	}
+
+	static IEnumerable<object[]> WolfJobValues(int level)
+	{
+		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
+		return new List<object[]>
+		{
+			// The options menu's windows: their texts, and the pages that they open on this machine's services.
+			new object[] { typeof(CreditsWindow), "creditRoll", new TextAsset("Design\nProgramming\nArt and animation\nMusic and sound\nTesting") },
+			new object[] { typeof(HelpWindow), "creditRoll", new TextAsset("Controls & Interface Help\nMove with the arrow keys; press ? for the controls.") },
+			new object[] { typeof(QuitWindow), "bodyText", new TextAsset("Thanks for playing! Visit the forum to share your stories.") },
+			new object[] { typeof(QuitWindow), "webAddress", services + "/forum" },
+			new object[] { typeof(KeyboardLegendWindow), "mobileManualUrl", services + "/manual" },
+			new object[] { typeof(LevelData), "cameras", made["Cameras"].transform },
+			// Every few minutes the weather may turn to rain (snow on snowy ground) for a few minutes.
+			new object[] { typeof(MissionFSM), "weatherSettings.rainCheckIntervalInMinsMinMax", new Vector2(1f, 3f) },
+			new object[] { typeof(MissionFSM), "weatherSettings.rainDurationInMinsMinMax", new Vector2(2f, 5f) },
+			new object[] { typeof(ThunderController), "thunderbolt", made["Thunderbolt"].transform },
+			new object[] { typeof(ThunderController), "firePrefab", made["Fire"] },
+			new object[] { typeof(WeatherHelper), "renderers", (Func<Component, object>)(s => new[] { made["FX_Spit"].GetComponent<ParticleRenderer>() }) },
+			// The wind veers a little every half minute or so, and swings round every few minutes.
+			new object[] { typeof(WindManager), "smallDirectionChangeMinAngle", 5f },
+			new object[] { typeof(WindManager), "smallDirectionChangeMaxAngle", 20f },
+			new object[] { typeof(WindManager), "bigDirectionChangeMinAngle", 45f },
+			new object[] { typeof(WindManager), "bigDirectionChangeMaxAngle", 120f },
+			new object[] { typeof(WindManager), "minTimeBetweenSmallDirectionChanges", 10f },
+			new object[] { typeof(WindManager), "maxTimeBetweenSmallDirectionChanges", 40f },
+			new object[] { typeof(WindManager), "minTimeBetweenBigDirectionChanges", 120f },
+			new object[] { typeof(WindManager), "maxTimeBetweenBigDirectionChanges", 300f },
+			new object[] { typeof(WindManager), "directionChangeDamping", 0.5f },
+			new object[] { typeof(WorldMap), "mapTitle", TerrainNames[level].Replace(' ', '\n') },
+			new object[] { typeof(WorldMap), "legendStrings", MapLegend },
+			new object[] { typeof(WorldMap), "legendColors", MapColors.Select(LegendColor).ToArray() },
+			new object[] { typeof(WorldMap), "colorsNoAlpha", new Color[MapLegend.Length] },
+			new object[] { typeof(WorldMap), "markerTextures", Blanks("Map marker", MapLegend.Length).ToArray<Texture>() },
+			new object[] { typeof(WorldMap), "markerIcons", Blanks("Map icon", MapLegend.Length).ToArray<Texture>() },
+		};
+	}
+}
