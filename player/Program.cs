@@ -169,6 +169,9 @@ public static partial class Program
 			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
 			new object[] { typeof(CreatureMover), "swimmingSpeed", 2f },
 			new object[] { typeof(WolfCamera), "cameraTarget", (Func<Component, object>)(s => s.transform.Find("CameraTarget")) },
+			// The wolf's camera moves the level's camera rig; the head and scent views look from its eyes.
+			new object[] { typeof(WolfCamera), "camerasRoot", Unset },
+			new object[] { typeof(WolfCamera), "POV", (Func<Component, object>)(s => Eyes(s.gameObject)) },
 			new object[] { typeof(PlayerNameDisplay), "anchor", (Func<Component, object>)(s => s.transform) },
 			new object[] { typeof(WolfPelts), "packages", 1 },
 			new object[] { typeof(NetworkController), "wolfGhost", made["Wolf"] },

@@ -28,6 +28,9 @@ public static partial class Program
 		new[] { "Fire", "AudioSource" },
 	};
 
+	static readonly TimeOfDayManager.Location[] Locations = { TimeOfDayManager.Location.AmethystMtn, TimeOfDayManager.Location.AmethystMtn,
+		TimeOfDayManager.Location.SloughCreekSnow, TimeOfDayManager.Location.LostRiver };
+
 	static void BuildWolfJobs(int level)
 	{
 		using (Engine.Prefabs())
@@ -56,6 +59,14 @@ public static partial class Program
 			lightmapNear = Blanks("LightmapNear-" + i, 1)[0] }).ToArray();
 	}
 
+	// Where the wolf's eyes are, which the head and scent views look from.
+	static Transform Eyes(GameObject wolf)
+	{
+		Transform eyes = Child(wolf, "POV").transform;
+		eyes.localPosition = new Vector3(0f, 0.8f, 0.6f);
+		return eyes;
+	}
+
 	static Material LegendColor(Color color, int row)
 	{
 		Material material = (Material)Resources.Load("Map legend " + row, typeof(Material));
@@ -78,6 +89,9 @@ public static partial class Program
 			// Every few minutes the weather may turn to rain (snow on snowy ground) for a few minutes.
 			new object[] { typeof(MissionFSM), "weatherSettings.rainCheckIntervalInMinsMinMax", new Vector2(1f, 3f) },
 			new object[] { typeof(MissionFSM), "weatherSettings.rainDurationInMinsMinMax", new Vector2(2f, 5f) },
+			// Each season's skies and lightmaps are kept under its place's name.
+			new object[] { typeof(TimeOfDayManager), "levelLocation", (Func<Component, object>)(s => s.name == "Spring" ? TimeOfDayManager.Location.SloughCreek
+				: Locations[level]) },
 			new object[] { typeof(ThunderController), "thunderbolt", made["Thunderbolt"].transform },
 			new object[] { typeof(ThunderController), "firePrefab", made["Fire"] },
 			new object[] { typeof(WeatherHelper), "renderers", (Func<Component, object>)(s => new[] { made["FX_Spit"].GetComponent<ParticleRenderer>() }) },
