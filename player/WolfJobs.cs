@@ -1,4 +1,4 @@
-// What the wolf's own jobs need of a game level: the camera rig that the wolf's camera moves, the scene's baked
+// What the wolf's own jobs need of a game level: the fence's walls, the camera rig that the wolf's camera moves, the scene's baked
 // lightmaps that each time of day replaces, and the world map's legend.
 using System;
 using System.Collections.Generic;
@@ -36,6 +36,14 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			MakeObjects(WolfJobPrefabs);
+		}
+		// The fence's sides are walls 10 m high along the terrain's middle square.
+		foreach (string side in new[] { "Back", "Front", "Left", "Right" })
+		{
+			GameObject wall = made["Outer fence 2k/" + side];
+			wall.layer = Layers.obstacles;
+			wall.AddComponent<BoxCollider>().size = side == "Back" || side == "Front" ? new Vector3(2f * FenceHalfSize, 10f, 1f)
+				: new Vector3(1f, 10f, 2f * FenceHalfSize);
 		}
 		foreach (string track in MusicTracks.Concat(new[] { "Exploration-Open", "Final Journey" }))
 		{

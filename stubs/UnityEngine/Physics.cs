@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Physics: rays against the bounds of the enabled colliders of active objects, and the
-// trigger messages that overlapping bounds raise each frame. There is no simulation and no collision message.
+// trigger messages that overlapping bounds raise each frame, and walls that stop a moving body. There is no other
+// simulation and no collision message.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -104,12 +105,30 @@ namespace UnityEngine
 		// deactivated ends without a message.
 		static partial void StepPhysics()
 		{
-			// A body that is not kinematic moves by its velocity; nothing collides, and there is no gravity.
+			// A body that is not kinematic moves by its velocity, with no gravity; a solid collider of an object
+			// without a body (a wall) stops it along each axis that would take its collider into the wall.
+			List<Bounds> walls = Physics.LiveColliders().Where(c => !c.isTrigger && c.Body() == null).Select(c => c.WorldBounds()).ToList();
 			foreach (Rigidbody body in FindObjects(typeof(Rigidbody)))
 			{
 				if (!body.isKinematic)
 				{
-					body.transform.position += body.velocity * Time.deltaTime;
+					Vector3 step = body.velocity * Time.deltaTime;
+					Collider own = body.GetComponent<Collider>();
+					Bounds box = own != null && own.Live ? own.WorldBounds() : new Bounds();
+					foreach (Vector3 axis in own != null && own.Live ? new[] { Vector3.right, Vector3.up, Vector3.forward } : new Vector3[0])
+					{
+						Vector3 part = Vector3.Scale(step, axis);
+						Bounds moved = new Bounds(box.center + part, box.size);
+						if (walls.Any(w => !w.Intersects(box) && w.Intersects(moved)))
+						{
+							step -= part;
+						}
+						else
+						{
+							box = moved;
+						}
+					}
+					body.transform.position += step;
 				}
 			}
 			List<Collider> colliders = Physics.LiveColliders();

@@ -72,6 +72,21 @@ public class WolfJobTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Galloping at the fence, the wolf stops at it.
+	[Fact]
+	public void TheWolfStaysInsideTheFence()
+	{
+		WolfWalker wolf = InLevel();
+		float fence = GameObject.Find("Outer fence 2k/Back").transform.position.z;
+		wolf.transform.position = new Vector3(1000f, 0f, fence - 20f);
+		wolf.transform.rotation = Quaternion.identity;
+		Press("Always Run", 2);
+		Engine.HoldAxis("Vertical", 1f, 600);
+		Engine.Frames(600);
+		Assert.InRange(wolf.transform.position.z, fence - 2f, fence - 0.5f);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void TheCameraFliesInThenOrbitsZoomsAndLooksFromTheHead()
 	{
