@@ -1,4 +1,4 @@
-// What the wolf's own jobs need of a game level: the fence's walls, the camera rig that the wolf's camera moves, the scene's baked
+// What the wolf's own jobs need of a game level: the ground and the fence's walls, the camera rig that the wolf's camera moves, the scene's baked
 // lightmaps that each time of day replaces, and the world map's legend.
 using System;
 using System.Collections.Generic;
@@ -36,6 +36,15 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			MakeObjects(WolfJobPrefabs);
+			// Each terrain's ground, which the ground height finds on the landscape's layer.
+			foreach (string terrain in new[] { TerrainNames[level], TerrainNames[level] + " Spring" })
+			{
+				GameObject ground = Child(((Terrain)Resources.Load("Terrains/" + terrain, typeof(Terrain))).gameObject, "Ground");
+				ground.layer = Layers.scape;
+				BoxCollider slab = ground.AddComponent<BoxCollider>();
+				slab.center = Middle + Vector3.down * 0.5f;
+				slab.size = new Vector3(2f * Middle.x, 1f, 2f * Middle.z);
+			}
 		}
 		// The fence's sides are walls 10 m high along the terrain's middle square.
 		foreach (string side in new[] { "Back", "Front", "Left", "Right" })
@@ -94,6 +103,7 @@ public static partial class Program
 			new object[] { typeof(QuitWindow), "webAddress", services + "/forum" },
 			new object[] { typeof(KeyboardLegendWindow), "mobileManualUrl", services + "/manual" },
 			new object[] { typeof(LevelData), "cameras", made["Cameras"].transform },
+			new object[] { typeof(GroundHeightManager), "layerMask", (LayerMask)(1 << Layers.scape) },
 			// Every few minutes the weather may turn to rain (snow on snowy ground) for a few minutes.
 			new object[] { typeof(MissionFSM), "weatherSettings.rainCheckIntervalInMinsMinMax", new Vector2(1f, 3f) },
 			new object[] { typeof(MissionFSM), "weatherSettings.rainDurationInMinsMinMax", new Vector2(2f, 5f) },

@@ -112,7 +112,8 @@ public class WolfJobTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// The fly-in starts at "Cam Start Pos" once the opening dialog is closed, and ends at the wolf.
+	// The fly-in starts at "Cam Start Pos" once the opening dialog is closed, flies over the ground from afar, and
+	// ends at the wolf.
 	[Fact]
 	public void TheOpeningFlyInStartsAfterTheFirstDialog()
 	{
@@ -126,11 +127,14 @@ public class WolfJobTests : EngineTest
 		Assert.True(Engine.Click("Continue"));
 		Engine.Frames(120);
 		Assert.False(WolfCamera.flyingCamera);
-		Assert.True(Vector3.Distance(Camera.main.transform.position, GameObject.Find("Cam Start Pos").transform.position) < 5f);
+		Transform start = GameObject.Find("Cam Start Pos").transform;
+		Assert.True(Vector3.Distance(Camera.main.transform.position, start.position) < 5f);
+		start.position += Vector3.back * 45f;
 		Click("OK", 30);
 		Assert.True(WolfCamera.flyingCamera);
+		Assert.InRange(WolfWalker.singleton.GetComponent<WolfCamera>().cameraTarget.position.y, 9f, 11f);
 		Click("Close", 30);
-		Click("Normal", 300);
+		Click("Normal", 1200);
 		Assert.False(WolfCamera.flyingCamera);
 		Assert.True(Vector3.Distance(Camera.main.transform.position, WolfWalker.singleton.transform.position) < 6f);
 		Assert.Empty(Engine.Exceptions);
