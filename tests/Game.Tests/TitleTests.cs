@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -24,6 +25,43 @@ public class TitleTests : EngineTest
 		Engine.Frames(2);
 		Assert.Contains("Button: Amethyst Mountain [Single Player Games]", Engine.ScreenLines());
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J3: a new wolf named as a saved one is refused: the window stays, its name field blinking the name made unique.
+	[Fact]
+	public void ANewWolfNamedAsASavedOneIsRefused()
+	{
+		TitleAfterIntro();
+		WolfDataFacade saved = WolfDataFacade.NewWolf(SaveUtil.GetSavePath(SaveGameCategory.WolfData) + "Luna.wolf");
+		saved.stats = new SaveGameFacade.WolfStats();
+		saved.Persist();
+		foreach (string click in new[] { "Single Player", "Amethyst Mountain", "Create New Wolf" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Engine.Type("Luna");
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Continue"));
+		Engine.Frames(2);
+		Assert.Contains("TextField:  [Choose Your Wolf]", Engine.ScreenLines());
+		Engine.Frames(80);
+		Assert.Contains("TextField: Luna-2 [Choose Your Wolf]", Engine.ScreenLines());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Leaving the title while it downloads the more-games list ends the download with the title's objects.
+	[Fact]
+	public void LeavingTheTitleEndsItsMoreGamesDownload()
+	{
+		using (GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086"))
+		{
+			TitleAfterIntro();
+			NetworkController.main.IgnoreNextLoadedLevel();
+			Application.LoadLevel(1);
+			Engine.Frames(300);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 
 	[Fact]
