@@ -162,7 +162,7 @@ public class WolfJobTests : EngineTest
 	}
 
 	[Fact]
-	public void EmotesPlayOnTheWolfWithTheirSounds()
+	public void EmotesPlayOnTheWolf()
 	{
 		WolfWalker wolf = InLevel();
 		Press("Howl", 10);
@@ -184,6 +184,12 @@ public class WolfJobTests : EngineTest
 		Engine.Frames(5);
 		Press("Emote 1", 10);
 		Assert.Equal(WolfAction.TailConfident, wolf.currentAction);
+		Engine.Frames(300);
+		// Pressed and let go, the emote panel opens; its toggles play their emotes.
+		Press("Emote Panel", 5);
+		Assert.True(EmoteManager.IsMenuOpen());
+		Click("standalonePanel grinToggle", 5);
+		Assert.Equal(WolfAction.Grin, wolf.currentAction);
 		Assert.Empty(Engine.Exceptions);
 	}
 
