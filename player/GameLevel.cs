@@ -51,7 +51,7 @@ public static partial class Program
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",
 			"WaterBodyManager", "FootPrintsControllerBase" },
 		new[] { "Winter", "AudioSource", "TimeOfDayManager", "WeatherHelper", "lb_BirdController" },
-		new[] { "Weather", "PhotonView", "WeatherManager", "WindManager" },
+		new[] { "Weather", "PhotonView", "WindManager" },
 		new[] { "Thunder", "AudioSource", "ThunderController" },
 		new[] { "FX_Rain", "ParticleSystem" },
 		new[] { "FX_Spit", "ParticleRenderer" },

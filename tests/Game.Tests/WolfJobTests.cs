@@ -298,25 +298,26 @@ public class WolfJobTests : EngineTest
 		Assert.Equal("Go to sleep", MusicFSM.main.GetCurrentTrack());
 		Engine.Frames(600);
 		Assert.Equal("Exploration-Open", MusicFSM.main.GetCurrentTrack());
+		// It rains for the two to five minutes that the level's weather settings give, and the wind veers meanwhile.
 		Vector3 wind = WindManager.GetWindDirection();
 		float veered = 0f;
-		bool rained = false;
-		for (int minute = 0; minute < 15 && !rained; minute++)
+		float rainFrom = 0f;
+		for (int second = 0; second < 15 * 60 && !WeatherManager.IsRaining; second++)
 		{
-			Engine.Frames(3600);
+			Engine.Frames(60);
 			Engine.Click("OK");
-			rained = WeatherManager.IsRaining;
-			veered = Mathf.Max(veered, Vector3.Angle(wind, WindManager.GetWindDirection()));
+			rainFrom = Time.time;
 		}
-		Assert.True(rained);
+		Assert.True(WeatherManager.IsRaining);
 		Assert.True(GameObject.Find("FX_Spit").GetComponent<ParticleRenderer>().enabled);
-		for (int minute = 0; minute < 8 && WeatherManager.IsRaining; minute++)
+		for (int second = 0; second < 8 * 60 && WeatherManager.IsRaining; second++)
 		{
-			Engine.Frames(3600);
+			Engine.Frames(60);
 			Engine.Click("OK");
 			veered = Mathf.Max(veered, Vector3.Angle(wind, WindManager.GetWindDirection()));
 		}
 		Assert.False(WeatherManager.IsRaining);
+		Assert.InRange(Time.time - rainFrom, 119f, 301f);
 		Assert.True(veered > 5f);
 		Assert.Empty(Engine.Exceptions);
 	}
