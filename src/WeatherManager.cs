@@ -92,6 +92,13 @@ public class WeatherManager : Photon.MonoBehaviour
     }
       
     
+    // The manager lives on the kept network controller, so a level's rain schedule ends when another level loads; the
+    // next level's manager starts its own.
+    void OnLevelWasLoaded(int level)
+    {
+        CancelInvoke();
+    }
+
 	// Use this for initialization
 	void Start() 
     {

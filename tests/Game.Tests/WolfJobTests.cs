@@ -380,4 +380,20 @@ public class WolfJobTests : EngineTest
 		Assert.True(Shows("Button: Autosave-" + NetworkController.localWolfName) || Shows("Toggle: Autosave-" + NetworkController.localWolfName));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// The weather manager sits on the network controller, which outlives the level: back on the title, the level's
+	// rain schedule has ended with it.
+	[Fact]
+	public void TheRainScheduleEndsWithItsLevel()
+	{
+		InLevel();
+		Press("Options", 2);
+		Click("Main Menu", 200);
+		Assert.Equal(0, Application.loadedLevel);
+		for (int minute = 0; minute < 8; minute++)
+		{
+			Engine.Frames(3600);
+		}
+		Assert.Empty(Engine.Exceptions);
+	}
 }
