@@ -1,5 +1,6 @@
-// What the wolf's own jobs need of a game level: the ground and the fence's walls, the camera rig that the wolf's camera moves, the scene's baked
-// lightmaps that each time of day replaces, and the world map's legend.
+// What the wolf's own jobs need of a game level: the ground and the fence's walls, the camera rig that the wolf's camera
+// moves, the scene's baked lightmaps that each time of day replaces, the music's tracks, the weather's rain, wind and
+// thunder, the world map's legend and the options windows' texts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
