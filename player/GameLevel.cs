@@ -30,13 +30,13 @@ public static partial class Program
 		new[] { "GameVariantManager", "GameVariantManager" },
 		new[] { "MissionManager", "MissionFSM", "ElkHuntingState", "DefendCarcassState", "WalkaboutState", "StrangerWolfState", "OptionMenuState",
 			"NetworkClientState" },
-		new[] { "MissionManager/MusicFSM", "MusicFSM" },
-		new[] { "MissionManager/MusicFSM/Exploration-Open", "AudioSource", "MusicStateBase" },
-		new[] { "MissionManager/MusicFSM/Final Journey", "AudioSource", "MusicStateBase" },
+		new[] { "MissionManager/MusicManager", "MusicFSM" },
+		new[] { "MissionManager/MusicManager/Exploration-Open", "AudioSource", "MusicStateBase" },
+		new[] { "MissionManager/MusicManager/Final Journey", "AudioSource", "MusicStateBase" },
 		new[] { "MissionManager/SocialArena", "SocialController" },
 		new[] { "Options", "OptionsMenu", "QualityMenu", "QuitWindow", "CreditsWindow", "KeyboardLegendWindow", "HelpWindow", "StatsWindow", "AveragedFPS" },
 		new[] { "Wolf Displays", "WolfMeters" },
-		new[] { "wolfMateStatus", "GUITexture", "MateHealthUpdate" },
+		new[] { "wolfMateStatus", "GUITexture" },
 		new[] { "wolfMateStatusBG", "GUITexture" },
 		new[] { "Level Data", "LevelData" },
 		new[] { "Dialogs", "AudioSource", "QuestAlert", "PopupInfo", "InGameGuiHub", "DifficultyDialog", "HelpHint" },
@@ -55,7 +55,6 @@ public static partial class Program
 		new[] { "Thunder", "AudioSource", "ThunderController" },
 		new[] { "FX_Rain", "ParticleSystem" },
 		new[] { "FX_Spit", "ParticleRenderer" },
-		new[] { "MusicManager", "AudioSource" },
 		new[] { "Pups", "PhotonView", "PupManager" },
 		new[] { "Relay", "PhotonView", "CombuMultiplayerRelay" },
 		new[] { "XP", "Ep2XPBase" },
@@ -124,7 +123,7 @@ public static partial class Program
 			new object[] { typeof(TerritoryQuality), "mapMarker", Unset },
 			// The compass shows a landmark for each fixed mission site, with an icon for each kind of site.
 			new object[] { typeof(CompassController), "iconTextures", 6 },
-			new object[] { typeof(Missions), "fixedMissions", (Func<Component, object>)(s => new[] { "Cattle Entry Sphere", "Rendezvous" }
+			new object[] { typeof(Missions), "fixedMissions", (Func<Component, object>)(s => new[] { "Cattle Entry Sphere", "Rendezvous" }.Concat(Episode2Sites)
 				.Where(made.ContainsKey).Select(m => made[m]).ToArray()) },
 			// The steering presets: each walks in its direction, seeks or flees, going round obstacles.
 			new object[] { typeof(BoidDefaults), "playerMoveInDirection.walkInDirectionWeight", 1f },
@@ -186,7 +185,7 @@ public static partial class Program
 				Engine.RegisterResource("Terrains/" + terrain, new GameObject(terrain).AddComponent<Terrain>());
 			}
 		}
-		sceneScripts.AddRange(MakeObjects(level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene));
+		sceneScripts.AddRange(MakeObjects((level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene).Concat(Episode2Scene(level)).ToArray()));
 		made["Main Camera"].tag = "MainCamera";
 		BuildWolfJobs(level);
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
@@ -202,10 +201,12 @@ public static partial class Program
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
 		values.AddRange(WolfJobValues(level));
+		BuildEpisode2(level);
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())
 		{
 			Fill(script, script.gameObject, true);
 		}
+		FinishEpisode2(level);
 		inGameLevel = false;
 	}
 }

@@ -304,7 +304,7 @@ public static partial class Program
 		for (int i = 1; i < LevelNames.Length; i++)
 		{
 			int level = i;
-			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : null);
+			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : BuildCattleRanch);
 		}
 	}
 
@@ -318,6 +318,7 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			prefabScripts = MakeObjects(TitlePrefabs);
+			prefabScripts.AddRange(PupParts());
 		}
 		made["Wolf"].tag = "Player";
 		made["Wolf Mate"].tag = "Mate";

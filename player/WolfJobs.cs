@@ -1,6 +1,6 @@
-// What the wolf's own jobs need of a game level: the ground and the fence's walls, the camera rig that the wolf's camera
-// moves, the scene's baked lightmaps that each time of day replaces, the music's tracks, the weather's rain, wind and
-// thunder, the world map's legend and the options windows' texts.
+// What the wolf's own jobs need of a game level: the fence's walls, the camera rig that the wolf's camera moves, the
+// scene's baked lightmaps that each time of day replaces, the music's tracks, the weather's rain, wind and thunder, and
+// the options windows' texts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,13 +10,6 @@ public static partial class Program
 {
 	// The cameras that ride on the wolf's camera rig; the others keep their own places.
 	static readonly string[] RigCameras = { "Main Camera", "Near Camera", "Far Camera", "Scent Camera", "Scent Plume Camera" };
-
-	// The world map's legend: the player's own wolf first, the mate next (left out while unmarried), the last row
-	// only offline.
-	static readonly string[] MapLegend = { "You", "Mate", "Pack Member", "Carcass", "Stranger Wolf" };
-
-	static readonly Color[] MapColors = { new Color(1f, 1f, 1f, 0.5f), new Color(1f, 0f, 1f, 0.5f), new Color(0f, 1f, 1f, 0.5f),
-		new Color(1f, 0f, 0f, 0.5f), new Color(1f, 1f, 0f, 0.5f) };
 
 	// The music machine's tracks, each a state named as the game asks for it; the exploration tracks loop.
 	static readonly string[] MusicTracks = { "Exploration-Woods", "Family Theme", "Freeplay", "Low Hunt", "High Hunt", "Chase", "Wary",
@@ -37,15 +30,6 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			MakeObjects(WolfJobPrefabs);
-			// Each terrain's ground, which the ground height finds on the landscape's layer.
-			foreach (string terrain in new[] { TerrainNames[level], TerrainNames[level] + " Spring" })
-			{
-				GameObject ground = Child(((Terrain)Resources.Load("Terrains/" + terrain, typeof(Terrain))).gameObject, "Ground");
-				ground.layer = Layers.scape;
-				BoxCollider slab = ground.AddComponent<BoxCollider>();
-				slab.center = Middle + Vector3.down * 0.5f;
-				slab.size = new Vector3(2f * Middle.x, 1f, 2f * Middle.z);
-			}
 		}
 		// The fence's sides are walls 10 m high along the terrain's middle square.
 		foreach (string side in new[] { "Back", "Front", "Left", "Right" })
@@ -57,7 +41,7 @@ public static partial class Program
 		}
 		foreach (string track in MusicTracks.Concat(new[] { "Exploration-Open", "Final Journey" }))
 		{
-			string path = "MissionManager/MusicFSM/" + track;
+			string path = "MissionManager/MusicManager/" + track;
 			if (!made.ContainsKey(path))
 			{
 				sceneScripts.AddRange(MakeObjects(new[] { new[] { path, "AudioSource", "MusicStateBase" } }));
@@ -85,13 +69,6 @@ public static partial class Program
 		return eyes;
 	}
 
-	static Material LegendColor(Color color, int row)
-	{
-		Material material = (Material)Resources.Load("Map legend " + row, typeof(Material));
-		material.color = color;
-		return material;
-	}
-
 	static IEnumerable<object[]> WolfJobValues(int level)
 	{
 		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
@@ -104,7 +81,6 @@ public static partial class Program
 			new object[] { typeof(QuitWindow), "webAddress", services + "/forum" },
 			new object[] { typeof(KeyboardLegendWindow), "mobileManualUrl", services + "/manual" },
 			new object[] { typeof(LevelData), "cameras", made["Cameras"].transform },
-			new object[] { typeof(GroundHeightManager), "layerMask", (LayerMask)(1 << Layers.scape) },
 			// Every few minutes the weather may turn to rain (snow on snowy ground) for a few minutes.
 			new object[] { typeof(MissionFSM), "weatherSettings.rainCheckIntervalInMinsMinMax", new Vector2(1f, 3f) },
 			new object[] { typeof(MissionFSM), "weatherSettings.rainDurationInMinsMinMax", new Vector2(2f, 5f) },
@@ -124,12 +100,6 @@ public static partial class Program
 			new object[] { typeof(WindManager), "minTimeBetweenBigDirectionChanges", 120f },
 			new object[] { typeof(WindManager), "maxTimeBetweenBigDirectionChanges", 300f },
 			new object[] { typeof(WindManager), "directionChangeDamping", 0.5f },
-			new object[] { typeof(WorldMap), "mapTitle", TerrainNames[level].Replace(' ', '\n') },
-			new object[] { typeof(WorldMap), "legendStrings", MapLegend },
-			new object[] { typeof(WorldMap), "legendColors", MapColors.Select(LegendColor).ToArray() },
-			new object[] { typeof(WorldMap), "colorsNoAlpha", new Color[MapLegend.Length] },
-			new object[] { typeof(WorldMap), "markerTextures", Blanks("Map marker", MapLegend.Length).ToArray<Texture>() },
-			new object[] { typeof(WorldMap), "markerIcons", Blanks("Map icon", MapLegend.Length).ToArray<Texture>() },
 		};
 	}
 }

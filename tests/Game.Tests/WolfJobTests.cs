@@ -228,7 +228,7 @@ public class WolfJobTests : EngineTest
 		Press("Map Toggle");
 		Assert.True(Shows("Label: Amethyst / Mountain"));
 		Assert.True(Shows("Label: " + NetworkController.localWolfName + ":"));
-		Assert.True(Shows("Label: Stranger Wolf:"));
+		Assert.True(Shows("Label: Pups:"));
 		Click("Close Map", 30);
 		Assert.False(Shows("Button: Close Map"));
 		Assert.False(Object.FindObjectOfType<WorldMap>().doGUIStuff);
