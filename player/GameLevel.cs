@@ -53,7 +53,7 @@ public static partial class Program
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",
 			"WaterBodyManager", "FootPrintsControllerBase" },
 		new[] { "Winter", "AudioSource", "TimeOfDayManager", "WeatherHelper", "lb_BirdController" },
-		new[] { "Weather", "PhotonView", "WeatherManager", "WindManager" },
+		new[] { "Weather", "PhotonView", "WindManager" },
 		new[] { "Thunder", "AudioSource", "ThunderController" },
 		new[] { "FX_Rain", "ParticleSystem" },
 		new[] { "FX_Spit", "ParticleRenderer" },
@@ -198,6 +198,7 @@ public static partial class Program
 		sceneScripts.AddRange(MakeObjects((level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene).Concat(Episode2Scene(level)).ToArray()));
 		made["Main Camera"].tag = "MainCamera";
 		made["Joystick"].tag = "joystick";
+		BuildWolfJobs(level);
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
 		made["Cam Start Pos"].transform.position = Spawns[level] + new Vector3(0f, 20f, -60f);
@@ -210,6 +211,7 @@ public static partial class Program
 		// It rains when the weather turns the rain's splashes on.
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
+		values.AddRange(WolfJobValues(level));
 		BuildEpisode2(level);
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())
 		{

@@ -37,7 +37,7 @@ public static partial class Program
 	// The prefabs that the scene's fields refer to.
 	static readonly string[][] TitlePrefabs =
 	{
-		new[] { "Wolf", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
+		new[] { "Wolf", "AudioSource", "Rigidbody", "BoxCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
 			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
 			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController", "CreatureSynchronizer" },
 		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
@@ -200,6 +200,9 @@ public static partial class Program
 			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
 			new object[] { typeof(CreatureMover), "swimmingSpeed", 2f },
 			new object[] { typeof(WolfCamera), "cameraTarget", (Func<Component, object>)(s => s.transform.Find("CameraTarget")) },
+			// The wolf's camera moves the level's camera rig; the head and scent views look from its eyes.
+			new object[] { typeof(WolfCamera), "camerasRoot", Unset },
+			new object[] { typeof(WolfCamera), "POV", (Func<Component, object>)(s => Eyes(s.gameObject)) },
 			new object[] { typeof(PlayerNameDisplay), "anchor", (Func<Component, object>)(s => s.transform) },
 			new object[] { typeof(WolfPelts), "packages", 1 },
 			new object[] { typeof(NetworkController), "wolfGhost", made["Wolf"] },
@@ -283,7 +286,8 @@ public static partial class Program
 				break;
 			case "axis":
 				string[] axis = rest.Split(' ');
-				Engine.HoldAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture), int.Parse(axis[2]));
+				Engine.HoldAxis(string.Join(" ", axis.Take(axis.Length - 2)), float.Parse(axis[axis.Length - 2], CultureInfo.InvariantCulture),
+					int.Parse(axis[axis.Length - 1]));
 				break;
 			case "quit":
 				Application.Quit();
