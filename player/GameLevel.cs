@@ -30,9 +30,9 @@ public static partial class Program
 		new[] { "GameVariantManager", "GameVariantManager" },
 		new[] { "MissionManager", "MissionFSM", "ElkHuntingState", "DefendCarcassState", "WalkaboutState", "StrangerWolfState", "OptionMenuState",
 			"NetworkClientState" },
-		new[] { "MissionManager/MusicFSM", "MusicFSM" },
-		new[] { "MissionManager/MusicFSM/Exploration-Open", "AudioSource", "MusicStateBase" },
-		new[] { "MissionManager/MusicFSM/Final Journey", "AudioSource", "MusicStateBase" },
+		new[] { "MissionManager/MusicManager", "MusicFSM" },
+		new[] { "MissionManager/MusicManager/Exploration-Open", "AudioSource", "MusicStateBase" },
+		new[] { "MissionManager/MusicManager/Final Journey", "AudioSource", "MusicStateBase" },
 		new[] { "MissionManager/SocialArena", "SocialController" },
 		new[] { "Options", "OptionsMenu", "QualityMenu", "QuitWindow", "CreditsWindow", "KeyboardLegendWindow", "HelpWindow", "StatsWindow", "AveragedFPS" },
 		new[] { "Wolf Displays", "WolfMeters" },
@@ -45,17 +45,18 @@ public static partial class Program
 		new[] { "Compass", "CompassController", "Missions" },
 		new[] { "Territory", "TerritoryQuality" },
 		new[] { "Cursors", "RaycastForScents", "Cursor3D", "Cursor2D", "AxisButtons", "UIKeyListener", "Screenshot" },
-		new[] { "Chat", "PhotonView", "TextChatController", "TextChatGUI", "PhraseChatController", "PhraseChatGUI", "TogglePlayerName", "EmoteManager" },
-		new[] { "RallyManager", "PhotonView", "Rally" },
+		new[] { "Chat", "AudioSource", "PhotonView", "TextChatController", "TextChatGUI", "TogglePlayerName", "EmoteManager" },
+		new[] { "Phrase Chat", "AudioSource", "PhotonView", "PhraseChatController", "PhraseChatGUI" },
+		new[] { "RallyManager", "AudioSource", "PhotonView", "Rally" },
+		new[] { "Joystick", "VCAnalogJoystickGuiTexture" },
 		new[] { " Scent Controller", "ScentController" },
 		new[] { "Environment", "LandscapeQualityManager", "WeatherFader", "TreeLODManager", "GroundHeightManager", "BoidDefaults",
 			"WaterBodyManager", "FootPrintsControllerBase" },
 		new[] { "Winter", "AudioSource", "TimeOfDayManager", "WeatherHelper", "lb_BirdController" },
-		new[] { "Weather", "PhotonView", "WeatherManager", "WindManager" },
+		new[] { "Weather", "PhotonView", "WindManager" },
 		new[] { "Thunder", "AudioSource", "ThunderController" },
 		new[] { "FX_Rain", "ParticleSystem" },
 		new[] { "FX_Spit", "ParticleRenderer" },
-		new[] { "MusicManager", "AudioSource" },
 		new[] { "Pups", "PhotonView", "PupManager" },
 		new[] { "Relay", "PhotonView", "CombuMultiplayerRelay" },
 		new[] { "XP", "Ep2XPBase" },
@@ -70,6 +71,7 @@ public static partial class Program
 	{
 		new[] { "Landmark" },
 		new[] { "Landmark/Icon", "MeshRenderer" },
+		new[] { "Rally Collider", "SphereCollider", "RallyTrigger" },
 	};
 
 	// Slough Creek's own objects: its spring, which the game switches to from its winter, and the sites of Episode 2.
@@ -116,6 +118,9 @@ public static partial class Program
 			new object[] { typeof(WolfMeters), "packTex", 8 },
 			new object[] { typeof(WolfMeters), "territoryTex", 8 },
 			new object[] { typeof(CompassController), "landmarkPrefab", made["Landmark"] },
+			new object[] { typeof(Rally), "colliderPrefab", made["Rally Collider"] },
+			new object[] { typeof(Rally), "timerTextures", 13 },
+			new object[] { typeof(Rally), "letterkeyTextures", 3 },
 			new object[] { typeof(CompassController), "mateIconPrefab", made["Landmark"] },
 			new object[] { typeof(MissionFSM), "playerTransform", Unset },
 			new object[] { typeof(MissionFSM), "carcass", Unset },
@@ -124,7 +129,7 @@ public static partial class Program
 			new object[] { typeof(TerritoryQuality), "mapMarker", Unset },
 			// The compass shows a landmark for each fixed mission site, with an icon for each kind of site.
 			new object[] { typeof(CompassController), "iconTextures", 6 },
-			new object[] { typeof(Missions), "fixedMissions", (Func<Component, object>)(s => new[] { "Cattle Entry Sphere", "Rendezvous" }
+			new object[] { typeof(Missions), "fixedMissions", (Func<Component, object>)(s => new[] { "Cattle Entry Sphere", "Rendezvous" }.Concat(Episode2Sites)
 				.Where(made.ContainsKey).Select(m => made[m]).ToArray()) },
 			// The steering presets: each walks in its direction, seeks or flees, going round obstacles.
 			new object[] { typeof(BoidDefaults), "playerMoveInDirection.walkInDirectionWeight", 1f },
@@ -181,13 +186,19 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			MakeObjects(LevelPrefabs);
+			// A rally gathers the wolves within 20 m of the howler.
+			SphereCollider rally = made["Rally Collider"].GetComponent<SphereCollider>();
+			rally.isTrigger = true;
+			rally.radius = 20f;
 			foreach (string terrain in new[] { TerrainNames[level], TerrainNames[level] + " Spring" })
 			{
 				Engine.RegisterResource("Terrains/" + terrain, new GameObject(terrain).AddComponent<Terrain>());
 			}
 		}
-		sceneScripts.AddRange(MakeObjects(level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene));
+		sceneScripts.AddRange(MakeObjects((level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene).Concat(Episode2Scene(level)).ToArray()));
 		made["Main Camera"].tag = "MainCamera";
+		made["Joystick"].tag = "joystick";
+		BuildWolfJobs(level);
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
 		made["Cam Start Pos"].transform.position = Spawns[level] + new Vector3(0f, 20f, -60f);
@@ -200,11 +211,14 @@ public static partial class Program
 		// It rains when the weather turns the rain's splashes on.
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
+		values.AddRange(WolfJobValues(level));
+		BuildEpisode2(level);
 		sceneScripts.AddRange(MakeCreatures(level));
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())
 		{
 			Fill(script, script.gameObject, true);
 		}
+		FinishEpisode2(level);
 		inGameLevel = false;
 	}
 }

@@ -37,9 +37,9 @@ public static partial class Program
 	// The prefabs that the scene's fields refer to.
 	static readonly string[][] TitlePrefabs =
 	{
-		new[] { "Wolf", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
+		new[] { "Wolf", "AudioSource", "Rigidbody", "BoxCollider", "PhotonView", "WolfPelts", "WolfWalker", "WolfFSM", "CreatureMover",
 			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
-			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController" },
+			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController", "CreatureSynchronizer" },
 		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
 		new[] { "Wolf/WolfBite", "BoxCollider" },
 		new[] { "Wolf/WolfBitePoint" },
@@ -113,6 +113,8 @@ public static partial class Program
 	{
 		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
 		int year = DateTime.Now.Year;
+		// The game's own mail (the join window's abuse report) goes to the mail server too.
+		HelperFunctions.smtpPort = MailServer.Start();
 		return new List<object[]>
 		{
 			new object[] { typeof(Splash), "publicVersionString", "1.0" },
@@ -199,6 +201,9 @@ public static partial class Program
 			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
 			new object[] { typeof(CreatureMover), "swimmingSpeed", 2f },
 			new object[] { typeof(WolfCamera), "cameraTarget", (Func<Component, object>)(s => s.transform.Find("CameraTarget")) },
+			// The wolf's camera moves the level's camera rig; the head and scent views look from its eyes.
+			new object[] { typeof(WolfCamera), "camerasRoot", Unset },
+			new object[] { typeof(WolfCamera), "POV", (Func<Component, object>)(s => Eyes(s.gameObject)) },
 			new object[] { typeof(PlayerNameDisplay), "anchor", (Func<Component, object>)(s => s.transform) },
 			new object[] { typeof(WolfPelts), "packages", 1 },
 			new object[] { typeof(NetworkController), "wolfGhost", made["Wolf"] },
@@ -208,6 +213,7 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "sendRateOnRPCs", 20 },
 			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
+			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSize", new Vector2(400f, 200f) },
 		};
 	}
 
@@ -241,6 +247,7 @@ public static partial class Program
 	{
 		Engine.DataDirectory = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
 		GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086");
+		PhotonNetwork.serverAddress = Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? PhotonNetwork.serverAddress;
 		RegisterLevels();
 		Engine.LoadLevelNow(0);
 
@@ -275,12 +282,13 @@ public static partial class Program
 				}
 				break;
 			case "key":
-				string[] key = rest.Split(' ');
-				Engine.HoldKey(key[0], int.Parse(key[1]));
+				int space = rest.LastIndexOf(' ');
+				Engine.HoldKey(rest.Substring(0, space), int.Parse(rest.Substring(space + 1)));
 				break;
 			case "axis":
 				string[] axis = rest.Split(' ');
-				Engine.HoldAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture), int.Parse(axis[2]));
+				Engine.HoldAxis(string.Join(" ", axis.Take(axis.Length - 2)), float.Parse(axis[axis.Length - 2], CultureInfo.InvariantCulture),
+					int.Parse(axis[axis.Length - 1]));
 				break;
 			case "quit":
 				Application.Quit();
@@ -301,7 +309,7 @@ public static partial class Program
 		for (int i = 1; i < LevelNames.Length; i++)
 		{
 			int level = i;
-			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : null);
+			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : BuildCattleRanch);
 		}
 	}
 
@@ -315,6 +323,7 @@ public static partial class Program
 		using (Engine.Prefabs())
 		{
 			prefabScripts = MakeObjects(TitlePrefabs);
+			prefabScripts.AddRange(PupParts());
 		}
 		made["Wolf"].tag = "Player";
 		made["Wolf Mate"].tag = "Mate";

@@ -1,0 +1,460 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class Episode2Tests : EngineTest, IDisposable
+{
+	readonly string services = Environment.GetEnvironmentVariable("GAME_SERVICES");
+
+	// The game's web services stay out of these games: nothing answers at their address.
+	public Episode2Tests()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVICES", "http://127.0.0.1:1");
+	}
+
+	void IDisposable.Dispose()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVICES", services);
+		Dispose();
+	}
+
+	static void Title()
+	{
+		Program.RegisterLevels();
+		Engine.LoadLevelNow(0);
+		Engine.Frames(200);
+	}
+
+	static void Click(string text, int frames)
+	{
+		Assert.True(Engine.Click(text), "No control " + text);
+		Engine.Frames(frames);
+	}
+
+	// A new game at Amethyst Mountain, past the opening to the wolf.
+	static void NewGameAtAmethyst()
+	{
+		Title();
+		Click("Single Player", 2);
+		Click("Amethyst Mountain", 2);
+		Click("Continue", 120);
+		Click("OK", 30);
+		Click("Close", 30);
+		Click("Normal", 300);
+	}
+
+	static void SaveFromOptions(string name)
+	{
+		Engine.HoldKey("Options", 1);
+		Engine.Frames(2);
+		Click("Save Game", 2);
+		Engine.Type(name);
+		Engine.Frames(2);
+		Click("Save", 2);
+	}
+
+	static void LoadFromTitle(string save)
+	{
+		Click("Single Player", 2);
+		Click("Load Saved Game", 2);
+		Click(save, 2);
+		Click("Load", 120);
+	}
+
+	// A game saved at Amethyst Mountain, given a mate and a place, loaded from the title.
+	static void LoadAmethystWithMate(Vector3 place)
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Paired");
+		EditSave("Paired", save =>
+		{
+			save.pcData.wolf.location = place;
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Paired");
+	}
+
+	static void GiveMate(SaveGameFacade save)
+	{
+		save.pcData.mate = new SaveGameFacade.MateData { wolf = new SaveGameFacade.Wolf { name = "Willow", sex = Sex.Female, health = 100f, energy = 100f } };
+		save.pcData.haveMate = true;
+	}
+
+	static void EditSave(string name, Action<SaveGameFacade> edit)
+	{
+		string file = Directory.GetFiles(SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer), name + ".*").Single();
+		SaveGameFacade save = SaveGameFacade.ReadSave(file);
+		edit(save);
+		save.Persist();
+	}
+
+	// A game saved at Amethyst and moved to Slough Creek with the given mission status, loaded from the title.
+	static void LoadSloughCreek(string missionStatus)
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Creek");
+		EditSave("Creek", save =>
+		{
+			save.locationIndex = 1;
+			save.missionStatus = missionStatus;
+			save.pcData.wolf.location = new Vector3(900f, 0f, 1100f);
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Creek");
+	}
+
+	// The opening dialog, the fly-in skipped with a bite, then Episode 2's first mission dialog.
+	static void PassTheOpening()
+	{
+		Click("OK", 2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(300);
+	}
+
+	static void Walk(int frames)
+	{
+		Engine.HoldAxis("Vertical", 1f, frames);
+		Engine.Frames(frames + 60);
+	}
+
+	static string[] Screen()
+	{
+		return Engine.ScreenLines().ToArray();
+	}
+
+	// J43: at Amethyst Mountain the wolf with its mate walks into the way to Slough Creek and is asked; on yes the game
+	// is saved for the journey and loaded at Slough Creek, where the wolf and its mate start Episode 2 at the spawn.
+	[Fact]
+	public void TheWolfWithItsMateTravelsToSloughCreek()
+	{
+		LoadAmethystWithMate(new Vector3(1000f, 0f, 1030f));
+		Click("OK", 30);
+		Click("Close", 2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(300);
+		Walk(300);
+		Assert.Contains("Label: Slough Creek []", Screen());
+		Click("Yes", 200);
+		Assert.Equal(Loader.slough, Application.loadedLevel);
+		Assert.Equal(WQEpisode.Ep2, GlobalStated.CurrentEpisode);
+		Assert.Equal(GameObject.Find("WolfPlayerSpawn").transform.position, WolfWalker.singleton.transform.position);
+		Assert.Equal("Willow", WolfWalker.singleton.mate.GetComponent<Physiology>().ProperName);
+		Assert.True(SaveGameFacade.ReadSave(Directory.GetFiles(SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer), "Autosave-slough-*").Single())
+			.transitionToSloughCreek);
+		PassTheOpening();
+		Assert.Contains("Label: Find a Den []", Screen());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A game saved in spring at Slough Creek, with the den chosen and the pups born, loaded from the title.
+	static void LoadSpring(Vector3 place, float health, string missionStatus = "FtMMMMM")
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Creek");
+		EditSave("Creek", save =>
+		{
+			save.locationIndex = 2;
+			save.missionStatus = missionStatus;
+			save.den = "DenMarker-SaddleMeadows";
+			save.pcData.wolf.location = place;
+			save.pcData.wolf.health = health;
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Creek");
+		PassTheOpening();
+		Click("OK", 60);
+	}
+
+	// J51: in spring the wolf walks into the Cattle Entry Sphere; the game autosaves and loads the ranch, where the
+	// wolf sneaks up on the calf, bites it and eats, and leaving brings it back to Slough Creek with the food gained.
+	[Fact]
+	public void TheCattleRanchFeedsTheWolfThatComesBackToSloughCreek()
+	{
+		LoadSpring(new Vector3(1300f, 0f, 1200f), 50f);
+		Walk(600);
+		Assert.Contains("Label: Cattle Ranch []", Screen());
+		Click("OK", 400);
+		Assert.Equal(Loader.ranch, Application.loadedLevel);
+		Assert.Contains(SaveUtil.CachedDescriptors, d => d.isCattleRanchAutosave);
+		SimpleWolfController wolf = UnityEngine.Object.FindObjectOfType<SimpleWolfController>();
+		Assert.Equal(0.5f, wolf.WolfFood);
+		Click("OK", 2);
+		Walk(392);
+		for (int i = 0; i < 4; i++)
+		{
+			Engine.HoldKey("Bite", 1);
+			Engine.Frames(150);
+		}
+		Assert.True(CattleRanch.IsCalfKilled());
+		Assert.Equal(1f, wolf.WolfFood);
+		Assert.True(wolf.ExtraFood > 1f);
+		float extraFood = wolf.ExtraFood;
+		Engine.Frames(300);
+		Assert.Contains("Label: You have eaten the calf. Time to head back home.", Screen());
+		Click("OK", 300);
+		Assert.Equal(Loader.slough, Application.loadedLevel);
+		Physiology physiology = WolfWalker.singleton.GetComponent<Physiology>();
+		Assert.Equal(100f, physiology.health);
+		Assert.Equal(extraFood, physiology.ExtraFood, 3);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J49, J50: in Grow Pups, feeding the last light pup to its full weight ends the mission and Final Journey waits
+	// for the map's Start Journey; once the family stands together at the rendezvous site the journey is complete,
+	// and its closing dialog ends the game.
+	[Fact]
+	public void GrownPupsSetOutOnTheFinalJourneyToTheRendezvous()
+	{
+		NewGameAtAmethyst();
+		SaveFromOptions("Creek");
+		EditSave("Creek", save =>
+		{
+			save.locationIndex = 2;
+			save.missionStatus = "FTMDggg";
+			save.den = "DenMarker-SaddleMeadows";
+			save.pcData.wolf.location = new Vector3(900f, 0f, 1178f);
+			save.pcData.wolf.ExtraFood = 3f;
+			save.pups = new System.Collections.ArrayList(new[] { 15f, 15f, 15f, 14f }.Select((w, i) =>
+				new SaveGameFacade.Wolf { name = "Pup " + i, sex = Sex.Male, health = w < 15f ? 60f : 100f, weight = w }).ToArray());
+			GiveMate(save);
+		});
+		Click("Main Menu", 200);
+		LoadFromTitle("Creek");
+		PassTheOpening();
+		Assert.Contains("Label: Grow Your Pups []", Screen());
+		Click("OK", 300);
+		PupFSM pup = PupManager.Pups.Single(p => p.Weight < 15f);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
+		WolfWalker.singleton.transform.rotation = Quaternion.identity;
+		Engine.Frames(2);
+		Engine.HoldKey("Feed", 1);
+		Engine.Frames(900);
+		Assert.True(pup.Weight >= 15f);
+		Assert.Same(FinalJourneyMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Contains("Label: The Final Journey []", Screen());
+		Click("OK", 60);
+		Engine.HoldKey("Map Toggle", 1);
+		Engine.Frames(5);
+		Click("Start Journey", 300);
+		Assert.Contains("Label: The Journey Begins []", Screen());
+		Click("OK", 60);
+		Assert.True(FinalJourneyMission.Main.MissionIsActive);
+		Assert.Equal("FTMDGj*", Ep2MissionManager.EncodedMissionStatus);
+
+		// The walk itself is long: the family is put at the site, as if it had followed the wolf there.
+		Vector3 site = GameObject.Find("Rendezvous").transform.position;
+		foreach (CreatureFSM member in PupManager.Pups.Cast<CreatureFSM>().Concat(new[] { PupManager.Mate, NetworkController.GetLocalPlayer() }))
+		{
+			member.transform.position = site + new Vector3(UnityEngine.Random.Range(-3f, 3f), 0f, UnityEngine.Random.Range(-3f, 3f));
+		}
+		Engine.Frames(120);
+		Assert.Contains("Label: At Rendezvous []", Screen());
+		Assert.True(FinalJourneyMission.Main.JourneyComplete);
+		// The camera spirals up over the family, and the last dialog ends the game at the title.
+		Engine.Frames(1200);
+		Assert.Contains("Label: Journey's End []", Screen());
+		Click("OK", 200);
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// The saved progress picks the mission to go on with, in the missions' order; a save past Find Den has its den and
+	// territory, and one past Mark Territory is in spring.
+	[Theory]
+	[InlineData("FFmmmmm", typeof(MarkTerritoryMission), false)]
+	[InlineData("Ft", typeof(MarkTerritoryMission), true)]
+	[InlineData("FtMMMMM", typeof(TrainPupsMission), true)]
+	[InlineData("FTMdddd", typeof(DefendDenMission), true)]
+	[InlineData("FTMDggg", typeof(GrowPupsMission), true)]
+	public void ASavedGameGoesOnWithTheNextMission(string missionStatus, Type mission, bool spring)
+	{
+		LoadSpring(new Vector3(900f, 0f, 1170f), 100f, missionStatus);
+		Engine.Frames(300);
+		Assert.IsType(mission, Ep2MissionManager.CurrentMission);
+		Assert.Equal(spring, LandscapeQualityManager.Main.IsSpring());
+		Assert.Equal(4, MarkTerritoryMission.Territory.Wedges.Count);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J45 in a networked Raise Pups game at Slough Creek: the den the wolf chooses is put to the pack's vote on the
+	// master; the master's own yes, with no one else left to vote, registers it and Mark Territory follows.
+	[Fact]
+	public void TheDenChosenInAPackGameIsVotedIn()
+	{
+		Title();
+		UnityEngine.Object.FindObjectOfType<GameVariantManager>().multiplayerRequiresLogin = false;
+		Lexicon.SetBank("online");
+		Lexicon.PopulateBadWords("grr");
+		Lexicon.Populate("wolf,pack");
+		RulesGUI.TextToShow = "Be kind.\nPlay fair.";
+		Splash.lexiconInit = true;
+		Engine.Frame();
+		foreach (string click in new[] { "Multiplayer", "I agree", "Start New Game", "Continue", "Raise Pups" })
+		{
+			Click(click, 2);
+		}
+		Click("Create Game", 1);
+		Engine.Type("Howlers");
+		Engine.Frames(2);
+		Click("Start Game", 300);
+		Assert.Equal(Loader.slough, Application.loadedLevel);
+		Click("OK", 30);
+		Click("Close", 300);
+		Assert.Contains("Label: Find a Den []", Screen());
+		Click("OK", 60);
+		Walk(600);
+		Click("Make this my den", 600);
+		Assert.Equal("DenMarker-SaddleMeadows", Ep2MissionManager.RegisteredDen);
+		Assert.Same(MarkTerritoryMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
+	// its first raid waiting on the mission timer.
+	[Fact]
+	public void HowlingWithThePupsEndsTrainPupsAndDefendDenBegins()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1170f), 100f);
+		Assert.Same(TrainPupsMission.Main, Ep2MissionManager.CurrentMission);
+		Engine.HoldKey("Howl", 1);
+		Engine.Frames(150);
+		Assert.True(PupManager.PackAffinity > 0.1f);
+		for (int i = 0; i < 7; i++)
+		{
+			Engine.HoldKey("Howl", 1);
+			Engine.Frames(150);
+		}
+		Engine.Frames(600);
+		Assert.Same(DefendDenMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Equal("FTMdddd", Ep2MissionManager.EncodedMissionStatus);
+		Assert.Contains("Label: Defend Your Den []", Screen());
+		Click("OK", 600);
+		Assert.True(DefendDenMission.Main.MissionIsActive);
+		Assert.Contains("Breather", DefendDenMission.Main.ToString());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J52: by a hungry pup the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup up and
+	// Bite again puts it down. The pup's button shows its name.
+	[Fact]
+	public void TheWolfFeedsCarriesAndPutsDownAPup()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1178f), 100f);
+		Physiology wolf = WolfWalker.singleton.GetComponent<Physiology>();
+		wolf.ExtraFood = 3f;
+		PupFSM pup = PupManager.Pups[0];
+		pup.GetPhysiology().Health = 50f;
+		Engine.Frames(200);
+		Assert.Contains("Label: Your Pups Are Hungry []", Screen());
+		Click("OK", 10);
+		Assert.Equal(pup.GetPhysiology().ProperName, PupManager.PuppyButtons[0].nameLine.text);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
+		WolfWalker.singleton.transform.rotation = Quaternion.identity;
+		Engine.Frames(2);
+		Engine.HoldKey("Feed", 1);
+		Engine.Frames(480);
+		Assert.Equal(7f, pup.Weight, 1);
+		Assert.Equal(100f, pup.GetPhysiology().Health);
+		Assert.Equal(2f, wolf.ExtraFood, 1);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
+		Engine.Frames(2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(120);
+		Assert.True(pup.IsBeingCarried());
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(120);
+		Assert.False(pup.IsBeingCarried());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// At the ranch a cow kicks the wolf that comes within its reach: the wolf loses a quarter of its food.
+	[Fact]
+	public void ACowKicksTheWolfThatComesTooClose()
+	{
+		LoadSpring(new Vector3(1300f, 0f, 1200f), 100f);
+		Walk(600);
+		Click("OK", 400);
+		Click("OK", 2);
+		SimpleWolfController wolf = UnityEngine.Object.FindObjectOfType<SimpleWolfController>();
+		Engine.HoldAxis("Horizontal", -1f, 11);
+		Engine.Frames(11);
+		Walk(500);
+		Assert.Equal(0.75f, wolf.WolfFood, 3);
+		Assert.False(CattleRanch.IsCalfKilled());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Find Den starts when the wolf appears; the den it walks into asks, and "Make this my den" registers that den,
+	// which ends Find Den and starts Mark Territory.
+	[Fact]
+	public void FindDenStartsAndTheDenTheWolfReachesBecomesItsDen()
+	{
+		LoadSloughCreek("");
+		PassTheOpening();
+		Assert.Contains("Label: Find a Den []", Screen());
+		Click("OK", 60);
+		Walk(600);
+		Assert.Contains("Label: Choose Den", Screen());
+		Click("Make this my den", 600);
+		Assert.Equal("DenMarker-SaddleMeadows", Ep2MissionManager.RegisteredDen);
+		Assert.Equal(new[] { "DenMarker-SaddleMeadows" }, Den.DenRegistry.Select(d => d.name));
+		Assert.Same(MarkTerritoryMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Contains("Label: Mark Your Territory []", Screen());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// J46, J47: howls in the territory mark every wedge and a scent mark its own; the meter follows, and past 90%
+	// the mission ends: spring comes, the pups are born and Train Pups begins. A game saved then loads back into
+	// spring with its pups.
+	[Fact]
+	public void MarkingTheTerritoryBringsSpringAndThePupsWhichASaveKeeps()
+	{
+		LoadSloughCreek("");
+		PassTheOpening();
+		Click("OK", 60);
+		Walk(600);
+		Click("Make this my den", 600);
+		Click("OK", 60);
+		Walk(120);
+		Engine.HoldKey("Howl", 1);
+		Engine.Frames(150);
+		Assert.Equal(4, MarkTerritoryMission.Territory.WedgeQualities.Count(q => q > 0f));
+		Assert.True(UnityEngine.Object.FindObjectOfType<TerritoryQuality>().isVisible);
+		float howled = MarkTerritoryMission.Territory.TotalTerritoryQualityPercentage;
+		Engine.HoldKey("Pee", 1);
+		Engine.Frames(300);
+		Assert.True(MarkTerritoryMission.Territory.TotalTerritoryQualityPercentage > howled);
+		// A stranger that wins its challenge where the wolf stands halves that wedge.
+		TerritoryWedge wedge = MarkTerritoryMission.Territory.GetWedge(WolfWalker.singleton.transform.position);
+		float marked = wedge.WedgeQuality;
+		Ep2MissionManager.StrangerWolfFailure();
+		wedge.ResetCalculationOptimisation();
+		Assert.Equal(marked / 2f, wedge.WedgeQuality, 3);
+		for (int i = 0; i < 11; i++)
+		{
+			Engine.HoldKey("Howl", 1);
+			Engine.Frames(150);
+		}
+		Assert.True(MarkTerritoryMission.Territory.TotalTerritoryQuality > 0.9f);
+		Engine.Frames(900);
+		Assert.True(LandscapeQualityManager.Main.IsSpring());
+		Assert.Equal(4, PupManager.Pups.Count);
+		Assert.Same(TrainPupsMission.Main, Ep2MissionManager.CurrentMission);
+		Assert.Contains("Label: Your Pups Are Born []", Screen());
+		Click("OK", 60);
+
+		SaveFromOptions("Spring");
+		Click("Main Menu", 200);
+		LoadFromTitle("Spring");
+		Assert.Equal("DenMarker-SaddleMeadows", Ep2MissionManager.RegisteredDen);
+		Assert.True(LandscapeQualityManager.Main.IsSpring());
+		Assert.Equal(4, PupManager.Pups.Count);
+		Engine.Frames(600);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
