@@ -113,7 +113,7 @@ public static partial class Program
 			new object[] { typeof(TerritoryQuality), "mapPlane", (Func<Component, object>)(s => made["Territory/Minimap Plane"]) },
 			new object[] { typeof(TerritoryQuality), "mapCamGO", (Func<Component, object>)(s => ((TerritoryQuality)s).mapCam.gameObject) },
 			new object[] { typeof(GroundHeightManager), "layerMask", (LayerMask)(1 << Layers.scape) },
-			new object[] { typeof(Den), "nearestStrangerFlockPrefab", Unset },
+			new object[] { typeof(Den), "nearestStrangerFlockPrefab", (Func<Component, object>)(s => made["Stranger Flock"]) },
 			new object[] { typeof(Den), "chooseDenExplanation", (Func<Component, object>)(s => DenExplanation(s.name)) },
 			new object[] { typeof(Den), "unlockableDenSite", (Func<Component, object>)(s => s.name == DenNames[3]) },
 			new object[] { typeof(PupManager), "puppyButtons", 4 },
