@@ -11,21 +11,7 @@ public class CreatureJobTests : EngineTest
 	{
 		// The creatures' chances run as in a new run of the program, whichever test came before.
 		Random.seed = 12345;
-		Program.RegisterLevels();
-		Engine.LoadLevelNow(0);
-		Engine.Frames(200);
-		Assert.True(Engine.Click("Single Player"));
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Amethyst Mountain"));
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Continue"));
-		Engine.Frames(120);
-		Assert.True(Engine.Click("OK"));
-		Engine.Frames(30);
-		Assert.True(Engine.Click("Close"));
-		Engine.Frames(30);
-		Assert.True(Engine.Click("Normal"));
-		Engine.Frames(300);
+		LevelTests.NewGameAtAmethyst();
 		// The territory's tutorial comes a minute and a half in.
 		Engine.Frames(5400);
 		Assert.True(Engine.Click("OK"));

@@ -33,18 +33,6 @@ public class Episode2Tests : EngineTest, IDisposable
 		Engine.Frames(frames);
 	}
 
-	// A new game at Amethyst Mountain, past the opening to the wolf.
-	static void NewGameAtAmethyst()
-	{
-		Title();
-		Click("Single Player", 2);
-		Click("Amethyst Mountain", 2);
-		Click("Continue", 120);
-		Click("OK", 30);
-		Click("Close", 30);
-		Click("Normal", 300);
-	}
-
 	static void SaveFromOptions(string name)
 	{
 		Engine.HoldKey("Options", 1);
@@ -66,7 +54,7 @@ public class Episode2Tests : EngineTest, IDisposable
 	// A game saved at Amethyst Mountain, given a mate and a place, loaded from the title.
 	static void LoadAmethystWithMate(Vector3 place)
 	{
-		NewGameAtAmethyst();
+		LevelTests.NewGameAtAmethyst();
 		SaveFromOptions("Paired");
 		EditSave("Paired", save =>
 		{
@@ -94,7 +82,7 @@ public class Episode2Tests : EngineTest, IDisposable
 	// A game saved at Amethyst and moved to Slough Creek with the given mission status, loaded from the title.
 	static void LoadSloughCreek(string missionStatus)
 	{
-		NewGameAtAmethyst();
+		LevelTests.NewGameAtAmethyst();
 		SaveFromOptions("Creek");
 		EditSave("Creek", save =>
 		{
@@ -153,7 +141,7 @@ public class Episode2Tests : EngineTest, IDisposable
 	// A game saved in spring at Slough Creek, with the den chosen and the pups born, loaded from the title.
 	static void LoadSpring(Vector3 place, float health, string missionStatus = "FtMMMMM")
 	{
-		NewGameAtAmethyst();
+		LevelTests.NewGameAtAmethyst();
 		SaveFromOptions("Creek");
 		EditSave("Creek", save =>
 		{
@@ -210,7 +198,7 @@ public class Episode2Tests : EngineTest, IDisposable
 	[Fact]
 	public void GrownPupsSetOutOnTheFinalJourneyToTheRendezvous()
 	{
-		NewGameAtAmethyst();
+		LevelTests.NewGameAtAmethyst();
 		SaveFromOptions("Creek");
 		EditSave("Creek", save =>
 		{

@@ -14,7 +14,7 @@ public class LevelTests : EngineTest
 	}
 
 	// Single Player, a location, Continue with the new wolf: the level loads with the wolf at its spawn.
-	static WolfWalker NewGame(string location)
+	internal static WolfWalker NewGame(string location)
 	{
 		Title();
 		Assert.True(Engine.Click("Single Player"));
@@ -38,6 +38,19 @@ public class LevelTests : EngineTest
 			Assert.True(Engine.Click("Normal"));
 		}
 		Engine.Frames(300);
+	}
+
+	// A new game at Amethyst Mountain past its opening: the dialog, the controls legend, the difficulty and the fly-in;
+	// the wolf takes input.
+	internal static WolfWalker NewGameAtAmethyst()
+	{
+		NewGame("Amethyst Mountain");
+		foreach (string click in new[] { "OK", "Close", "Normal" })
+		{
+			Assert.True(Engine.Click(click), "No control " + click);
+			Engine.Frames(click == "Normal" ? 300 : 30);
+		}
+		return WolfWalker.singleton;
 	}
 
 	static void LoadFromTitle(string save)

@@ -6,27 +6,6 @@ using Xunit;
 // The wolf's own jobs in a level as the start program builds it, played on the keys and axes of the input map.
 public class WolfJobTests : EngineTest
 {
-	// A new game at Amethyst Mountain, past the opening dialog, the controls legend, the difficulty and the fly-in.
-	static WolfWalker InLevel()
-	{
-		Program.RegisterLevels();
-		Engine.LoadLevelNow(0);
-		Engine.Frames(200);
-		Assert.True(Engine.Click("Single Player"));
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Amethyst Mountain"));
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Continue"));
-		Engine.Frames(120);
-		Assert.True(Engine.Click("OK"));
-		Engine.Frames(30);
-		Assert.True(Engine.Click("Close"));
-		Engine.Frames(30);
-		Assert.True(Engine.Click("Normal"));
-		Engine.Frames(300);
-		return WolfWalker.singleton;
-	}
-
 	static void Press(string button, int frames = 30)
 	{
 		Engine.HoldKey(button, 1);
@@ -47,7 +26,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheWolfTrotsTurnsStalksGallopsAndLeaps()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		Vector3 start = wolf.transform.position;
 		Engine.HoldAxis("Vertical", 1f, 60);
 		Engine.Frames(30);
@@ -76,7 +55,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheWolfStaysInsideTheFence()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		float fence = GameObject.Find("Outer fence 2k/Back").transform.position.z;
 		wolf.transform.position = new Vector3(1000f, 0f, fence - 20f);
 		wolf.transform.rotation = Quaternion.identity;
@@ -90,7 +69,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheCameraFliesInThenOrbitsZoomsAndLooksFromTheHead()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		WolfCamera camera = wolf.GetComponent<WolfCamera>();
 		Transform view = Camera.main.transform;
 		Assert.True(WolfCamera.cameraTargetOnWolf);
@@ -117,15 +96,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheOpeningFlyInStartsAfterTheFirstDialog()
 	{
-		Program.RegisterLevels();
-		Engine.LoadLevelNow(0);
-		Engine.Frames(200);
-		Assert.True(Engine.Click("Single Player"));
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Amethyst Mountain"));
-		Engine.Frames(2);
-		Assert.True(Engine.Click("Continue"));
-		Engine.Frames(120);
+		LevelTests.NewGame("Amethyst Mountain");
 		Assert.False(WolfCamera.flyingCamera);
 		Transform start = GameObject.Find("Cam Start Pos").transform;
 		Assert.True(Vector3.Distance(Camera.main.transform.position, start.position) < 5f);
@@ -143,7 +114,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheScentViewTurnsOnItsCamerasAndDescribesTheScentAhead()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		Camera scent = GameObject.Find("Scent Camera").GetComponent<Camera>();
 		Assert.False(scent.enabled);
 		// An elk's trail crosses the wolf's path two metres ahead, as a creature lays it.
@@ -164,7 +135,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void EmotesPlayOnTheWolf()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		Press("Howl", 10);
 		Assert.Equal(WolfAction.Howl, wolf.currentAction);
 		Assert.True(wolf.GetComponent<WolfFSM>().isHowling);
@@ -196,7 +167,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void RestAndSleepUntilDuskRestoreEnergyAndTurnTheDay()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		Physiology body = wolf.GetComponent<Physiology>();
 		body.energy = 20f;
 		Press("Rest", 60);
@@ -224,7 +195,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheWorldMapOpensWithItsLegendAndCloses()
 	{
-		InLevel();
+		LevelTests.NewGameAtAmethyst();
 		Press("Map Toggle");
 		Assert.True(Shows("Label: Amethyst / Mountain"));
 		Assert.True(Shows("Label: " + NetworkController.localWolfName + ":"));
@@ -238,7 +209,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheHudFollowsTheWolfAndShowsTheFrameRate()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		WolfMeters meters = Object.FindObjectOfType<WolfMeters>();
 		Assert.Equal("newhealth008", meters.healthMeter.texture.name);
 		wolf.GetComponent<Physiology>().Damage(50f);
@@ -260,7 +231,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void PlayerInfoToggleShowsAndHidesTheNames()
 	{
-		WolfWalker wolf = InLevel();
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
 		GameObject mate = Object.FindObjectOfType<MissionFSM>().InstantiateMate(wolf.transform, true);
 		mate.GetComponent<Physiology>().SetupMate(wolf.GetComponent<Physiology>(), "Willow", 100f, 100f);
 		Engine.Frames(10);
@@ -276,7 +247,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheScreenshotButtonWritesNumberedImages()
 	{
-		InLevel();
+		LevelTests.NewGameAtAmethyst();
 		Press("Screenshot", 2);
 		Press("Alpha1", 2);
 		string folder = Path.GetDirectoryName(SaveUtil.SavePath.TrimEnd(Path.DirectorySeparatorChar));
@@ -291,7 +262,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void MusicRainAndWindChangeAsTheGameGoesOn()
 	{
-		InLevel();
+		LevelTests.NewGameAtAmethyst();
 		Assert.Equal("Exploration-Open", MusicFSM.main.GetCurrentTrack());
 		Press("Sleep", 300);
 		Click("Dusk");
@@ -325,7 +296,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheOptionsMenuOpensEachWindowAndTheHelpKeyTheControls()
 	{
-		InLevel();
+		LevelTests.NewGameAtAmethyst();
 		Assert.True(Shows("Box: Press \"?\""));
 		Press("Help");
 		Assert.True(Shows("Window: Game Controls"));
@@ -357,7 +328,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void SavesFromTheMenuAndTheAutosaveAreListedOnTheTitle()
 	{
-		InLevel();
+		LevelTests.NewGameAtAmethyst();
 		Press("Options", 2);
 		Click("Save Game");
 		Engine.Type("Den site");
@@ -386,7 +357,7 @@ public class WolfJobTests : EngineTest
 	[Fact]
 	public void TheRainScheduleEndsWithItsLevel()
 	{
-		InLevel();
+		LevelTests.NewGameAtAmethyst();
 		Press("Options", 2);
 		Click("Main Menu", 200);
 		Assert.Equal(0, Application.loadedLevel);
