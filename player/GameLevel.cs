@@ -102,11 +102,6 @@ public static partial class Program
 		{
 			new object[] { typeof(MissionFSM), "matePrefab", (Func<Component, object>)(s => NetworkController.main.wolfMate.GetComponent<MateFSM>()) },
 			new object[] { typeof(MissionFSM), "pupPrefab", (Func<Component, object>)(s => NetworkController.main.wolfPup) },
-			new object[] { typeof(QuestAlert), "content", 42 },
-			new object[] { typeof(QualityMenu), "rememberSettings", true },
-			new object[] { typeof(QualityMenu), "androidQualityLevels", new QualityLevelSet { fastQuality = QualityLevel.Fast,
-				goodQuality = QualityLevel.Good, beautifulQuality = QualityLevel.Beautiful, fantasticQuality = QualityLevel.Fantastic } },
-			new object[] { typeof(QualityMenu), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
 			new object[] { typeof(DifficultyDialog), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
 			new object[] { typeof(DifficultyDialog), "heading", "Difficulty Level" },
 			new object[] { typeof(DifficultyDialog), "difficultyButtonWidth", 150 },
@@ -211,6 +206,7 @@ public static partial class Program
 		// It rains when the weather turns the rain's splashes on.
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
+		values.AddRange(MenuValues());
 		values.AddRange(WolfJobValues(level));
 		BuildEpisode2(level);
 		sceneScripts.AddRange(MakeCreatures(level));

@@ -175,12 +175,6 @@ public static partial class Program
 			new object[] { typeof(IAPScreen), "comboPriceReadout.text", "[PRICE]" },
 			new object[] { typeof(uGUITabSwitcher), "toggles", 3 },
 			new object[] { typeof(uGUITabSwitcher), "screens", 3 },
-			new object[] { typeof(QualityMenu), "rememberSettings", true },
-			new object[] { typeof(QualityMenu), "androidQualityLevels", new QualityLevelSet { fastQuality = QualityLevel.Fast,
-				goodQuality = QualityLevel.Good, beautifulQuality = QualityLevel.Beautiful, fantasticQuality = QualityLevel.Fantastic } },
-			new object[] { typeof(QualityMenu), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
-			// The dialog numbers that src shows run to 41.
-			new object[] { typeof(QuestAlert), "content", 42 },
 			new object[] { typeof(AchievementManager), "finishedWithOnePupByDifficulty", 3 },
 			new object[] { typeof(AchievementManager), "finishedWithFourPupsByDifficulty", 3 },
 			new object[] { typeof(WolfPreview), "wolfPeltsOnPrefab", made["Wolf"].GetComponent<WolfPelts>() },
@@ -214,6 +208,20 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
 			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSize", new Vector2(400f, 200f) },
+		};
+	}
+
+	// The settings menu and the dialogs, which the title and every game level hold alike.
+	static List<object[]> MenuValues()
+	{
+		return new List<object[]>
+		{
+			new object[] { typeof(QualityMenu), "rememberSettings", true },
+			new object[] { typeof(QualityMenu), "androidQualityLevels", new QualityLevelSet { fastQuality = QualityLevel.Fast,
+				goodQuality = QualityLevel.Good, beautifulQuality = QualityLevel.Beautiful, fantasticQuality = QualityLevel.Fantastic } },
+			new object[] { typeof(QualityMenu), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
+			// The dialog numbers that src shows run to 41.
+			new object[] { typeof(QuestAlert), "content", 42 },
 		};
 	}
 
@@ -337,6 +345,7 @@ public static partial class Program
 		// The title music plays on into the game levels, where the music machine takes it in.
 		Object.DontDestroyOnLoad(made["Theme-Music"]);
 		values = FieldValues();
+		values.AddRange(MenuValues());
 		values.AddRange(CreatureRows(MateFields));
 		FillPrefabs(prefabScripts);
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>())
