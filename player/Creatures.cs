@@ -420,9 +420,6 @@ public static partial class Program
 	// The level's own creature values: its herds, meadows, territory and spawners, and the mission's prefabs.
 	static readonly object[][] CreatureSceneFields =
 	{
-		// The dialogs: the death dialog (32) offers the title (OK) or a saved game (Load Game).
-		new object[] { "*", typeof(QuestAlert), "content", (Func<Component, object>)(s => Enumerable.Range(0, 42).Select(i => new DialogContent { headingText = "",
-			buttonText = "OK", cancelButtonText = i == 32 ? "Load Game" : "" }).ToArray()) },
 		// A dispersing wolf looking for a mate roams the territory: a wolf with experience meets it there.
 		new object[] { "Stranger Territory", typeof(StrangerWolfTrigger), "dispersalProbability", 1f },
 		new object[] { "Elk Hunting Ground", typeof(CreatureTrigger), "creatureType", CreatureType.Elk },

@@ -160,37 +160,6 @@ public static partial class Program
 		});
 	}
 
-	// Episode 2's own dialogs, by number: the arrival at Slough Creek, the territory's reminder and the final journey's.
-	static readonly Dictionary<int, string[]> Episode2Dialogs = new Dictionary<int, string[]>
-	{
-		{ 14, new[] { "Slough Creek", "Winter still holds the valley. Your mate is expecting pups: find a den before spring." } },
-		{ 17, new[] { "Territory", "Your territory is weak. Scent-mark and howl around your den to keep strangers away." } },
-		{ 19, new[] { "The Journey", "Your family is on its way to the summer rendezvous site. Keep the pups close." } },
-		{ 20, new[] { "Stranger Territory", "This is another pack's land. Turn back and lead your family around it." } },
-		{ 21, new[] { "Rendezvous", "You have reached the rendezvous site. Go back and bring the rest of your family here." } },
-		{ 22, new[] { "Rendezvous", "Your pups are here. Gather the whole family in the circle and howl." } },
-		{ 24, new[] { "Rendezvous", "playername has reached the rendezvous site." } },
-	};
-
-	// What the filled level still lacks: Amethyst Mountain's question before the journey to Slough Creek, and Slough
-	// Creek's own dialogs. A dialog that already has its words keeps them.
-	static void FinishEpisode2(int level)
-	{
-		DialogContent[] content = made["Dialogs"].GetComponent<QuestAlert>().content;
-		if (level == Loader.amethyst && content[6].headingText == "")
-		{
-			content[6].headingText = "Slough Creek";
-			content[6].bodyText = new TextAsset("Spring is coming. Lead your mate over the pass to Slough Creek, to find a den and raise your pups there?");
-			content[6].buttonText = "Yes";
-			content[6].cancelButtonText = "No";
-		}
-		foreach (KeyValuePair<int, string[]> dialog in Episode2Dialogs.Where(d => level == Loader.slough && content[d.Key].headingText == ""))
-		{
-			content[dialog.Key].headingText = dialog.Value[0];
-			content[dialog.Key].bodyText = new TextAsset(dialog.Value[1]);
-		}
-	}
-
 	// What the pups need beyond the wolves' parts: the state in which a pup backs off, a skinned body whose bounds
 	// place its buttons, the turns it does when put down, and the food that a wolf brings up for it, which lands a
 	// little ahead of its head. The wolves' scent marks too.

@@ -103,7 +103,6 @@ public static partial class Program
 			new object[] { typeof(MissionFSM), "matePrefab", (Func<Component, object>)(s => NetworkController.main.wolfMate.GetComponent<MateFSM>()) },
 			new object[] { typeof(MissionFSM), "pupPrefab", (Func<Component, object>)(s => NetworkController.main.wolfPup) },
 			new object[] { typeof(DifficultyDialog), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
-			new object[] { typeof(DifficultyDialog), "heading", "Difficulty Level" },
 			new object[] { typeof(DifficultyDialog), "difficultyButtonWidth", 150 },
 			new object[] { typeof(DifficultyDialog), "difficultyButtonHeight", 40 },
 			new object[] { typeof(DifficultyDialog), "gapBetweenDifficultyButtons", 10 },
@@ -214,7 +213,6 @@ public static partial class Program
 		{
 			Fill(script, script.gameObject, true);
 		}
-		FinishEpisode2(level);
 		inGameLevel = false;
 	}
 }

@@ -220,9 +220,69 @@ public static partial class Program
 			new object[] { typeof(QualityMenu), "androidQualityLevels", new QualityLevelSet { fastQuality = QualityLevel.Fast,
 				goodQuality = QualityLevel.Good, beautifulQuality = QualityLevel.Beautiful, fantasticQuality = QualityLevel.Fantastic } },
 			new object[] { typeof(QualityMenu), "difficultyNames", new[] { "Easy", "Normal", "Hard" } },
-			// The dialog numbers that src shows run to 41.
-			new object[] { typeof(QuestAlert), "content", 42 },
+			// The dialogs that src shows by number, up to 41, and the difficulty choice.
+			new object[] { typeof(QuestAlert), "content", (Func<Component, object>)(s => Enumerable.Range(0, 42).Select(Dialog).ToArray()) },
+			new object[] { typeof(DifficultyDialog), "heading", "Difficulty Level" },
+			new object[] { typeof(DifficultyDialog), "bigText", "How hard should the game be?" },
+			new object[] { typeof(DifficultyDialog), "smallText", "On a harder level hunger does more harm and more predators come. The options menu changes the level later." },
 		};
+	}
+
+	// The words of the dialogs, alerts and tutorials, by the number that src shows each by: heading, body, then the OK
+	// button's text and the cancel button's where the caller offers one. A number that src never shows stays blank.
+	static readonly Dictionary<int, string[]> DialogWords = new Dictionary<int, string[]>
+	{
+		// The openings of a single player game: Amethyst Mountain's while the wolf has no mate, Lost River's and Slough
+		// Creek's. OK flies the camera in to the wolf.
+		{ 0, new[] { "Amethyst Mountain", "Your wolf lives on Amethyst Mountain and has no mate yet. OK flies the camera in to your wolf." } },
+		{ 29, new[] { "Lost River", "Your wolf is at Lost River. OK flies the camera in to your wolf." } },
+		{ 14, new[] { "Slough Creek", "Winter still holds the valley. Your mate is expecting pups: find a den before spring." } },
+		{ 19, new[] { "The Journey", "Your family is on its way to the summer rendezvous site. Keep the pups close." } },
+		// The loading alert, without buttons, while a level loads or a multiplayer game connects.
+		{ 4, new[] { "Loading", "The game is loading. Please wait." } },
+		{ 32, new[] { "Your Wolf Has Died", "Your wolf is dead. OK goes back to the title screen; Load Game chooses a saved game to load.", "OK", "Load Game" } },
+		// The tutorials: the compass and rest hints, the first elk herd, the emotes (alone, or with other players).
+		{ 8, new[] { "Compass", "The compass shows where the places of your missions lie, where the wind blows from and where your mate is." } },
+		{ 18, new[] { "Rest", "Sitting and lying down bring back your wolf's energy and some of its health. Rest sits your wolf down; Sleep lies it down." } },
+		{ 35, new[] { "Elk Herd", "Your wolf has found an elk herd. Chase the elk until one tires and turns, then bite it to bring it down." } },
+		{ 40, new[] { "Emotes", "Your wolf can show its mate how it feels. The emote panel plays an emote: wag its tail, bow, roll over and more." } },
+		{ 39, new[] { "Emotes", "Your wolf can show the other wolves how it feels. The emote panel plays an emote: wag its tail, bow, roll over and more." } },
+		// Strangers and mates: at Amethyst Mountain (1, 2) and Lost River (36, 37); in Episode 2 (15).
+		{ 1, new[] { "Ready for a Mate", "Your wolf has the experience to find a mate. One may now wait in a stranger territory: win it over in an encounter." } },
+		{ 36, new[] { "Ready for a Mate", "Your wolf has the experience to find a mate. One may now wait in a stranger territory: win it over in an encounter." } },
+		{ 2, new[] { "A Mate", "The stranger has become your mate and follows your wolf. The way to Slough Creek now shows on your compass." } },
+		{ 37, new[] { "A Mate", "The stranger has become your mate and follows your wolf." } },
+		{ 15, new[] { "The Stranger Has Gone", "The encounter is over, and the stranger wolf has left." } },
+		// Episode 2: the way to Slough Creek from Amethyst Mountain (Yes saves and goes), the territory's reminder and
+		// the final journey's.
+		{ 6, new[] { "Slough Creek", "Spring is coming. Lead your mate over the pass to Slough Creek, to find a den and raise your pups there?", "Yes", "No" } },
+		{ 17, new[] { "Territory", "Your territory is weak. Scent-mark and howl around your den to keep strangers away." } },
+		{ 20, new[] { "Stranger Territory", "This is another pack's land. Turn back and lead your family around it." } },
+		{ 21, new[] { "Rendezvous", "You have reached the rendezvous site. Go back and bring the rest of your family here." } },
+		{ 22, new[] { "Rendezvous", "Your pups are here. Gather the whole family in the circle and howl." } },
+		{ 24, new[] { "Rendezvous", "playername has reached the rendezvous site." } },
+		// Multiplayer: the welcome (a Pack Life game, at Lost River, a Raise Pups game), voice chat, and what ends or
+		// refuses a game.
+		{ 3, new[] { "Pack Life", "Your wolf is in a Pack Life game with the other players' wolves. OK starts the game." } },
+		{ 30, new[] { "Pack Life", "Your wolf is in a Pack Life game at Lost River with the other players' wolves. OK starts the game." } },
+		{ 23, new[] { "Raise Pups", "In this Raise Pups game the pack raises pups together at Slough Creek. OK starts the game; the host chooses its difficulty." } },
+		{ 34, new[] { "Voice Chat", "This game uses voice chat, so the text chat window stays closed." } },
+		{ 5, new[] { "Connection Problem", "The multiplayer game could not finish starting. OK goes back to the title screen." } },
+		{ 11, new[] { "The Host Has Left", "The player who hosted this game has left, so the game has ended. OK goes back to the title screen." } },
+		{ 25, new[] { "Disconnected", "The connection to the multiplayer game was lost. OK goes back to the title screen." } },
+		{ 27, new[] { "Game Not Created", "The multiplayer game could not be created. OK opens the window to start a game again." } },
+		{ 28, new[] { "Cannot Join", "No game has that name and password, or you were removed from it. OK opens the join window again." } },
+		{ 38, new[] { "Cannot Join", "That game uses voice chat and cannot be joined from here. OK opens the join window again." } },
+		{ 41, new[] { "Game Full", "That game already has all the players it takes. OK opens the join window again." } },
+	};
+
+	static DialogContent Dialog(int number)
+	{
+		string[] words;
+		DialogWords.TryGetValue(number, out words);
+		words = words ?? new[] { "" };
+		return new DialogContent { headingText = words[0], bodyText = words.Length > 1 ? new TextAsset(words[1]) : null,
+			buttonText = words.Length > 2 ? words[2] : "OK", cancelButtonText = words.Length > 3 ? words[3] : "" };
 	}
 
 	// How an entry of the scripts' data lists is made, under the panel of its list. An achievement's check mark sits
@@ -230,7 +290,6 @@ public static partial class Program
 	// the achievements numbered before it (with none it would be granted at once).
 	static readonly Dictionary<Type, Func<GameObject, object>> Entries = new Dictionary<Type, Func<GameObject, object>>
 	{
-		{ typeof(DialogContent), p => new DialogContent { headingText = "", buttonText = "OK", cancelButtonText = "" } },
 		{ typeof(WolfPeltPackage), p => new WolfPeltPackage { name = "Pelts", purchased = true, pelts = Blanks("Pelt", 2),
 			thumbs = Blanks("Pelt thumb", 2), useScarCamera = new bool[2] } },
 		{ typeof(BodyExtraEntry), p => new BodyExtraEntry { name = "Standard", lopolyModelName = "Wolf Body", icon = Blanks("Body", 1)[0], purchased = true } },
