@@ -232,11 +232,11 @@ public static partial class Program
 	// button's text and the cancel button's where the caller offers one. A number that src never shows stays blank.
 	static readonly Dictionary<int, string[]> DialogWords = new Dictionary<int, string[]>
 	{
-		// The openings of a single player game: Amethyst Mountain's while the wolf has no mate, Lost River's and Slough
-		// Creek's. OK flies the camera in to the wolf.
+		// The openings of a single player game: Amethyst Mountain's while the wolf has no mate, Lost River's, and Slough
+		// Creek's on every load there. OK flies the camera in to the wolf.
 		{ 0, new[] { "Amethyst Mountain", "Your wolf lives on Amethyst Mountain and has no mate yet. OK flies the camera in to your wolf." } },
 		{ 29, new[] { "Lost River", "Your wolf is at Lost River. OK flies the camera in to your wolf." } },
-		{ 14, new[] { "Slough Creek", "Winter still holds the valley. Your mate is expecting pups: find a den before spring." } },
+		{ 14, new[] { "Slough Creek", "Your wolf is at Slough Creek. OK flies the camera in to your wolf, and the game goes on." } },
 		{ 19, new[] { "The Journey", "Your family is on its way to the summer rendezvous site. Keep the pups close." } },
 		// The loading alert, without buttons, while a level loads or a multiplayer game connects.
 		{ 4, new[] { "Loading", "The game is loading. Please wait." } },
