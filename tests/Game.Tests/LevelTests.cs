@@ -75,6 +75,8 @@ public class LevelTests : EngineTest
 		Assert.Equal(level, Application.loadedLevel);
 		Assert.Equal(GameObject.Find("WolfPlayerSpawn").transform.position, wolf.transform.position);
 		Assert.Contains("Button: OK", Engine.ScreenLines().Select(l => l.Split(' ')[0] + " " + l.Split(' ')[1]));
+		// The opening dialog has its heading, the first label drawn.
+		Assert.NotEqual("Label:  []", Engine.ScreenLines().First(l => l.StartsWith("Label:")));
 		PassTheOpening();
 		Engine.Frames(1000);
 		Assert.Empty(Engine.Exceptions);
