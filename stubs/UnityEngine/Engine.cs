@@ -161,6 +161,8 @@ namespace UnityEngine
 			StepCoroutines(false, true);
 			StepPhysics();
 			ForEachBehaviour("Update");
+			// A script made or enabled earlier in the frame starts after the Updates, before the timers and coroutines go on.
+			RunStarts();
 			RunInvokes();
 			StepCoroutines(false, false);
 			ForEachBehaviour("LateUpdate");

@@ -183,7 +183,8 @@ public class PhotonTests : EngineTest, IDisposable
 	}
 
 	// J11: the join window lists the other's game (not a full one), reports it, and joins it: the level of the room
-	// loads with the host's wolf, which moves as the host streams it, and the joining wolf is made in the host's game.
+	// loads with the host's wolf, which moves as the host streams it, and the joining wolf is made in the host's game,
+	// whose phrase chat hears the wolf's and account's names.
 	[Fact]
 	public void JoinerListsReportsAndJoinsTheGameAndEachSeesTheOthersWolf()
 	{
@@ -210,8 +211,11 @@ public class PhotonTests : EngineTest, IDisposable
 		GameObject ghost = PhotonView.Find(1001).gameObject;
 		Assert.EndsWith("-- ghost", ghost.name);
 		GameObject wolf = GameObject.Find("WolfPlayer (Client)");
-		JsonObject made = Poll(host).First(e => (string)e["type"] == "instantiate");
+		List<JsonObject> heard = Poll(host);
+		JsonObject made = heard.First(e => (string)e["type"] == "instantiate");
 		Assert.Equal(wolf.GetPhotonView().viewID, (int)made["view"]);
+		JsonObject names = heard.Single(e => (string)e["method"] == "ReceiveNameInfo");
+		Assert.Equal(new object[] { "Wolf", "Luna" }, PhotonClient.DecodeAll(names["args"]));
 
 		// The host's wolf as the host's game streams it, a few steps on; the joining wolf walks, and the host hears.
 		PhotonStream stream = new PhotonStream(true);
