@@ -208,6 +208,8 @@ public static partial class Program
 			new object[] { typeof(NetworkController), "sendRateOnSerialize", 10 },
 			new object[] { typeof(NetworkController), "statsURL", services + "/stats" },
 			new object[] { typeof(JoinMultiplayerWindow), "abuseReportSize", new Vector2(400f, 200f) },
+			// No game of the join window's list is chosen until one is clicked.
+			new object[] { typeof(JoinMultiplayerWindow), "selectedGame", -1 },
 		};
 	}
 

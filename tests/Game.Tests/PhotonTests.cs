@@ -182,15 +182,20 @@ public class PhotonTests : EngineTest, IDisposable
 		return other;
 	}
 
-	// J11: the join window lists the other's game (not a full one), reports it, and joins it: the level of the room
-	// loads with the host's wolf, which moves as the host streams it, and the joining wolf is made in the host's game,
-	// whose phrase chat hears the wolf's and account's names.
+	// J11: with no game listed, "Join Selected Game" does nothing; then the join window lists the other's game (not a
+	// full one), reports it, and joins it: the level of the room loads with the host's wolf, which moves as the host
+	// streams it, and the joining wolf is made in the host's game, whose phrase chat hears the wolf's and account's names.
 	[Fact]
 	public void JoinerListsReportsAndJoinsTheGameAndEachSeesTheOthersWolf()
 	{
+		ChooseMultiplayerGame("Join Game");
+		Assert.True(Engine.Click("Join Selected Game"));
+		Engine.Frames(2);
+		Assert.Empty(Engine.Exceptions);
+		Assert.Contains("Button: Join Selected Game [Join a Public Game]", Engine.ScreenLines());
 		PhotonClient host = OtherHost("Howlers", 4);
 		OtherHost("Full", 1);
-		ChooseMultiplayerGame("Join Game");
+		Engine.Frames(2);
 		List<string> screen = Engine.ScreenLines();
 		Assert.Contains("Label: 1/4 [Join a Public Game]", screen);
 		Assert.DoesNotContain(screen, line => line.Contains("Full"));
