@@ -1,5 +1,7 @@
 // Stand-in for the Combu account server: users, contacts, mail, groups, files, news and achievements, kept in
-// Combu/server.json of the data directory (the files' contents beside it, under Combu/files/).
+// server.json of the server's folder (the files' contents beside it, under files/): the folder that the COMBU_SERVER
+// environment variable names, which the start programs on this machine share, else Combu/ of the data directory.
+// The server reads the file again when another program has written it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -126,10 +128,15 @@ namespace Combu
 
 		static ServerData data;
 		static string loadedFrom;
+		static DateTime loadedWriteTime;
 
 		static string Folder
 		{
-			get { return Path.Combine(Engine.DataDirectory, "Combu"); }
+			get
+			{
+				string shared = Environment.GetEnvironmentVariable("COMBU_SERVER");
+				return string.IsNullOrEmpty(shared) ? Path.Combine(Engine.DataDirectory, "Combu") : Path.GetFullPath(shared);
+			}
 		}
 
 		static string DataFile
@@ -149,10 +156,12 @@ namespace Combu
 		static void Load()
 		{
 			string file = DataFile;
-			if (data == null || loadedFrom != file)
+			DateTime written = File.GetLastWriteTimeUtc(file);
+			if (data == null || loadedFrom != file || loadedWriteTime != written)
 			{
 				data = File.Exists(file) ? JsonSerializer.Deserialize<ServerData>(File.ReadAllText(file), Options) : new ServerData();
 				loadedFrom = file;
+				loadedWriteTime = written;
 			}
 		}
 
@@ -163,10 +172,14 @@ namespace Combu
 			loadedFrom = null;
 		}
 
+		// The file is written whole beside its place and then moved there, so that another program never reads half of it.
 		static void Save()
 		{
 			Directory.CreateDirectory(Folder);
-			File.WriteAllText(DataFile, JsonSerializer.Serialize(Data, Options));
+			string written = DataFile + "." + Environment.ProcessId + ".tmp";
+			File.WriteAllText(written, JsonSerializer.Serialize(data ?? Data, Options));
+			loadedWriteTime = File.GetLastWriteTimeUtc(written);
+			File.Move(written, DataFile, true);
 		}
 
 		static long NextId()
