@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +40,18 @@ public abstract class EngineTest : IDisposable
 		catch (IOException)
 		{
 		}
+	}
+
+	// Frames until the background work that the condition waits for is done, for at most ten seconds.
+	protected static bool Wait(Func<bool> done)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.ElapsedMilliseconds < 10000)
+		{
+			Engine.Frame();
+			Thread.Sleep(1);
+		}
+		return done();
 	}
 
 	static void RestoreStatics()

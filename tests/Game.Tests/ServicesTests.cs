@@ -21,18 +21,6 @@ public class ServicesTests : EngineTest
 		Engine.Frames(200);
 	}
 
-	// Frames until the downloads that the condition waits for are done, for at most ten seconds.
-	static bool Wait(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 10000)
-		{
-			Engine.Frame();
-			Thread.Sleep(1);
-		}
-		return done();
-	}
-
 	// Frames for two seconds, long enough for the connection checks to end.
 	static void RunTwoSeconds()
 	{

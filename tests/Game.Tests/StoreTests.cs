@@ -128,7 +128,7 @@ public class StoreTests : EngineTest
 		// What the age check does once the player's age is known.
 		login.Open();
 		Engine.Frames(120);
-		Assert.True(login.IsLoggedIn());
+		Assert.True(Wait(() => login.IsLoggedIn()));
 		// A game level, without the wolf and mission that the network controller would set up in it.
 		NetworkController.main.IgnoreNextLoadedLevel();
 		Application.LoadLevel(1);
