@@ -4,8 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
-using System.Diagnostics;
-using System.Threading;
 using Combu;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -98,13 +96,7 @@ public class PhotonTests : EngineTest, IDisposable
 		Assert.True(Engine.Click("doneButton"));
 		Engine.Frames(2);
 		Assert.True(Engine.Click("Multiplayer"));
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!(Lexicon.LexiconLoaded && ChatModes.IsPhraseChatInit && Engine.ScreenLines().Contains("Button: I agree [Multiplayer Games]"))
-			&& watch.ElapsedMilliseconds < 10000)
-		{
-			Engine.Frame();
-			Thread.Sleep(1);
-		}
+		Wait(() => Lexicon.LexiconLoaded && ChatModes.IsPhraseChatInit && Engine.ScreenLines().Contains("Button: I agree [Multiplayer Games]"));
 		foreach (string click in new[] { "I agree", button, "Continue" })
 		{
 			Assert.True(Engine.Click(click), click + "\n" + string.Join("\n", Engine.ScreenLines()));
