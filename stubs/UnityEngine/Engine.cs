@@ -591,6 +591,7 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
+		// A destroyed script's coroutines, timers and pending Start end with it.
 		static void Forget(Component c)
 		{
 			c.destroyed = true;
@@ -676,11 +677,9 @@ namespace UnityEngine
 
 		static void RunInvokes()
 		{
-			// A destroyed script's timers end with it.
-			invokes.RemoveAll(i => i.target == null);
 			foreach (Invocation i in invokes.ToArray())
 			{
-				if (!invokes.Contains(i) || i.target == null || i.frame >= Time.frameCount || Time.time < i.due)
+				if (!invokes.Contains(i) || i.frame >= Time.frameCount || Time.time < i.due)
 				{
 					continue;
 				}
