@@ -35,7 +35,7 @@ public static partial class Program
 		new[] { "MissionManager/MusicManager/Final Journey", "AudioSource", "MusicStateBase" },
 		new[] { "MissionManager/SocialArena", "SocialController" },
 		new[] { "Options", "OptionsMenu", "QualityMenu", "QuitWindow", "CreditsWindow", "KeyboardLegendWindow", "HelpWindow", "StatsWindow", "AveragedFPS" },
-		new[] { "Wolf Displays", "WolfMeters" },
+		new[] { "Wolf Displays", "AudioSource", "WolfMeters", "FullFoodAlert" },
 		new[] { "wolfMateStatus", "GUITexture" },
 		new[] { "wolfMateStatusBG", "GUITexture" },
 		new[] { "Level Data", "LevelData" },
