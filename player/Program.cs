@@ -194,6 +194,7 @@ public static partial class Program
 			new object[] { typeof(CreatureMover), "defaultRotationSpeed", 180f },
 			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
 			new object[] { typeof(CreatureMover), "swimmingSpeed", 2f },
+			new object[] { typeof(CreatureMover), "constrainToGround", true },
 			new object[] { typeof(WolfCamera), "cameraTarget", (Func<Component, object>)(s => s.transform.Find("CameraTarget")) },
 			// The wolf's camera moves the level's camera rig; the head and scent views look from its eyes.
 			new object[] { typeof(WolfCamera), "camerasRoot", Unset },

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A dead creature's state: it plays its death animation once and its mover stops for good. Its
 /// carcass object (Physiology.carcassObject, a child under the body) is switched on so it can be
-/// eaten.
+/// eaten, and its "Autopilot Zone" goes, so the player's wolf no longer locks on the creature.
 /// </summary>
 public class DeadState : CreatureStateBase
 {
@@ -19,6 +19,11 @@ public class DeadState : CreatureStateBase
 		if (physiology.carcassObject != null)
 		{
 			physiology.carcassObject.SetActive(true);
+		}
+		Transform autopilotZone = transform.Find("Autopilot Zone");
+		if (autopilotZone != null)
+		{
+			Destroy(autopilotZone.gameObject);
 		}
 	}
 

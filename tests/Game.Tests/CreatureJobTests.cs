@@ -42,7 +42,8 @@ public class CreatureJobTests : EngineTest
 
 	// J36: the wolf walks into the hunting ground ahead and its herd comes out; an elk tired by its flight turns at bay,
 	// and the wolf bites it as it comes on (the target's bar shows it) until it dies, giving the kill's experience; its
-	// carcass lies where it fell, and biting it eats, restoring the health that the herd's kicks took.
+	// carcass lies where it fell, and biting it eats, restoring the health that the herd's kicks took, until the wolf is
+	// told it is full. Then it backs off the carcass, turns round and walks away from it.
 	[Fact]
 	public void AnElkBittenToDeathLeavesACarcassThatTheWolfEats()
 	{
@@ -64,6 +65,24 @@ public class CreatureJobTests : EngineTest
 		Engine.Frames(120);
 		Assert.True(phys.health > health);
 		Assert.True(carcass.foodPoints < food);
+		for (int i = 0; i < 6; i++)
+		{
+			Engine.HoldKey("Bite", 1);
+			Engine.Frames(120);
+		}
+		Engine.Frames(180);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(30);
+		Assert.True(phys.isFullHealth());
+		Assert.Contains("Box: You are full!", Engine.ScreenLines());
+
+		Engine.HoldAxis("Vertical", -1f, 150);
+		Engine.Frames(150);
+		Engine.HoldAxis("Horizontal", 1f, 60);
+		Engine.Frames(60);
+		Engine.HoldAxis("Vertical", 1f, 360);
+		Engine.Frames(360);
+		Assert.True(Vector3.Distance(wolf.transform.position, carcass.transform.position) > 20f);
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
