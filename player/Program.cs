@@ -185,11 +185,12 @@ public static partial class Program
 			new object[] { typeof(WolfWalker), "mate", Unset },
 			new object[] { typeof(Physiology), "deathMessageBroadcaster", Unset },
 			new object[] { typeof(PlayerNameDisplay), "nameTextPrefab", made["Name Tag"].GetComponent<GUIText>() },
-			// A creature walks, trots and gallops on its own model, whose sounds come from the model.
+			// A creature walks, trots and gallops (which costs energy) on its own model, whose sounds come from the model.
 			new object[] { typeof(CreatureAnimator), "animationComponent", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<Animation>()) },
 			new object[] { typeof(CreatureAnimator), "generalAudio", (Func<Component, object>)(s => s.GetComponent<AudioSource>()) },
 			new object[] { typeof(CreatureAnimator), "mouthAudio", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<AudioSource>()) },
-			new object[] { typeof(CreatureAnimator), "gaitsFromSlowToFast", (Func<Component, object>)(s => new[] { Gait("Walk", 2f), Gait("Trot", 5f), Gait("Gallop", 12f) }) },
+			new object[] { typeof(CreatureAnimator), "gaitsFromSlowToFast", (Func<Component, object>)(s => new[] { Gait("Walk", 2f), Gait("Trot", 5f),
+				new Gait { animationName = "Gallop", maxSpeed = 12f, animationSpeedMultiplier = 1f, soundVolume = 1f, energyLossPerSecond = 8f } }) },
 			new object[] { typeof(CreatureMover), "defaultMaxSpeed", 12f },
 			new object[] { typeof(CreatureMover), "defaultRotationSpeed", 180f },
 			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },

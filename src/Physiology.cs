@@ -489,7 +489,7 @@ public class Physiology : Photon.MonoBehaviour
 
 	public bool isLowEnergy()
 	{
-		return energyIsLow;
+		return energy < lowEnergyThreshold;
 	}
 	
 	public bool isVeryLowEnergy()

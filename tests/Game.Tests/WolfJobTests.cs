@@ -51,6 +51,21 @@ public class WolfJobTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J33: a wolf whose energy is low neither gallops nor leaps: with Always Run on it trots.
+	[Fact]
+	public void AWolfAtLowEnergyTrotsInsteadOfGalloping()
+	{
+		WolfWalker wolf = LevelTests.NewGameAtAmethyst();
+		wolf.GetComponent<Physiology>().energy = 20f;
+		Press("Always Run", 2);
+		Engine.HoldAxis("Vertical", 1f, 60);
+		Engine.Frames(30);
+		Assert.Equal(WolfAction.Trot, wolf.currentAction);
+		Press("Leap", 5);
+		Assert.False(wolf.IsJumping());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Galloping at the fence, the wolf stops at it.
 	[Fact]
 	public void TheWolfStaysInsideTheFence()
