@@ -198,7 +198,8 @@ public static partial class Program
 		new object[] { "*", typeof(IdleState), "minDuration", 2f },
 		new object[] { "*", typeof(IdleState), "maxDuration", 5f },
 		new object[] { "*", typeof(EscapeState), "speed", 12f },
-		new object[] { "Hare", typeof(EscapeState), "speed", 8f },
+		// A hare flees slower than a galloping wolf (8 m/s) and faster than a trotting one (4 m/s).
+		new object[] { "Hare", typeof(EscapeState), "speed", 5f },
 		new object[] { "Elk", typeof(EscapeState), "speed", 8f },
 		new object[] { "*", typeof(EscapeState), "disappearDistance", 150f },
 		new object[] { "*", typeof(RegroupState), "arrivedDistance", 10f },
