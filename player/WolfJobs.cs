@@ -11,7 +11,7 @@ public static partial class Program
 	// The cameras that ride on the wolf's camera rig; the others keep their own places.
 	static readonly string[] RigCameras = { "Main Camera", "Near Camera", "Far Camera", "Scent Camera", "Scent Plume Camera" };
 
-	// The music machine's tracks, each a state named as the game asks for it; the exploration tracks loop.
+	// The music machine's tracks, each a state named as the game asks for it; each loops (a blip track plays once).
 	static readonly string[] MusicTracks = { "Exploration-Woods", "Family Theme", "Freeplay", "Low Hunt", "High Hunt", "Chase", "Wary",
 		"Forboding", "Major Danger", "Death", "Go to sleep", "wake up" };
 
@@ -48,7 +48,7 @@ public static partial class Program
 			}
 			AudioSource music = made[path].GetComponent<AudioSource>();
 			music.clip = new AudioClip { name = track };
-			music.loop = track.StartsWith("Exploration") || track == "Final Journey";
+			music.loop = true;
 		}
 		GameObject rig = new GameObject("Cameras");
 		foreach (string camera in RigCameras)
