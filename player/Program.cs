@@ -119,7 +119,8 @@ public static partial class Program
 		{
 			new object[] { typeof(Splash), "publicVersionString", "1.0" },
 			new object[] { typeof(Splash), "buildDate", "2016-01-01" },
-			new object[] { typeof(Splash), "builtinBadWords", new TextAsset("") },
+			// Single player filters names by the game's own word list, the one that the services' lexicon serves.
+			new object[] { typeof(Splash), "builtinBadWords", new TextAsset(File.ReadAllText(Path.Combine(GameServices.Folder, "lexicon", "badwords.txt"))) },
 			new object[] { typeof(Splash), "lexiconURL", services + "/lexicon/" },
 			// The standalone variant: not Steam, no in-app purchases; multiplayer needs an account, and registering one a key.
 			new object[] { typeof(GameVariantManager), "multiplayerRequiresLogin", true },

@@ -14,7 +14,8 @@ using UnityEngine;
 
 public sealed class GameServices : IDisposable
 {
-	static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "Services", "GameServices");
+	// The folder of the served files, copied beside the program.
+	public static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "Services", "GameServices");
 
 	readonly HttpListener listener = new HttpListener();
 	readonly string root;
