@@ -372,7 +372,7 @@ namespace Combu
 			return null;
 		}
 
-		// Sets a reset code on the account of that email, as the code that the recovery email would carry.
+		// Sets a reset code on the account of that email and mails the code to that address through the mail server.
 		internal static string ResetPassword(string email)
 		{
 			UserRecord user = string.IsNullOrEmpty(email) ? null : FindByEmail(email);
@@ -382,6 +382,10 @@ namespace Combu
 			}
 			user.resetCode = RandomNumberGenerator.GetInt32(100000, 1000000).ToString();
 			Save();
+			using (System.Net.Mail.SmtpClient mail = new System.Net.Mail.SmtpClient(MailServer.Host, MailServer.Start()))
+			{
+				mail.Send("accounts@" + MailServer.Host, user.email, "Password reset", user.userName + ", your password reset code is " + user.resetCode + ".");
+			}
 			return null;
 		}
 
