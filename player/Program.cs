@@ -119,7 +119,8 @@ public static partial class Program
 		{
 			new object[] { typeof(Splash), "publicVersionString", "1.0" },
 			new object[] { typeof(Splash), "buildDate", "2016-01-01" },
-			new object[] { typeof(Splash), "builtinBadWords", new TextAsset("") },
+			// Single player filters names by the game's own word list, the one that the services' lexicon serves.
+			new object[] { typeof(Splash), "builtinBadWords", new TextAsset(File.ReadAllText(Path.Combine(GameServices.Folder, "lexicon", "badwords.txt"))) },
 			new object[] { typeof(Splash), "lexiconURL", services + "/lexicon/" },
 			// The standalone variant: not Steam, no in-app purchases; multiplayer needs an account, and registering one a key.
 			new object[] { typeof(GameVariantManager), "multiplayerRequiresLogin", true },
@@ -185,15 +186,17 @@ public static partial class Program
 			new object[] { typeof(WolfWalker), "mate", Unset },
 			new object[] { typeof(Physiology), "deathMessageBroadcaster", Unset },
 			new object[] { typeof(PlayerNameDisplay), "nameTextPrefab", made["Name Tag"].GetComponent<GUIText>() },
-			// A creature walks, trots and gallops on its own model, whose sounds come from the model.
+			// A creature walks, trots and gallops (which costs energy) on its own model, whose sounds come from the model.
 			new object[] { typeof(CreatureAnimator), "animationComponent", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<Animation>()) },
 			new object[] { typeof(CreatureAnimator), "generalAudio", (Func<Component, object>)(s => s.GetComponent<AudioSource>()) },
 			new object[] { typeof(CreatureAnimator), "mouthAudio", (Func<Component, object>)(s => s.transform.Find("Wolf Body").GetComponent<AudioSource>()) },
-			new object[] { typeof(CreatureAnimator), "gaitsFromSlowToFast", (Func<Component, object>)(s => new[] { Gait("Walk", 2f), Gait("Trot", 5f), Gait("Gallop", 12f) }) },
+			new object[] { typeof(CreatureAnimator), "gaitsFromSlowToFast", (Func<Component, object>)(s => new[] { Gait("Walk", 2f), Gait("Trot", 5f),
+				new Gait { animationName = "Gallop", maxSpeed = 12f, animationSpeedMultiplier = 1f, soundVolume = 1f, energyLossPerSecond = 8f } }) },
 			new object[] { typeof(CreatureMover), "defaultMaxSpeed", 12f },
 			new object[] { typeof(CreatureMover), "defaultRotationSpeed", 180f },
 			new object[] { typeof(CreatureMover), "speedMultiplierAt90DegreeSlope", 1f },
 			new object[] { typeof(CreatureMover), "swimmingSpeed", 2f },
+			new object[] { typeof(CreatureMover), "constrainToGround", true },
 			new object[] { typeof(WolfCamera), "cameraTarget", (Func<Component, object>)(s => s.transform.Find("CameraTarget")) },
 			// The wolf's camera moves the level's camera rig; the head and scent views look from its eyes.
 			new object[] { typeof(WolfCamera), "camerasRoot", Unset },
