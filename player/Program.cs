@@ -586,10 +586,12 @@ public static partial class Program
 		return panel;
 	}
 
+	// A new child sits at its parent, as one made in the scene does.
 	static GameObject Child(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
 		return go;
 	}
 
