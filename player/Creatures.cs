@@ -369,7 +369,7 @@ public static partial class Program
 	};
 
 	// The mate's values (the title's "Wolf Mate" prefab): how it follows the player's wolf, when it hunts, rests and
-	// comes back.
+	// comes back; and the chances of what a pup (the "Wolf Pup" prefab) plays at next.
 	static readonly object[][] MateFields =
 	{
 		new object[] { "Wolf Mate", typeof(MateFSM), "maxDistanceInFirstMission", 60f },
@@ -404,6 +404,12 @@ public static partial class Program
 		new object[] { "Wolf Mate", typeof(IdleState), "maxDuration", 4f },
 		new object[] { "Wolf Mate", typeof(MoveAwayState), "duration", 3f },
 		new object[] { "Wolf Mate", typeof(MoveAwayState), "speed", 6f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "pounceProbability", 0.2f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "bowAndTailProbability", 0.1f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "wrestleProbability", 0.1f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "wanderProbability", 0.2f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "restProbability", 0.2f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "idleProbability", 0.2f },
 	};
 
 	// A stranger's five levels of behaviour in an encounter, from fearful to bold: what the player's wolf can do (aggressive,
