@@ -345,6 +345,7 @@ public class DenTerritory {
 	
 	public void RegisterHowl(Vector3 howlPosition, int playerViewID) {
 		GameObject go = new GameObject("Howl marker");
+		go.transform.position = howlPosition;
 		
 		TerritoryWedge wedge = GetWedge(howlPosition);
 		if(wedge != null) {
