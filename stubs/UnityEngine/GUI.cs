@@ -32,10 +32,11 @@ namespace UnityEngine
 		// The controls of the pass under way, and those of the last whole pass.
 		internal static List<GUIControl> drawn = new List<GUIControl>();
 		internal static List<GUIControl> lastDrawn = new List<GUIControl>();
-		// The clicks of this frame (a text and which of the controls with that text, from 1), the text that the next
-		// text field takes, and the text after which the first slider drawn takes a value in this frame.
+		// The clicks of this frame (a text and which of the controls with that text, from 1), the text that a text field
+		// takes (the first drawn, or the Nth), and the text after which the first slider drawn takes a value in this frame.
 		internal static List<KeyValuePair<string, int>> pendingClicks = new List<KeyValuePair<string, int>>();
 		internal static string pendingText;
+		internal static int pendingTextField = 1;
 		internal static string pendingSlider;
 		internal static float pendingSliderValue;
 
@@ -65,6 +66,7 @@ namespace UnityEngine
 			lastDrawn = new List<GUIControl>();
 			pendingClicks.Clear();
 			pendingText = null;
+			pendingTextField = 1;
 			pendingSlider = null;
 			focusedControl = null;
 			BeginPass();
@@ -162,11 +164,12 @@ namespace UnityEngine
 			return Mathf.Clamp(pendingSliderValue, Mathf.Min(start, end), Mathf.Max(start, end));
 		}
 
-		// A text field returns the text that a `type` command gave, once; else what it holds. A named field that is not
-		// focused takes the focus in this pass and the text in the next, as a click before typing gives it in Unity.
+		// A text field returns the text that a `type` command gave it (the first field of the pass, or the Nth), once;
+		// else what it holds. A named field that is not focused takes the focus in this pass and the text in the next, as
+		// a click before typing gives it in Unity.
 		internal static string TextInput(GUIControl c, string text, int maxLength)
 		{
-			if (pendingText == null || !c.enabled)
+			if (pendingText == null || !c.enabled || drawn.Count(d => d.kind == "TextField" || d.kind == "TextArea") != pendingTextField)
 			{
 				return text;
 			}

@@ -116,11 +116,15 @@ namespace UnityEngine
 		}
 
 		// `type TEXT`: when the first word names an active uGUI input field, the rest is its new text; else the next
-		// IMGUI text field drawn takes the whole text.
+		// IMGUI text field drawn takes the whole text. `TEXT #N` names the Nth of those fields, in the order that
+		// `screen` lists them.
 		public static void Type(string text)
 		{
+			Match numbered = Regex.Match(text, @"^(.*) #([0-9]+)$");
+			int nth = numbered.Success ? int.Parse(numbered.Groups[2].Value) : 1;
+			text = numbered.Success ? numbered.Groups[1].Value : text;
 			string[] words = text.Split(new[] { ' ' }, 2);
-			InputField field = FindObjects(typeof(InputField)).Cast<InputField>().FirstOrDefault(f => f.enabled && f.name == words[0]);
+			InputField field = FindObjects(typeof(InputField)).Cast<InputField>().Where(f => f.enabled && f.name == words[0]).Skip(nth - 1).FirstOrDefault();
 			if (field != null)
 			{
 				field.text = words.Length > 1 ? words[1] : "";
@@ -128,11 +132,13 @@ namespace UnityEngine
 			else
 			{
 				GUI.pendingText = text;
+				GUI.pendingTextField = nth;
 			}
 		}
 
 		// `screen`: the level loaded, the controls of the last IMGUI pass in drawing order, then the active objects
-		// that scripts show and hide (alerts, dialogs, screens) that hold no control, the active uGUI controls and texts.
+		// that scripts show and hide (alerts, dialogs, screens) that hold no control, the active uGUI controls and texts,
+		// then the shown GUITexts.
 		public static List<string> ScreenLines()
 		{
 			List<string> lines = new List<string> { "Level: " + Application.loadedLevel + " " + Application.loadedLevelName };
@@ -141,7 +147,7 @@ namespace UnityEngine
 				lines.Add(c.kind + ": " + OneLine(c.text) + (c.window == null ? "" : " [" + c.window + "]") + (c.state == null ? "" : " " + c.state)
 					+ (c.enabled ? "" : " (disabled)"));
 			}
-			foreach (GameObject go in LiveObjects().Where(g => g.switched && g.activeInHierarchy && !g.GetComponent<Selectable>() && !g.GetComponent<Text>()))
+			foreach (GameObject go in LiveObjects().Where(g => g.switched && g.activeInHierarchy && !g.GetComponent<Selectable>() && !g.GetComponent<Text>() && !g.GetComponent<GUIText>()))
 			{
 				lines.Add("uGUI Shown: " + go.name);
 			}
@@ -165,6 +171,10 @@ namespace UnityEngine
 			foreach (Text t in live.OfType<Text>())
 			{
 				lines.Add("uGUI Text: " + t.name + " \"" + OneLine(t.text) + "\"");
+			}
+			foreach (GUIText t in live.OfType<GUIText>())
+			{
+				lines.Add("GUIText: " + t.name + " \"" + OneLine(t.text ?? "") + "\"");
 			}
 			return lines;
 		}
