@@ -303,11 +303,14 @@ public class Episode2Tests : EngineTest, IDisposable
 	}
 
 	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
-	// its first raid waiting on the mission timer.
+	// its first raid waiting on the mission timer. When the breather runs out, coyotes come from beyond the den and
+	// make for the pups there.
 	[Fact]
 	public void HowlingWithThePupsEndsTrainPupsAndDefendDenBegins()
 	{
 		LoadSpring(new Vector3(900f, 0f, 1170f), 100f);
+		// No hint holds the breather up.
+		UnityEngine.Object.FindObjectOfType<QuestAlert>().ShowTutorials(false);
 		Assert.Same(TrainPupsMission.Main, Ep2MissionManager.CurrentMission);
 		Engine.HoldKey("Howl", 1);
 		Engine.Frames(150);
@@ -324,11 +327,18 @@ public class Episode2Tests : EngineTest, IDisposable
 		Click("OK", 600);
 		Assert.True(DefendDenMission.Main.MissionIsActive);
 		Assert.Contains("Breather", DefendDenMission.Main.ToString());
+		Engine.Frames(4830);
+		Assert.Contains("CoyoteRaid", DefendDenMission.Main.ToString());
+		Vector3 den = GameObject.Find("DenMarker-SaddleMeadows").transform.position;
+		Flock raid = UnityEngine.Object.FindObjectsOfType<Flock>().Single(f => f.name.StartsWith("Coyote"));
+		Assert.InRange(Vector3.Distance(raid.transform.position, den), 59f, 61f);
+		Engine.Frames(1800);
+		Assert.All(raid.Members, coyote => Assert.InRange(Vector3.Distance(coyote.transform.position, den), 0f, 20f));
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J52: by a hungry pup the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup up and
-	// Bite again puts it down. The pup's button shows its name.
+	// J52: by a hungry pup at the den the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup
+	// up and Bite again puts it down. The pup's button shows its name.
 	[Fact]
 	public void TheWolfFeedsCarriesAndPutsDownAPup()
 	{
@@ -341,6 +351,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Contains("Label: Your Pups Are Hungry []", Screen());
 		Click("OK", 10);
 		Assert.Equal(pup.GetPhysiology().ProperName, PupManager.PuppyButtons[0].nameLine.text);
+		Assert.InRange(Vector3.Distance(pup.transform.position, GameObject.Find("DenMarker-SaddleMeadows").transform.position), 0f, 5f);
 		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
 		WolfWalker.singleton.transform.rotation = Quaternion.identity;
 		Engine.Frames(2);
