@@ -6,14 +6,14 @@ using Xunit;
 public class CreatureJobTests : EngineTest
 {
 	// Single Player, Amethyst Mountain, Continue, then the opening dialog, the controls legend, the difficulty, the
-	// camera's fly-in and the territory's tutorial: the wolf takes input.
-	static WolfWalker NewGame()
+	// camera's fly-in and the compass tutorial: the wolf takes input.
+	static WolfWalker NewGame(int framesBeforeTutorialOK = 5400)
 	{
 		// The creatures' chances run as in a new run of the program, whichever test came before.
 		Random.seed = 12345;
 		LevelTests.NewGameAtAmethyst();
-		// The territory's tutorial comes a minute and a half in.
-		Engine.Frames(5400);
+		// The compass tutorial comes a minute and a half in.
+		Engine.Frames(framesBeforeTutorialOK);
 		Assert.True(Engine.Click("OK"));
 		Engine.Frames(2);
 		return WolfWalker.singleton;
@@ -43,11 +43,12 @@ public class CreatureJobTests : EngineTest
 	// J36: the wolf walks into the hunting ground ahead and its herd comes out; an elk tired by its flight turns at bay,
 	// and the wolf bites it as it comes on (the target's bar shows it) until it dies, giving the kill's experience; its
 	// carcass lies where it fell, and biting it eats, restoring the health that the herd's kicks took, until the wolf is
-	// told it is full. Then it backs off the carcass, turns round and walks away from it.
+	// told it is full. Then it backs off the carcass until its lock lets go, turns round and walks away from it.
 	[Fact]
 	public void AnElkBittenToDeathLeavesACarcassThatTheWolfEats()
 	{
-		WolfWalker wolf = NewGame();
+		// The README's hunt: two seconds later, no elk at bay stands beside the one that falls.
+		WolfWalker wolf = NewGame(5520);
 		Physiology phys = wolf.GetComponent<Physiology>();
 		string target;
 		ElkFSM elk = HuntAnElk(out target);
@@ -76,8 +77,8 @@ public class CreatureJobTests : EngineTest
 		Assert.True(phys.isFullHealth());
 		Assert.Contains("Box: You are full!", Engine.ScreenLines());
 
-		Engine.HoldAxis("Vertical", -1f, 150);
-		Engine.Frames(150);
+		Engine.HoldAxis("Vertical", -1f, 300);
+		Engine.Frames(300);
 		Engine.HoldAxis("Horizontal", 1f, 60);
 		Engine.Frames(60);
 		Engine.HoldAxis("Vertical", 1f, 360);
