@@ -9,7 +9,7 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 using UnityEngine;
 
 public sealed class GameServices : IDisposable
@@ -25,7 +25,7 @@ public sealed class GameServices : IDisposable
 		root = address.AbsolutePath.TrimEnd('/') + "/";
 		listener.Prefixes.Add(address.GetLeftPart(UriPartial.Authority) + root);
 		listener.Start();
-		Task.Run(Serve);
+		new Thread(Serve) { IsBackground = true }.Start();
 	}
 
 	// Serves at the address unless something answers there already; then it returns null.

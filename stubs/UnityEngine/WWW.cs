@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.WWW and WWWForm: a real HTTP request (or a file:// read) started at once on a background
-// task; a coroutine that yields it waits until it is done. Errors read as Unity's do ("couldn't connect to host", ...).
+// Stand-in for UnityEngine.WWW and WWWForm: a real HTTP request (or a file:// read) started at once on a thread of
+// its own, as Unity downloads apart from the game's threads; a coroutine that yields it waits until it is done.
+// Errors read as Unity's do ("couldn't connect to host", ...).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,7 +34,7 @@ namespace UnityEngine
 		{
 			m_url = url;
 			byte[] data = form == null ? null : form.data;
-			Task.Run(() => Fetch(url, data));
+			new System.Threading.Thread(() => Fetch(url, data)) { IsBackground = true }.Start();
 		}
 
 		public string url
