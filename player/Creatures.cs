@@ -34,11 +34,12 @@ public static partial class Program
 			"IdleState", "DeadState" },
 	};
 
-	// The prefabs that are not creatures: herds and packs (a Flock of a creature), carcasses, the eagle and ravens, the
-	// stranger packs, and the encounters that the walkabout and the missions spawn (a trigger that spawns its creature).
+	// The prefabs that are not creatures: herds and packs (a Flock of a creature; the elk herd's trigger about it shows the
+	// elk tutorial), carcasses, the eagle and ravens, the stranger packs, and the encounters that the walkabout and the
+	// missions spawn (a trigger that spawns its creature).
 	static readonly string[][] CreatureExtras =
 	{
-		new[] { "Elk Herd", "Flock" },
+		new[] { "Elk Herd", "SphereCollider", "Flock", "InitialElkDialogTrigger" },
 		new[] { "Coyote Pack", "Flock" },
 		new[] { "Grizzly Flock", "Flock" },
 		new[] { "Cougar Flock", "Flock" },
@@ -118,6 +119,7 @@ public static partial class Program
 		new object[] { "Bull Carcass", new Vector3(3f, 1f, 3f), true, "ActionZones" },
 		new object[] { "Pickup", new Vector3(20f, 10f, 20f), true, "Ignore Raycast" },
 		new object[] { "Elk Hunting Ground", new Vector3(120f, 20f, 120f), true, "Ignore Raycast" },
+		new object[] { "Elk Herd", new Vector3(50f, 0f, 0f), true, "Ignore Raycast" },
 		new object[] { "Hare Meadow", new Vector3(60f, 20f, 60f), true, "Ignore Raycast" },
 		new object[] { "Stranger Territory", new Vector3(30f, 0f, 0f), true, "Ignore Raycast" },
 		new object[] { "Stray Wolf", new Vector3(30f, 0f, 0f), true, "Ignore Raycast" },
@@ -370,7 +372,8 @@ public static partial class Program
 	};
 
 	// The mate's values (the title's "Wolf Mate" prefab): how it follows the player's wolf, when it hunts, rests and
-	// comes back; and the chances of what a pup (the "Wolf Pup" prefab) plays at next.
+	// comes back, and where it carries a pup from; the chances of what a pup (the "Wolf Pup" prefab) plays at next, and
+	// how it wanders.
 	static readonly object[][] MateFields =
 	{
 		new object[] { "Wolf Mate", typeof(MateFSM), "maxDistanceInFirstMission", 60f },
@@ -405,12 +408,23 @@ public static partial class Program
 		new object[] { "Wolf Mate", typeof(IdleState), "maxDuration", 4f },
 		new object[] { "Wolf Mate", typeof(MoveAwayState), "duration", 3f },
 		new object[] { "Wolf Mate", typeof(MoveAwayState), "speed", 6f },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "attachPoint", (Func<Component, object>)(s => s.transform.Find("Wolf Body/head")) },
 		new object[] { "Wolf Pup", typeof(PupFSM), "pounceProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "bowAndTailProbability", 0.1f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "wrestleProbability", 0.1f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "wanderProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "restProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "idleProbability", 0.2f },
+		// A wandering pup trots about the den in short turns.
+		new object[] { "Wolf Pup", typeof(WanderState), "steeringParameters", (Func<Component, object>)(s => new SteeringParameters { walkInDirectionWeight = 1f,
+			avoidObstaclesWeight = 1f }) },
+		new object[] { "Wolf Pup", typeof(WanderState), "overrideSpeed", true },
+		new object[] { "Wolf Pup", typeof(WanderState), "overridingSpeed", 1.5f },
+		new object[] { "Wolf Pup", typeof(WanderState), "minTimeInOneDirection", 1f },
+		new object[] { "Wolf Pup", typeof(WanderState), "maxTimeInOneDirection", 3f },
+		new object[] { "Wolf Pup", typeof(WanderState), "maxAngleDelta", 90f },
+		new object[] { "Wolf Pup", typeof(WanderState), "minNumberOfDirections", 2 },
+		new object[] { "Wolf Pup", typeof(WanderState), "maxNumberOfDirections", 4 },
 	};
 
 	// A stranger's five levels of behaviour in an encounter, from fearful to bold: what the player's wolf can do (aggressive,

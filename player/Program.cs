@@ -41,6 +41,7 @@ public static partial class Program
 			"CreatureAnimator", "CreatureSenses", "Boid", "PlayerControlState", "IdleState", "SocialEncounterState", "LeaveSocialEncounterState",
 			"TurnAwayState", "Physiology", "WolfCamera", "PlayerNameDisplay", "AnimalQualityController", "CreatureSynchronizer" },
 		new[] { "Wolf/Wolf Body", "Animation", "AudioSource" },
+		new[] { "Wolf/Wolf Body/head" },
 		new[] { "Wolf/WolfBite", "BoxCollider" },
 		new[] { "Wolf/WolfBitePoint" },
 		new[] { "Wolf/CameraTarget" },
@@ -53,6 +54,7 @@ public static partial class Program
 			"HuntElkState", "GuardCarcassState", "MatePeeState", "CarryPupState", "GuardPupState", "EatCarcassState", "FeedPupState", "FakeHuntState",
 			"WagWithPupsState", "PlayBowWithPupsState", "MateRestState", "IdleState", "FollowPlayerState", "MateRestWithPlayerState", "MoveAwayState" },
 		new[] { "Wolf Mate/Wolf Body", "Animation", "AudioSource" },
+		new[] { "Wolf Mate/Wolf Body/head" },
 		new[] { "Wolf Pup", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "PupFSM", "CreatureMover", "CreatureAnimator",
 			"CreatureSenses", "Boid", "Physiology", "PlayerNameDisplay", "HangState", "ReturnToDenState", "EatFromParentState", "HowlState",
 			"WagWithParentState", "PlayBowWithParentState", "BegState", "PounceState", "BowAndTailState", "WrestleState", "WanderState",
@@ -397,6 +399,9 @@ public static partial class Program
 			prefabScripts = MakeObjects(TitlePrefabs);
 			prefabScripts.AddRange(PupParts());
 		}
+		// A carried pup hangs from the head, at the front of the model.
+		made["Wolf/Wolf Body/head"].transform.localPosition = new Vector3(0f, 0.7f, 0.8f);
+		made["Wolf Mate/Wolf Body/head"].transform.localPosition = new Vector3(0f, 0.7f, 0.8f);
 		made["Wolf"].tag = "Player";
 		made["Wolf Mate"].tag = "Mate";
 		made["Wolf Pup"].tag = "Puppy";

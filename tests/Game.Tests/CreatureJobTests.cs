@@ -31,6 +31,11 @@ public class CreatureJobTests : EngineTest
 			Engine.Frames(60);
 			Engine.HoldKey("Bite", 60);
 			Engine.Frames(60);
+			// The elk herd tutorial comes up once, as the wolf first nears the herd.
+			if (Engine.Click("OK"))
+			{
+				Engine.Frames(2);
+			}
 			if (elk == null)
 			{
 				elk = Object.FindObjectsOfType<ElkFSM>().FirstOrDefault(e => e.GetPhysiology().health < e.GetPhysiology().maxHealth);
@@ -53,6 +58,7 @@ public class CreatureJobTests : EngineTest
 		string target;
 		ElkFSM elk = HuntAnElk(out target);
 		Assert.Equal("Elk", target);
+		Assert.True(MissionZone.elkTutorialShown);
 		Assert.True(elk.IsDead());
 		Assert.Equal(100, phys.Experience);
 		Carcass carcass = elk.GetComponentInChildren<Carcass>();
@@ -163,7 +169,10 @@ public class CreatureJobTests : EngineTest
 		Engine.Frames(10);
 		grizzly = Object.FindObjectsOfType<GrizzlyFSM>().OrderBy(g => Vector3.Distance(g.transform.position, pickup.transform.position)).First();
 		wolf.transform.position = grizzly.transform.position + grizzly.transform.right * 1.2f;
-		Engine.Frames(3600);
+		// It stands by the elk herd, whose tutorial comes up first.
+		Engine.Frames(10);
+		Assert.True(Engine.Click("OK"));
+		Engine.Frames(3590);
 		Assert.True(phys.Dead);
 		Assert.True(wolf.IsInDeathDialog());
 		Assert.True(Engine.Click("Load Game"));

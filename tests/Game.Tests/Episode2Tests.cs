@@ -338,7 +338,8 @@ public class Episode2Tests : EngineTest, IDisposable
 	}
 
 	// J52: by a hungry pup at the den the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup
-	// up and Bite again puts it down. The pup's button shows its name.
+	// up, the pup hangs from the wolf's head as it walks, and Bite again puts it down there. The pup's button shows its
+	// name.
 	[Fact]
 	public void TheWolfFeedsCarriesAndPutsDownAPup()
 	{
@@ -351,7 +352,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Contains("Label: Your Pups Are Hungry []", Screen());
 		Click("OK", 10);
 		Assert.Equal(pup.GetPhysiology().ProperName, PupManager.PuppyButtons[0].nameLine.text);
-		Assert.InRange(Vector3.Distance(pup.transform.position, GameObject.Find("DenMarker-SaddleMeadows").transform.position), 0f, 5f);
+		Assert.InRange(Vector3.Distance(pup.transform.position, GameObject.Find("DenMarker-SaddleMeadows").transform.position), 0f, PupManager.MaxDenDistance);
 		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 1.5f;
 		WolfWalker.singleton.transform.rotation = Quaternion.identity;
 		Engine.Frames(2);
@@ -365,9 +366,16 @@ public class Episode2Tests : EngineTest, IDisposable
 		Engine.HoldKey("Bite", 1);
 		Engine.Frames(120);
 		Assert.True(pup.IsBeingCarried());
+		Vector3 start = WolfWalker.singleton.transform.position;
+		Engine.HoldAxis("Vertical", 1f, 300);
+		Engine.Frames(300);
+		Transform head = WolfWalker.singleton.transform.Find("Wolf Body/head");
+		Assert.InRange(Vector3.Distance(WolfWalker.singleton.transform.position, start), 10f, 30f);
+		Assert.InRange(Vector3.Distance(pup.transform.position, head.position), 0f, 0.5f);
 		Engine.HoldKey("Bite", 1);
 		Engine.Frames(120);
 		Assert.False(pup.IsBeingCarried());
+		Assert.InRange(Vector3.Distance(pup.transform.position, WolfWalker.singleton.transform.position), 0f, 2f);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -445,6 +453,9 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Equal(4, PupManager.Pups.Count);
 		Assert.Same(TrainPupsMission.Main, Ep2MissionManager.CurrentMission);
 		Assert.Contains("Label: Your Pups Are Born []", Screen());
+		Click("OK", 60);
+		// The elk herd that came out by the den shows its tutorial next.
+		Assert.Contains("Label: Elk Herd []", Screen());
 		Click("OK", 60);
 
 		SaveFromOptions("Spring");
