@@ -372,8 +372,8 @@ public static partial class Program
 	};
 
 	// The mate's values (the title's "Wolf Mate" prefab): how it follows the player's wolf, when it hunts, rests and
-	// comes back, and where it carries a pup from; the chances of what a pup (the "Wolf Pup" prefab) plays at next, and
-	// how it wanders.
+	// comes back, where it carries a pup from and how it plays with the pups; the chances of what a pup (the "Wolf Pup"
+	// prefab) plays at next, how it wanders, begs and answers a parent's play.
 	static readonly object[][] MateFields =
 	{
 		new object[] { "Wolf Mate", typeof(MateFSM), "maxDistanceInFirstMission", 60f },
@@ -408,13 +408,47 @@ public static partial class Program
 		new object[] { "Wolf Mate", typeof(IdleState), "maxDuration", 4f },
 		new object[] { "Wolf Mate", typeof(MoveAwayState), "duration", 3f },
 		new object[] { "Wolf Mate", typeof(MoveAwayState), "speed", 6f },
+		// The mate fetches a pup that strays from the den, or runs to one in danger, and puts it down by the den.
 		new object[] { "Wolf Mate", typeof(CarryPupState), "attachPoint", (Func<Component, object>)(s => s.transform.Find("Wolf Body/head")) },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "animationName", "PickUp_Pup_0-60" },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "delayBeforePickup", 0.5f },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "maxPickupDistance", 1.5f },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "maxDropDistanceFromDenCenter", 3f },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "urgentSpeed", 10f },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "waypointUpdateInterval", 1f },
+		new object[] { "Wolf Mate", typeof(CarryPupState), "cancelIfPupThisCloseToDestination", 3f },
+		// With no carcass near, the mate hunts out of sight for half a minute and comes back with food, which it
+		// brings up for a hungry pup.
+		new object[] { "Wolf Mate", typeof(FakeHuntState), "duration", 30f },
+		new object[] { "Wolf Mate", typeof(FakeHuntState), "arrivalDistance", 5f },
+		new object[] { "Wolf Mate", typeof(FakeHuntState), "extraFoodGained", 1f },
+		new object[] { "Wolf Mate", typeof(FeedPupState), "animationName", "Eating_posture" },
+		new object[] { "Wolf Mate", typeof(FeedPupState), "maxFeedDistance", 1.5f },
+		new object[] { "Wolf Mate", typeof(FeedPupState), "particleEffectHook", (Func<Component, object>)(s => s.transform.Find("Wolf Body/head")) },
+		// By the den the mate walks up to a pup and wags or bows to play with the pups.
+		new object[] { "Wolf Mate", typeof(WagWithPupsState), "animationName", "Tail_motion" },
+		new object[] { "Wolf Mate", typeof(WagWithPupsState), "maxDistanceFromPup", 2f },
+		new object[] { "Wolf Mate", typeof(PlayBowWithPupsState), "animationName", "Crouch_only" },
+		new object[] { "Wolf Mate", typeof(PlayBowWithPupsState), "maxDistanceFromPup", 2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "pounceProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "bowAndTailProbability", 0.1f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "wrestleProbability", 0.1f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "wanderProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "restProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "idleProbability", 0.2f },
+		// A hungry pup (below full health) begs from a parent with food a few metres away, and again a little after eating.
+		new object[] { "Wolf Pup", typeof(PupFSM), "healthLimitForBeg", 99.8f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "maxBegDistance", 5f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "delayBeforeBegAgain", 5f },
+		// A pup near a parent that wags or bows answers it, no more than once in a few seconds.
+		new object[] { "Wolf Pup", typeof(PupFSM), "playWithParentMaxDistance", 10f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "minDelayBetweenPlayingWithParent", 5f },
+		new object[] { "Wolf Pup", typeof(WagWithParentState), "animationName", "Tail_motion" },
+		new object[] { "Wolf Pup", typeof(WagWithParentState), "minDelay", 0.2f },
+		new object[] { "Wolf Pup", typeof(WagWithParentState), "maxDelay", 0.8f },
+		new object[] { "Wolf Pup", typeof(PlayBowWithParentState), "animationName", "Crouch_only" },
+		new object[] { "Wolf Pup", typeof(PlayBowWithParentState), "minDelay", 0.2f },
+		new object[] { "Wolf Pup", typeof(PlayBowWithParentState), "maxDelay", 0.8f },
 		// A wandering pup trots about the den in short turns.
 		new object[] { "Wolf Pup", typeof(WanderState), "steeringParameters", (Func<Component, object>)(s => new SteeringParameters { walkInDirectionWeight = 1f,
 			avoidObstaclesWeight = 1f }) },

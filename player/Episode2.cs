@@ -176,6 +176,7 @@ public static partial class Program
 		feed.duration = 1f;
 		feed.delayBeforeDestroying = 2f;
 		made["Wolf"].GetComponent<WolfWalker>().feedParticleEffectPrefab = feed;
+		made["Wolf Mate"].GetComponent<FeedPupState>().particleEffectPrefab = feed;
 		// The scent marks that wolves leave on their territory.
 		GameObject pee = new GameObject("Pee");
 		Child(pee, "Drops").AddComponent<ParticleEmitter>();

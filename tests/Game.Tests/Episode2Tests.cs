@@ -379,6 +379,58 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A hungry pup a few metres from the wolf with food stops its play and begs facing the wolf, rather than wandering off.
+	[Fact]
+	public void AHungryPupBegsFromTheWolfWithFood()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1178f), 100f);
+		WolfWalker.singleton.GetComponent<Physiology>().ExtraFood = 3f;
+		PupFSM pup = PupManager.Pups[0];
+		pup.GetPhysiology().Health = 50f;
+		Engine.Frames(200);
+		Click("OK", 2);
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 3f;
+		BegState beg = pup.GetComponent<BegState>();
+		// The wolf keeps up with the pup until its current play ends.
+		for (int i = 0; i < 900 && !pup.IsInState(beg); i++)
+		{
+			Vector3 away = WolfWalker.singleton.transform.position - pup.transform.position;
+			WolfWalker.singleton.transform.position = pup.transform.position + new Vector3(away.x, 0f, away.z).normalized * 3f;
+			Engine.Frames(1);
+		}
+		Engine.Frames(120);
+		Assert.True(pup.IsInState(beg));
+		Vector3 toWolf = WolfWalker.singleton.transform.position - pup.transform.position;
+		Assert.InRange(Vector3.Angle(pup.transform.forward, new Vector3(toWolf.x, 0f, toWolf.z)), 0f, 20f);
+		Assert.InRange(toWolf.magnitude, 0f, 5f);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// The wolf's Wag Tail by the pups: a pup near it turns to the wolf and wags, then goes back to its play.
+	[Fact]
+	public void APupWagsWithTheWolfThatWagsBesideIt()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1178f), 100f);
+		PupFSM pup = PupManager.Pups[0];
+		WolfWalker.singleton.transform.position = pup.transform.position + Vector3.back * 3f;
+		Engine.Frames(2);
+		Engine.HoldAxis("Wag Tail", 1f, 1);
+		Engine.Frames(2);
+		WagWithParentState wag = pup.GetComponent<WagWithParentState>();
+		Assert.True(pup.IsInState(wag));
+		Animation body = pup.GetComponentInChildren<Animation>();
+		for (int i = 0; i < 120 && !body.IsPlaying("Tail_motion"); i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.True(body.IsPlaying("Tail_motion"));
+		Vector3 toWolf = WolfWalker.singleton.transform.position - pup.transform.position;
+		Assert.InRange(Vector3.Angle(pup.transform.forward, new Vector3(toWolf.x, 0f, toWolf.z)), 0f, 20f);
+		Engine.Frames(120);
+		Assert.False(pup.IsInState(wag));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// At the ranch a cow kicks the wolf that comes within its reach: the wolf loses a quarter of its food.
 	[Fact]
 	public void ACowKicksTheWolfThatComesTooClose()
