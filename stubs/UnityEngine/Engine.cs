@@ -114,6 +114,7 @@ namespace UnityEngine
 			builtBehaviours.Clear();
 			QuitRequested = false;
 			Time.Reset();
+			Random.Reset();
 			Application.loadedLevelIndex = 0;
 			Application.loadedLevelNameValue = "";
 			PlayerPrefs.Reload();

@@ -21,6 +21,12 @@ namespace UnityEngine
 			}
 		}
 
+		// A new run starts the sequence from the fixed seed.
+		internal static void Reset()
+		{
+			seed = DefaultSeed;
+		}
+
 		// In [0, 1], both ends included.
 		public static float value
 		{
