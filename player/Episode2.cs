@@ -17,6 +17,9 @@ public static partial class Program
 	// How far a den's territory reaches; its trigger is as wide until the den is chosen.
 	const float TerritoryRadius = 60f;
 
+	// How far from its den a den's hunting grounds lie.
+	const float HuntingGroundsDistance = 70f;
+
 	// The way to Slough Creek at Amethyst Mountain: a marker and a collider that show while the wolf has a mate.
 	static readonly Vector3 ToSloughCreekPlace = new Vector3(1000f, 0f, 1060f);
 
@@ -61,6 +64,7 @@ public static partial class Program
 				scene.Add(new[] { "Dens/" + den + "/Collider", "SphereCollider" });
 				scene.Add(new[] { "Dens/" + den + "/Perimeter 1" });
 				scene.Add(new[] { "Dens/" + den + "/Perimeter 2" });
+				scene.Add(new[] { "Dens/" + den + "/Hunting Grounds" });
 				scene.Add(new[] { "Dens/" + den + "/MapMarker", "MeshRenderer" });
 			}
 		}
@@ -105,6 +109,8 @@ public static partial class Program
 				// the side that faces the spawn.
 				Vector3 toSpawn = Spawns[level] - DenPlaces[i];
 				den.transform.Find("Perimeter 1").rotation = Quaternion.Euler(0f, Mathf.Atan2(toSpawn.x, toSpawn.z) * Mathf.Rad2Deg - 90f, 0f);
+				// The mate hunts out of sight of the pups, to the side of the den, clear of the elk ground ahead of the spawn.
+				den.transform.Find("Hunting Grounds").position = DenPlaces[i] + Vector3.Cross(Vector3.up, toSpawn).normalized * HuntingGroundsDistance;
 			}
 		}
 		values.AddRange(new List<object[]>
@@ -116,6 +122,7 @@ public static partial class Program
 			new object[] { typeof(Den), "nearestStrangerFlockPrefab", (Func<Component, object>)(s => made["Stranger Flock"]) },
 			new object[] { typeof(Den), "chooseDenExplanation", (Func<Component, object>)(s => DenExplanation(s.name)) },
 			new object[] { typeof(Den), "unlockableDenSite", (Func<Component, object>)(s => s.name == DenNames[3]) },
+			new object[] { typeof(Den), "huntingGrounds", (Func<Component, object>)(s => s.transform.Find("Hunting Grounds")) },
 			new object[] { typeof(PupManager), "puppyButtons", 4 },
 			new object[] { typeof(TimeOfDayManager), "dayTimes", (Func<Component, object>)AmbientSounds },
 			// Defend Den: a wave after the first breather, then one after each breather, more of them the harder the

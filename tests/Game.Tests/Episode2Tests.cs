@@ -431,6 +431,118 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// The wolf that locks on an elk asks its mate for help: the mate runs to the elk and bites it, and the elk loses
+	// health while the wolf only watches.
+	[Fact]
+	public void TheMateBitesTheElkThatTheWolfLocksOn()
+	{
+		LoadAmethystWithMate(new Vector3(1030f, 0f, 1000f));
+		Click("OK", 30);
+		Click("Close", 2);
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(300);
+		MateFSM mate = WolfWalker.singleton.mate.GetComponent<MateFSM>();
+		mate.transform.position = WolfWalker.singleton.transform.position + new Vector3(2f, 0f, -2f);
+		HuntElkState hunt = mate.GetComponent<HuntElkState>();
+		for (int i = 0; i < 80 && !mate.IsInState(hunt); i++)
+		{
+			Engine.HoldAxis("Vertical", 1f, 30);
+			Engine.Frames(30);
+			Engine.HoldKey("Bite", 1);
+			Engine.Frames(30);
+			if (Engine.Click("OK"))
+			{
+				Engine.Frames(2);
+			}
+		}
+		Assert.True(mate.IsInState(hunt));
+		Physiology elk = Cursor3D.hoverCreature;
+		Engine.Frames(120);
+		float health = elk.health;
+		Engine.Frames(1800);
+		Assert.True(elk.health < health);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// At the den a mate with no food goes off to the den's hunting grounds, and comes back with food to a hungry pup.
+	[Fact]
+	public void TheMateHuntsAwayFromTheDenAndComesBackToFeedAPup()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1175f), 100f);
+		UnityEngine.Object.FindObjectOfType<QuestAlert>().ShowTutorials(false);
+		MateFSM mate = WolfWalker.singleton.mate.GetComponent<MateFSM>();
+		Vector3 den = GameObject.Find("DenMarker-SaddleMeadows").transform.position;
+		mate.transform.position = den + new Vector3(3f, 0f, 0f);
+		float farthest = 0f;
+		for (int i = 0; i < 2400 && mate.GetPhysiology().ExtraFood < 1f; i++)
+		{
+			Engine.Frames(1);
+			farthest = Mathf.Max(farthest, Vector3.Distance(mate.transform.position, den));
+		}
+		Assert.InRange(farthest, 30f, 100f);
+		PupFSM pup = PupManager.Pups[0];
+		pup.GetPhysiology().Health = 50f;
+		Engine.Frames(200);
+		Click("OK", 2);
+		for (int i = 0; i < 1800 && mate.GetPhysiology().ExtraFood > 0f; i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.Equal(100f, pup.GetPhysiology().Health);
+		Assert.Equal(0f, mate.GetPhysiology().ExtraFood);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Two pups play together: the one that picks a wrestle takes a pup near it that is looking for a playmate, both
+	// wrestle and both go back to their play.
+	[Fact]
+	public void TwoPupsWrestleTogether()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1175f), 100f);
+		UnityEngine.Object.FindObjectOfType<QuestAlert>().ShowTutorials(false);
+		PupFSM leader = PupManager.Pups[0];
+		leader.pounceProbability = leader.bowAndTailProbability = leader.restProbability = leader.idleProbability = 0f;
+		leader.wrestleProbability = 0.9f;
+		WrestleState wrestle = leader.GetComponent<WrestleState>();
+		for (int i = 0; i < 1800 && !leader.IsInState(wrestle); i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.True(leader.IsInState(wrestle));
+		PupFSM follower = PupManager.Pups.Single(p => p != leader && p.IsInState(p.GetComponent<WrestleState>()));
+		leader.wanderProbability = 1f;
+		leader.wrestleProbability = 0f;
+		Animation body = follower.GetComponentInChildren<Animation>();
+		for (int i = 0; i < 600 && !body.IsPlaying("Wrestle_follower"); i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.True(body.IsPlaying("Wrestle_follower"));
+		Engine.Frames(300);
+		Assert.False(leader.IsInState(wrestle));
+		Assert.False(follower.IsInState(follower.GetComponent<WrestleState>()));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A pup that rests lies down and stays in its rest while its animation plays.
+	[Fact]
+	public void APupRestsWhileItsRestAnimationPlays()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1175f), 100f);
+		PupFSM pup = PupManager.Pups[0];
+		pup.pounceProbability = pup.bowAndTailProbability = pup.wrestleProbability = pup.idleProbability = 0f;
+		pup.restProbability = 0.9f;
+		PupRestState rest = pup.GetComponent<PupRestState>();
+		for (int i = 0; i < 1800 && !pup.IsInState(rest); i++)
+		{
+			Engine.Frames(1);
+		}
+		Engine.Frames(30);
+		Assert.True(pup.IsInState(rest));
+		Assert.True(pup.GetComponentInChildren<Animation>().IsPlaying("SleepLoop"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// At the ranch a cow kicks the wolf that comes within its reach: the wolf loses a quarter of its food.
 	[Fact]
 	public void ACowKicksTheWolfThatComesTooClose()
