@@ -476,6 +476,25 @@ public static partial class Program
 		new object[] { "Wolf Mate", typeof(HowlState), "animationName", "Howl" },
 		new object[] { "Wolf Mate", typeof(HowlState), "minDelay", 0.5f },
 		new object[] { "Wolf Mate", typeof(HowlState), "maxDelay", 1.5f },
+		// The mate answers the wolf's wag or roll over with three wags, its grin with a grin and its bow with a bow.
+		new object[] { "Wolf Mate", typeof(WagState), "animationName", "Tail_motion" },
+		new object[] { "Wolf Mate", typeof(WagState), "minDelay", 0.2f },
+		new object[] { "Wolf Mate", typeof(WagState), "maxDelay", 0.8f },
+		new object[] { "Wolf Mate", typeof(WagState), "repeats", 3 },
+		new object[] { "Wolf Mate", typeof(GrinState), "animationName", "Grin" },
+		new object[] { "Wolf Mate", typeof(GrinState), "minDelay", 0.2f },
+		new object[] { "Wolf Mate", typeof(GrinState), "maxDelay", 0.8f },
+		new object[] { "Wolf Mate", typeof(MatePlayBowState), "animationName", "Crouch_only" },
+		new object[] { "Wolf Mate", typeof(MatePlayBowState), "minDelay", 0.2f },
+		new object[] { "Wolf Mate", typeof(MatePlayBowState), "maxDelay", 0.8f },
+		// The mate sees a carcass as far as the level's creatures do, eats from it as the wolf does, and guards its kill.
+		new object[] { "Wolf Mate", typeof(CreatureSenses), "baseCarcassDetectionDistance", 40f },
+		new object[] { "Wolf Mate", typeof(CreatureSenses), "alertCarcassDetectionDistance", 60f },
+		new object[] { "Wolf Mate", typeof(EatCarcassState), "arrivalDistance", 2f },
+		new object[] { "Wolf Mate", typeof(EatCarcassState), "eatAnimationName", "Eating_posture" },
+		new object[] { "Wolf Mate", typeof(EatCarcassState), "foodPerSecond", 10f },
+		new object[] { "Wolf Mate", typeof(EatCarcassState), "extraFoodPerSecond", 1f },
+		new object[] { "Wolf Mate", typeof(GuardCarcassState), "maxDistance", 2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "pounceProbability", 0.2f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "bowAndTailProbability", 0.1f },
 		new object[] { "Wolf Pup", typeof(PupFSM), "wrestleProbability", 0.1f },
@@ -540,6 +559,15 @@ public static partial class Program
 		new object[] { "Wolf Pup", typeof(HowlState), "animationName", "Howl" },
 		new object[] { "Wolf Pup", typeof(HowlState), "minDelay", 0.2f },
 		new object[] { "Wolf Pup", typeof(HowlState), "maxDelay", 1f },
+		// A pup that strayed far walks back to the den's drop point; one that bumps into a creature backs off a moment.
+		new object[] { "Wolf Pup", typeof(ReturnToDenState), "arrivalDistance", 1f },
+		new object[] { "Wolf Pup", typeof(BackOffState), "speed", 1.5f },
+		new object[] { "Wolf Pup", typeof(BackOffState), "duration", 0.5f },
+		// A pup holds still while a parent's jaws close on it, and the mate leaves a pup the wolf stands over; it hangs
+		// once carried.
+		new object[] { "Wolf Pup", typeof(PupFSM), "pickupLockDuration", 1f },
+		new object[] { "Wolf Pup", typeof(PupFSM), "beingPickedUpByPlayerDistance", 3f },
+		new object[] { "Wolf Pup", typeof(HangState), "animationName", "Hang" },
 	};
 
 	// A stranger's five levels of behaviour in an encounter, from fearful to bold: what the player's wolf can do (aggressive,

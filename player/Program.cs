@@ -58,7 +58,7 @@ public static partial class Program
 		new[] { "Wolf Pup", "AudioSource", "Rigidbody", "CapsuleCollider", "PhotonView", "WolfPelts", "PupFSM", "CreatureMover", "CreatureAnimator",
 			"CreatureSenses", "Boid", "Physiology", "PlayerNameDisplay", "HangState", "ReturnToDenState", "EatFromParentState", "HowlState",
 			"WagWithParentState", "PlayBowWithParentState", "BegState", "PounceState", "BowAndTailState", "WrestleState", "WanderState",
-			"PupLeaveRiverState", "LeaveWaterBodyState", "IdleState", "PupRestState", "RandomAnimationState" },
+			"PupLeaveRiverState", "LeaveWaterBodyState", "IdleState", "PupRestState", "RandomAnimationState", "BackOffState" },
 		new[] { "Wolf Pup/Wolf Body", "Animation", "AudioSource" },
 		new[] { "Name Tag", "GUIText" },
 	};

@@ -118,6 +118,16 @@ public class ElkFSM : CreatureFSM
 	}
 
 	/// <summary>
+	/// The dead elk's brain goes, leaving its body and carcass where it fell: a wolf hunting it
+	/// finds its elk gone and turns to the carcass.
+	/// </summary>
+	public override void Death()
+	{
+		base.Death();
+		Destroy(this);
+	}
+
+	/// <summary>
 	/// A bull's death and a cow's are counted apart; the players who bit the elk share its bonus.
 	/// </summary>
 	protected override void ReportDeath(MissionFSM mission)

@@ -21,11 +21,11 @@ public class CreatureJobTests : EngineTest
 
 	// The wolf walks on into the hunting ground, biting whenever it can: the first elk it bites (the target's name as it
 	// bites), bitten until it dies.
-	static ElkFSM HuntAnElk(out string target)
+	static Physiology HuntAnElk(out string target)
 	{
-		ElkFSM elk = null;
+		Physiology elk = null;
 		target = null;
-		for (int i = 0; i < 80 && (elk == null || !elk.IsDead()); i++)
+		for (int i = 0; i < 80 && (elk == null || !elk.Dead); i++)
 		{
 			Engine.HoldAxis("Vertical", 1f, 60);
 			Engine.Frames(60);
@@ -38,7 +38,7 @@ public class CreatureJobTests : EngineTest
 			}
 			if (elk == null)
 			{
-				elk = Object.FindObjectsOfType<ElkFSM>().FirstOrDefault(e => e.GetPhysiology().health < e.GetPhysiology().maxHealth);
+				elk = Object.FindObjectsOfType<ElkFSM>().Select(e => e.GetPhysiology()).FirstOrDefault(e => e.health < e.maxHealth);
 				target = PreyData.singleton.nameText.text;
 			}
 		}
@@ -56,10 +56,10 @@ public class CreatureJobTests : EngineTest
 		WolfWalker wolf = NewGame(5520);
 		Physiology phys = wolf.GetComponent<Physiology>();
 		string target;
-		ElkFSM elk = HuntAnElk(out target);
+		Physiology elk = HuntAnElk(out target);
 		Assert.Equal("Elk", target);
 		Assert.True(MissionZone.elkTutorialShown);
-		Assert.True(elk.IsDead());
+		Assert.True(elk.Dead);
 		Assert.Equal(100, phys.Experience);
 		Carcass carcass = elk.GetComponentInChildren<Carcass>();
 		Assert.True(carcass.gameObject.activeInHierarchy);
@@ -206,7 +206,7 @@ public class CreatureJobTests : EngineTest
 	static GameObject WinAMate(WolfWalker wolf)
 	{
 		string target;
-		Assert.True(HuntAnElk(out target).IsDead());
+		Assert.True(HuntAnElk(out target).Dead);
 		Engine.Frames(180);
 
 		StrangerFSM stranger = MeetTheStranger(wolf);

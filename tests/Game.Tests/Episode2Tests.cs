@@ -333,7 +333,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Flock raid = UnityEngine.Object.FindObjectsOfType<Flock>().Single(f => f.name.StartsWith("Coyote"));
 		Assert.InRange(Vector3.Distance(raid.transform.position, den), 59f, 61f);
 		Engine.Frames(1800);
-		Assert.All(raid.Members, coyote => Assert.InRange(Vector3.Distance(coyote.transform.position, den), 0f, 20f));
+		Assert.All(raid.Members, coyote => Assert.InRange(Vector3.Distance(coyote.transform.position, den), 0f, PupManager.MaxDenDistance));
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -461,6 +461,77 @@ public class Episode2Tests : EngineTest, IDisposable
 		float health = elk.health;
 		Engine.Frames(1800);
 		Assert.True(elk.health < health);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// The wolf's Wag Tail beside its mate: the mate stops following and wags.
+	[Fact]
+	public void TheMateWagsWithTheWolfThatWagsBesideIt()
+	{
+		LoadAmethystWithMate(new Vector3(1030f, 0f, 1000f));
+		Click("OK", 30);
+		Click("Close", 2);
+		MateFSM mate = WolfWalker.singleton.mate.GetComponent<MateFSM>();
+		mate.transform.position = WolfWalker.singleton.transform.position + new Vector3(2f, 0f, -2f);
+		Engine.Frames(2);
+		Engine.HoldAxis("Wag Tail", 1f, 1);
+		Engine.Frames(2);
+		Assert.True(mate.IsInState(mate.GetComponent<WagState>()));
+		Animation body = mate.GetComponentInChildren<Animation>();
+		for (int i = 0; i < 120 && !body.IsPlaying("Tail_motion"); i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.True(body.IsPlaying("Tail_motion"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// At the den the mate sent after an elk bites it to death, then leaves its kill for its chores by the den.
+	[Fact]
+	public void TheMateThatKillsAnElkGoesBackToItsChoresAtTheDen()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1175f), 100f);
+		UnityEngine.Object.FindObjectOfType<QuestAlert>().ShowTutorials(false);
+		MateFSM mate = WolfWalker.singleton.mate.GetComponent<MateFSM>();
+		ElkFSM elk = null;
+		for (int i = 0; i < 600 && elk == null; i++)
+		{
+			Engine.Frames(1);
+			elk = UnityEngine.Object.FindObjectOfType<ElkFSM>();
+		}
+		Physiology prey = elk.GetPhysiology();
+		prey.Health = 10f;
+		mate.transform.position = elk.transform.position + new Vector3(2f, 0f, 0f);
+		mate.HelpWith(elk);
+		HuntElkState hunt = mate.GetComponent<HuntElkState>();
+		Assert.True(mate.IsInState(hunt));
+		for (int i = 0; i < 1800 && !prey.Dead; i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.True(prey.Dead);
+		Engine.Frames(300);
+		Assert.False(mate.IsInState(hunt));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A pup that strays beyond the den's reach walks back to the den and plays there again.
+	[Fact]
+	public void APupFarFromTheDenWalksBackAndPlaysAgain()
+	{
+		LoadSpring(new Vector3(900f, 0f, 1175f), 100f);
+		UnityEngine.Object.FindObjectOfType<QuestAlert>().ShowTutorials(false);
+		PupFSM pup = PupManager.Pups[0];
+		ReturnToDenState back = pup.GetComponent<ReturnToDenState>();
+		pup.transform.position = PupManager.PupDropTarget.position + new Vector3(-PupManager.MaxDenDistance - 5f, 0f, 0f);
+		Engine.Frames(30);
+		Assert.True(pup.IsInState(back));
+		for (int i = 0; i < 1800 && pup.IsInState(back); i++)
+		{
+			Engine.Frames(1);
+		}
+		Assert.False(pup.IsInState(back));
+		Assert.InRange(Vector3.Distance(pup.transform.position, PupManager.PupDropTarget.position), 0f, PupManager.MaxDenDistance);
 		Assert.Empty(Engine.Exceptions);
 	}
 
