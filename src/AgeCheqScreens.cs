@@ -283,6 +283,8 @@ public class AgeCheqScreens : MonoBehaviour
 			return;
 		}
 		
+		try
+		{
 		MailMessage mail = new MailMessage();
 		mail.From = new MailAddress("game@mail.example");
 		mail.To.Add( parentEmailField.text );
@@ -296,9 +298,17 @@ public class AgeCheqScreens : MonoBehaviour
 		// Process-wide setting: any certificate with policy errors is rejected for all later HTTPS
 		// and SSL calls.
 		ServicePointManager.ServerCertificateValidationCallback = delegate(System.Object s, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; };
-		// Sends synchronously on the main thread; a failure throws and the sent dialog does not
-		// appear.
+		// Sends synchronously on the main thread; a failure is reported below and the sent dialog
+		// does not appear.
 		smtpServer.Send(mail);
+		}
+		catch( Exception e )
+		{
+			combuAccountRoot.ApplyErrorColors( parentEmailField );
+			audio.PlayOneShot( errorSound );
+			combuAccountRoot.HandleGenericError( "Error sending e-mail: ", e.Message, false );
+			return;
+		}
 		
 		emailSentDialog.SetActive( true );
 	}
