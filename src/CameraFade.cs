@@ -59,6 +59,8 @@ public class CameraFade : MonoBehaviour
 	  // Unscaled time keeps the fade running while the game is paused; the cap of 0.05 stops a
 	  // long frame from skipping the fade.
 	  deltaTime = Mathf.Min(deltaTime, 0.05f);
+	  // OnGUI runs for several events per frame; alpha only advances on the repaint pass.
+	  if(Event.current.type != EventType.Repaint) deltaTime = 0f;
 	  
 	  switch(fadeState)
 	  {
