@@ -84,6 +84,7 @@ public class CombuFileSynchronization : MonoBehaviour
 	IEnumerator LoadFilesCoroutine ()
 	{
 		combuFiles = new List<UserFile>();
+		pushesLocked = true;
 
 		bool allLoaded = false;
 		bool gotError = false;
@@ -129,6 +130,7 @@ public class CombuFileSynchronization : MonoBehaviour
 		// automatic push follow.
 		if( gotError )
 		{
+			pushesLocked = false;
 			yield break;
 		}
 
@@ -145,6 +147,7 @@ public class CombuFileSynchronization : MonoBehaviour
 		}
 
 		yield return StartCoroutine( CheckForDifferencesCoroutine() );
+		pushesLocked = differenceFound;
 
 		if( differenceFound )
 		{
@@ -399,6 +402,11 @@ public class CombuFileSynchronization : MonoBehaviour
 		while( activeOperationsCount > 0 )
 		{
 			yield return null;
+		}
+		
+		if( pushesLocked )
+		{
+			yield break;
 		}
 		
 		Push(false, showSynchingAlert);

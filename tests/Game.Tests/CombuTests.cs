@@ -174,7 +174,14 @@ public class CombuTests : EngineTest, IDisposable
 
 		File.Delete(path);
 		SaveUtil.UpdateCache();
-		LogIn("Luna", "Luna-secret");
+		// A game saved while the server's list still loads waits for the player's choice: it deletes nothing there.
+		Object.FindObjectOfType<CombuLoginAndRegister>().Open();
+		Engine.Type("loginUsernameField Luna");
+		Engine.Type("loginPasswordField Luna-secret");
+		Assert.True(Engine.Click("loginButton"));
+		Assert.True(Eventually(() => Combu.CombuManager.isAuthenticated));
+		Object.FindObjectOfType<CombuFileSynchronization>().PushNew();
+		Engine.Frames(5);
 		Assert.True(Engine.Click("pullButton"));
 		Assert.True(Eventually(() => File.Exists(path)));
 		Assert.Equal(WolfJson(pushed), WolfJson(path));
