@@ -366,9 +366,6 @@ public class CombuFriendsList : MonoBehaviour {
 
         wasPausedOnFriendRequest = true;
       }
-      else {
-        wasPausedOnFriendRequest = false;
-      }
     }
   }
 
@@ -408,6 +405,7 @@ public class CombuFriendsList : MonoBehaviour {
       WindowManager.RelockCursor();
       WindowManager.isLocked = false;
       missionFSM.RegisterEvent(MissionEvent.ResumeMission);
+      wasPausedOnFriendRequest = false;
     }
   }
 

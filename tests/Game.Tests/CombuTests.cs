@@ -126,6 +126,34 @@ public class CombuTests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A friend request that reaches a player in a game stops the game until it is answered; the answer lets it go on.
+	[Fact]
+	public void AFriendRequestAnsweredInAGameLetsTheGameGoOn()
+	{
+		Title("Luna", "Sky");
+		LogIn("Luna", "Luna-secret");
+		Engine.Type("addFriendField Sky");
+		Assert.True(Engine.Click("addFriendButton"));
+		Engine.Frames(5);
+		LogOut();
+		LogIn("Sky", "Sky-secret");
+		Assert.True(Engine.Click("doneButton"));
+		Engine.Frames(5);
+		foreach (string click in new[] { "Single Player", "Amethyst Mountain", "Continue", "OK", "Close", "Normal" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(click == "Continue" ? 120 : 30);
+		}
+		CombuFriendsList friends = Object.FindObjectOfType<CombuFriendsList>();
+		Assert.True(Eventually(() => Time.timeScale == 0f));
+		Assert.True(friends.friendRequestDialog.activeSelf);
+		Engine.Frames(600);
+		Assert.True(Engine.Click("acceptFriendButton"));
+		Engine.Frames(5);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	static bool Listed(string message)
 	{
 		return Object.FindObjectsOfType<MessageToggle>().Any(m => m.text.text == message);
