@@ -419,6 +419,7 @@ public class CombuMessages : MonoBehaviour {
 	void DeleteSelectedMessage() {
 		//Delete message.
 		DeleteMessage(selectedMessage);
+		SelectMessage(null);
 	}
 	
 	void DeleteMultipleMessages() {
@@ -452,6 +453,7 @@ public class CombuMessages : MonoBehaviour {
 	void AddMessages(Mail[] newMessages, List<Mail> messages, Dictionary<long, MessageToggle> messageToggles, MessageToggle togglePrototype, Button loadMoreButton, RectTransform scrollPane, bool atStart, bool displaySender) {
 		//Get an array copy of the existing messages to iterate over while the original list is modified.
 		Mail[] existingMessages = messages.ToArray();
+		int insertIndex = 0;
 		//Iterate new messages.
 		for (int i = 0; i < newMessages.Length; i++) {
 			Mail newMessage = newMessages[i];
@@ -492,7 +494,7 @@ public class CombuMessages : MonoBehaviour {
 				if (!HasMessage(messages, newMessage)) {
 					//Add.
 					if (atStart) {
-						messages.Insert(i, newMessage);
+						messages.Insert(insertIndex++, newMessage);
 					} else {
 						messages.Add(newMessage);
 					}
@@ -541,6 +543,8 @@ public class CombuMessages : MonoBehaviour {
 					});
 					toggle.gameObject.SetActive(true);
 					messageToggles.Add(newMessage.id, toggle);
+				} else {
+					insertIndex++;
 				}
 			}
 		}
