@@ -14,8 +14,7 @@ public class CowController : MonoBehaviour
 	Transform innerTrigger;
 	Transform outerTrigger;
 	/// <summary>
-	/// Every cow adds itself on Awake and nothing removes it, so entries can outlive destroyed
-	/// cows.
+	/// Every cow adds itself on Awake and removes itself on OnDestroy.
 	/// </summary>
 	static List<CowController> cowRegistry = new List<CowController>();
 	public static List<CowController> CowRegistry { get { return cowRegistry; } set { cowRegistry = value; } }
@@ -42,6 +41,11 @@ public class CowController : MonoBehaviour
 			gameObject.AddComponent(typeof(AudioSource));
 		}
 		cowRegistry.Add(this);
+	}
+	
+	void OnDestroy()
+	{
+		cowRegistry.Remove(this);
 	}
 	
 	void Start()
