@@ -67,7 +67,7 @@ public class Cursor2D : MonoBehaviour
 			
 			// Limits input only while a key axis is ramping up away from zero; as it eases back,
 			// the smaller value is left unclamped.
-			if( (horizontal < 0.0f && lastHorizontal < horizontal) ||
+			if( (horizontal < 0.0f && horizontal < lastHorizontal) ||
 				(horizontal > 0.0f && horizontal > lastHorizontal) )
 			{
 				horizontal = Mathf.Clamp( horizontal, -maxKeyForce, maxKeyForce );
