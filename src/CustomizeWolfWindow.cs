@@ -996,6 +996,10 @@ public class CustomizeWolfWindow : MonoBehaviour
 					// The name list is reloaded and the selection reset, because the old index may
 					// now be past the end of the list.
 					selectedSavedWolf = -1;
+					if (savedWolfNames.Length == 0)
+					{
+						mainTab = 0;
+					}
 					
 					FindObjectOfType<CombuFileSynchronization>().PushNew(false);
 					areYouSure = false;
@@ -1087,19 +1091,18 @@ public class CustomizeWolfWindow : MonoBehaviour
 			wolfPreview.PreviewBodyModel(newBodyExtraIndex);
 		}
 			
-		// sexScale is set only when the sex actually changes. Until then it keeps its field
-		// default of 0, even for a female wolf that is loaded directly.
+		// sexScale is set from the selected sex on every pass, so it always matches the wolf.
+		switch (newSex)
+		{
+			case Sex.Male:
+				sexScale = maleScale;
+				break;
+			case Sex.Female:
+				sexScale = femaleScale;
+				break;
+		}
 		if (wolfDataFacade.sex != newSex)
 		{
-			switch (newSex)
-			{
-				case Sex.Male:
-					sexScale = maleScale;
-					break;
-				case Sex.Female:
-					sexScale = femaleScale;
-					break;
-			}
 			wolfDataFacade.sex = newSex;
 			sexChanged = true;
 		}

@@ -50,6 +50,24 @@ public class TitleTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// With the only saved wolf deleted, the window goes back to the new wolf, and Continue starts the game with it.
+	[Fact]
+	public void DeletingTheOnlySavedWolfLeavesTheNewWolfToContinueWith()
+	{
+		TitleAfterIntro();
+		WolfDataFacade saved = WolfDataFacade.NewWolf(SaveUtil.GetSavePath(SaveGameCategory.WolfData) + "Luna.wolf");
+		saved.stats = new SaveGameFacade.WolfStats();
+		saved.Persist();
+		foreach (string click in new[] { "Single Player", "Amethyst Mountain", "Choose Saved Wolf", "Delete", "Yes", "Continue" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Engine.Frames(120);
+		Assert.Equal(Loader.amethyst, Application.loadedLevel);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Leaving the title while it downloads the more-games list ends the download with the title's objects.
 	[Fact]
 	public void LeavingTheTitleEndsItsMoreGamesDownload()
