@@ -65,9 +65,12 @@ public class EatFromParentState : CreatureStateBase
 		if(doneMoving)
 		{
 			lastEatTime = Time.time;
-			// Restarted every frame after moving ends, so lastEatTime keeps updating while eating.
-			creatureAnimator.PlayOverridingAnimation(animationName, 1f, WrapMode.Once);
-			hasStartedAnimation = true;
+			// lastEatTime keeps updating every frame while eating; the animation starts once.
+			if(!hasStartedAnimation)
+			{
+				creatureAnimator.PlayOverridingAnimation(animationName, 1f, WrapMode.Once);
+				hasStartedAnimation = true;
+			}
 			DefaultStayStill();
 		}
 	}
