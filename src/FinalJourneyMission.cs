@@ -257,7 +257,7 @@ public class FinalJourneyMission : Ep2Mission
 	
 	/// <summary>
 	/// Returns the largest flat distance from the rendezvous trigger, 0 when nobody is counted.
-	/// Pups are always included; players and mate only when countAdults is true. Dead pups are not
+	/// Pups are always included; players and mate only when countAdults is true. Dead pups are
 	/// skipped.
 	/// </summary>
 	private float GetFarthestFamilyMemberDistance(bool countAdults)
@@ -282,6 +282,10 @@ public class FinalJourneyMission : Ep2Mission
 		
 		foreach (PupFSM pup in PupManager.Pups)
 		{
+			if (pup.IsDead())
+			{
+				continue;
+			}
 			toReturn = Mathf.Max(toReturn,
 				HelperFunctions.FlatDistance(rendezvousTrigger.transform.position,
 				pup.transform.position));
