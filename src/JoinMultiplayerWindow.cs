@@ -40,6 +40,7 @@ public class JoinMultiplayerWindow : Photon.MonoBehaviour
 	public MultiplayerWindow mainMenu;
 	
 	private bool privateFlag;
+	private string selectedGameName;
 	private string windowName;
 	public string password;
 	public int selectedGame;
@@ -302,6 +303,7 @@ public class JoinMultiplayerWindow : Photon.MonoBehaviour
 						if (GUILayout.Button(filtered[room.name] as string, "button_stretchable", GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
 						{
 							selectedGame = i;
+							selectedGameName = room.name;
 						}
 					}
 					
@@ -408,6 +410,8 @@ public class JoinMultiplayerWindow : Photon.MonoBehaviour
 		
 		if (!privateFlag)
 		{
+			if (selectedGame != -1)
+				selectedGame = Array.FindIndex(PhotonNetwork.GetRoomList(), r => r.name == selectedGameName);
 			if (selectedGame == -1)
 			{
 				GUILayout.Button("Join Selected Game", "button_disabled");
