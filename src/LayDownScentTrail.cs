@@ -287,6 +287,7 @@ public class LayDownScentTrail : MonoBehaviour
 				}
 			}
 		}
+		emitter.particles = particles;
 	}
 	
 	public void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
