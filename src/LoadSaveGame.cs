@@ -279,6 +279,8 @@ public class LoadSaveGame : MonoBehaviour
             SaveUtil.Remove(choices[fileChoice].PrettyName + ".wolfquest");
             ((CombuFileSynchronization)FindObjectOfType(typeof(CombuFileSynchronization))).PushNew();
             areYouSure = false;
+            fileChoice = -1;
+            lastFileChoice = -1;
         }
         GUILayout.Space(20);
         if (GUILayout.Button("No"))
@@ -810,7 +812,7 @@ public class LoadSaveGame : MonoBehaviour
         {
             foreach (NPCWolfDefinition member in pack.packMembers)
             {
-                if (!member)  print("No member here!");
+                if (!member)  { print("No member here!"); continue; }
                 SaveGameFacade.StrangerWolf strangerWolf = new SaveGameFacade.StrangerWolf();
                 strangerWolf.packName = pack.gameObject.name;
                 strangerWolf.name = member.gameObject.name;

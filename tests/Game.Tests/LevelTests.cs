@@ -114,6 +114,34 @@ public class LevelTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Deleting the last save of the load list leaves no save picked: Load waits for another pick.
+	[Fact]
+	public void DeletingTheLastSaveListedLeavesNoSaveToLoad()
+	{
+		Title();
+		string folder = SaveUtil.GetSavePath(SaveGameCategory.SinglePlayer);
+		foreach (string name in new[] { "Dawn", "Dusk" })
+		{
+			SaveGameFacade save = SaveGameFacade.NewSave(folder + name + ".wolfquest");
+			save.pcData = new SaveGameFacade.PCData { wolf = new SaveGameFacade.Wolf { name = "Luna" } };
+			save.Persist();
+		}
+		SaveUtil.UpdateCache();
+		Assert.True(Engine.Click("Single Player"));
+		Engine.Frames(2);
+		Assert.True(Engine.Click("Load Saved Game"));
+		Engine.Frames(2);
+		foreach (string click in new[] { SaveUtil.SinglePlayerSaves.Last().PrettyName, "Delete", "Yes" })
+		{
+			Assert.True(Engine.Click(click), click);
+			Engine.Frames(2);
+		}
+		Assert.False(Engine.Click("Load"));
+		Engine.Frames(2);
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// A game saved at Slough Creek in winter, before Episode 2's first mission ends, loads Slough Creek in winter.
 	[Fact]
 	public void ASaveAtSloughCreekLoadsSloughCreek()
