@@ -38,7 +38,7 @@ public class MatePeeState : CreatureStateBase
 	public void DestroyPeeParticles()
 	{
 		if (peeParticles != null)
-			Destroy(peeParticles);
+			Destroy(peeParticles.transform.root.gameObject);
 	}
 
 	/************ coroutine ****************/

@@ -214,7 +214,7 @@ public class WolfFSM : CreatureFSM
 	{
 		if (peeParticles != null)
 		{
-			Destroy(peeParticles);
+			Destroy(peeParticles.transform.root.gameObject);
 		}
 		if (GlobalState.DoNetworking && photonView.isMine == true)
 		{
