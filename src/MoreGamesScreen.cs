@@ -123,9 +123,17 @@ public class MoreGamesScreen : MonoBehaviour
                 yield break;
             }
             string buyUrl = www.text;
-            // Runs again for every game, but new entries are activated after this, so only entries
-            // that were already active get hidden.
-            HideDefaults();
+            // Runs only before the first game is added: the old list goes, and entries added here
+            // are not hidden.
+            if (i == 1)
+            {
+                foreach (var oldEntry in entries)
+                {
+                    Destroy(oldEntry.gameObject);
+                }
+                entries.Clear();
+                HideDefaults();
+            }
             AddEntry(texture, title, description, buyUrl);
         }
     }
