@@ -91,7 +91,7 @@ public class MusicStateBase : StateBase {
 			audio.Play ();
 			// Uses unscaled time so fades keep running while the game is paused or slowed; the
 			// loop ends early if a FadeOut takes over.
-			while (audio.volume <= targetVolume && fadeState == FadeState.In) {
+			while (audio.volume < targetVolume && fadeState == FadeState.In) {
 				audio.volume += Time.unscaledDeltaTime/fadeTime;
 				yield return 1;
 			}
