@@ -298,6 +298,7 @@ public class PhraseChatGUI : MonoBehaviour
     #region Actions
     private void Activate() {
 		textToSend = string.Empty;
+		invitingFriend = null;
         PhraseChatController.chatActive = true;
         WindowManager.UnlockCursor();
         Input.ResetInputAxes();
