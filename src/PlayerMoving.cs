@@ -182,9 +182,9 @@ public class PlayerMoving : PlayerStateBase
 
         if (wolfFSM.isPeeing)
         {
-            // Any movement or nonzero turn rate cuts peeing short. turnAmount comes from settings,
-            // so it is usually nonzero.
-            if (maxSpeedForState != 0 || turnAmount != 0)
+            // Any movement or nonzero turn rate cuts peeing short. The turn rate is the configured
+            // turnAmount scaled by the current turn speed multiplier.
+            if (maxSpeedForState != 0 || turnAmount * turnSpeedMultiplier != 0)
             {
                 wolfFSM.InterruptPeeing();
             }
