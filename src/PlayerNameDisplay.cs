@@ -33,8 +33,8 @@ public class PlayerNameDisplay : MonoBehaviour {
 	
 	public void Awake() {
 		worldMap = FindObjectOfType(typeof(WorldMap)) as WorldMap;
-		// The tag is its own instance and OnDisable destroys it, so disabling this component
-		// removes the tag for good.
+		// The tag is its own instance. Disabling this component hides it, and OnDestroy
+		// destroys it.
 		nameText = Instantiate(nameTextPrefab) as GUIText;
 		GUIScaleManager.RescaleGUIText(nameText, false, false, false, false, true, false);	
 		wolfBoundsWorldPointsCached = new Vector3[8];
@@ -97,6 +97,10 @@ public class PlayerNameDisplay : MonoBehaviour {
 	}
 	
 	public void OnDisable() {
+		nameText.enabled = false;
+	}
+	
+	public void OnDestroy() {
 		Destroy(nameText);
 	}
 }
