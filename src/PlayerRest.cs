@@ -90,10 +90,13 @@ public class PlayerRest : PlayerStateBase
     get
     {
       // Looked up once by tag and cached; FindGameObjectWithTag returns null when no object is
-      // tagged, so .transform would throw before the later check is reached.
+      // tagged, which gives false.
       if ((UnityEngine.Object) cachedPlayer == (UnityEngine.Object) null)
       {
-        cachedPlayer = GameObject.FindGameObjectWithTag("Player").transform;
+        GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
+        if ((UnityEngine.Object) playerObject == (UnityEngine.Object) null)
+          return false;
+        cachedPlayer = playerObject.transform;
         playerControlState = cachedPlayer.GetComponent<PlayerControlState>();
       }
       if ((bool) (UnityEngine.Object) cachedPlayer)
