@@ -142,6 +142,7 @@ public class QualityMenu : Photon.MonoBehaviour
 		applySettings = Application.loadedLevel != 0;
 
 		InitializeQualitySetting();
+		detailDistanceLevel = PlayerPrefs.GetInt("Detail Distance Level", 1);
 		// lqm may not exist in this scene, so the null check is needed before using it.
 		CheckForLQM();
 		if (lqm != null) {
@@ -256,8 +257,7 @@ public class QualityMenu : Photon.MonoBehaviour
 		if (applySettings) {
 			LevelData.SetGrayscaleCapable(true);
 		}
-		// Level 1 is Medium. Loaded after Awake already pushed the old value to lqm, so it takes
-		// effect on the next density change.
+		// Level 1 is Medium. Awake reads the same saved value and pushes it to lqm.
 		detailDistanceLevel = PlayerPrefs.GetInt("Detail Distance Level", 1);
 	}
 	
