@@ -79,9 +79,8 @@ public class RendezvousGUI : Photon.MonoBehaviour {
 		
 		// play 'exit' sounds for any family members that just died
 		foreach(CreatureFSM familyMember in new List<CreatureFSM>(familyMembersInside)) {
-			// IsDead is called before the null check, so a destroyed member is not caught by the
-			// null test.
-			if(familyMember.IsDead() || familyMember == null) {
+			// The null check runs before IsDead, so a destroyed member is caught by the null test.
+			if(familyMember == null || familyMember.IsDead()) {
 				audio.PlayOneShot(exitedSound);
 				familyMembersInside.Remove(familyMember);
 			}
