@@ -47,9 +47,9 @@ public class RulesGUI : MonoBehaviour {
 
     public void ShowRules() {
         enabled = true;
-        // IsAccepted is already true while the window is open. It only drops to false if the
-        // player declines or backs out.
-        IsAccepted = true;
+        // IsAccepted stays false while the window is open. It only becomes true when the
+        // player agrees.
+        IsAccepted = false;
     }
 
     public void Update() {
