@@ -27,9 +27,9 @@ public class RuntimeBatcher : MonoBehaviour {
 		for(int i = 0;i < projectedFilters.Count;i++)
 		{
 			combine[i].mesh = projectedFilters[i].sharedMesh;
-			// World matrices are used, so the merged mesh is correct only while this object sits
-			// at the origin with no rotation or scale.
-			combine[i].transform = projectedFilters[i].transform.localToWorldMatrix;
+			// Child matrices are expressed relative to this object, so the merged mesh is correct
+			// wherever this object sits and however it is rotated or scaled.
+			combine[i].transform = transform.worldToLocalMatrix * projectedFilters[i].transform.localToWorldMatrix;
 			projectedFilters[i].gameObject.active = false;
 		}
 		

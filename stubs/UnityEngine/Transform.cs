@@ -135,6 +135,11 @@ namespace UnityEngine
 			}
 		}
 
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get { return localToWorldMatrix.inverse; }
+		}
+
 		public Vector3 position
 		{
 			get { return parentTransform == null ? m_localPosition : parentTransform.TransformPoint(m_localPosition); }
