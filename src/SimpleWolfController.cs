@@ -80,8 +80,10 @@ public class SimpleWolfController : MonoBehaviour
 			(int)w.graySelection, 1);
 		w.color = tintColor * grayColor;
 		
-		pelts.SetPeltColor(w.color, Anim.transform);
-		pelts.SetPeltTexture(w.peltPackageIndex, w.peltIndexInPackage, Anim.transform);
+		if (pelts != null) {
+			pelts.SetPeltColor(w.color, Anim.transform);
+			pelts.SetPeltTexture(w.peltPackageIndex, w.peltIndexInPackage, Anim.transform);
+		}
 	}
 	
 	// Use this for initialization
