@@ -2740,11 +2740,6 @@ using System.Collections.Generic;
 						}
 						else
 						{
-							if(npcBehaviorLevel > 1)
-							{
-								npcBehaviorLevel -= 1;
-							}
-							
 							npcActionValue = SocialAction.Submissive;
 							
 							npcActionResults = GetSubmissiveText();
