@@ -662,12 +662,14 @@ public class Splash : MonoBehaviour
 			GUILayout.Space(20);
 			GUILayout.Label(lexiconLoadMssg, "label_centered_trebuchet");
 			GUILayout.Space(20);
+			MPWaitGoBack();
 		}
 		else if (!lexiconInit)
 		{
 			GUILayout.Space(20);
 			GUILayout.Label(loadFailMssg, "label_centered_trebuchet");
 			GUILayout.Space(20);
+			MPWaitGoBack();
 		}
 		else
 		{
@@ -759,6 +761,21 @@ public class Splash : MonoBehaviour
 			
 			GUILayout.FlexibleSpace();
 		}
+	}
+	
+	private void MPWaitGoBack()
+	{
+		GUILayout.BeginHorizontal();
+		GUILayout.FlexibleSpace();
+		if (GUILayout.Button("Go Back") || (Event.current.keyCode==KeyCode.Escape && Event.current.type==EventType.KeyDown))
+		{
+			Event.current.Use();
+			ToggleGUI(false);
+			chooseSP = false;
+			multiplayer.ToggleGUI();
+		}
+		GUILayout.FlexibleSpace();
+		GUILayout.EndHorizontal();
 	}
 	
 	public void Update()
