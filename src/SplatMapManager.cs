@@ -53,9 +53,9 @@ public class SplatMapManager : MonoBehaviour
 		// square.
 		int mapZ = Mathf.FloorToInt(((worldPosition.z-terrainInspected.GetPosition().z)/terrainData.size.z*terrainData.alphamapWidth));
 
-		// Array order is [x, z, layer]; a position off the terrain gives an index outside the
+		// Array order is [z, x, layer]; a position off the terrain gives an index outside the
 		// array.
-		return splatMaps[mapX, mapZ, splatIndex];
+		return splatMaps[mapZ, mapX, splatIndex];
 
     }
 
