@@ -38,6 +38,8 @@ public class SteeringAvoidObstacles {
 
   private static navCell[,] navMesh;
 
+  private static Terrain navTerrain = null;
+
   private string debugText;
 
   private Vector3 lastSeenLargeObstaclePoint;
@@ -128,7 +130,8 @@ public class SteeringAvoidObstacles {
   }
 
   /// <summary>
-  /// Coroutine: waits for an active terrain, then builds the shared grid once for all instances.
+  /// Coroutine: waits for an active terrain, then builds the shared grid for all instances, and again
+  /// when the active terrain has changed.
   /// </summary>
   public IEnumerator OnStart(bool avoidStrangerTerritories) {
     while (TerrainUtility.ActiveTerrain == null) {
@@ -144,7 +147,18 @@ public class SteeringAvoidObstacles {
     }
     else if (GlobalStated.CurrentEpisode == WQEpisode.Ep2) {
     }
-    if (navMesh == null) {
+    if (navMesh == null || navTerrain != TerrainUtility.ActiveTerrain) {
+      // The old grid's tree colliders go with it, since its cells can no longer release them.
+      if (navMesh != null) {
+        foreach (navCell cell in navMesh) {
+          if (cell.colliders != null) {
+            foreach (GameObject c in cell.colliders) {
+              GameObject.Destroy(c);
+            }
+          }
+        }
+      }
+      navTerrain = TerrainUtility.ActiveTerrain;
       tdata = TerrainUtility.ActiveTerrain.terrainData;
       TreeInstance[] trees = tdata.treeInstances;
       // One extra cell per axis so positions at the far edge still index inside.
@@ -202,7 +216,7 @@ public class SteeringAvoidObstacles {
       return;
     }
     hasDied = true;
-    if (navMesh[(int)lastNavCoord.x, (int)lastNavCoord.y].colliders != null) {
+    if (InNav(lastNavCoord) && navMesh[(int)lastNavCoord.x, (int)lastNavCoord.y].colliders != null) {
       navMesh[(int)lastNavCoord.x, (int)lastNavCoord.y].useCount--;
     }
   }
@@ -227,13 +241,17 @@ public class SteeringAvoidObstacles {
     return (pos - targ).magnitude;
   }
 
+  private static bool InNav(Vector2 n) {
+    return navMesh != null && (int)n.x >= 0 && (int)n.y >= 0 && (int)n.x < navMesh.GetLength(0) && (int)n.y < navMesh.GetLength(1);
+  }
+
   /// <summary>
   /// Releases the cell being left and claims the one entered; colliders are destroyed when a cell's
   /// count reaches zero and built when it first reaches one.
   /// </summary>
   private static void UpdateColliders(Vector2 act, Vector2 de, bool debug) {
-    ArrayList cde = navMesh[(int)de.x, (int)de.y].colliders;
-    ArrayList cat = navMesh[(int)act.x, (int)act.y].trees;
+    ArrayList cde = InNav(de) ? navMesh[(int)de.x, (int)de.y].colliders : null;
+    ArrayList cat = InNav(act) ? navMesh[(int)act.x, (int)act.y].trees : null;
     if (mm == null) {
       mm = GameObject.Find("MissionManager").transform;
     }
@@ -315,9 +333,9 @@ public class SteeringAvoidObstacles {
     lastNavCoord = actual;
     RaycastForObstacles(self, range, exception);
     int cacheSize = 0;
-    if ((int)actual.x < navMesh.GetLength(0) && (int)actual.y < navMesh.GetLength(1) && navMesh[(int)actual.x, (int)actual.y].trees != null) {
+    if (InNav(actual) && navMesh[(int)actual.x, (int)actual.y].trees != null) {
       cacheSize = navMesh[(int)actual.x, (int)actual.y].trees.Count;
-    } else if ((int)actual.x >= navMesh.GetLength(0) || (int)actual.y >= navMesh.GetLength(1)) {
+    } else if (!InNav(actual)) {
       cacheSize = -1;
     }
     Vector3 hitPos = Vector3.zero;
