@@ -121,12 +121,14 @@ public class SteeringAvoidObstacles {
   }
 
   private Vector2 NavCoordFromWorldPosition(Vector3 wpos) {
-    // Cell index is world x and z over cell size, e.g. x 45 with 20-unit cells gives column 2.
+    // Cell index is world x and z from the terrain's corner over cell size, e.g. x 45 with 20-unit
+    // cells gives column 2.
+    wpos -= TerrainUtility.ActiveTerrain.GetPosition();
     return new  Vector2((int)(wpos.x / (meshDivisions)), (int)(wpos.z / (meshDivisions)));
   }
 
   private Vector3 TerrainToWorld(Vector3 tpos) {
-    return new Vector3(tpos.x * tdata.size.x, tpos.y * tdata.size.y, tpos.z * tdata.size.z);
+    return TerrainUtility.ActiveTerrain.GetPosition() + new Vector3(tpos.x * tdata.size.x, tpos.y * tdata.size.y, tpos.z * tdata.size.z);
   }
 
   /// <summary>

@@ -207,8 +207,8 @@ public class ThunderController : MonoBehaviour {
     private Vector3 TerrainToWorld(Vector3 tpos)
     {
         // Tree positions are 0 to 1 fractions of the terrain size; 0.5 on a 1000 unit terrain
-        // gives 500, without adding the terrain's offset.
-        return new Vector3(tpos.x * TerrainUtility.ActiveTerrain.terrainData.size.x, tpos.y * TerrainUtility.ActiveTerrain.terrainData.size.y, tpos.z * TerrainUtility.ActiveTerrain.terrainData.size.z);
+        // gives 500, plus the terrain's offset.
+        return TerrainUtility.ActiveTerrain.transform.position + new Vector3(tpos.x * TerrainUtility.ActiveTerrain.terrainData.size.x, tpos.y * TerrainUtility.ActiveTerrain.terrainData.size.y, tpos.z * TerrainUtility.ActiveTerrain.terrainData.size.z);
     }
 
     private Vector3 GetClosestTree()
