@@ -293,7 +293,7 @@ public class TimeOfDayManager : MonoBehaviour {
             // if fade is false - we just set the blended skybox
             if(!fade || WeatherFader.Main.LoadedMat != RenderSettings.skybox) {
                 RenderSettings.skybox = WeatherFader.Main.LoadedMat;
-                RenderSettings.skybox.SetFloat("_Blend", 0.0f);
+                RenderSettings.skybox.SetFloat("_Blend", thePrecip ? 1.0f : 0.0f);
             }
             else {
                 // Fades _Blend from 0 to 1 when precipitation starts, 1 to 0 when it stops.
