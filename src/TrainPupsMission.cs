@@ -108,7 +108,7 @@ public class TrainPupsMission : Ep2Mission
 		// lands at 2 × 2.5 = 5 units.
 		Vector3 newPosition = PupManager.Den.transform.position + PupManager.Den.transform.TransformDirection(Vector3.forward) * (initialGapBetweenWolves * playersPositioned.Count);
 			
-		if(GlobalState.DoNetworking && PhotonNetwork.isMasterClient)
+		if(GlobalState.DoNetworking && PhotonNetwork.isMasterClient && !wolf.photonView.isMine)
 		{
             // The master cannot move wolves it does not own, so it asks each owner to move its own
             // wolf.
