@@ -19,6 +19,7 @@ public class WeatherFader : MonoBehaviour
     private float lastTo = -1;
     private bool processingFadingChannel = false;
     private bool isProcessing = false;
+    private List<Texture2D> builtLightmaps = new List<Texture2D>();
 
     void Awake()
     {
@@ -260,6 +261,16 @@ public class WeatherFader : MonoBehaviour
         }
 
         LightmapSettings.lightmaps = curr.ToArray();
+        foreach (var old in builtLightmaps)
+        {
+            Destroy(old);
+        }
+        builtLightmaps.Clear();
+        foreach (var data in curr)
+        {
+            builtLightmaps.Add(data.lightmapFar);
+            builtLightmaps.Add(data.lightmapNear);
+        }
         isProcessing = false;
     }
 
