@@ -259,7 +259,7 @@ public class WeatherManager : Photon.MonoBehaviour
 
     public static void UpdatePlayerState(PhotonPlayer pl)
     {
-        if (isRaining)
+        if (isRaining && PhotonNetwork.isMasterClient)
         {
             // A duration of 0 means clients end rain only when the master's EndRain RPC arrives.
             // Every other client also receives this.
@@ -293,8 +293,12 @@ public class WeatherManager : Photon.MonoBehaviour
         {
             foreach (GameObject water in weatherSettings.waterAffectedByRainfall)
             {
-                // Only water listed in originalWaterPositions moves, and nothing here adds entries
-                // to it.
+                // Each water object's height is recorded the first time it is seen, and it then
+                // moves relative to that height.
+                if (water && !originalWaterPositions.ContainsKey(water))
+                {
+                    originalWaterPositions[water] = water.transform.position.y;
+                }
                 if (water && originalWaterPositions.ContainsKey(water))
                 {
                     float yMeters = water.transform.position.y;
