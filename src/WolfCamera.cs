@@ -644,6 +644,10 @@ public class WolfCamera : Photon.MonoBehaviour {
             lastPredatorCamTime = Time.time;
         }
 
+        if(!doThreatCamera || playersReactingToDanger.Count == 0){
+            yield break;
+        }
+
         EatPupState eatPupState = agg.GetComponent<EatPupState>();
         if(eatPupState != null && playersReactingToDanger.Count > 0 && doThreatCamera){
             eatPupState.PoseForPredatorCamera(true);
@@ -655,8 +659,8 @@ public class WolfCamera : Photon.MonoBehaviour {
         }
         int numberOfPlayersReactingToDanger = playersReactingToDanger.Count;
         // The predator keeps its pose until the list shrinks, either through OnThreatCamEnded or
-        // because a player's object was destroyed. With no players in range, the count stays 0 and
-        // the loop only ends if the coroutine is stopped.
+        // because a player's object was destroyed. Without a threat camera or players in range, the
+        // coroutine has already ended before posing.
         while(playersReactingToDanger.Count == numberOfPlayersReactingToDanger){
             //use this instaed of a for ... loop for extra safety: we need to be resillent to someone disconnecting while watching the predator, in which case the army funcitons will react with RemoteReactToPupEndanged, but then the person will never disconnect, meaning we could have a memory leak on the MasterClient
             for (int i = 0; i < playersReactingToDanger.Count; i++) {
