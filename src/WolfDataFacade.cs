@@ -119,7 +119,7 @@ public class WolfDataFacade : ISerializable {
             // These three are read as a group. If any one is missing, fileName and combuId reset
             // together. Category keeps whatever was read before the failure.
             fileName = (string)info.GetValue("File Name", typeof(string));
-            category = (SaveGameCategory)(int)info.GetValue("Category", typeof(Category));
+            category = (SaveGameCategory)(int)info.GetValue("Category", typeof(int));
 			combuId	= (string)info.GetValue("Combu Id", typeof(string));
         }
         catch
