@@ -281,9 +281,8 @@ public class WolfMeters : MonoBehaviour
 		int index = 0;
 		
 		// Maps a fraction in [0,1] to a frame. With 5 frames, 0.5 rounds 2.5 to 2 and gives index
-		// 1, while 1.0 gives index 4. A fraction above 1 can produce an index equal to Length,
-		// which is past the end of the array.
-		index = Mathf.Clamp(Mathf.RoundToInt(healthTex.Length * percent) - 1, 0, healthTex.Length);
+		// 1, while 1.0 gives index 4. A fraction above 1 is held at the last frame.
+		index = Mathf.Clamp(Mathf.RoundToInt(healthTex.Length * percent) - 1, 0, healthTex.Length - 1);
 		
 		healthMeter.texture = healthTex[index];
 	}
@@ -292,7 +291,7 @@ public class WolfMeters : MonoBehaviour
 	{		
 		int index = 0;
 		
-		index = Mathf.Clamp(Mathf.RoundToInt(energyTex.Length * percent) - 1, 0, energyTex.Length);
+		index = Mathf.Clamp(Mathf.RoundToInt(energyTex.Length * percent) - 1, 0, energyTex.Length - 1);
 		
 		energyMeter.texture = energyTex[index];
 	}
@@ -301,7 +300,7 @@ public class WolfMeters : MonoBehaviour
 	{		
 		int index = 0;
 		
-		index = Mathf.Clamp(Mathf.RoundToInt(packTex.Length * percent) - 1, 0, packTex.Length);
+		index = Mathf.Clamp(Mathf.RoundToInt(packTex.Length * percent) - 1, 0, packTex.Length - 1);
 		
 		packMeter.texture = packTex[index];
 	}
@@ -310,7 +309,7 @@ public class WolfMeters : MonoBehaviour
 	{		
 		int index = 0;
 		
-		index = Mathf.Clamp(Mathf.RoundToInt(territoryTex.Length * percent) - 1, 0, territoryTex.Length);
+		index = Mathf.Clamp(Mathf.RoundToInt(territoryTex.Length * percent) - 1, 0, territoryTex.Length - 1);
 		
 		territoryMeter.texture = territoryTex[index];
 	}
