@@ -23,7 +23,8 @@ public class WolfPreview : MonoBehaviour
 		{
 			// Each body is looked up by the name of the matching prefab body, so child names must
 			// match the prefab's lqWolves names.
-			models[i] = transform.Find(bodies[i].name).gameObject;
+			Transform body = transform.Find(bodies[i].name);
+			models[i] = body != null ? body.gameObject : null;
 			if(models[i] == null) continue;
 			models[i].animation.wrapMode = WrapMode.Loop;
 			if(models[i].animation["Howl"] != null) models[i].animation["Howl"].speed = wolfWalkerOnPrefab.howlAnimationScale;		
@@ -55,7 +56,7 @@ public class WolfPreview : MonoBehaviour
 	{
 		foreach (GameObject model in models)
 		{
-			pelts.SetPeltTexture(packageIndex, peltIndexInPackage, model.transform);
+			if(model != null) pelts.SetPeltTexture(packageIndex, peltIndexInPackage, model.transform);
 		}
 	}
 	
@@ -63,7 +64,7 @@ public class WolfPreview : MonoBehaviour
 	{
 		foreach (GameObject model in models) 
 		{
-			pelts.SetPeltColor(peltColor, model.transform);
+			if(model != null) pelts.SetPeltColor(peltColor, model.transform);
 		}
 	}
 	
@@ -80,6 +81,7 @@ public class WolfPreview : MonoBehaviour
 		audio.Play();
 		foreach (GameObject model in models)
 		{
+			if(model == null) continue;
 			model.animation.Stop();
 			model.animation.Play("Howl");
 		}
@@ -90,6 +92,7 @@ public class WolfPreview : MonoBehaviour
 		for (int i = 0; i < models.Length; i++)
 		{
 			// Hidden bodies stay active and animated, just moved 100 units down out of view.
+			if(models[i] == null) continue;
 			models[i].transform.localPosition = new Vector3(0, i == index ? 0 : -100, 0);
 		}
 	}
@@ -100,7 +103,7 @@ public class WolfPreview : MonoBehaviour
 		foreach (GameObject model in models) 
 		{
 			// Falls back to Idle once a one-shot such as Howl has finished.
-			if(!model.animation.isPlaying) model.animation.Play("Idle");
+			if(model != null && !model.animation.isPlaying) model.animation.Play("Idle");
 		}
 	}
 }
