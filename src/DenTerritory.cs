@@ -344,7 +344,7 @@ public class DenTerritory {
 	}
 	
 	public void RegisterHowl(Vector3 howlPosition, int playerViewID) {
-		GameObject go = new GameObject("Howl marker");
+		GameObject go = new GameObject("howl");
 		go.transform.position = howlPosition;
 		
 		TerritoryWedge wedge = GetWedge(howlPosition);
