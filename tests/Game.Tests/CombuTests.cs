@@ -80,7 +80,7 @@ public class CombuTests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J22: a connection lost while the age check and the login screen are open (as their own checks report it) logs
+	// A connection lost while the age check and the login screen are open (as their own checks report it) logs
 	// out when its dialog closes, and the title comes back with no account or age screen left open.
 	[Fact]
 	public void ALostConnectionLogsOutAndClosesTheAgeCheck()

@@ -45,7 +45,7 @@ public class CreatureJobTests : EngineTest
 		return elk;
 	}
 
-	// J36: the wolf walks into the hunting ground ahead and its herd comes out; an elk tired by its flight turns at bay,
+	// The wolf walks into the hunting ground ahead and its herd comes out; an elk tired by its flight turns at bay,
 	// and the wolf bites it as it comes on (the target's bar shows it) until it dies, giving the kill's experience; its
 	// carcass lies where it fell, and biting it eats, restoring the health that the herd's kicks took, until the wolf is
 	// told it is full. Then it backs off the carcass until its lock lets go, turns round and walks away from it.
@@ -123,7 +123,7 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
-	// J37: every two minutes the walkabout may bring an encounter ahead of the wolf; one comes within ten.
+	// Every two minutes the walkabout may bring an encounter ahead of the wolf; one comes within ten.
 	[Fact]
 	public void AnEncounterAppearsWithinTheWalkaboutsTimer()
 	{
@@ -140,8 +140,8 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
-	// J37: the walkabout's grizzly attacks a wolf that comes near and its health drops; bites chase it off, which
-	// gives experience and counts a grizzly chased away. J40: the grizzly goes on until the wolf dies: the death
+	// The walkabout's grizzly attacks a wolf that comes near and its health drops; bites chase it off, which
+	// gives experience and counts a grizzly chased away. The grizzly goes on until the wolf dies: the death
 	// dialog offers a saved game (Load Game) or, with OK, the title.
 	[Fact]
 	public void AGrizzlyAttacksIsChasedOffAndAnotherKillsTheWolf()
@@ -229,7 +229,7 @@ public class CreatureJobTests : EngineTest
 		return wolf.mate;
 	}
 
-	// J41: the encounter with a dispersing wolf ends with a mate, named as typed but cut to 11 letters.
+	// The encounter with a dispersing wolf ends with a mate, named as typed but cut to 11 letters.
 	[Fact]
 	public void AnsweringADispersingWolfInKindGivesANamedMate()
 	{
@@ -242,7 +242,7 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
-	// J41: a young wolf meets a territorial stranger; running away ends the encounter.
+	// A young wolf meets a territorial stranger; running away ends the encounter.
 	[Fact]
 	public void RunningFromATerritorialStrangerEndsTheEncounter()
 	{
@@ -256,7 +256,7 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
-	// J41: threatening a territorial stranger each turn drives it off: it submits and runs, for experience; after the
+	// Threatening a territorial stranger each turn drives it off: it submits and runs, for experience; after the
 	// encounter, the wolf with experience hears that dispersing wolves look for mates.
 	[Fact]
 	public void ThreateningATerritorialStrangerDrivesItOff()
@@ -280,7 +280,7 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
-	// J42: the mate shows on the HUD, stays by the wolf, and is saved with the game and loaded back.
+	// The mate shows on the HUD, stays by the wolf, and is saved with the game and loaded back.
 	[Fact]
 	public void TheMateFollowsShowsOnTheHudAndIsSavedWithTheGame()
 	{

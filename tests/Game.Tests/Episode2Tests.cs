@@ -114,7 +114,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		return Engine.ScreenLines().ToArray();
 	}
 
-	// J43: at Amethyst Mountain the wolf with its mate walks into the way to Slough Creek and is asked; on yes the game
+	// At Amethyst Mountain the wolf with its mate walks into the way to Slough Creek and is asked; on yes the game
 	// is saved for the journey and loaded at Slough Creek, where the wolf and its mate start Episode 2 at the spawn.
 	[Fact]
 	public void TheWolfWithItsMateTravelsToSloughCreek()
@@ -158,7 +158,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Click("OK", 60);
 	}
 
-	// J51: in spring the wolf walks into the Cattle Entry Sphere; the game autosaves and loads the ranch, where the
+	// In spring the wolf walks into the Cattle Entry Sphere; the game autosaves and loads the ranch, where the
 	// wolf sneaks up on the calf, bites it and eats, and leaving brings it back to Slough Creek with the food gained.
 	[Fact]
 	public void TheCattleRanchFeedsTheWolfThatComesBackToSloughCreek()
@@ -192,7 +192,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J49, J50: in Grow Pups, feeding the last light pup to its full weight ends the mission and Final Journey waits
+	// In Grow Pups, feeding the last light pup to its full weight ends the mission and Final Journey waits
 	// for the map's Start Journey; once the family stands together at the rendezvous site the journey is complete,
 	// and its closing dialog ends the game.
 	[Fact]
@@ -269,7 +269,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J45 in a networked Raise Pups game at Slough Creek: the den the wolf chooses is put to the pack's vote on the
+	// In a networked Raise Pups game at Slough Creek: the den the wolf chooses is put to the pack's vote on the
 	// master; the master's own yes, with no one else left to vote, registers it and Mark Territory follows.
 	[Fact]
 	public void TheDenChosenInAPackGameIsVotedIn()
@@ -302,7 +302,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J47, J48: howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
+	// Howls with the pups raise the pack's affinity; when it is full Train Pups ends and Defend Den begins,
 	// its first raid waiting on the mission timer. When the breather runs out, coyotes come from beyond the den and
 	// make for the pups there.
 	[Fact]
@@ -337,7 +337,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J52: by a hungry pup at the den the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup
+	// By a hungry pup at the den the wolf's Feed brings up food that the pup eats and grows on; Bite picks the pup
 	// up, the pup hangs from the wolf's head as it walks, and Bite again puts it down there. The pup's button shows its
 	// name.
 	[Fact]
@@ -650,7 +650,7 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J46, J47: howls in the territory mark every wedge and a scent mark its own; the meter follows, and past 90%
+	// Howls in the territory mark every wedge and a scent mark its own; the meter follows, and past 90%
 	// the mission ends: spring comes, the pups are born and Train Pups begins. A game saved then loads back into
 	// spring with its pups.
 	[Fact]

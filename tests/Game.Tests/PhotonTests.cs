@@ -128,7 +128,7 @@ public class PhotonTests : EngineTest, IDisposable
 		return other.Request(new JsonObject { ["op"] = "poll" })["events"].AsArray().Select(e => e.AsObject()).ToList();
 	}
 
-	// J8-J10: the set-up window's choices (Slough Creek at dusk, text chat) and the start window's name reach the room;
+	// The set-up window's choices (Slough Creek at dusk, text chat) and the start window's name reach the room;
 	// the level loads with the host's wolf, which a player who joins the room gets made in its own game.
 	[Fact]
 	public void HostCreatesTheRoomWithItsPropertiesAndLoadsItsLevelWithItsWolf()
@@ -174,7 +174,7 @@ public class PhotonTests : EngineTest, IDisposable
 		return other;
 	}
 
-	// J11: with no game listed, "Join Selected Game" does nothing; then the join window lists the other's game (not a
+	// With no game listed, "Join Selected Game" does nothing; then the join window lists the other's game (not a
 	// full one), reports it, and joins it: the level of the room loads with the host's wolf, which moves as the host
 	// streams it, and the joining wolf is made in the host's game, whose phrase chat hears the wolf's and account's names.
 	[Fact]
@@ -229,7 +229,7 @@ public class PhotonTests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J56: text chat between the host and a player who joined: a line with a bad word is not sent, a clean one reaches
+	// Text chat between the host and a player who joined: a line with a bad word is not sent, a clean one reaches
 	// the other's copy of the chat, and the other's line shows in the host's chat window.
 	[Fact]
 	public void TextChatLinesGoBetweenThePlayersButAFilteredOneIsNotSent()
@@ -271,7 +271,7 @@ public class PhotonTests : EngineTest, IDisposable
 		return other;
 	}
 
-	// J56: phrase chat: a phrase picked in the chat window reaches the other's copy of the chat; "Invite as Friend"
+	// Phrase chat: a phrase picked in the chat window reaches the other's copy of the chat; "Invite as Friend"
 	// with the other's name sends a friend request to its account and tells the other in the chat.
 	[Fact]
 	public void PhraseChatSendsAPhraseAndInvitesTheOtherAsAFriend()
@@ -299,7 +299,7 @@ public class PhotonTests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J57: the host howls, which starts a rally in the other's game too; both wolves are near, so the rally begins,
+	// The host howls, which starts a rally in the other's game too; both wolves are near, so the rally begins,
 	// and the host's bows with the other's gestures within the time give the host the bite bonus, which the other hears.
 	[Fact]
 	public void AHowlStartsARallyAndThePacksGesturesGiveTheBiteBonus()
@@ -343,7 +343,7 @@ public class PhotonTests : EngineTest, IDisposable
 		return host;
 	}
 
-	// J12: the host kicks the player who joined: the kicked player is told so, and back on the title it has left the
+	// The host kicks the player who joined: the kicked player is told so, and back on the title it has left the
 	// game, which the host hears.
 	[Fact]
 	public void AKickedPlayerIsToldAndReturnsToTheTitle()
@@ -362,7 +362,7 @@ public class PhotonTests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J12: when the host leaves, the player who joined becomes the room's master; the game tells it that the host
+	// When the host leaves, the player who joined becomes the room's master; the game tells it that the host
 	// left, and closing that dialog returns to the title, from where it joins the host's next game (where its actor
 	// number is the same as in the first).
 	[Fact]
@@ -388,7 +388,7 @@ public class PhotonTests : EngineTest, IDisposable
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J9/J10 with a saved game: the host saves its multiplayer game from the options menu and goes back to the title;
+	// With a saved game: the host saves its multiplayer game from the options menu and goes back to the title;
 	// the multiplayer menu's "Load Saved Game" loads it, and set up and started again, the game's room opens with the
 	// wolf where it was saved.
 	[Fact]

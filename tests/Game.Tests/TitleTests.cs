@@ -27,7 +27,7 @@ public class TitleTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J3: a new wolf named as a saved one is refused: the window stays, its name field blinking the name made unique.
+	// A new wolf named as a saved one is refused: the window stays, its name field blinking the name made unique.
 	[Fact]
 	public void ANewWolfNamedAsASavedOneIsRefused()
 	{

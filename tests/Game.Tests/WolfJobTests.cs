@@ -51,7 +51,7 @@ public class WolfJobTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// J33: a wolf whose energy is low neither gallops nor leaps: with Always Run on it trots.
+	// A wolf whose energy is low neither gallops nor leaps: with Always Run on it trots.
 	[Fact]
 	public void AWolfAtLowEnergyTrotsInsteadOfGalloping()
 	{
