@@ -91,23 +91,23 @@ public class PlayerRest : PlayerStateBase
     {
       // Looked up once by tag and cached; FindGameObjectWithTag returns null when no object is
       // tagged, which gives false.
-      if ((UnityEngine.Object) cachedPlayer == (UnityEngine.Object) null)
+      if (cachedPlayer == null)
       {
         GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
-        if ((UnityEngine.Object) playerObject == (UnityEngine.Object) null)
+        if (playerObject == null)
           return false;
         cachedPlayer = playerObject.transform;
         playerControlState = cachedPlayer.GetComponent<PlayerControlState>();
       }
-      if ((bool) (UnityEngine.Object) cachedPlayer)
+      if ((bool) cachedPlayer)
       {
-        CreatureMover component1 = cachedPlayer.GetComponent<CreatureMover>();
-        WolfWalker component2 = cachedPlayer.GetComponent<WolfWalker>();
-        if ((UnityEngine.Object) component1 != (UnityEngine.Object) null && (UnityEngine.Object) component2 != (UnityEngine.Object) null)
+        CreatureMover mover = cachedPlayer.GetComponent<CreatureMover>();
+        WolfWalker walker = cachedPlayer.GetComponent<WolfWalker>();
+        if (mover != null && walker != null)
         {
-          if (component1.IsSwimming() || component1.IsTouchingWater())
+          if (mover.IsSwimming() || mover.IsTouchingWater())
             return false;
-          if (component2.IsCarryingPup())
+          if (walker.IsCarryingPup())
             return false;
           if (IsPlayerEating)
             return false;
@@ -138,11 +138,11 @@ public class PlayerRest : PlayerStateBase
   }
 
   public override void Enter() {
-    if ((UnityEngine.Object) boidDefaults == (UnityEngine.Object) null)
+    if (boidDefaults == null)
       boidDefaults = BoidDefaults.Main;
     // Unity's overloaded bool is false for both null and destroyed objects, so a destroyed player
     // is looked up again.
-    if (!(bool)(UnityEngine.Object)player)
+    if (!(bool) player)
       player = NetworkController.GetLocalPlayer().transform;
     
     // Zero camera position acts as "rest camera not started"; LayDown tests it to decide whether
@@ -172,7 +172,7 @@ public class PlayerRest : PlayerStateBase
   /// </summary>
   private bool WolfInputKeys()
   {
-    if (Input.GetButton("Feed") || (bool) (UnityEngine.Object) VCButtonBase.GetInstance("feed") && VCButtonBase.GetInstance("feed").Pressed || (Input.GetButton("Bite") || (bool) (UnityEngine.Object) VCButtonBase.GetInstance("action") && VCButtonBase.GetInstance("action").Pressed) || (Input.GetButton("Howl") || (bool) (UnityEngine.Object) VCButtonBase.GetInstance("howl") && VCButtonBase.GetInstance("howl").Pressed || (Input.GetButton("Leap") || AxisButtons.GetButton("Wag Tail")) || ((bool) (UnityEngine.Object) VCButtonBase.GetInstance("wag") && VCButtonBase.GetInstance("wag").Pressed || Input.GetButton("Vertical") || (Input.GetButton("Horizontal") || (bool) (UnityEngine.Object) VCAnalogJoystickBase.GetInstance("move") && (VCAnalogJoystickBase.GetInstance("move").AxisX > WolfWalker.singleton.joystickDeadSpotX || VCAnalogJoystickBase.GetInstance("move").AxisX < -WolfWalker.singleton.joystickDeadSpotX || (VCAnalogJoystickBase.GetInstance("move").AxisY > WolfWalker.singleton.joystickDeadSpotY || VCAnalogJoystickBase.GetInstance("move").AxisY < -WolfWalker.singleton.joystickDeadSpotY))))))
+    if (Input.GetButton("Feed") || (bool) VCButtonBase.GetInstance("feed") && VCButtonBase.GetInstance("feed").Pressed || (Input.GetButton("Bite") || (bool) VCButtonBase.GetInstance("action") && VCButtonBase.GetInstance("action").Pressed) || (Input.GetButton("Howl") || (bool) VCButtonBase.GetInstance("howl") && VCButtonBase.GetInstance("howl").Pressed || (Input.GetButton("Leap") || AxisButtons.GetButton("Wag Tail")) || ((bool) VCButtonBase.GetInstance("wag") && VCButtonBase.GetInstance("wag").Pressed || Input.GetButton("Vertical") || (Input.GetButton("Horizontal") || (bool) VCAnalogJoystickBase.GetInstance("move") && (VCAnalogJoystickBase.GetInstance("move").AxisX > WolfWalker.singleton.joystickDeadSpotX || VCAnalogJoystickBase.GetInstance("move").AxisX < -WolfWalker.singleton.joystickDeadSpotX || (VCAnalogJoystickBase.GetInstance("move").AxisY > WolfWalker.singleton.joystickDeadSpotY || VCAnalogJoystickBase.GetInstance("move").AxisY < -WolfWalker.singleton.joystickDeadSpotY))))))
       return true;
     else
       return false;
@@ -188,7 +188,7 @@ public class PlayerRest : PlayerStateBase
 		
 		TimeOfDayManager todScript = GameObject.FindObjectOfType<TimeOfDayManager>();
 		
-		if ((UnityEngine.Object) todScript == (UnityEngine.Object) null && UnityEngine.Application.isEditor)
+		if (todScript == null && UnityEngine.Application.isEditor)
 			Debug.LogWarning("Could not find time of day manager by name...how many does it have?");
 		
 		// If no manager exists this throws after the editor warning, so the scene must contain
@@ -260,7 +260,7 @@ public class PlayerRest : PlayerStateBase
 		if (!Resting)
 		{
 		    // Before the rest is confirmed, any movement, bite or leap cancels it.
-		    if(Input.GetAxis("Horizontal") != 0 || Input.GetAxis("Vertical") != 0 || (Input.GetButton("Bite") || Input.GetButton("Leap")) || ((bool) (UnityEngine.Object) VCAnalogJoystickBase.GetInstance("move") && (VCAnalogJoystickBase.GetInstance("move").AxisX > WolfWalker.singleton.joystickDeadSpotX || VCAnalogJoystickBase.GetInstance("move").AxisX < -WolfWalker.singleton.joystickDeadSpotX || (VCAnalogJoystickBase.GetInstance("move").AxisY > WolfWalker.singleton.joystickDeadSpotY || VCAnalogJoystickBase.GetInstance("move").AxisY < -WolfWalker.singleton.joystickDeadSpotY))))
+		    if(Input.GetAxis("Horizontal") != 0 || Input.GetAxis("Vertical") != 0 || (Input.GetButton("Bite") || Input.GetButton("Leap")) || ((bool) VCAnalogJoystickBase.GetInstance("move") && (VCAnalogJoystickBase.GetInstance("move").AxisX > WolfWalker.singleton.joystickDeadSpotX || VCAnalogJoystickBase.GetInstance("move").AxisX < -WolfWalker.singleton.joystickDeadSpotX || (VCAnalogJoystickBase.GetInstance("move").AxisY > WolfWalker.singleton.joystickDeadSpotY || VCAnalogJoystickBase.GetInstance("move").AxisY < -WolfWalker.singleton.joystickDeadSpotY))))
 			{
 				CancelRest(true);
 			}
