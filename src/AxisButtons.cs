@@ -31,8 +31,7 @@ public class AxisButtons : MonoBehaviour
 	public void Awake()
 	{
 		axisButtonStates = new Dictionary<string, AxisButtonState>();
-		string[] array = axisButtonNames;
-		foreach (string axisButtonName in array)
+		foreach (string axisButtonName in axisButtonNames)
 		{
 			axisButtonStates[axisButtonName] = AxisButtonState.Inactive;
 		}

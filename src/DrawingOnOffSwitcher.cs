@@ -58,8 +58,7 @@ public class DrawingOnOffSwitcher : MonoBehaviour
 		List<Object> remainingRenderers = new List<Object>(foundRenderers);
 		List<Object> remainingTerrains = new List<Object>(foundTerrains);
 		List<Object> remainingCameras = new List<Object>(foundCameras);
-		RendererGroup[] array = rendererGroups;
-		foreach (RendererGroup rendererGroup in array)
+		foreach (RendererGroup rendererGroup in rendererGroups)
 		{
 			if (rendererGroup.renderers == null)
 			{

@@ -602,10 +602,10 @@ public static class Lexicon
         // word-then-digits shape. "$" is a currency symbol, not \p{P} punctuation, so it is
         // rejected separately.
         var m = pr.Match(nm);
-        bool flag1 = true;
+        bool punctuationAllowed = true;
         if (m.Success)
         {
-            flag1 = Lexicon.IsWordHyphenNumber(nm, m.Value);
+            punctuationAllowed = Lexicon.IsWordHyphenNumber(nm, m.Value);
         }
 
         if (Lexicon.explainEverything)
@@ -615,7 +615,7 @@ public static class Lexicon
 
         return
             Lexicon.ValidSingleWordNoSpace(nm) &&
-            flag1 &&
+            punctuationAllowed &&
                 // escape symbol filter
             !nm.Contains("$");
     }

@@ -21,10 +21,8 @@ public class WaterManager : MonoBehaviour
 		{
 			this.triggers[i] = array[i];
 		}
-		WaterAreaTrigger[] array2 = this.triggers;
-		for (int j = 0; j < array2.Length; j++)
+		foreach (WaterAreaTrigger waterAreaTrigger in this.triggers)
 		{
-			WaterAreaTrigger waterAreaTrigger = array2[j];
 			if (this.forceFlat)
 			{
 				waterAreaTrigger.water.enabled = false;
@@ -78,10 +76,8 @@ public class WaterManager : MonoBehaviour
 		this.currentMode = mode;
 		this.isMoving = moving;
 		this.forceFlat = isFlat;
-		WaterAreaTrigger[] array = this.triggers;
-		for (int i = 0; i < array.Length; i++)
+		foreach (WaterAreaTrigger waterAreaTrigger in this.triggers)
 		{
-			WaterAreaTrigger waterAreaTrigger = array[i];
 			if (!this.forceFlat)
 			{
 				// Mode 0 uses the simple materials, and any higher mode uses the full fancy ones.
