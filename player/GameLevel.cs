@@ -87,9 +87,9 @@ public static partial class Program
 	// from the origin).
 	static readonly Dictionary<int, Vector3> Spawns = new Dictionary<int, Vector3>
 	{
-		{ 1, new Vector3(1000f, 0f, 1000f) },
-		{ 2, new Vector3(900f, 0f, 1100f) },
-		{ 3, new Vector3(1200f, 0f, 800f) },
+		{ Loader.amethyst, new Vector3(1000f, 0f, 1000f) },
+		{ Loader.slough, new Vector3(900f, 0f, 1100f) },
+		{ Loader.lostRiver, new Vector3(1200f, 0f, 800f) },
 	};
 
 	static readonly Vector3 Middle = new Vector3(1000f, 0f, 1000f);

@@ -323,7 +323,7 @@ public static partial class Program
 		GameServices.StartIfNone(Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086");
 		PhotonNetwork.serverAddress = Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? PhotonNetwork.serverAddress;
 		RegisterLevels();
-		Engine.LoadLevelNow(0);
+		Engine.LoadLevelNow(Loader.splash);
 
 		string line;
 		while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
@@ -379,11 +379,11 @@ public static partial class Program
 	// The levels of the build: the title scene and the game levels.
 	public static void RegisterLevels()
 	{
-		Engine.RegisterLevel(0, LevelNames[0], BuildTitleScene);
+		Engine.RegisterLevel(Loader.splash, LevelNames[Loader.splash], BuildTitleScene);
 		for (int i = 1; i < LevelNames.Length; i++)
 		{
 			int level = i;
-			Engine.RegisterLevel(i, LevelNames[i], level < 4 ? (Action)(() => BuildGameLevel(level)) : BuildCattleRanch);
+			Engine.RegisterLevel(i, LevelNames[i], level < Loader.ranch ? (Action)(() => BuildGameLevel(level)) : BuildCattleRanch);
 		}
 	}
 
