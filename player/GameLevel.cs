@@ -192,7 +192,7 @@ public static partial class Program
 		sceneScripts.AddRange(MakeObjects((level == Loader.slough ? LevelScene.Concat(SloughScene).ToArray() : LevelScene).Concat(Episode2Scene(level)).ToArray()));
 		made["Main Camera"].tag = "MainCamera";
 		made["Joystick"].tag = "joystick";
-		BuildWolfJobs(level);
+		BuildLevelSystems(level);
 		made["WolfPlayerSpawn"].transform.position = Spawns[level];
 		// The opening fly-in starts behind the spawn and above it.
 		made["Cam Start Pos"].transform.position = Spawns[level] + new Vector3(0f, 20f, -60f);
@@ -206,7 +206,7 @@ public static partial class Program
 		made["FX_Spit"].GetComponent<ParticleRenderer>().enabled = false;
 		values = LevelValues(level);
 		values.AddRange(MenuValues());
-		values.AddRange(WolfJobValues(level));
+		values.AddRange(LevelSystemValues(level));
 		BuildEpisode2(level);
 		sceneScripts.AddRange(MakeCreatures(level));
 		foreach (Component script in sceneScripts.OfType<MonoBehaviour>().ToList())

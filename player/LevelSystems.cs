@@ -1,6 +1,6 @@
-// What the wolf's own jobs need of a game level: the fence's walls, the camera rig that the wolf's camera moves, the
-// scene's baked lightmaps that each time of day replaces, the music's tracks, the weather's rain, wind and thunder, and
-// the options windows' texts.
+// The systems of a game level that the wolf's play needs: the fence's walls, the camera rig that the wolf's camera
+// moves, the scene's baked lightmaps that each time of day replaces, the music's tracks, the weather's rain, wind and
+// thunder, and the options windows' texts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ public static partial class Program
 		"Forboding", "Major Danger", "Death", "Go to sleep", "wake up" };
 
 	// The thunderstorm's bolt and the fire that a strike lights in a tree.
-	static readonly string[][] WolfJobPrefabs =
+	static readonly string[][] StormPrefabs =
 	{
 		new[] { "Thunderbolt", "Thunderbolt" },
 		new[] { "Fire", "AudioSource" },
@@ -25,11 +25,11 @@ public static partial class Program
 	static readonly TimeOfDayManager.Location[] Locations = { TimeOfDayManager.Location.AmethystMtn, TimeOfDayManager.Location.AmethystMtn,
 		TimeOfDayManager.Location.SloughCreekSnow, TimeOfDayManager.Location.LostRiver };
 
-	static void BuildWolfJobs(int level)
+	static void BuildLevelSystems(int level)
 	{
 		using (Engine.Prefabs())
 		{
-			MakeObjects(WolfJobPrefabs);
+			MakeObjects(StormPrefabs);
 		}
 		// The fence's sides are walls 10 m high along the terrain's middle square.
 		foreach (string side in new[] { "Back", "Front", "Left", "Right" })
@@ -69,7 +69,7 @@ public static partial class Program
 		return eyes;
 	}
 
-	static IEnumerable<object[]> WolfJobValues(int level)
+	static IEnumerable<object[]> LevelSystemValues(int level)
 	{
 		string services = (Environment.GetEnvironmentVariable("GAME_SERVICES") ?? "http://127.0.0.1:8086").TrimEnd('/');
 		return new List<object[]>
