@@ -65,8 +65,8 @@ public class Physiology : Photon.MonoBehaviour
 		}
 		set
 		{
-			if (experience > 0 && expCallbacks != null) expCallbacks();
 			experience = value;
+			if (experience > 0 && expCallbacks != null) expCallbacks();
 			
 			if(!GlobalState.DoNetworking || photonView.isMine)
 			{ 

@@ -198,6 +198,37 @@ public class MissionTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Experience past the secret den's level opens that den as soon as the pack gains it.
+	[Fact]
+	public void ExperiencePastTheSecretDensLevelOpensThatDen()
+	{
+		Physiology player = null;
+		GameObject secretDen = null;
+		Engine.Build(() =>
+		{
+			BuildEp2Level();
+			MakeDen("DenMarker-Secret", new Vector3(100f, 0f, 0f));
+			secretDen = GameObject.Find("DenMarker-Secret");
+			secretDen.GetComponent<Den>().unlockableDenSite = true;
+			GameObject wolf = new GameObject("Wolf");
+			wolf.tag = "Player";
+			wolf.AddComponent<CharacterController>();
+			wolf.AddComponent<CreatureAnimator>();
+			player = wolf.AddComponent<Physiology>();
+			wolf.AddComponent<PlayerWolf>();
+		});
+		player.enabled = false;
+		player.GetComponent<CreatureAnimator>().enabled = false;
+		Engine.Frames(2);
+		NetworkController.AddPlayer(player.GetComponent<CreatureFSM>());
+		Ep2MissionManager.JumpStart();
+		Assert.False(secretDen.activeSelf);
+
+		player.Experience = Ep2MissionManager.Main.experienceLevels.unlockFourthDen + 1;
+		Assert.True(secretDen.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Scene 4: the ranch's wolf, a calf in front of it, the ranch and its info dialog.
 	static SimpleWolfController BuildRanch()
 	{
