@@ -10,7 +10,7 @@ public class NPCPackDefinition : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// With no living member of the requested sex the list is empty, and indexing it throws.
+	/// With no living member of the requested sex no wolf is made, and null is returned.
 	/// </summary>
 	public GameObject InstantiateRandomPackMember (Transform tr, bool limitBySex, Sex sex, NPCWolfType type) {
 		ArrayList undeadMembers = new ArrayList();
@@ -23,6 +23,9 @@ public class NPCPackDefinition : MonoBehaviour {
 			}
 		}
 
+		if(undeadMembers.Count == 0){
+			return null;
+		}
 
 		// Random.Range with ints excludes the upper bound, giving an index from 0 to Count-1.
 		int packMemberIndex = Random.Range(0,undeadMembers.Count);

@@ -280,6 +280,25 @@ public class CreatureJobTests : EngineTest
 		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
 	}
 
+	// A territory whose pack is all dead, as a loaded game marks it, sends no stranger to meet the wolf.
+	[Fact]
+	public void ATerritoryWhosePackIsAllDeadSendsNoStranger()
+	{
+		WolfWalker wolf = NewGame();
+		foreach (NPCPackDefinition pack in Object.FindObjectsOfType<NPCPackDefinition>())
+		{
+			foreach (NPCWolfDefinition member in pack.packMembers)
+			{
+				member.isDead = true;
+			}
+		}
+		wolf.transform.position = GameObject.Find("Stranger Territory").transform.position + Vector3.back * 20f;
+		Engine.Frames(120);
+		Assert.Null(Object.FindObjectOfType<StrangerFSM>());
+		Assert.False(SocialController.IsSocialEncounterOn());
+		Assert.DoesNotContain(Engine.Exceptions, e => !e.StackTrace.Contains("MoreGamesScreen"));
+	}
+
 	// The mate shows on the HUD, stays by the wolf, and is saved with the game and loaded back.
 	[Fact]
 	public void TheMateFollowsShowsOnTheHudAndIsSavedWithTheGame()
