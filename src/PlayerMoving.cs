@@ -73,7 +73,7 @@ public class PlayerMoving : PlayerStateBase
         }
         else
         {
-            maxBreakLockTurnSpeed = cursor2D.breakLockTurnSpeedMobile;
+            maxBreakLockTurnSpeed = cursor2D.breakLockTurnSpeedStandalone;
         }
 
         // With no turn input the facing stays at the current heading. Snapping is 25 times
