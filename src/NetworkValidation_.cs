@@ -9,8 +9,8 @@ using System.Text;
 public class NetworkValidation_ : MonoBehaviour
 {
 	private static NetworkValidation_ main;
-	private static string url = "http://forum.example/bb/vuser.php";
-	private static string url2 = "http://forum.example/bb/vuser4.php";
+	private static string url = "https://forum.example/bb/vuser.php";
+	private static string url2 = "https://forum.example/bb/vuser4.php";
 	private string uname;
 	private string pwd;
 	private bool hasValidated;
