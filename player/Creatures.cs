@@ -424,6 +424,8 @@ public static partial class Program
 		new object[] { "Wolf Mate", typeof(FakeHuntState), "extraFoodGained", 1f },
 		new object[] { "Wolf Mate", typeof(FeedPupState), "animationName", "Eating_posture" },
 		new object[] { "Wolf Mate", typeof(FeedPupState), "maxFeedDistance", 1.5f },
+		// The mate that turns to a pup faces it within a few degrees, as a pup does.
+		new object[] { "Wolf Mate", typeof(CreatureMover), "defaultRequiredFacingAngle", 10f },
 		new object[] { "Wolf Mate", typeof(FeedPupState), "particleEffectHook", (Func<Component, object>)(s => s.transform.Find("Wolf Body/head")) },
 		// By the den the mate walks up to a pup and wags or bows to play with the pups.
 		new object[] { "Wolf Mate", typeof(WagWithPupsState), "animationName", "Tail_motion" },
@@ -623,7 +625,7 @@ public static partial class Program
 		new object[] { "*", typeof(MissionFSM), "hireCarcassPrefab", "Hare Carcass" },
 		new object[] { "*", typeof(MissionFSM), "bullCarcassPrefab", "Bull Carcass" },
 		new object[] { "*", typeof(MissionFSM), "terrainMask", (Func<Component, object>)(s => (LayerMask)LayerMask.GetMask("Default")) },
-		new object[] { "*", typeof(StrangerWolfState), "strangerWolfPrefab", "Stranger Wolf" },
+		new object[] { "*", typeof(StrangerWolfState), "strangerWolfPrefab", "Stray Wolf" },
 		new object[] { "*", typeof(FinalJourneyMission), "strangerWolfBoidPrefab", (Func<Component, object>)(s => made["Patrolling Stranger"].GetComponent<CreatureFSM>()) },
 		// The walkabout's random encounters, one every two minutes at most, and the carcasses a predator leaves.
 		new object[] { "*", typeof(WalkaboutState), "carcassMissionPrefab", "Elk Carcass" },

@@ -289,6 +289,19 @@ public class MarkTerritoryMission : Ep2Mission
 			break;			
 		}
 		
+		if(strangerEval)
+		{
+			Transform ploc = GameObject.FindWithTag("Player").transform;
+			if(StrangerCanSpawn(ploc) && (OutsideDenCircle(ploc) || Unlucky(ploc)))
+			{
+				SpawnStranger(ploc);
+			}
+			else
+			{
+				DoBreather();
+			}
+		}
+		
 		// Quality is scaled to a percentage. A quality of 0.91 gives 91, which exits at the
 		// default of 90.
 		if(Territory.TotalTerritoryQuality * 100f > finishedMarkQualityPercentage && MissionIsActive)

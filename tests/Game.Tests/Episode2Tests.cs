@@ -572,6 +572,11 @@ public class Episode2Tests : EngineTest, IDisposable
 		LoadSpring(new Vector3(900f, 0f, 1175f), 100f);
 		UnityEngine.Object.FindObjectOfType<QuestAlert>().ShowTutorials(false);
 		PupFSM leader = PupManager.Pups[0];
+		// Only the leader picks a wrestle; the others play on, each a possible playmate.
+		foreach (PupFSM pup in PupManager.Pups)
+		{
+			pup.wrestleProbability = 0f;
+		}
 		leader.pounceProbability = leader.bowAndTailProbability = leader.restProbability = leader.idleProbability = 0f;
 		leader.wrestleProbability = 0.9f;
 		WrestleState wrestle = leader.GetComponent<WrestleState>();
@@ -647,6 +652,39 @@ public class Episode2Tests : EngineTest, IDisposable
 		Assert.Equal(new[] { "DenMarker-SaddleMeadows" }, Den.DenRegistry.Select(d => d.name));
 		Assert.Same(MarkTerritoryMission.Main, Ep2MissionManager.CurrentMission);
 		Assert.Contains("Label: Mark Your Territory []", Screen());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// During Mark Territory, once a breather runs out, a stranger comes up to the wolf outside its territory; the
+	// wolf runs from it, leaves its ground, and the mission takes a breather again.
+	[Fact]
+	public void AStrangerMeetsTheWolfOutsideItsTerritoryWhileItMarks()
+	{
+		LoadSloughCreek("");
+		// The breathers between strangers last a second here.
+		MarkTerritoryMission.Main.minTimeBetweenStrangerEval = 1f;
+		MarkTerritoryMission.Main.maxTimeBetweenStrangerEval = 1f;
+		PassTheOpening();
+		Click("OK", 60);
+		Walk(600);
+		Click("Make this my den", 600);
+		Click("OK", 60);
+		WolfWalker wolf = WolfWalker.singleton;
+		wolf.transform.position += Vector3.back * 40f;
+		Engine.Frames(900);
+		Assert.NotNull(StrangerWolfController.ActiveSW);
+		StrangerFSM stranger = UnityEngine.Object.FindObjectOfType<StrangerFSM>();
+		wolf.transform.position = stranger.transform.position - stranger.transform.forward * 1.2f;
+		Engine.Frame();
+		Engine.HoldKey("Bite", 1);
+		Engine.Frames(120);
+		Assert.True(SocialController.IsSocialEncounterOn());
+		Click("Run away", 900);
+		Assert.Contains("Label: The Stranger Has Gone []", Screen());
+		wolf.transform.position += Vector3.back * 60f;
+		Engine.Frames(120);
+		Assert.Null(StrangerWolfController.ActiveSW);
+		Assert.StartsWith("Mark Territory: Breather", MarkTerritoryMission.Main.ToString());
 		Assert.Empty(Engine.Exceptions);
 	}
 

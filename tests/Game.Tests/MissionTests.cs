@@ -129,8 +129,16 @@ public class MissionTests : EngineTest
 			wolf = new GameObject("Wolf");
 			wolf.tag = "Player";
 			wolf.AddComponent<CharacterController>();
+			wolf.AddComponent<CreatureAnimator>();
+			wolf.AddComponent<Physiology>();
+			wolf.AddComponent<PlayerWolf>();
 		});
+		wolf.GetComponent<Physiology>().enabled = false;
+		wolf.GetComponent<CreatureAnimator>().enabled = false;
 		Engine.Frame();
+		// As the player's wolf does, it joins the players and the river's banks.
+		NetworkController.AddPlayer(wolf.GetComponent<CreatureFSM>());
+		WaterBodyManager.AddPlayer(wolf.GetComponent<CreatureFSM>());
 		Ep2MissionManager.JumpStart();
 
 		FramesUntilShown("Find a Den");
