@@ -34,6 +34,18 @@ public class MissionTests : EngineTest
 		return child;
 	}
 
+	// The player's wolf, tagged and on the ground; its body and senses are switched off once it is built.
+	static Physiology MakePlayerWolf()
+	{
+		GameObject wolf = new GameObject("Wolf");
+		wolf.tag = "Player";
+		wolf.AddComponent<CharacterController>();
+		wolf.AddComponent<CreatureAnimator>();
+		Physiology physiology = wolf.AddComponent<Physiology>();
+		wolf.AddComponent<PlayerWolf>();
+		return physiology;
+	}
+
 	static void MakeDen(string name, Vector3 position)
 	{
 		GameObject dens = GameObject.Find("Dens") ?? new GameObject("Dens");
@@ -126,12 +138,7 @@ public class MissionTests : EngineTest
 		{
 			BuildEp2Level();
 			MakeDen("DenMarker-Meadow", new Vector3(100f, 0f, 0f));
-			wolf = new GameObject("Wolf");
-			wolf.tag = "Player";
-			wolf.AddComponent<CharacterController>();
-			wolf.AddComponent<CreatureAnimator>();
-			wolf.AddComponent<Physiology>();
-			wolf.AddComponent<PlayerWolf>();
+			wolf = MakePlayerWolf().gameObject;
 		});
 		wolf.GetComponent<Physiology>().enabled = false;
 		wolf.GetComponent<CreatureAnimator>().enabled = false;
@@ -218,12 +225,7 @@ public class MissionTests : EngineTest
 			MakeDen("DenMarker-Secret", new Vector3(100f, 0f, 0f));
 			secretDen = GameObject.Find("DenMarker-Secret");
 			secretDen.GetComponent<Den>().unlockableDenSite = true;
-			GameObject wolf = new GameObject("Wolf");
-			wolf.tag = "Player";
-			wolf.AddComponent<CharacterController>();
-			wolf.AddComponent<CreatureAnimator>();
-			player = wolf.AddComponent<Physiology>();
-			wolf.AddComponent<PlayerWolf>();
+			player = MakePlayerWolf();
 		});
 		player.enabled = false;
 		player.GetComponent<CreatureAnimator>().enabled = false;
